@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class NoMergeMesh : MonoBehaviour
+{
+	public void Awake()
+	{
+		base.gameObject.name = "x";
+	}
+}

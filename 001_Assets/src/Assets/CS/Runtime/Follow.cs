@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class Follow : MonoBehaviour
+{
+    public Transform target;
+
+    void Update()
+    {
+        transform.position = target.position;
+    }
+}

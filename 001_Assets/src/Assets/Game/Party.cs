@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class Party : MonoBehaviour 
+{
+	public void Start () 
+	{
+	}
+
+	public void Update () 
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class LoadPlayerShipOnEnable : MonoBehaviour
+{
+	void OnEnable()
+	{
+		PlayerShipsInBase.RefreshPlayerPlane( false );
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class DontDestroyOnLoad : MonoBehaviour
+{
+    private void Start()
+    {
+        Object.DontDestroyOnLoad(base.gameObject);
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+internal class EditorOnlyObject : MonoBehaviour
+{
+    private void Awake()
+    {
+        Object.DestroyImmediate(base.gameObject);
+    }
+}

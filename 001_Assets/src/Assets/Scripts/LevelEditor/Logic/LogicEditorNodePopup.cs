@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace LevelEditor
+{
+    internal class LogicEditorNodePopup : MonoBehaviour
+    {
+        [SerializeField] private LogicEditorManager.NodeOpenAction action;
+        
+        internal void Click()
+        {
+            LogicEditorManager.ProcessNodeAction(action);
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class WindowLeaderboardLine : MonoBehaviour
+{
+	public TextMesh pos;
+	public TextMesh player;
+	public TextMesh points;
+}

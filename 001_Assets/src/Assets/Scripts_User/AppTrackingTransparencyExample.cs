@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class AppTrackingTransparencyExample : MonoBehaviour {
+	
+	void Awake () {
+	}
+	
+
+	void Start () {
+		
+	}
+}

@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class DeleteOnMission : MonoBehaviour
+{
+    void Start()
+    {
+        if(!Player.IsInBase())
+            Destroy(gameObject);
+    }
+}

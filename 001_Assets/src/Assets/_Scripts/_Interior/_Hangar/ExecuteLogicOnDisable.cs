@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class ExecuteLogicOnDisable : MonoBehaviour
+{
+    void OnDisable()
+    {
+        Debug.Log("CallStepLogic");
+        LogicManager.StepLogic();
+    }
+}

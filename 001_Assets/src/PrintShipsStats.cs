@@ -1,0 +1,8 @@
+using UnityEngine;
+
+class PrintShipsStats {
+
+	public static void PrintDebugStats (){
+	}
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+namespace LevelEditor {
+	public class LevelEditorHelp : Window {
+
+
+		void Start() { 
+
+		}
+	}
+}

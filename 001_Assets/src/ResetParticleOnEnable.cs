@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ResetParticleOnEnable : MonoBehaviour {
+    private ParticleSystem particle;
+
+	public void OnEnable () {
+        if (particle == null) particle = GetComponent<ParticleSystem>();
+        particle.time = 0;
+        particle.Play();
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class PremiumShip : MonoBehaviour
+{
+    public string GetSKU()
+    {
+        return IAPSku.FindShipSkuByPrefab(gameObject.name);
+    }
+}

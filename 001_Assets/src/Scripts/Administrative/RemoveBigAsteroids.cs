@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RemoveBigAsteroids : MonoBehaviour 
+{
+	void Awake () 
+	{
+	    AsteroidField.RemoveBigAstroids();
+	}
+}

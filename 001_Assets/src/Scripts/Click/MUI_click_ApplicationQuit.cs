@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class MUI_click_ApplicationQuit : MonoBehaviour
+{
+	void Click()
+	{
+		Application.Quit();
+	}
+}

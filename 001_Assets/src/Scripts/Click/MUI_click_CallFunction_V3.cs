@@ -1,0 +1,29 @@
+using UnityEngine;
+
+public class MUI_click_CallFunction_V3 : MonoBehaviour
+{
+	public GameObject objectToCall;
+	public string functionToCall;
+	public Vector3 param;
+
+	void Click()
+	{
+		if ( objectToCall && functionToCall != "" )
+			objectToCall.SendMessage( functionToCall, param );
+	}
+
+	void MUI_SetGameObject( GameObject go )
+	{
+		this.objectToCall = go;
+	}
+
+	void MUI_SetFunction( string fun )
+	{
+		this.functionToCall = fun;
+	}
+
+	void MUI_SetParam( Vector3 p )
+	{
+		this.param = p;
+	}
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class CustomColorGradientSelect : MUI_Movable {
+
+	public override void Move () {
+		if (PaintDecalList.instance != null) {
+			PaintDecalList.instance.OnDragCustomizedGradientColor ();
+		}
+	}
+
+}

@@ -1,0 +1,11 @@
+using UnityEngine;
+
+public class ShowInAtmosphereLocation : MonoBehaviour
+{
+
+void Start()
+{
+	if(!Mission.hasAtmosphere)
+	Destroy(gameObject);
+}
+}

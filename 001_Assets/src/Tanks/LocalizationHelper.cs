@@ -1,0 +1,10 @@
+[System.Serializable]
+public class LocalizationInfo
+{
+	public bool availableSoon;
+	public string fileName = "";
+	public string languageCode = "";
+	public string version = "";
+	public string name = "";
+	public string changeLanguageQuestion = "";
+}

@@ -1,0 +1,14 @@
+using UnityEngine;
+
+public class ClickHideWindow : MonoBehaviour
+{
+	public Window[] windows;
+	
+	void Click()
+	{
+		for(int i = windows.Length - 1; i >= 0;i-- )
+		{
+			windows[i].Hide();
+		}		
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+namespace LevelEditor
+{
+	/// <summary>
+	/// Add group of ships/wares to shop
+	/// </summary>
+	[Serializable]
+	public class ShopAddGroupShip : AddGroupShop<A_Shop_AddShip>
+	{
+	}
+}

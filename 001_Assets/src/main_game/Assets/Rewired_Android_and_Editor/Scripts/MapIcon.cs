@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class MapIcon : MonoBehaviour {
+    	
+	public void Awake()
+	{
+        Destroy(gameObject);
+    }
+
+}

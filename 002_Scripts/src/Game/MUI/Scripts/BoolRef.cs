@@ -1,0 +1,4 @@
+public class BoolRef
+{
+	public bool val;
+}

@@ -1,0 +1,5 @@
+using UnityEngine;
+
+public class MUI_ClippedScroll_DontClip : MonoBehaviour
+{
+}

@@ -1,0 +1,27 @@
+using System;
+
+public static class EnumExt
+{
+  public static bool HasFlag(this Enum variable, Enum value)
+  {
+    if (variable == null)
+      return false;
+
+    // Check if type is Enum.
+    CheckExceptions(variable, value);
+
+    // Binary AND: Type has to be converted to ulong.
+    ulong num = Convert.ToUInt64(value);
+    return (Convert.ToUInt64(variable) & num) == num;
+  }
+
+  private static void CheckExceptions(Enum variable, Enum value)
+  {
+    if (value == null)
+      throw new ArgumentNullException("value");
+    if (!Enum.IsDefined(variable.GetType(), value))
+      throw new ArgumentException(String.Format(
+         "Enumeration type mismatch.  The flag is of type '{0}', was expecting '{1}'.",
+         value.GetType(), variable.GetType()));
+  }
+}
