@@ -4,8 +4,8 @@ public class ShopFiller : MonoBehaviour
 {
 	public static void Fill(Shop shop)
 	{
-		int[] needSupply = new int[(int)eWare.Num];
-		int[] needDemand = new int[(int)eWare.Num];
+		int[] needSupply = new int[(int)eWare.num];
+		int[] needDemand = new int[(int)eWare.num];
 		FactoryManager.FillDemandArray(Player.GetDockFleetID(), ref needDemand, ref needSupply);
 		
 		for (int i=0; i<needSupply.Length; i++) {

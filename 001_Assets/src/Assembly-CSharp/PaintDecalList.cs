@@ -158,7 +158,7 @@ public class PaintDecalList : MonoBehaviour
 	{
 		this.InitializePlaneColorSetup();
 		PlayerShip playerPlane = PlayerShipsInBase.playerPlane;
-		PlayerShip currentShip = PlayerShipsInBase.currentShip;
+		GameObject currentShip = PlayerShipsInBase.currentShip;
 		playerPlane.colorSetup.colors[this.colorID] = c;
 		PaintDecalList.updateNow = true;
 	}
@@ -167,7 +167,7 @@ public class PaintDecalList : MonoBehaviour
 	{
 		this.InitializePlaneColorSetup();
 		PlayerShip playerPlane = PlayerShipsInBase.playerPlane;
-		PlayerShip currentShip = PlayerShipsInBase.currentShip;
+		GameObject currentShip = PlayerShipsInBase.currentShip;
 		playerPlane.colorSetup.decals[this.decalID] = d;
 		PaintDecalList.updateDecalNow = 8;
 	}
@@ -201,10 +201,9 @@ public class PaintDecalList : MonoBehaviour
 		{
 			yield break;
 		}
-		Dialogue.ShowYesNo(Trl.GetFormat("tIAPPurchaseCustomizationQuestion", new object[]
-		{
+		Dialogue.ShowYesNo(Trl.GetFormat("tIAPPurchaseCustomizationQuestion",
 			IAPManager.Instance().GetRealPriceInfo(IAPSku.sku_spacecommander_customization)
-		}), "", "", null);
+		), "", "", null);
 		while (Dialogue.IsVisible())
 		{
 			yield return null;

@@ -401,17 +401,17 @@ public class ServerWWW : MonoBehaviour
 
 		string val = "";
 		string val2 = "";
-		if (CloudSave_Utils.GetValueInsideTag(reply, "PARAMS", ref val))
+		if (CloudSave_Utils.GetValueInsideTag(reply, "PARAMS", out val))
 		{
 			_cc = ParseSaveParams(val);
 
-			if (_cc != null && CloudSave_Utils.GetValueInsideTag(reply, "##SAVE", ref val))
+			if (_cc != null && CloudSave_Utils.GetValueInsideTag(reply, "##SAVE", out val))
 			{
 				_cc.save = val;
 			}
 		}
 
-		if (_cc != null && CloudSave_Utils.GetValueInsideTag(reply, "SCORE_PLAYER", ref val2))
+		if (_cc != null && CloudSave_Utils.GetValueInsideTag(reply, "SCORE_PLAYER", out val2))
 		{
 			_cc.playerScore = ParseScore(val2);
 		}

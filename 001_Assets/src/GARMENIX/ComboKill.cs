@@ -123,7 +123,7 @@ public class ComboKill : MonoBehaviour
 				progress.material.SetFloat("_progress", num);
 				if (num < 0f)
 				{
-					instance.audioSource.volume = MUI_data.GetFloat(eSlider.dialogue);
+					instance.audioSource.volume = MUI_data.GetFloat(eSlider.RADIO);
 					instance.audioSource.clip = comboBreak;
 					instance.audioSource.Play();
 					progress.enabled = false;

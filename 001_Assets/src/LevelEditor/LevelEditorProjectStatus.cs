@@ -25,7 +25,7 @@ public class LevelEditorProjectStatus : MonoBehaviour
 
         projectLabel.text = Project.Current.Name;
 
-        if (Project.Current.campaignData.type == Campaign.Type.HNG)
+        if (Project.Current.campaignData.type == Campaign.Type.Standard)
         {
             if (!Platform.editor || (TestingHelper.instance != null && TestingHelper.instance.testReadonlyInEditor))
             {

@@ -71,7 +71,7 @@ namespace LevelEditor
 
             PathTracer.Traverse(LogicEditorManager.GetNodes(), (Node node, int _) =>
             {
-                if (node.type != Node.NodeType.Action)
+                if (node.type != Node.Type.Action)
                     return;
 
                 var actionNode = (ActionNode)node;

@@ -54,7 +54,7 @@ public class QuestSmuggle : IQuest {
 		fleetName = RandomNames.GetShipName ();
 		nation = eNation.syndicate;
 		destinationFleetID = "QSmugglersShip" + Player.GetTime ().ToString ();
-		cargo = (eWare)UnityEngine.Random.Range ((int)eWare.ats, (int)eWare.mom + 1);
+		cargo = (eWare)UnityEngine.Random.Range ((int)eWare.medicines, (int)eWare.weapons + 1);
 
 		int n = 13;
 		goldReward = 30 + Reputation.Get (GetNation ()) / 10 + n * Ware.GetPrice (cargo,0) / 10;

@@ -417,7 +417,7 @@ public class Missile : MonoBehaviour
             }
             return;
         }
-        if (base.transform.gameObject.layer == 8 && expl > eFX.none)
+        if (base.transform.gameObject.layer == 8 && expl > eFX.nothing)
         {
             FX_Effect.Get(expl, base.transform.position);
         }

@@ -143,7 +143,7 @@ public class BaseCamera : MonoBehaviour
 			if (dirCameraLook != Vector2.zero)
 			{
 				transform.Rotate(0, dirCameraLook.x * Time.unscaledDeltaTime * 90, 0);
-				viewV = Mathf.Clamp(viewV - dirCameraLook.y * Time.unscaledDeltaTime * 90 * (MUI_data.Get(eCheck.invertCameraYAxis) ? -1 : 1), 8, 70);
+				viewV = Mathf.Clamp(viewV - dirCameraLook.y * Time.unscaledDeltaTime * 90 * (MUI_data.Get(eCheck.invert_y) ? -1 : 1), 8, 70);
 				Vector3 v = transform.localEulerAngles;
 				v.x = viewV;
 				transform.localEulerAngles = v;

@@ -54,7 +54,7 @@ public class BaseLoaderFromMenu : MonoBehaviour
 		prefab.gameObject.SetActive(true);
 		startButton.SetActive(false);
 
-		bkgStars.SetActive(Campaign.Current.introBkg != Campaign.IntroType.NoStars);
+		bkgStars.SetActive(Campaign.Current.introBkg != Campaign.IntroType.Black);
 		planet.gameObject.SetActive(Campaign.Current.introBkg == Campaign.IntroType.StarsWithPlanet);
 
 		targetX = prefab.transform.localPosition.x;

@@ -25,7 +25,7 @@ public class BaseMenu : MonoBehaviour
 		
 		if (buttonMenuLeaderboard != null)
 		{
-			if (Campaign.Current != null && ((Campaign.Current.type == Campaign.Type.Main) || (Player.IsTypeDownloadedSocialCampaignId(Campaign.Current.saveID))))
+			if (Campaign.Current != null && ((Campaign.Current.type == Campaign.Type.Standard) || (Player.IsTypeDownloadedSocialCampaignId(Campaign.Current.saveID))))
 			{
 				if (Campaign.Current.useLeaderboard)
 					buttonMenuLeaderboard.SetActive(true);

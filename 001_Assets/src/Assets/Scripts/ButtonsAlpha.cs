@@ -15,7 +15,7 @@ public class ButtonsAlpha : MonoBehaviour
         {
             yield return new WaitForSeconds(1.213f);
 
-            float a = MUI_data.GetFloat(eSlider.buttonsAlpha);
+            float a = MUI_data.GetFloat(eSlider.UI_TRANSPARENT);
             Shader.SetGlobalFloat("_buttonAlpha", a);
         }
     }

@@ -164,7 +164,7 @@ public class CampaignList : Window
 		}
 		else
 		{
-			MUI_click_LoadScene_Fade.LoadScane("LevelEditor");
+			MUI_click_LoadScene_Fade.LoadScane("LevelEditor", 1f);
 		}
 	}
 

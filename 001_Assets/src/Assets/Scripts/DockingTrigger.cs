@@ -174,7 +174,7 @@ public class DockingTrigger : MonoBehaviour
         Player.Save();
 		
 		Radio.Stop();
-        if (fleetByID.GetNation() == eNation.Player)
+        if (fleetByID.GetNation() == eNation.player)
         {
 			Radio.Message(eRadio.NPC_Docking_Start_Player_Station);
 		}

@@ -103,7 +103,7 @@ public class PlaneDestroyed : MonoBehaviour
 			p.y = 0f;
 			FX_Effect.Get(eFX.waterBigExplosion, p);
 		}
-		else if (explGround != eFX.notUsed)
+		else if (explGround != eFX.nothing)
 			FX_Effect.Get(explGround, transform.position);
 
 		if (smoke != null)

@@ -39,7 +39,7 @@ public class PlanePart : MonoBehaviour
 			p.y = 0f;
 			FX_Effect.Get(eFX.waterBigExplosion, p);
 		}
-		else if (explGround != eFX.notUsed)
+		else if (explGround != eFX.nothing)
 			FX_Effect.Get(explGround, transform.position);
 		Destroy(gameObject);
 	}

@@ -79,7 +79,7 @@ public class Accelerate : MonoBehaviour {
 			boostAS.Stop();
 			boostAS = null;
 		}
-		if(boostAS) boostAS.volume = (t - 1) * MUI_data.GetFloat(eSlider.SFX);
+		if(boostAS) boostAS.volume = (t - 1) * MUI_data.GetFloat(eSlider.soundFX);
 	}
 
 	public void ThrustersAudio() {

@@ -87,7 +87,7 @@ public class CannonToMountTag : MonoBehaviour
 		hardPoint.SetActiveCannon(cannon, PlayerShipsInBase.planeBody.weapons);
 		mountButton.SetActive(value: false);
 		PlayerShipsInBase.playerPlane.Save_Ammo_HP_Hardpoints(PlayerShipsInBase.planeBody);
-		PlayerShipsInBase.RefreshPlayerPlane(autoRepair: false);
+		PlayerShipsInBase.RefreshPlayerPlane(checkExisting: false);
 		closeButton.SendMessage("Click");
 	}
 

@@ -1,4 +1,3 @@
-using MUI;
 using UI;
 
 namespace LevelEditor

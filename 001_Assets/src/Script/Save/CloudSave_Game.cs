@@ -117,11 +117,11 @@ public class CloudSave_Game : CloudSave_GameInterface
 		if(save1.GetSavesCount() == 0) //right save is empty?
 		{
 			if(save2.GetSavesCount() > 0) //left save is not empty?
-				return CompareSaveResult.Save1IsLess;
-			return CompareSaveResult.SaveAreEqual;
+				return CompareSaveResult.Worse;
+			return CompareSaveResult.Equal;
 		}
 		if(save2.GetSavesCount() == 0) //left save is empty? we take right which is not empty
-			return CompareSaveResult.Save1IsGreater;
+			return CompareSaveResult.Better;
 
 		//check is not equal
 		if(save1.GetSavesCount() == save2.GetSavesCount()) //here is usual situation that saves are same, we have to compare each file, it's fast and easy
@@ -133,7 +133,7 @@ public class CloudSave_Game : CloudSave_GameInterface
 					break;
 			}
 			if(i == save1.GetSavesCount()) //all files are same
-				return CompareSaveResult.SaveAreEqual;
+				return CompareSaveResult.Equal;
 		}
 		return Player.CompareSave(save1, save2);
 	}

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 public class Warehouse{
  int[] ware;
  public Warehouse(){
-  ware = new int[ (int)eWare.W_MaxTypes ];
+  ware = new int[ (int)eWare.num ];
   for( int i=ware.Length-1; i>=0; i-- ) ware[i] = 0;
  }
  public int GetNum( eWare w ){ if( ware == null || ware.Length <= (int)w ) return 0; return ware[(int)w]; }
@@ -15,7 +15,7 @@ public class Warehouse{
  public void Set( eWare w, int amount ){ if( ware == null || ware.Length <= (int)w ) return; ware[(int)w] = System.Math.Max( 0, amount ); }
  public int GetAllWaresNum(){
   int ret = 0;
-  for( int i=0; i<(int)eWare.W_MaxTypes; i++ )
+  for( int i=0; i<(int)eWare.num; i++ )
    ret += ware[i];
   return ret;
  }
@@ -26,7 +26,7 @@ public class Warehouse{
  }
  public void LoadFromString( string s, int skip ){
   string[] split = s.Split( '@' ); 
-  for( int i=0, j=System.Math.Min( (int)eWare.W_MaxTypes, split.Length-1-skip ); i<j; i++ )
+  for( int i=0, j=System.Math.Min( (int)eWare.num, split.Length-1-skip ); i<j; i++ )
    ware[i] = int.Parse( split[i+skip] );
  }
 }

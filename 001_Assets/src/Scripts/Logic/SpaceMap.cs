@@ -15,7 +15,7 @@ public class SpaceLocation{
  public bool orbit;
  private Vector3 position;
  public bool IsWormhole{ get{ return icon == eSpaceLocationIcon.wormhole; } }
- public SpaceLocation(string lID, float idistance, float angleInDeg, eSpaceLocationIcon iicon, float iscale, eLocation loc, bool or ){
+ public SpaceLocation(string lID, float idistance, float angleInDeg, eSpaceLocationIcon iicon, float iscale, eLocation loc, bool or = false){
   id = lID;  
   distance = idistance;
   angle = (Mathf.PI/180f) * angleInDeg;

@@ -288,7 +288,7 @@ public abstract class SpaceLogicUnit : LogicAction, ILogicIdentifiable, ILogicNo
 
     public virtual void Load(string save)
     {
-        if (Campaign.Current.type == Campaign.eType.standard)
+        if (Campaign.Current.type == Campaign.Type.Standard)
             fleetName = StandardCampaignLocalization.GetTrl(fleetID);
         else
             fleetName = SocialCampaignLocalization.GetTrl(fleetID);

@@ -87,7 +87,7 @@ public class ControllerSelectable : MonoBehaviour
 
 	public void StepClick()
 	{
-		if (action != ControllerInput.eAction.NONE)
+		if (action != ControllerInput.eAction.none)
 		{
 			if (IsDisabledIfColliderVisible() == false && (Time.unscaledTime > lastActionClickTime) && ControllerInput.GetUIActionDown(action))
 			{
@@ -202,7 +202,7 @@ public class ControllerSelectable : MonoBehaviour
 
 		Vector3 iconPos = Vector3.zero;
 
-		Bounds b = ControllerSelectionWindow.GetGraphicBounds(onObject);
+		Bounds b = ControllerSelectionWindow.GetGraphicBounds(onObject, false);
 
 		icon.SetActive(true);   // (temporarily) so bounds work
 		icon.transform.parent = null;	// so the scale isn't impacted by parent scale
@@ -383,7 +383,7 @@ public class ControllerSelectable : MonoBehaviour
 
 		haveJoystickUI = ControllerInput.HaveUIInputFromJoystick();
 
-		if (showActionIcon == false || action == ControllerInput.eAction.NONE)
+		if (showActionIcon == false || action == ControllerInput.eAction.none)
 		{
 			DestroyActionIcon();
 		}

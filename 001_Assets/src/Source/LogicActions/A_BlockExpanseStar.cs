@@ -19,7 +19,7 @@ public class A_BlockExpanseStar : LogicAction, ILogicNodeSerializable, ILogicNod
 
 	public Enum LargeIcon => LogicIcons.EditorMain.Constellation;
 
-	public Enum SmallIcon => block ? LogicIcons.Status.Off : LogicIcons.Status.On;
+	public Enum SmallIcon => block ? LogicIcons.Status.StopHand : LogicIcons.Status.Tick;
 	
     public override string ValidateData()
     {

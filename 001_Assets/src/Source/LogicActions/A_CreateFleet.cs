@@ -19,6 +19,8 @@ public class A_CreateFleet : SpaceLogicUnit, ILogicNodeLiveable
 
     public override bool IsDockable => SpaceLogicUnit.HasHangar( ships);
 
+    public bool HasShip(eShip ship) => Array.IndexOf(ships, ship) >= 0;
+
     public override void LogicAction_Execute()
     {
 		if(!createAtFleet && SpaceMap.GetDefaultStarSystem().GetLocation(createAtLocation) == null)

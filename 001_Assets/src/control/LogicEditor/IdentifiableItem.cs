@@ -8,6 +8,14 @@ namespace LevelEditor
 	{
 		List<ILogicIdentifiable> GetItems();
 		ILogicIdentifiable this[string id] { get; }
+		string Increment();
+		void Clear();
+		void Add(ILogicIdentifiable obj);
+		void Remove(ILogicIdentifiable obj);
+		bool HasAnyItem();
+		void Register(ILogicIdentifiable identifiable);
+		bool TryGetItem(string id, out ILogicIdentifiable identifiable);
+		void SetMax(string id);
 	}
 
 	public class IdentifiableItem<T> : IIdentifiableItem where T : ILogicIdentifiable

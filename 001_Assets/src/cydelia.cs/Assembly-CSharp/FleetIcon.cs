@@ -24,7 +24,7 @@ public class FleetIcon : MonoBehaviour
 		fleet = f;
 		Show();
 		int num = (int)fleet.GetFleetType();
-		if (num >= mat.Length)
+		if (num >= this.mat.Length)
 		{
 			num = 0;
 			Debug.LogError((object)("Wrong fleet type: " + fleet.GetFleetType()));
@@ -60,7 +60,7 @@ public class FleetIcon : MonoBehaviour
 		{
 			return enemyColor;
 		}
-		if (fleet.GetNation() == Nation.Name.Player)
+		if (fleet.GetNation() == eNation.player)
 		{
 			return playerColor;
 		}

@@ -24,7 +24,7 @@ namespace LevelEditor
     {
       base.Show();
       node = (LogicEditorNoteNode) obj;
-      inputTitle.SetText(node.title);
+      inputTitle.text = node.title;
       inputDesc.SetText (node.desc);
     }
 

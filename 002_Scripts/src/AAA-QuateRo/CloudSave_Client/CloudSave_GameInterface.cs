@@ -75,6 +75,7 @@ public class CloudSave_GameInterface : MonoBehaviour {
 
 	public enum SoundType {
 		ClickButton,	/** button was clicked */
+		Success,	/** an action succeeded */
 	}
 	/**
 	 * Play the sound of given type. Do nothing if does not want to play it

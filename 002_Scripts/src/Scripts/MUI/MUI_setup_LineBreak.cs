@@ -54,7 +54,7 @@ public class MUI_setup_LineBreak : MonoBehaviour {
 		BreakNowText(true);
 	}
 
-	public void BreakNowText(bool notifyChanged)
+	public void BreakNowText(bool notifyChanged = true)
 	{
 		BreakNow();
 

@@ -87,7 +87,7 @@ public static class GameExtensions
     }
   }
 
-  public static Vector2 GetCameraFrustrumSizeAt(Camera cam, float dist)
+  public static Vector2 GetCameraFrustrumSizeAt(this Camera cam, float dist)
   {
     float height, width;
     if (cam.orthographic)
@@ -320,7 +320,7 @@ public static class GameExtensions
     return position;
   }
 
-  public static Vector3 SetupObjectToRenderView(GameObject go)
+  public static Vector3 SetupObjectToRenderView(this GameObject go)
   {
     //Reset the transformation in the object
     go.transform.position = Vector3.zero;
@@ -358,7 +358,7 @@ public static class GameExtensions
     return (b.size * scaleRenderer);
   }
 
-  public static Bounds CalculateObjectBounds(GameObject go)
+  public static Bounds CalculateObjectBounds(this GameObject go)
   {
     Bounds b = new Bounds(go.transform.position, Vector3.zero);
 

@@ -54,7 +54,7 @@ class Pirates
         if (time < 15 || Quest.IsQuestActive())
             return time;
 
-        if (GetInterceptChance(MUI_data.GetFloat(eSlider.autoPilot)) < Random.Range(0, 100))
+        if (GetInterceptChance(MUI_data.GetFloat(eSlider.distToJump)) < Random.Range(0, 100))
             return time;
 
         if(Relations.HasEnemy(eNation.player) == false)

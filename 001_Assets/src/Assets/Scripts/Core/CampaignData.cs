@@ -1,5 +1,4 @@
 using JSON;
-using Platform;
 using System.Collections.Generic;
 using LevelEditor;
 

@@ -224,7 +224,7 @@ public class FactoryManager {
         }
 
         var fleets = FleetManager.GetAllFleets();
-        for (int f = 0; f < fleets.Count; f++) {
+        for (int f = 0; f < fleets.Length; f++) {
             if (!fleets[f].IsPlayerFleet()) {
                 continue;
             }

@@ -30,7 +30,8 @@ public class LogicCondition : ILogicEntity, ILogicNodeSerializable, ILogicNodeId
         needRepair,
         needRefuel,
         timeDelay,
-        num
+        num,
+        T_IsGamePaused
     }
     public enum Comparer
     {

@@ -192,8 +192,8 @@ namespace LevelEditor
                 }
             }
             
-            foreach (LogicEditorNode node in newMovedNodes) 
-                SetMaterial(node, LogicNodeDrawer.SelectType.Default);
+            foreach (LogicEditorNode movedNode in newMovedNodes) 
+                SetMaterial(movedNode, LogicNodeDrawer.SelectType.Default);
             newMovedNodes.Clear();
         }
 
@@ -374,7 +374,7 @@ namespace LevelEditor
             group.collapsed = true;
             group.gameObject.SetActive(false);
             foreach (LogicEditorNode node in group.nodes) 
-                node.ToggleVisibility(state:false);
+                node.ToggleVisibility(toggle:false);
 
             Unity.Mathematics.float3 pos = group.GetPosition();
             pos.z = 0;
@@ -396,7 +396,7 @@ namespace LevelEditor
             group.collapsed = false;
             group.gameObject.SetActive(true);
             foreach (LogicEditorNode node in group.nodes) 
-                node.ToggleVisibility(state:true);
+                node.ToggleVisibility(toggle:true);
 
             instance.collapsedNodes.Remove(group.editorNode);
             LogicEditorManager.RemoveVisibleNode(group.editorNode);

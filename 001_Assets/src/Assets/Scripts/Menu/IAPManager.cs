@@ -538,7 +538,7 @@ class IAPManager : MonoBehaviour
         BuySku(sku, null, false);
     }
 
-    public void BuySku(string sku, Action<string> _purchaseCallback, bool callbackAfterClosePurchaseInfo)
+    public void BuySku(string sku, Action<string> _purchaseCallback, bool callbackAfterClosePurchaseInfo = false)
     {
         StartCoroutine(BuySkuYielded(sku, _purchaseCallback, callbackAfterClosePurchaseInfo));
     }

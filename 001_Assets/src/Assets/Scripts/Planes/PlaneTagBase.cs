@@ -91,7 +91,7 @@ public class PlaneTagBase : MonoBehaviour
         else
         {
             tl.text = "<color=yellow>" + Trl.Get("tInTransit") + "</color>";
-            playerPlane.state = eBaseHangarState.other;
+            playerPlane.state = (int)eBaseHangarState.other;
             playerPlane.dockFleetID = "";
         }
     }
@@ -104,7 +104,7 @@ public class PlaneTagBase : MonoBehaviour
             if (f == null)
                 f = FleetManager.GetFleetFromAllSystems(playerPlane.dockFleetID);
 
-            if (f == null || playerPlane.state == eBaseHangarState.other)
+            if (f == null || playerPlane.state == (int)eBaseHangarState.other)
             {
                 Dialogue.Show(Trl.Get("tD_ShipInTransit"));
             }

@@ -20,7 +20,7 @@ public class PlanetSprite : MonoBehaviour
         SortedDictionary<float, SpaceLocation> sd = new SortedDictionary<float, SpaceLocation>();
         foreach (SpaceLocation slo in ll)
         {
-            if (slo.location == eSpaceLocation.planet)
+            if (slo.location == eLocation.planet)
             {
                 float d = (slo.GetSpacePosition() - Player.spacePosition).magnitude;
                 while (sd.ContainsKey(d))

@@ -15,7 +15,7 @@ public class ModuleTag : MonoBehaviour {
 	public void Setup(eShip ship, int num = 1) {
 		factory = FactoryManager.GetFactoryFromShip(ship);
 
-		if (deleteButton && factory <= eFactory.res) {
+		if (deleteButton && factory <= eFactory.mine_uranium) {
 			deleteButton.SetActive(false);
 		}
 
@@ -66,7 +66,7 @@ public class ModuleTag : MonoBehaviour {
 		Fleet fleet = FleetManager.GetFleetByID(Player.GetDockFleetID());
 		if (fleet == null) yield break;
 		
-		for (eShip ship = eShip.fightM; ship <= eShip.resL; ship++) {
+		for (eShip ship = eShip.station_A_farm; ship <= eShip.station_G_landing_hangar; ship++) {
 			if (FactoryManager.GetFactoryFromShip(ship) == factory && fleet.TryToRemoveOneShip(ship)) {
 				fleet.RemoveEmptyShips();
 				break;

@@ -18,7 +18,7 @@ public class VirtualJoystick : MonoBehaviour {
 
         // Update is called once per frame
         public void Update () {
-                if (!Platform.haveTouch || !MUI_data.Get(eCheck.useVirtualStick) || Platform.editor || (PlaneSteering.instance && PlaneSteering.instance.IsInputFromController())) {
+                if (!Platform.haveTouch || !MUI_data.Get(eCheck.UseVirtualJoystick) || Platform.editor || (PlaneSteering.instance && PlaneSteering.instance.IsInputFromController())) {
                         Hide();
                         return;
                 }

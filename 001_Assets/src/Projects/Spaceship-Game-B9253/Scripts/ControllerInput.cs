@@ -151,7 +151,7 @@ public class ControllerInput : MonoBehaviour
 	bool isEnabled = true;
 	
 	bool startedDelayed;
-	Player rplayer;
+	Rewired.Player rplayer;
 	ControlMapper controlMapper;
 	LanguageData langDataOrg;
 	bool useMouseInput;

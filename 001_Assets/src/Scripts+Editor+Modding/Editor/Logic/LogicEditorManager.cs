@@ -527,7 +527,7 @@ public class LogicEditorManager : MonoBehaviour {
 
     public static bool IsInitialNode(LogicEditorNode node) {
         if (node.id == -1) return false;
-        return node.id < (Project.Current != null && (Project.Current.campaignData.type == CampaignData.Type.Single) ? InitialNodesCountStandard : InitialNodesCountSocial);
+        return node.id < (Project.Current != null && (Project.Current.campaignData.type == Campaign.Type.Standard) ? InitialNodesCountStandard : InitialNodesCountSocial);
     }
 
     public static bool IsGroupEdge(LogicNodeDrawer.Edge edge) {

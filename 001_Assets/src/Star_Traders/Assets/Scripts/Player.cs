@@ -281,7 +281,7 @@ public class Player : MonoBehaviour
 			}
 			if (instance != null && IsTypeDownloadedSocialCampaignId(Campaign.Current.saveID))
 			{
-				instance.sendResult = ServerWWW.SetLevelParams(guid, -1, -1, -1, -1, true, true);
+				instance.sendResult = ServerWWW.SetLevelParams(guid, -1, -1, -1, -1, true, true, null, null);
 			}
 			SaveCommon();
 		}
@@ -2020,19 +2020,19 @@ public class Player : MonoBehaviour
 		text2 = text2.Trim();
 		if (text == text2)
 		{
-			return CloudSave_GameInterface.CompareSaveResult.Same;
+			return CloudSave_GameInterface.CompareSaveResult.Equal;
 		}
 		if (text.Length == 0)
 		{
 			if (text2.Length > 0)
 			{
-				return CloudSave_GameInterface.CompareSaveResult.Cloud;
+				return CloudSave_GameInterface.CompareSaveResult.Worse;
 			}
-			return CloudSave_GameInterface.CompareSaveResult.Same;
+			return CloudSave_GameInterface.CompareSaveResult.Equal;
 		}
 		if (text2.Length == 0)
 		{
-			return CloudSave_GameInterface.CompareSaveResult.Local;
+			return CloudSave_GameInterface.CompareSaveResult.Better;
 		}
 		JSON.JSONObject jSONObject = new JSON.JSONObject(text);
 		string value = "";
@@ -2044,19 +2044,19 @@ public class Player : MonoBehaviour
 		GetCommonSaveInfo(value2, out var _commonSaveUID2, out var _cloudSaveUserID2, out var _changesCounter2, out var _deviceModel2);
 		if (_cloudSaveUserID != 0 && _cloudSaveUserID2 != 0 && _cloudSaveUserID != _cloudSaveUserID2)
 		{
-			return CloudSave_GameInterface.CompareSaveResult.FailDifferentUser;
+			return CloudSave_GameInterface.CompareSaveResult.ConflictPlayers;
 		}
 		if (_commonSaveUID != _commonSaveUID2)
 		{
 			if (_commonSaveUID == 0)
 			{
-				return CloudSave_GameInterface.CompareSaveResult.Cloud;
+				return CloudSave_GameInterface.CompareSaveResult.Worse;
 			}
 			if (_commonSaveUID2 == 0)
 			{
-				return CloudSave_GameInterface.CompareSaveResult.Local;
+				return CloudSave_GameInterface.CompareSaveResult.Better;
 			}
-			return CloudSave_GameInterface.CompareSaveResult.FailBothChanged;
+			return CloudSave_GameInterface.CompareSaveResult.Conflict;
 		}
 		Dictionary<string, ValStringUIntInt> dictionary = new Dictionary<string, ValStringUIntInt>();
 		for (int i = 0; i < jSONObject.Count; i++)
@@ -2086,18 +2086,18 @@ public class Player : MonoBehaviour
 		{
 			if (dictionary2.ContainsKey(item.Key) && dictionary2[item.Key].uval != dictionary[item.Key].uval)
 			{
-				return CloudSave_GameInterface.CompareSaveResult.FailBothChanged;
+				return CloudSave_GameInterface.CompareSaveResult.Conflict;
 			}
 		}
 		if (_changesCounter > _changesCounter2)
 		{
-			return CloudSave_GameInterface.CompareSaveResult.Local;
+			return CloudSave_GameInterface.CompareSaveResult.Better;
 		}
 		if (_changesCounter2 > _changesCounter)
 		{
-			return CloudSave_GameInterface.CompareSaveResult.Cloud;
+			return CloudSave_GameInterface.CompareSaveResult.Worse;
 		}
-		return CloudSave_GameInterface.CompareSaveResult.Same;
+		return CloudSave_GameInterface.CompareSaveResult.Equal;
 	}
 
 	public static void TestCloudSave(string save)

@@ -111,7 +111,7 @@ public class TransportLine
 	
 	void ProcessTryStartFleet()
 	{
-		Shop shop = ShopManager.GetShop( from );
+		Shop shop = ShopManager.GetShop( this.from );
 		if (shop == null)
 			return;
 		

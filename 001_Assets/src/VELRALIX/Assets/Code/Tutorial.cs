@@ -125,7 +125,7 @@ public class Tutorial : MonoBehaviour
 				return;
 			}
 			
-			if (MUI_data.Get( eCheck.virtualJoystick ))
+			if (MUI_data.Get( eCheck.UseVirtualJoystick ))
 			{
 				Message.ShowTutorial(Trl.Get("tTutorial_vj_1"));
 				return;

@@ -10,9 +10,11 @@ namespace LevelEditor
 		[IconAtlas]
 		public enum Attribute
 		{
+			None = 0,
 			OK = 1,
 			MissingContent = 2,
-			Disposed = 4
+			Disposed = 4,
+			IsSelf = 8
 		}
 
 		private struct PathValidation
@@ -102,7 +104,7 @@ namespace LevelEditor
 						printRoot = true;
 					}
 					string nodeContentId = null;
-					if (node.type == eNodeType.ACTION)
+					if (node.type == Node.Type.Action)
 					{
 						if (node.logicIdentifiable == null)
 						{
@@ -224,7 +226,7 @@ namespace LevelEditor
 		private static void NodeFound(Node node, int nidx)
 		{
 			string nodeContentId = null;
-			if (node.type == eNodeType.ACTION)
+			if (node.type == Node.Type.Action)
 			{
 				if (node.logicIdentifiable == null)
 				{

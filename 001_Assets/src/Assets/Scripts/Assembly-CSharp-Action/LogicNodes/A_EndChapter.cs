@@ -44,11 +44,11 @@ public class A_EndChapter : LogicAction, LevelEditor.ILogicNodeIdentifying, Leve
 
     public override string ValidateData()
     {
-        if (!LevelEditor.LogicEditorManager.IsValid())
+        if (!LogicEditorManager.IsValid())
         {
             return "";
         }
-        var nodes = LevelEditor.LogicEditorManager.GetNodes();
+        var nodes = LogicEditorManager.GetNodes();
         if (nodes == null)
             return "";
         foreach (var el in nodes)

@@ -1,5 +1,3 @@
-using Platform;
-using Platform.Kongregate;
 using LevelEditor;
 using System.Collections.Generic;
 using JSON;

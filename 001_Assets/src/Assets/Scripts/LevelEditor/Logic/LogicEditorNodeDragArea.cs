@@ -52,7 +52,7 @@ namespace LevelEditor
                 return;
             }
             
-            LogicNodeDrawer.DragMoveAreaNode.transform.localPosition += LogicEditorManager.MultiplyDrag(drag);
+            LogicNodeDrawer.DragMoveAreaNode.transform.localPosition += (Vector3)LogicEditorManager.MultiplyDrag(drag);
             LogicNodeDrawer.UpdateLinesToNode(LogicNodeDrawer.DragMoveAreaNode);
             LogicNodeDrawer.UpdateLineMakerData();
             LogicEditorManager.UpdateNodePopup(null);

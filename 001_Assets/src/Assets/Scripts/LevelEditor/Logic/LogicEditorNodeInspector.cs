@@ -17,7 +17,7 @@ namespace LevelEditor
 		{
 			HideOther(this);
 
-			if (node.node.type == eLogicNodeType.ACTION)
+			if (node.node.type == Node.Type.Action)
 			{
 				DrawAction();
 			}

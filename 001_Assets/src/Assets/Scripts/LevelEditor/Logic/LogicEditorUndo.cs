@@ -86,7 +86,7 @@ namespace LevelEditor
 
         public void Undo()
         {
-            if (Project.Current.campaignData.type == CampaignData.eCampaignType.STANDARD)
+            if (Project.Current.campaignData.type == Campaign.Type.Standard)
             {
                 StandardCampaignLocalization.Save(Project.Current);
             }

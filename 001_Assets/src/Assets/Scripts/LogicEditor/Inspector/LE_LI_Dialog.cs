@@ -577,7 +577,7 @@ namespace LevelEditor
                 dialog = q;
             }
             questionHolder.SetActive(state);
-            dialog.Node.node.action = dialog;
+            ((ActionNode)dialog.Node.node).action = dialog;
             
             LogicEditorManager.RemoveConnectingNodes(dialog.Node);
             LevelEditorInspector.Find<LogicEditorNodeInspector>().Repaint();

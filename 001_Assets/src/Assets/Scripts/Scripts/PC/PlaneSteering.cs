@@ -333,7 +333,7 @@ public class PlaneSteering : MonoBehaviour
 		{
 			return;
 		}
-		int ammoCount = planeBody.weapons.GetAmmoCount(onlyRocket: false, backCannonsMode);
+		int ammoCount = planeBody.weapons.GetAmmoCount(rocket: false, backCannonsMode);
 		bool show = true;
 		bool showIconLocked = false;
 		if (uiMode == eUI.PC && (HaveGunsInCurrMode() || HaveIonInCurrMode()))
@@ -342,8 +342,8 @@ public class PlaneSteering : MonoBehaviour
 			showIconLocked = true;
 		}
 		UI_Mission.UpdateText(eUIMissionItem.ammoGun, ammoCount, show, showIconLocked);
-		ammoCount = planeBody.weapons.GetAmmoCount(onlyRocket: true, backCannonsMode);
-		UI_Mission.UpdateText(eUIMissionItem.ammoRocket, ammoCount, show_value: true, showIconLocked: false);
+		ammoCount = planeBody.weapons.GetAmmoCount(rocket: true, backCannonsMode);
+		UI_Mission.UpdateText(eUIMissionItem.ammoRocket, ammoCount, true, false);
 		RefreshTextTransparency();
 	}
 
@@ -354,7 +354,7 @@ public class PlaneSteering : MonoBehaviour
 
 	private void RefreshTextTransparency()
 	{
-		UI_Mission.SetTextColor(new Color(1f, 1f, 1f, MUI_data.GetFloat(eSlider.level_title_transparency)));
+		UI_Mission.SetTextColor(new Color(1f, 1f, 1f, MUI_data.GetFloat(eSlider.UI_TRANSPARENT)));
 	}
 
 	public static Vector2 GetJoystick()
@@ -525,7 +525,7 @@ public class PlaneSteering : MonoBehaviour
 		if (!(Time.timeScale == 0f) && !backCannonsMode)
 		{
 			PlaneBody planeBody = PlayerSquadron.GetPlaneBody();
-			if (!(planeBody == null) && (planeBody.weapons.CanShoot(eCannonType.rocket_sm, onlyBackCannons: false) || planeBody.weapons.CanShoot(eCannonType.rocket_med, onlyBackCannons: false) || planeBody.weapons.CanShoot(eCannonType.torpedo, onlyBackCannons: false)))
+			if (!(planeBody == null) && (planeBody.weapons.CanShoot(eCannonType.rocket_sm, false) || planeBody.weapons.CanShoot(eCannonType.rocket_med, false) || planeBody.weapons.CanShoot(eCannonType.torpedo, false)))
 			{
 				planeBody.sii.fireRocket = true;
 				planeBody.sii.firePos = AimComputer.GetAimPos();
@@ -580,7 +580,7 @@ public class PlaneSteering : MonoBehaviour
 		if (!(Time.timeScale == 0f) && !backCannonsMode)
 		{
 			PlaneBody planeBody = PlayerSquadron.GetPlaneBody();
-			if (!(planeBody == null) && (planeBody.weapons.CanShoot(eCannonType.machinegun, onlyBackCannons: false) || planeBody.weapons.CanShoot(eCannonType.gun, onlyBackCannons: false) || planeBody.weapons.CanShoot(eCannonType.railgun, onlyBackCannons: false)))
+			if (!(planeBody == null) && (planeBody.weapons.CanShoot(eCannonType.machinegun, false) || planeBody.weapons.CanShoot(eCannonType.gun, false) || planeBody.weapons.CanShoot(eCannonType.railgun, false)))
 			{
 				planeBody.sii.fireGun = true;
 				planeBody.sii.fireBack = false;
@@ -638,7 +638,7 @@ public class PlaneSteering : MonoBehaviour
 		if (!(Time.timeScale == 0f) && !backCannonsMode)
 		{
 			PlaneBody planeBody = PlayerSquadron.GetPlaneBody();
-			if (!(planeBody == null) && planeBody.weapons.CanShoot(eCannonType.ionCannon, onlyBackCannons: false))
+			if (!(planeBody == null) && planeBody.weapons.CanShoot(eCannonType.ionCannon, false))
 			{
 				planeBody.sii.fireIon = true;
 				planeBody.sii.fireBack = false;
@@ -663,24 +663,24 @@ public class PlaneSteering : MonoBehaviour
 		Hull playerShipHull = PlayerSquadron.GetPlayerShipHull();
 		if (playerShipHull != null)
 		{
-			UI_Mission.UpdateTemperature(eUIMissionItem.HP_bar, playerShipHull.GetDamage(), show_value: false);
+			UI_Mission.UpdateTemperature(eUIMissionItem.HP_bar, playerShipHull.GetDamage(), false);
 		}
 		EnergyShieldGenerator energyShieldGenerator = PlayerSquadron.GetEnergyShieldGenerator();
 		if (energyShieldGenerator != null)
 		{
-			UI_Mission.UpdateTemperature(eUIMissionItem.shield_bar, energyShieldGenerator.GetDamage(), show_value: false);
+			UI_Mission.UpdateTemperature(eUIMissionItem.shield_bar, energyShieldGenerator.GetDamage(), false);
 			UI_Mission.ChangeColor2(eUIMissionItem.shield_bar, energyShieldGenerator.IsOn() ? colorShieldOn : colorShieldOff);
 		}
 		else
 		{
-			UI_Mission.UpdateTemperature(eUIMissionItem.shield_bar, 1f, show_value: false);
+			UI_Mission.UpdateTemperature(eUIMissionItem.shield_bar, 1f, false);
 		}
 		float temperature = Accelerate.GetTemperature();
-		UI_Mission.UpdateTemperature(eUIMissionItem.tempBoost, temperature, show_value: true);
+		UI_Mission.UpdateTemperature(eUIMissionItem.tempBoost, temperature, true);
 		if (onPlaneChange)
 		{
-			UI_Mission.UpdateTemperature(eUIMissionItem.tempPlasma, 0f, show_value: true);
-			UI_Mission.UpdateTemperature(eUIMissionItem.tempIon, 0f, show_value: true);
+			UI_Mission.UpdateTemperature(eUIMissionItem.tempPlasma, 0f, true);
+			UI_Mission.UpdateTemperature(eUIMissionItem.tempIon, 0f, true);
 		}
 		if (!plane || !plane.weapons)
 		{
@@ -693,7 +693,7 @@ public class PlaneSteering : MonoBehaviour
 		}
 		if (firstCannon != null)
 		{
-			UI_Mission.UpdateTemperature(eUIMissionItem.tempPlasma, firstCannon.GetTemperature(), show_value: true);
+			UI_Mission.UpdateTemperature(eUIMissionItem.tempPlasma, firstCannon.GetTemperature(), true);
 		}
 		if (onPlaneChange)
 		{
@@ -702,7 +702,7 @@ public class PlaneSteering : MonoBehaviour
 		Cannon firstCannon2 = plane.weapons.GetFirstCannon(eCannonType.ionCannon, backCannonsMode);
 		if (firstCannon2 != null)
 		{
-			UI_Mission.UpdateTemperature(eUIMissionItem.tempIon, firstCannon2.GetTemperature(), show_value: true);
+			UI_Mission.UpdateTemperature(eUIMissionItem.tempIon, firstCannon2.GetTemperature(), true);
 		}
 		if (onPlaneChange)
 		{

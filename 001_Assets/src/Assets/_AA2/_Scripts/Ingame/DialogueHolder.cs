@@ -83,7 +83,7 @@ public class DialogueHolder : MonoBehaviour
         if (!instance)
             return;
 
-        instance.audioSource.volume = MUI_data.GetFloat(eSlider.sound);
+        instance.audioSource.volume = MUI_data.GetFloat(eSlider.SoundVolume);
         instance.audioSource.Play();
     }
 

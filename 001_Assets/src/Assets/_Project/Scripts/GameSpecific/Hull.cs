@@ -233,7 +233,7 @@ public class Hull : MonoBehaviour
 
 		HullManager.Remove (this);
 		
-		if(expl != eFX.no_fx)
+		if(expl != eFX.nothing)
 		{
 			FX_Effect fx = FX_Effect.Get(expl, transform.position);
 			fx.Rotate(transform);

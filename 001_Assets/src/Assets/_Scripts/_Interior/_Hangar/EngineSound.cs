@@ -16,8 +16,8 @@ public class EngineSound : MonoBehaviour
     {
         while(true)
         {
-            if (audioSource.volume != MUI_data.GetFloat(eSlider.soundVolume))
-                audioSource.volume = MUI_data.GetFloat(eSlider.soundVolume);
+            if (audioSource.volume != MUI_data.GetFloat(eSlider.SoundVolume))
+                audioSource.volume = MUI_data.GetFloat(eSlider.SoundVolume);
 
             yield return new WaitForSeconds(1.11f);
         }

@@ -27,9 +27,9 @@ public class FleetCargoDialog : MonoBehaviour
 
         string list = "";
 
-        int[] buf = new int[(int)eWare.count];
+        int[] buf = new int[(int)eWare.num];
 
-        for (int i = 0; i < (int)eWare.count; i++)
+        for (int i = 0; i < (int)eWare.num; i++)
         {
             buf[i] = 0;
         }
@@ -43,13 +43,13 @@ public class FleetCargoDialog : MonoBehaviour
             if (hold == null)
                 continue;
 
-            for (int i = 0; i < (int)eWare.count; i++)
+            for (int i = 0; i < (int)eWare.num; i++)
             {
                 buf[i] += hold.Get((eWare)i);
             }
         }
 
-        for (int i = 0; i < (int)eWare.count; i++)
+        for (int i = 0; i < (int)eWare.num; i++)
         {
             int count = buf[i];
             if (count < 1)

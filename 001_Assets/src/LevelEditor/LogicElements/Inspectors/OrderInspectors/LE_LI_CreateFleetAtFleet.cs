@@ -17,7 +17,7 @@ namespace LevelEditor
         {
             Hide();
             LE_LI_FilteredLogicList logicList = LevelEditorInspector.Find<LE_LI_FilteredLogicList>();
-            logicList.Show(LE_LI_FilteredLogicList.DefaultSpaceUnits, null, null, (ILogicIdentifiable id) => id.GetID() != fleet.GetID(), StringComparer.CurrentCultureIgnoreCase);
+            logicList.Show(null, LE_LI_FilteredLogicList.DefaultSpaceUnits, null, (ILogicIdentifiable id) => id.GetID() != fleet.GetID(), StringComparer.CurrentCultureIgnoreCase);
             logicList.onClose = Show;
             logicList.onSelect = delegate (string id)
             {

@@ -727,7 +727,7 @@ public static class LogicEditorSerializer
 		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		List<JSONObject> nodeSaves = save.GetField("nodes").list;
 		LogicEditorNode[] editorNodes = new LogicEditorNode[nodeSaves.Count];
-		LogicNodeDrawer.DisableColliderUpdate(newValue: true);
+		LogicNodeDrawer.DisableColliderUpdate(disable: true);
 		for (int i = 0; i < nodeSaves.Count; i++)
 		{
 			JSONObject nodeSave = nodeSaves[i];
@@ -784,10 +784,10 @@ public static class LogicEditorSerializer
 			}
 			for (int k = 0; k < connections.Count; k++)
 			{
-				manager.drawer.ConnectNodes(editorNodes[j], editorNodes[connections[k].i], default(Color), isColoured: true, undoAble: false);
+				manager.drawer.ConnectNodes(editorNodes[j], editorNodes[connections[k].i], default(Color), isInitialization: true, skipLogicalConnection: false);
 			}
 		}
-		if (Project.Current.campaignData.type == ProjectType.STANDARD_CAMPAIGN_PROJECT)
+		if (Project.Current.campaignData.type == Campaign.Type.Standard)
 		{
 			StandardCampaignLocalization.LoadDialogs(Project.Current.ID);
 		}
@@ -800,7 +800,7 @@ public static class LogicEditorSerializer
 		{
 			editorNodes[l].UpdateIcon();
 			editorNodes[l].UpdateTitle();
-			LogicEditorManager.UpdateIdentifiable(editorNodes[l], updateReorder: false);
+			LogicEditorManager.UpdateIdentifiable(editorNodes[l], skipChange: true);
 			if (editorNodes[l].node.type != Node.Type.Action)
 			{
 				continue;
@@ -817,7 +817,7 @@ public static class LogicEditorSerializer
 				activate.LinkDataViaConnections();
 			}
 		}
-		LogicNodeDrawer.DisableColliderUpdate(newValue: false);
+		LogicNodeDrawer.DisableColliderUpdate(disable: false);
 		CultureInfo.CurrentCulture = currentCulture;
 		return true;
 	}

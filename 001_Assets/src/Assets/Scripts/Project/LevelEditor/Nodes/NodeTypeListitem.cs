@@ -174,7 +174,7 @@ namespace LevelEditor
 
         public static UI.TreeViewItem GetItem(Node _node)
         {
-            if ((_node.type == Node.eNodeType.action))
+            if ((_node.type == Node.Type.Action))
             {
                 LogicAction action = ((ActionNode)_node).action;
                 Type actionType = action.GetType();

@@ -1,4 +1,3 @@
-using MissionEditor;
 using UnityEngine;
 using JSON;
 

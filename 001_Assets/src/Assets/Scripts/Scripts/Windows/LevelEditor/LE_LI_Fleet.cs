@@ -105,7 +105,7 @@ namespace LevelEditor
 				scroll.container.transform,
 				itemPrefab.transform, 
 				itemPrefab,
-            	builtItem: (idx, component) => ItemBuilt(idx, component, fleet.ships[idx], fleet.count[idx], fleet.models[idx])
+            	null, (idx, component) => ItemBuilt(idx, component, fleet.ships[idx], fleet.count[idx], fleet.models[idx])
             );
 			
 			listGroup.Init();
@@ -372,7 +372,7 @@ namespace LevelEditor
 			drawer.onPresetChanged = SetPreset;
 			drawer.onCountChanged = SetCount;
 			drawer.onClose = Show;
-			drawer.SetFilter();
+			drawer.SetFilter(null);
 			drawer.SetCount(1);
 		}
 	}

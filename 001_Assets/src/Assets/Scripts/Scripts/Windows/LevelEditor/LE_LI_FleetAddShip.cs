@@ -70,7 +70,7 @@ namespace LevelEditor
 				scrollFleet,
 				posFleet,
 				itemPrefab,
-				builtItem: (idx, component) =>
+				null, (idx, component) =>
 				{
 					LE_LI_Fleet.ItemBuilt(idx, component, fleet.ships[idx], fleet.count[idx], fleet.models[idx]);
 					Destroy(component.GetComponent<Collider>());
@@ -87,7 +87,7 @@ namespace LevelEditor
 				scrollAction,
 				posAction,
 				itemPrefab,
-				builtItem: (idx, component) => LE_LI_Fleet.ItemBuilt(idx, component, action.ships[idx], action.count[idx], action.models[idx])
+				null, (idx, component) => LE_LI_Fleet.ItemBuilt(idx, component, action.ships[idx], action.count[idx], action.models[idx])
 			);
 		}
 

@@ -159,7 +159,7 @@ public class LogicNodeDrawer : MonoBehaviour {
         var groupMovingNodes = data.groupMovingNodes;
         for (int i = groupMovingNodes.Count - 1; i > 0; i--) {
             var node = groupMovingNodes[i];
-            node.OnMove (node.transform.localPosition + delta);
+            node.OnMove (node.transform.localPosition + (Vector3)delta);
         }
     }
 

@@ -162,7 +162,7 @@ namespace LevelEditor
 		{
 			if ( condition == null ) return false;
 
-			if ( condition.condition == LogicCondition.Condition.T_IsGamePaused ) return true; // no mgr.Update called
+			if ( condition.condition == LogicCondition.eCondition.T_IsGamePaused ) return true; // no mgr.Update called
 
 			return false;
 		}

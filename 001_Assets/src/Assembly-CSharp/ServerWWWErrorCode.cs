@@ -1,0 +1,7 @@
+public enum ServerWWWErrorCode
+{
+	CloudSaveNotInitialized,
+	CloudSaveNotLoggedIn,
+	ErrorConnectingServer,
+	ErrorAuthorNotFound
+}

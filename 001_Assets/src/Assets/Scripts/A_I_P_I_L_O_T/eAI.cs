@@ -1,0 +1,6 @@
+public enum eAI
+{
+	fighter,
+	corvette,
+	capitalShip
+}

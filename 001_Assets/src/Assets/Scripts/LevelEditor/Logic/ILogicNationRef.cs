@@ -1,0 +1,7 @@
+namespace LevelEditor
+{
+	public interface ILogicNationRef
+	{
+		eNation[] NationRef { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace LevelEditor
+{
+	public interface ILogicNodeDisplayName
+	{
+		string[] DisplayName { get; }
+	}
+}

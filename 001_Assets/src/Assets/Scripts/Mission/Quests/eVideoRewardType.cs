@@ -1,0 +1,5 @@
+public enum eVideoRewardType
+{
+	normal,
+	doubleReward
+}

@@ -1,0 +1,6 @@
+public enum eSpaceStationModule
+{
+	core,
+	module,
+	hangar
+}

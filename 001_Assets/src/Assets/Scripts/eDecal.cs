@@ -1,0 +1,8 @@
+// Index into PlaneColorSetup.decals.
+public enum eDecal
+{
+	decal1,
+	decal2,
+	decal3,
+	decal4
+}

@@ -1,0 +1,5 @@
+public enum eRelation
+{
+	neutral,
+	war
+}

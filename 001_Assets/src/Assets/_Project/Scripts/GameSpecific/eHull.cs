@@ -1,0 +1,6 @@
+public enum eHull
+{
+	smallShip,
+	capital_ship,
+	ship_system
+}

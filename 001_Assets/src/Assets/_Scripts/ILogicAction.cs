@@ -1,0 +1,7 @@
+namespace LevelEditor
+{
+	public interface ILogicAction : ILogicEntity
+	{
+		void LogicAction_Execute();
+	}
+}

@@ -1,0 +1,8 @@
+// Index into Squadron.aFormation.
+public enum eFormation
+{
+	lineAbreast,
+	column,
+	diagonal,
+	vanguard
+}

@@ -1,0 +1,6 @@
+using System;
+
+[Serializable]
+public struct UniverseStar {
+    public float size;
+}

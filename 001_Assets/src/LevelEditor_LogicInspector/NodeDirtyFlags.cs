@@ -1,0 +1,7 @@
+[System.Flags]
+public enum NodeDirtyFlags
+{
+	None = 0,
+	Normal = 1,
+	Name = 2
+}

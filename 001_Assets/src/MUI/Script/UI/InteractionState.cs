@@ -1,0 +1,9 @@
+namespace UI
+{
+	public enum InteractionState
+	{
+		Normal,
+		Disabled,
+		Active
+	}
+}

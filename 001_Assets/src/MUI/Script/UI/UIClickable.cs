@@ -1,0 +1,7 @@
+namespace UI
+{
+	public interface UIClickable
+	{
+		void Click();
+	}
+}

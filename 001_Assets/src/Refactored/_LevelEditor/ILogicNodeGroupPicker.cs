@@ -1,0 +1,9 @@
+using System;
+
+namespace LevelEditor
+{
+	public interface ILogicNodeGroupPicker
+	{
+		Type[] GroupTypes { get; }
+	}
+}

@@ -1,0 +1,9 @@
+namespace LevelEditor
+{
+	public interface ILogicNumberPicker
+	{
+		string Title { get; }
+		string Desc { get; }
+		bool AllowNegativeValues { get; }
+	}
+}

@@ -1,0 +1,12 @@
+namespace LevelEditor
+{
+	public interface ILogicClonable
+	{
+		void CloneFrom(ILogicEntity obj);
+	}
+
+	public interface ILogicClonable<T> : ILogicClonable
+	{
+		void CloneFrom(T obj);
+	}
+}

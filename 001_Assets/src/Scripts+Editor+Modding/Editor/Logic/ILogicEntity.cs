@@ -1,0 +1,9 @@
+namespace LevelEditor
+{
+	public interface ILogicEntity
+	{
+		LogicEditorNode Node { get; }
+		void NodeRemoved();
+		string ValidateData();
+	}
+}

@@ -1,0 +1,7 @@
+namespace LevelEditor
+{
+	public interface ILogicNodeIdentifying
+	{
+		string Identifying { get; set; }
+	}
+}

@@ -1,0 +1,6 @@
+public interface IWindow
+{
+	bool IsVisible { get; }
+	void Show();
+	void Hide();
+}

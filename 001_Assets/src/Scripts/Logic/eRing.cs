@@ -1,0 +1,7 @@
+// none is lowest (SpaceLocation.HasRing: ring > none).
+public enum eRing
+{
+	none,
+	random,
+	saturn
+}

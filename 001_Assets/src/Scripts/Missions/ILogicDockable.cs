@@ -1,0 +1,7 @@
+namespace LevelEditor
+{
+	public interface ILogicDockable
+	{
+		bool IsDockable { get; }
+	}
+}

@@ -1,0 +1,7 @@
+public enum eTask
+{
+	destroyEnemy,
+	defendEnemy,
+	ignoreFriend,
+	protectFriend
+}

@@ -1,0 +1,6 @@
+public enum eTaskResult
+{
+	none,
+	completed,
+	failed
+}

@@ -1,0 +1,20 @@
+public enum eUIMissionItem
+{
+	PC,
+	touchScreen,
+	accelerate,
+	aim,
+	ammoGun,
+	ammoRocket,
+	HP_bar,
+	shield_bar,
+	tempBoost,
+	tempPlasma,
+	tempIon,
+	firePlasma,
+	fireIon,
+	firePlasmaOrIon,
+	fireThirdIon,
+	mode_regular,
+	mode_back
+}

@@ -1,0 +1,5 @@
+public enum eCrosshairType
+{
+	forward,
+	back
+}

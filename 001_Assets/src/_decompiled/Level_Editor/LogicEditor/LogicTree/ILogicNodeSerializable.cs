@@ -1,0 +1,8 @@
+namespace LevelEditor
+{
+	public interface ILogicNodeSerializable
+	{
+		string Save();
+		void Load(string save);
+	}
+}

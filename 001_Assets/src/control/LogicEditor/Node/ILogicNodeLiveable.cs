@@ -1,0 +1,7 @@
+namespace LevelEditor
+{
+	public interface ILogicNodeLiveable
+	{
+		LifetimeType LifetimeType { get; }
+	}
+}

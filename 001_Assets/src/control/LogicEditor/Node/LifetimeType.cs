@@ -1,0 +1,5 @@
+public enum LifetimeType
+{
+	Lifetime,
+	Anytime
+}

@@ -1,0 +1,6 @@
+public enum eMusic
+{
+	ambient,
+	battle,
+	num
+}

@@ -1,0 +1,5 @@
+public enum eCheckNotSaved
+{
+	notSaved0,
+	notSaved1
+}

@@ -1,0 +1,12 @@
+// Stand-in for UnityEngine (Unity engine): ColorUtility (colour to HTML hex text).
+namespace UnityEngine
+{
+	public static class ColorUtility
+	{
+		public static string ToHtmlStringRGB(Color color)
+		{
+			Color32 c = color;
+			return $"{c.r:X2}{c.g:X2}{c.b:X2}";
+		}
+	}
+}

@@ -1,0 +1,42 @@
+// Stand-in for Unity Gaming Services core (Unity.Services.Core): initialisation completes at once, no services are reached.
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Unity.Services.Core
+{
+	public enum ServicesInitializationState { Uninitialized, Initializing, Initialized }
+
+	public class InitializationOptions
+	{
+		internal readonly Dictionary<string, object> values = new Dictionary<string, object>();
+
+		public InitializationOptions SetOption(string key, object value)
+		{
+			values[key] = value;
+			return this;
+		}
+	}
+
+	public static class UnityServices
+	{
+		public static ServicesInitializationState State { get; private set; }
+
+		public static string EnvironmentName { get; private set; }
+
+		public static Task InitializeAsync(InitializationOptions options)
+		{
+			EnvironmentName = options != null && options.values.TryGetValue("com.unity.services.core.environment-name", out object env) ? env as string : "production";
+			State = ServicesInitializationState.Initialized;
+			return Task.CompletedTask;
+		}
+	}
+}
+
+namespace Unity.Services.Core.Environments
+{
+	public static class EnvironmentsOptionsExtensions
+	{
+		public static InitializationOptions SetEnvironmentName(this InitializationOptions self, string environmentName)
+			=> self.SetOption("com.unity.services.core.environment-name", environmentName);
+	}
+}
