@@ -9,7 +9,7 @@ namespace GameTests
 		[Fact]
 		public void StartUpAsksForTheCloudSaveSceneOrMenu()
 		{
-			EngineHost.Reset();
+			TestWorld.Fresh();
 			GameObject holder = new GameObject("StartApplication");
 			holder.SetActive(false);
 			StartApplication start = holder.AddComponent<StartApplication>();

@@ -1,35 +1,38 @@
 // Stand-in for UnityEngine (Unity engine): AnimationCurve, keys joined by cubic Hermite segments, clamped outside the keys.
 using System;
-using System.Collections.Generic;
 
 namespace UnityEngine
 {
 	[Serializable]
 	public class AnimationCurve
 	{
-		List<Keyframe> m_Keys = new List<Keyframe>();
+		// Keys in time order (as Unity serializes them).
+		Keyframe[] m_Curve = Array.Empty<Keyframe>();
+
+		public AnimationCurve() { }
 
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 		public Keyframe[] keys
 		{
-			get => m_Keys.ToArray();
+			get => (Keyframe[])m_Curve.Clone();
 			set
 			{
-				m_Keys = new List<Keyframe>(value ?? Array.Empty<Keyframe>());
-				m_Keys.Sort((a, b) => a.time.CompareTo(b.time));
+				m_Curve = (Keyframe[])(value ?? Array.Empty<Keyframe>()).Clone();
+				Array.Sort(m_Curve, (a, b) => a.time.CompareTo(b.time));
 			}
 		}
 
 		public float Evaluate(float time)
 		{
-			int n = m_Keys.Count;
+			Keyframe[] k = m_Curve;
+			int n = k.Length;
 			if (n == 0) return 0f;
-			if (time <= m_Keys[0].time) return m_Keys[0].value;
-			if (time >= m_Keys[n - 1].time) return m_Keys[n - 1].value;
+			if (time <= k[0].time) return k[0].value;
+			if (time >= k[n - 1].time) return k[n - 1].value;
 			int i = 1;
-			while (m_Keys[i].time < time) i++;
-			Keyframe k0 = m_Keys[i - 1], k1 = m_Keys[i];
+			while (k[i].time < time) i++;
+			Keyframe k0 = k[i - 1], k1 = k[i];
 			if (float.IsInfinity(k0.outTangent) || float.IsInfinity(k1.inTangent)) return k0.value;
 			float dt = k1.time - k0.time;
 			float t = (time - k0.time) / dt;
