@@ -317,7 +317,7 @@ public class Trl : MonoBehaviour {
 			text = text.Substring (1);
 		}
 
-		if (text.IndexOf (Platform.str0xA0) != 0) {
+		if (text.IndexOf (Platform.str0xA0) >= 0) {
 			text = text.Replace (Platform.str0xA0, " ");
 		}
 

@@ -35,9 +35,14 @@ namespace UnityEngine
 			PlayerPrefs.Unload();
 		}
 
+		static string SourceDir([System.Runtime.CompilerServices.CallerFilePath] string file = "") => Path.GetDirectoryName(file);
+
+		// UNITY_RESOURCES_ROOT, else the first 001_Assets/Resources above the program or the working folder.
 		static string FindResourcesRoot()
 		{
-			foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+			if (Directory.Exists(Environment.GetEnvironmentVariable("UNITY_RESOURCES_ROOT") ?? "")) return Environment.GetEnvironmentVariable("UNITY_RESOURCES_ROOT");
+			// the build output may lie outside the tree (--artifacts-path): the source folder of this file is the last start
+			foreach (var start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory(), SourceDir() })
 				for (var dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
 				{
 					var candidate = Path.Combine(dir.FullName, "001_Assets", "Resources");

@@ -67,6 +67,14 @@ namespace UnityEngine
 			return found.Count > 0 ? (T)found[0] : null;
 		}
 		public static T[] FindObjectsOfType<T>() where T : Object => EngineHost.FindObjects(typeof(T), false, false).ConvertAll(o => (T)o).ToArray();
-		public static Object[] FindObjectsOfType(Type type) => EngineHost.FindObjects(type, false, false).ToArray();
+		// As in Unity, the array's element type is the type asked for ("FindObjectsOfType(typeof(T)) as T[]" works).
+		public static Object[] FindObjectsOfType(Type type)
+		{
+			var found = EngineHost.FindObjects(type, false, false);
+			if (!typeof(Object).IsAssignableFrom(type)) return found.ToArray();
+			var result = (Object[])Array.CreateInstance(type, found.Count);
+			found.CopyTo(result);
+			return result;
+		}
 	}
 }

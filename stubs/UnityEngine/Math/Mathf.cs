@@ -59,32 +59,28 @@ namespace UnityEngine
 			return d;
 		}
 
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
-			smoothTime = Math.Max(0.0001f, smoothTime);
-			float omega = 2f / smoothTime;
-			float x = omega * deltaTime;
-			float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-			float change = current - target;
-			float originalTo = target;
-			float maxChange = maxSpeed * smoothTime;
-			change = Clamp(change, -maxChange, maxChange);
-			target = current - change;
-			float temp = (currentVelocity + omega * change) * deltaTime;
-			currentVelocity = (currentVelocity - omega * temp) * exp;
-			float output = target + (change + temp) * exp;
-			if (originalTo - current > 0f == output > originalTo)
-			{
-				output = originalTo;
-				currentVelocity = (output - originalTo) / deltaTime;
-			}
-			return output;
-		}
-
+		// Critically damped spring towards the nearest equivalent of target (exp(-w dt) by its Taylor approximation,
+		// step limited to maxSpeed * smoothTime, never passing the target), as Unity documents SmoothDamp.
 		public static float SmoothDampAngle(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
 		{
-			target = current + DeltaAngle(current, target);
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, maxSpeed, deltaTime);
+			float goal = current + DeltaAngle(current, target);
+			smoothTime = Math.Max(0.0001f, smoothTime);
+			float w = 2f / smoothTime;
+			float wt = w * deltaTime;
+			float decay = 1f / (1f + wt + 0.48f * wt * wt + 0.235f * wt * wt * wt);
+			float limit = maxSpeed * smoothTime;
+			float offset = Clamp(current - goal, -limit, limit);
+			float springGoal = current - offset;
+			float drive = (currentVelocity + w * offset) * deltaTime;
+			currentVelocity = (currentVelocity - w * drive) * decay;
+			float result = springGoal + (offset + drive) * decay;
+			bool movingUp = goal > current;
+			if (movingUp ? result > goal : result < goal)
+			{
+				currentVelocity = 0f;
+				return goal;
+			}
+			return result;
 		}
 	}
 }

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine (Unity engine): TextMesh, 3D text whose size (seen through its renderer's bounds) follows the text.
 namespace UnityEngine
 {
+	[RequireComponent(typeof(MeshRenderer))]
 	public class TextMesh : Component
 	{
 		public string text { get; set; } = "";

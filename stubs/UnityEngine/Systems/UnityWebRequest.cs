@@ -1,8 +1,12 @@
 // Stand-in for UnityEngine.Networking (Unity engine): UnityWebRequest. Real HTTP, handed on to HttpClient on a background task;
 // isDone turns true when the answer (or the failure) is in, so coroutines and Update loops poll it as in Unity.
+// Certificates are validated as usual; a host may also trust given server certificates (the game-server stand-in's
+// self-signed one): TrustedServerCertificates, or a PEM file named by the environment variable SPACECOMMANDER_SERVER_CERT.
 using System;
 using System.Collections.Generic;
 using System.Net.Http;
+using System.Net.Security;
+using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -27,7 +31,25 @@ namespace UnityEngine.Networking
 
 	public class UnityWebRequest : IDisposable
 	{
-		static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
+		static readonly HttpClient client = new HttpClient(new HttpClientHandler { ServerCertificateCustomValidationCallback = ValidateCertificate })
+			{ Timeout = Timeout.InfiniteTimeSpan };
+
+		// Host setting: server certificates trusted even though no authority signed them.
+		public static readonly List<X509Certificate2> TrustedServerCertificates = new List<X509Certificate2>();
+		public const string TrustedCertificateVariable = "SPACECOMMANDER_SERVER_CERT";
+
+		static bool ValidateCertificate(HttpRequestMessage msg, X509Certificate2 cert, X509Chain chain, SslPolicyErrors errors)
+		{
+			if (errors == SslPolicyErrors.None) return true;
+			if (cert == null) return false;
+			lock (TrustedServerCertificates)
+				foreach (X509Certificate2 t in TrustedServerCertificates)
+					if (t.RawData.AsSpan().SequenceEqual(cert.RawData)) return true;
+			string pem = Environment.GetEnvironmentVariable(TrustedCertificateVariable);
+			if (string.IsNullOrEmpty(pem) || !System.IO.File.Exists(pem)) return false;
+			using X509Certificate2 fromFile = X509Certificate2.CreateFromPemFile(pem);
+			return fromFile.RawData.AsSpan().SequenceEqual(cert.RawData);
+		}
 
 		public string url;
 		public string method;

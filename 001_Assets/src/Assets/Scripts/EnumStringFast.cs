@@ -9,8 +9,9 @@ internal static class EnumStringFast
     {
         foreach (Enum value in Enum.GetValues(type.GetType()))
         {
-            dict.Add(value, value.ToString());
+            dict[value] = value.ToString();
         }
+        dict[type] = type.ToString(); // also a value that is no single name (combined flags)
     }
 
     public static string GetEnumString(Enum value)

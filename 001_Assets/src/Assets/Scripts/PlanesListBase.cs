@@ -113,7 +113,7 @@ public class PlanesListBase : MonoBehaviour
 
 		for (int i = 0; i < buttons.Length; i ++)
 		{
-			if (i > 0)
+			if (i > 0 && buttons[i - 1] != null && buttons[i] != null)
 			{
 				PlaneTagBase ptPrev = buttons[i - 1].GetComponent<PlaneTagBase>();
 				PlaneTagBase pt1 = buttons[i].GetComponent<PlaneTagBase>();

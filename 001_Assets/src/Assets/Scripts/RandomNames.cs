@@ -77,7 +77,7 @@ class RandomNames
 		" Q",
 		" I",
 		" II",
-		"  IV",
+		" IV",
 		" A",
 		" B"
 	};
@@ -171,13 +171,13 @@ class RandomNames
 		" V",
 		" VI",
 		" XII",
-		"IX",
+		" IX",
 		" A",
 		" B",
 		" C",
 		" X",
 		" D",
-		"colony",
+		" colony",
 		" terminal",
 		" base"
 	};

@@ -64,7 +64,7 @@ public class QuestEliminate : IQuest {
 		if(ver==4) {
 			goldReward+=200;
 		}
-		goldReward+=c*2*Reputation.Get(GetNation());
+		goldReward+=c*2*Reputation.Get(eNation.security);
 
 		nation=eNation.security;
 		return true;

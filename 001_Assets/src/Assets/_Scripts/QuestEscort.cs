@@ -60,7 +60,7 @@ public class QuestEscort : IQuest {
 		for(int i = 0; i < c; i++) {
 			fleetsID.Add("QPrFl_" + i);
 		}
-		goldReward = 50 + c * 140 + Reputation.Get(GetNation());
+		goldReward = 50 + c * 140 + Reputation.Get(eNation.transport);
 		protectFleetID = "qEscortFL" + Random.Range(0, 2000);
 		nation = eNation.transport;
 

@@ -10,7 +10,7 @@ public enum eLocation
 	hi_orbit = 5,
 	asteroidsField = 6,
 	asteroidsBelt = 7,
-	planet = 8,
+	planet = none,	// the planet body itself: SpaceMap orbits and finds planets as "none" locations with an orbit, not a jump target
 
 	surface_aqua = 20,
 	surface_mercury = 21,

@@ -78,7 +78,7 @@ public class LogicNode : MonoBehaviour
         isActive = false;
         for (int i = 0; i < actions.Count; i++)
         {
-            actions[i].LogicAction_Execute();
+            actions[i]?.LogicAction_Execute();
         }
 
         lastExecutionTime = Time.unscaledTime;

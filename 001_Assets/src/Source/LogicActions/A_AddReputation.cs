@@ -10,7 +10,7 @@ public class A_AddReputation: LogicAction, ILogicNodeSerializable, ILogicNodeIde
 	public int amount;
 	
 	public string Identifying { get => PID + ((int)nation).ToString() +":"+amount.ToString(); 
-		set => nation = (eNation) int.Parse( value.Substring( PID.Length));}
+		set => nation = (eNation) int.Parse( value.Substring( PID.Length).Split(':')[0]);}
 
 	public eNation[] NationRef => new eNation[]{nation};
 

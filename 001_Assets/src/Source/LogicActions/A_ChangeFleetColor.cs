@@ -8,7 +8,7 @@ public class A_ChangeFleetColor : LogicAction, ILogicNodeSerializable, ILogicNod
 	public string fleetID = "";
 	public eNation nation = eNation.num;
 
-	public string Identifying { get => fleetID+":"+"Nation"+((int)nation).ToString(); set => fleetID = value; }
+	public string Identifying { get => fleetID+":"+"Nation"+((int)nation).ToString(); set => fleetID = value.Split(':')[0]; }
 
     public override string ValidateData()
     {

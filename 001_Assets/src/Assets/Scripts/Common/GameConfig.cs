@@ -19,11 +19,11 @@ public class GameConfig : MonoBehaviour
   protected static List<Action> configUpdatedEvents = new List<Action>();
   protected static bool newConfigValuesDownloaded = false;
   public static GameConfig instance = null;
-  public string serverUrl = "http://games.example/SpaceCommander/Android";
-  public string serverUrl_iOS = "http://games.example/SpaceCommander/iOS";
-  public string serverUrl_OSX = "http://games.example/SpaceCommander/OSX";
-  public string serverUrl_WindowsStore = "http://games.example/SpaceCommander/WindowsStore";
-  public string serverUrl_Steam = "http://games.example/SpaceCommander/Steam";
+  public string serverUrl = CloudSave_Config.URLtoServer.TrimEnd('/') + "/SpaceCommander/Android";
+  public string serverUrl_iOS = CloudSave_Config.URLtoServer.TrimEnd('/') + "/SpaceCommander/iOS";
+  public string serverUrl_OSX = CloudSave_Config.URLtoServer.TrimEnd('/') + "/SpaceCommander/OSX";
+  public string serverUrl_WindowsStore = CloudSave_Config.URLtoServer.TrimEnd('/') + "/SpaceCommander/WindowsStore";
+  public string serverUrl_Steam = CloudSave_Config.URLtoServer.TrimEnd('/') + "/SpaceCommander/Steam";
   public static string configFile = "GameConfig";
   public static string keyGameID = "GameID";
   public static string keyConfigVersion = "ConfigVersion";

@@ -82,6 +82,7 @@ public class IAPSku
     public static bool IsNonConsumablePurchased(string sku)
     {
         IAPSkuItem item = IAPSku.FindItem(sku);
+        if (item == null && sku != sku_spacecommander_remove_ads) return false;
         if(sku == sku_spacecommander_remove_ads)
         {
             return Player.HasRemovedAds();

@@ -69,6 +69,10 @@ namespace LevelEditor
             {
                 project.Save(false);
             }
+            if (type == Campaign.Type.Social)
+            {
+                Campaign.SetCurrent(id);
+            }
             return project;
         }
 
@@ -86,6 +90,8 @@ namespace LevelEditor
                 }
                 save.GetField(ref project.groups, "g");
                 save.GetField(ref project.notes, "nt");
+                // The editor works on the project as the current campaign (texts, characters); Exit restores the player's.
+                Campaign.SetCurrent(id);
             }
             if (project.campaignData.type == Campaign.Type.Social)
             {

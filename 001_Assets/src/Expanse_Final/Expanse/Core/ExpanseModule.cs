@@ -264,10 +264,10 @@ public class ExpanseModule : MonoBehaviour {
 				int planetNum = locs[i].id[1] - '1';
 				int count = SpaceLocationUtility.GetPlanetLocations(ss, locs[i], locTempResultArray);
 				for (int j = 0; j < count; j++) {
-					planetsTempLocations[j + planetNum * MaxPlanetsInSector] = locTempResultArray[j];
+					planetsTempLocations[j + planetNum * MaxLocationsPerPlanet] = locTempResultArray[j];
 				}
 				if (count < MaxLocationsPerPlanet)
-					planetsTempLocations[count + planetNum * MaxPlanetsInSector] = -1;
+					planetsTempLocations[count + planetNum * MaxLocationsPerPlanet] = -1;
 			}
 			locTempSortArray[i] = i;
 			if (tempLocToFleet.TryGetValue(locs[i].id, out var f))

@@ -129,7 +129,7 @@ public class DailyReward : MonoBehaviour
                 if (currRewardSum == 0)
                 {
                     if (ObscuredPrefs.HasKey("DailyReward_CurrDate") &&
-                        System.DateTime.Parse(ObscuredPrefs.GetString("DailyReward_CurrDate")).DayOfYear == System.DateTime.Now.DayOfYear)
+                        System.DateTime.Parse(ObscuredPrefs.GetString("DailyReward_CurrDate")).Date == System.DateTime.Now.Date)
                         currRewardSum = ObscuredPrefs.GetInt("DailyReward_CurrSum");
                     else
                         currRewardSum = GetInitialReward();

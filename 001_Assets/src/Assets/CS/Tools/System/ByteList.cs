@@ -196,10 +196,10 @@ public class ByteList : IEnumerable<int>
 
         int min = math.min(LENGTH*TOTAL, str.Length);
 
-        for (byte i = 0; i < min; i++)
+        for (int i = 0; i < min; i++)
         {
             if (str[i] != '0')
-                Add(i);
+                Add((byte)i);
         }
     }
 

@@ -18,7 +18,7 @@ public class A_JumpgateSetParts : LogicAction, ILogicNodeSerializable, ILogicNod
         }
         set
         {
-            fleetID = value;
+            fleetID = value.Split(':')[0];
         }
     }
 

@@ -18,7 +18,7 @@ public class A_JumpgateSetProgress : LogicAction, ILogicNodeSerializable, ILogic
         }
         set
         {
-            fleetID = value;
+            fleetID = value.Split(':')[0];
         }
     }
 

@@ -30,6 +30,9 @@ public class SocialCampaignLoader
 			return entry.Value;
 
 		CampaignData data = StandardCampaignLoader.Parse(projectData, Campaign.Type.Social);
+		// a downloaded campaign keeps its author's project id inside: it is known here by its own id ("Social__<guid>")
+		if (data != null)
+			data.ChangeImportedSaveID(id);
 		cache[id] = new KeyValuePair<string, CampaignData>(projectData, data);
 		return data;
 	}

@@ -201,7 +201,7 @@ class NationExpanse {
         int score = 0;
         int pIdx = loc.id[1] - '1';
         for (int i = 0; i < 16; i++) {
-            int idx = i + pIdx * 10;
+            int idx = i + pIdx * ExpanseModule.MaxLocationsPerPlanet;
             if (ExpanseModule.planetsTempLocations[idx] == -1) {
                 break;
             }

@@ -68,7 +68,7 @@ namespace LevelEditor
 			}
 			else
 			{
-				currSaveLocName = currSaveLocName.Replace("!###!,", "");
+				currSaveLocName = currSaveLocName.Replace("!###!,", "").Replace("!###!", "");
 			}
 
 			int time = Player.GetTime();

@@ -105,11 +105,13 @@ public class MUI_data : MonoBehaviour
 
 	public static float GetFloat(eSlider i)
 	{
+		if (!ready) Init();
 		return Mathf.Clamp(statesF[(int)i], 0f, 1f);
 	}
 
 	public static void SetFloat(eSlider i, float v)
 	{
+		if (!ready) Init();
 		v = Mathf.Clamp(v, 0f, 1f);
 		statesF[(int)i] = v;
 	}
@@ -186,7 +188,7 @@ public class MUI_data : MonoBehaviour
 			count = Mathf.Min(8, parts.Length);
 			for (int j = 0; j < count; j++)
 			{
-				float.TryParse(parts[j].Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out statesF[j]);
+				float v; if (float.TryParse(parts[j].Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out v)) statesF[j] = v;
 				statesF[j] = Mathf.Clamp(statesF[j], 0f, 1f);
 			}
 		}
