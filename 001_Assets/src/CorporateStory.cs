@@ -235,7 +235,7 @@ public class CorporateStory : MonoBehaviour
 			}
             else if (corp.ShowBossClose_2_3_7_8_12_13())
             {
-				dialogue = Trl.Get("tD_C_" + corp.id + "_" + p + "_Success_Boss_" + corp.GetBossNum().ToString());
+				dialogue += Trl.Get("tD_C_" + corp.id + "_" + p + "_Success_Boss_" + corp.GetBossNum().ToString());
 				corp.lastBoss++;
 			}
 			else

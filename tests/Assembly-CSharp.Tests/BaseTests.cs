@@ -560,6 +560,7 @@ namespace GameTests
 			hp.Upgrade();
 			Assert.True(Dialogue.IsVisible());
 			Assert.Equal(0, PlayerShipsInBase.playerPlane.GetUpgrade(eShipParam.HP));
+			Dialogue.Close();
 
 			GameObject mount = new GameObject("Mount");
 			mount.SetActive(false);

@@ -59,7 +59,7 @@ namespace GameTests
 			StartCampaign();
 
 			StarSystem s1 = SpaceMap.GetStarSystem("S1");
-			Assert.Equal(2, SpaceMap.GetStarSystemsList().Count);
+			Assert.Equal(3, SpaceMap.GetStarSystemsList().Count); // S0 (Sol, the editor's default), S1, S2
 			Assert.Equal(eLocation.planet, s1.GetLocation("P1").location);
 			Assert.True(s1.GetLocation("P1").HasRing());
 			Assert.Equal(eLocation.hi_orbit, s1.GetLocation("P1_ho").location);

@@ -8,7 +8,9 @@ namespace GameTests
 	{
 		// The mission scene as the game builds it after an undock at location L1 of a star system where a pirate fleet waits:
 		// Player, the mission objects (goal text, fail window button), the generator and the player's squadron.
-		static Mission MissionScene(int pirates, params eShip[] ships)
+		internal static Mission MissionScene(int pirates, params eShip[] ships) => MissionScene(pirates, false, ships);
+
+		internal static Mission MissionScene(int pirates, bool station, params eShip[] ships)
 		{
 			new GameObject("Player").AddComponent<Player>();
 			GameObject u = new GameObject("Universe");
@@ -25,8 +27,12 @@ namespace GameTests
 			if (pirates > 0)
 				new A_CreateFleet { fleetID = "PIR", createAtLocation = "L1", nation = eNation.pirates, fleetName = "Raiders",
 					ships = new[] { eShip.pirate_class_1 }, count = new[] { pirates }, models = new[] { 0 } }.LogicAction_Execute();
+			if (station)
+				new A_CreateFleet { fleetID = "ST1", createAtLocation = "L1", nation = eNation.neutral, fleetName = "Home",
+					ships = new[] { eShip.station_A_capital, eShip.station_A_landing_hangar }, count = new[] { 1, 1 }, models = new[] { 0, 0 } }.LogicAction_Execute();
 			foreach (eShip s in ships) Player.AddShip(s);
-			Player.spacePosition = FleetManager.GetFleetFromAllSystems("PIR")?.GetPosition() ?? Vector3.zero;
+			Player.spacePosition = (FleetManager.GetFleetFromAllSystems("PIR") ?? FleetManager.GetFleetFromAllSystems("ST1"))?.GetPosition() ?? Vector3.zero;
+			Mission.startFromHangar = false;
 			Player.Save();
 			new GameObject("Masks").AddComponent<Masks>();
 			new GameObject("PlayerSquadron").AddComponent<PlayerSquadron>();
@@ -53,7 +59,10 @@ namespace GameTests
 			Mission m = mg.AddComponent<Mission>();
 			m.goalText = new GameObject("goal").AddComponent<TextMesh>();
 			m.failText = new GameObject("fail").AddComponent<TextMesh>();
+			GameObject failWindow = new GameObject("FailWindow");
+			failWindow.SetActive(false);
 			m.failButton = new GameObject("failButton");
+			m.failButton.AddComponent<MUI_click_ShowHideObjects>().objectToShow = new[] { failWindow };
 			mg.SetActive(true);
 			return m;
 		}
@@ -99,7 +108,7 @@ namespace GameTests
 		}
 	
 		// an enemy fighter where a squadron would put one: the registry's prefab, given its party as Squadron does
-		static Hull EnemyAhead(float distance)
+		internal static Hull EnemyAhead(float distance)
 		{
 			Transform me = PlayerSquadron.GetPlaneBody().transform;
 			GameObject e = Object.Instantiate(ShipsManager.GetPrefab(eShip.pirate_class_1), me.position + me.forward * distance, me.rotation);
@@ -107,7 +116,7 @@ namespace GameTests
 			return e.GetComponent<Hull>();
 		}
 
-		static ShipSteeringInterface Steering() => PlaneSteering.instance.ssi;
+		internal static ShipSteeringInterface Steering() => PlaneSteering.instance.ssi;
 
 		// J124/J130/J131: the fire flag makes the player's plasma gun shoot; the shot flies and hits the enemy ahead
 		[Fact]
@@ -126,6 +135,203 @@ namespace GameTests
 			Assert.True(gun.GetAmmo() < ammo);
 			EngineHost.RunFrames(30);
 			Assert.True(enemy.GetHP() < hp);
+		}
+	
+		// J124/J126: the next-ship flag hands the player's control to the second ship and the camera follows it;
+		// the menu flag opens the menu and pauses
+		[Fact]
+		public void NextShipFlagSwitchesShipsAndMenuFlagPauses()
+		{
+			TestWorld.Fresh();
+			MissionScene(0, eShip.P_interceptor_A, eShip.P_interceptor_A);
+			GameObject count = new GameObject("countParent");
+			GameObject countText = new GameObject("count");
+			countText.transform.parent = count.transform;
+			countText.AddComponent<TextMesh>();
+			countText.AddComponent<UI_Display_ShipsCount>();
+			EngineHost.RunFrames(130);
+			PlaneBody first = PlayerSquadron.GetPlaneBody();
+			Assert.Equal("2", countText.GetComponent<TextMesh>().text);
+			Steering().nextShip = true;
+			EngineHost.RunFrames(1);
+			PlaneBody second = PlayerSquadron.GetPlaneBody();
+			Assert.NotSame(first, second);
+			Assert.Equal(ShipInputInterface.eContolledBy.player, second.sii.controlledBy);
+			Assert.Equal(ShipInputInterface.eContolledBy.ai, first.sii.controlledBy);
+			Assert.True(PlaneCamera.IsPlayer(second.rollNode));
+
+			Steering().openMenu = true;
+			EngineHost.RunFrames(1);
+			Assert.True(PlaneSteering.instance.menu.activeSelf);
+			Assert.Equal(0f, Time.timeScale);
+		}
+
+		// J125: the ship flies ahead under its own engines, boost raises the throttle and heats the engine
+		[Fact]
+		public void ShipFliesAheadAndBoostHeatsTheEngine()
+		{
+			TestWorld.Fresh();
+			MissionScene(0, eShip.P_interceptor_A);
+			EngineHost.RunFrames(60);
+			PlaneBody pb = PlayerSquadron.GetPlaneBody();
+			Vector3 start = pb.transform.position;
+			EngineHost.RunFrames(60);
+			Assert.True(Vector3.Dot(pb.transform.position - start, pb.transform.forward) > 20f);
+			for (int i = 0; i < 30; i++)
+			{
+				Steering().boost = true;
+				EngineHost.RunFrames(1);
+			}
+			Assert.True(pb.GetTrottle() > 1f);
+			Assert.True(Accelerate.GetTemperature() > 0f);
+		}
+
+		// J132: the player's only ship is destroyed: game over, the fail window opens
+		[Fact]
+		public void LosingTheOnlyShipEndsInTheFailWindow()
+		{
+			TestWorld.Fresh();
+			MissionScene(0, eShip.P_interceptor_A);
+			EngineHost.RunFrames(60);
+			PlayerSquadron.DestroyPlayerShip();
+			EngineHost.RunFrames(60 * 9);
+			Assert.True(GameObject.Find("FailWindow") != null);
+			Assert.Equal(Trl.Get("tFailReason_PlaneDestroyed"), Mission.instance.failText.text);
+		}
+
+		// J128: an enemy fighter picks the player's ship as its target within a few seconds
+		[Fact]
+		public void EnemyPilotTargetsThePlayer()
+		{
+			TestWorld.Fresh();
+			MissionScene(0, eShip.P_interceptor_A);
+			EngineHost.RunFrames(60);
+			AIPilot pilot = EnemyAhead(300).GetComponent<AIPilot>();
+			EngineHost.RunFrames(60 * 8);
+			Assert.Same(PlayerSquadron.GetPlayerShipHull(), pilot.target);
+		}
+
+		// J131/J133: an enemy shot at the player's ship is stopped by its shield; the hull keeps its HP
+		[Fact]
+		public void EnemyShotHitsTheShieldNotTheHull()
+		{
+			TestWorld.Fresh();
+			MissionScene(0, eShip.P_interceptor_A);
+			EngineHost.RunFrames(60);
+			Hull enemy = EnemyAhead(300);
+			Hull me = PlayerSquadron.GetPlayerShipHull();
+			EnergyShieldGenerator shield = PlayerSquadron.GetEnergyShieldGenerator();
+			int hp = me.GetHP();
+			Vector3 from = me.transform.position + me.transform.forward * 100f;
+			Missile.Setup(eMissile.plasma, from, Quaternion.LookRotation(me.transform.position - from), Vector3.zero, eParty.enemy, enemy.gameObject);
+			EngineHost.RunFrames(30);
+			Assert.True(shield.GetDamage() > 0f);
+			Assert.Equal(hp, me.GetHP());
+		}
+	
+		// a HUD item as the mission UI holds it: a text inside its button
+		static UI_Mission_Item HudItem(eUIMissionItem type)
+		{
+			GameObject button = new GameObject(type + " button");
+			GameObject go = new GameObject(type.ToString());
+			go.transform.parent = button.transform;
+			go.SetActive(false);
+			go.AddComponent<TextMesh>();
+			UI_Mission_Item item = go.AddComponent<UI_Mission_Item>();
+			item.type = type;
+			go.SetActive(true);
+			return item;
+		}
+
+		// J135: the HUD shows the player's rocket count and hides the gun counter of a ship without guns
+		[Fact]
+		public void HudCountsRocketsAndHidesMissingGuns()
+		{
+			TestWorld.Fresh();
+			UI_Mission_Item rockets = HudItem(eUIMissionItem.ammoRocket);
+			UI_Mission_Item guns = HudItem(eUIMissionItem.ammoGun);
+			MissionScene(0, eShip.P_interceptor_A);
+			EngineHost.RunFrames(200);
+			Assert.Equal("8", rockets._textMesh.text);
+			Assert.False(guns.transform.parent.gameObject.activeSelf);
+			Steering().fireRocket = true;
+			EngineHost.RunFrames(4);
+			Assert.Equal("7", rockets._textMesh.text);
+		}
+
+		// J134: every ship in the battle gets a radar icon, enemies in the enemy colour; the player's own is hidden
+		[Fact]
+		public void RadarMarksEnemiesAndHidesThePlayersOwnIcon()
+		{
+			TestWorld.Fresh();
+			MissionScene(0, eShip.P_interceptor_A);
+			EngineHost.RunFrames(60);
+			Hull enemy = EnemyAhead(600);
+			EngineHost.RunFrames(8);
+			RadarSymbol icon = enemy.GetComponentInChildren<RadarSymbol>();
+			Assert.NotNull(icon);
+			Assert.Equal(Radar.c[(int)eParty.enemy], icon.GetComponent<Renderer>().material.GetColor("_Color"));
+			Assert.True(icon.GetComponent<Renderer>().enabled);
+			RadarSymbol mine = PlayerSquadron.GetPlaneBody().GetComponentInChildren<RadarSymbol>();
+			Assert.False(mine.GetComponent<Renderer>().enabled);
+		}
+
+		// J140: a radio message loads a take of its voice file; the same message again within its delay is dropped
+		[Fact]
+		public void RadioLoadsATakeOfTheMessage()
+		{
+			TestWorld.Fresh();
+			Radio.ResetDelay(eRadio.Player_Takeoff);	// game time starts again at 0 in each test
+			Radio.Message(eRadio.Player_Takeoff);
+			Radio.Message(eRadio.Player_Takeoff);
+			EngineHost.RunFrames(5);
+			Assert.Equal("Player_Takeoff_01", Radio.audios.clip.name);
+			Assert.True(Radio.radioList.Empty());
+		}
+
+		// J141: a sound effect near the camera plays from the pool; one too far away is not played
+		[Fact]
+		public void SoundEffectPlaysNearTheCameraOnly()
+		{
+			TestWorld.Fresh();
+			new GameObject("PlaneCamera").AddComponent<PlaneCamera>();
+			GameObject near = new GameObject("near");
+			near.transform.position = new Vector3(0, 0, 100);
+			GameObject far = new GameObject("far");
+			far.transform.position = new Vector3(0, 0, 5000);
+			AudioSource a = SoundManager.Play(eSoundFX.shoot_plasma, near);
+			Assert.NotNull(a);
+			Assert.Equal("shoot_plasma", a.clip.name);
+			Assert.Equal(near.transform.position, a.transform.position);
+			Assert.Null(SoundManager.Play(eSoundFX.shoot_plasma, far));
+		}
+	
+		// J136: with no enemy around, flying into the station's hangar docks: the player is docked there, saved, and the base loads
+		[Fact]
+		public void FlyingIntoTheHangarDocksAtTheStation()
+		{
+			TestWorld.Fresh();
+			MissionScene(0, true, eShip.P_interceptor_A);
+			EngineHost.RunFrames(60 * 6);
+			DockingTrigger trigger = Object.FindObjectOfType<DockingTrigger>();
+			Assert.True(trigger.GetComponent<BoxCollider>().enabled);
+			PlaneBody me = PlayerSquadron.GetPlaneBody();
+			me.transform.rotation = Quaternion.LookRotation(-trigger.transform.forward);
+			trigger.SendMessage("OnTriggerEnter", me.GetComponent<Collider>());
+			EngineHost.RunFrames(90);
+			Assert.Contains("base", EngineHost.SceneLoads);
+			Player.Init();
+			Assert.Equal("ST1", Player.GetDockFleetID());
+		}
+	
+		// J136: while an enemy is alive the hangar stays closed
+		[Fact]
+		public void HangarStaysClosedWhileEnemiesAreAlive()
+		{
+			TestWorld.Fresh();
+			MissionScene(1, true, eShip.P_interceptor_A);
+			EngineHost.RunFrames(60 * 6);
+			Assert.False(Object.FindObjectOfType<DockingTrigger>().GetComponent<BoxCollider>().enabled);
 		}
 	}
 }

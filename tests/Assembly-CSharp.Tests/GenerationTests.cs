@@ -57,6 +57,21 @@ namespace GameTests
 			Assert.False(sectors[1].GetComponent<MeshRenderer>().enabled);
 		}
 
+		// J168: a slot station starts from a start section; each sector takes the next free "_Slot" and adds its own; free slots get ends.
+		[Fact]
+		public void SlotStationChainsSectorsAndClosesFreeSlots()
+		{
+			TestWorld.Fresh();
+			GameObject[] sectors = Enumerable.Range(0, 2).Select(i => { GameObject g = Model("bsector" + i); Slot("_Slot", g.transform, 40); g.AddComponent<Station_B_Sector>(); return g; }).ToArray();
+			EngineHost.RunFrames(2);
+
+			Transform builder = sectors[0].transform.parent;
+			Assert.NotNull(builder.GetComponent<StationBuilder_B>());
+			Assert.Equal(2, builder.Cast<Transform>().Count(t => t.name.StartsWith("end")));
+			Assert.Equal(new[] { 60f, -60f }, sectors.Select(s => Mathf.Round(builder.InverseTransformPoint(s.transform.position).z)).ToArray());
+			Assert.Equal(2, builder.GetComponentsInChildren<StationSlot>().Count(s => s.name.StartsWith("antena_A"))); // one module on each end
+		}
+
 		// J168: a ground station puts one hub up to 6 sectors, two up to 9, three beyond; a station docking sector comes first;
 		// with no terrain it stands on the asteroid base. Seeded by the player fleet's id: the same fleet gives the same station.
 		[Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -18,7 +19,7 @@ namespace GameTests
 			void OnChecked(bool on) { lastValue = on; calls++; }
 		}
 
-		static void EnglishTexts()
+		internal static void EnglishTexts()
 		{
 			Trl.SetLanguage(Trl.defaultLang);
 			Trl.Reload();
@@ -39,7 +40,7 @@ namespace GameTests
 		}
 
 		// A scene object with the given components' public GameObject/TextMesh/CloudSave_Checkbox fields filled with new objects.
-		static T MakeWithParts<T>(string name) where T : MonoBehaviour
+		internal static T MakeWithParts<T>(string name) where T : MonoBehaviour
 		{
 			GameObject go = new GameObject(name);
 			go.SetActive(false);
@@ -348,6 +349,67 @@ namespace GameTests
 			refresh.refreshNow = true;
 			EngineHost.RunFrames(1);
 			Assert.Equal(1f, Time.timeScale);
+		}
+
+		// J11: a saved game continues where it was docked; a finished one asks first (No keeps the menu); Cloud opens the cloud scene.
+		[Fact]
+		public void MainMenuContinuesASavedGameAndOpensTheCloud()
+		{
+			TestWorld.Fresh();
+			EnglishTexts();
+			CloudSave_UserSession.clearUserAndSession();
+			Player.DeleteAllSaves(false);
+			new GameObject("Player").AddComponent<Player>();
+			Player.AddShip(eShip.P_fighter_A);
+			Player.PassTime(5);
+			Player.DockToFleetID("station_1");
+			Player.Save();
+			MakeFade();
+			Dialogue dialogue = EconomyWorld.DialogueBox();
+			MainMenu menu = MakeWithParts<MainMenu>("MainMenu");
+			GameObject label = new GameObject("StartContinue");
+			label.AddComponent<TextMesh>();
+			label.AddComponent<StartContinue>();
+			menu.gameObject.SetActive(true);
+			EngineHost.RunFrames(5);
+			Assert.Equal("Continue", label.GetComponent<TextMesh>().text);
+
+			Player.finished = true;
+			menu.OnStartGame2(true);
+			EngineHost.RunFrames(1);
+			Assert.True(Dialogue.IsVisible());
+			Assert.True(menu.campaignDetailsScreen.activeSelf);
+			Dialogue.Close(); // "Back"
+			RunSeconds(1.1f);
+			Assert.Empty(EngineHost.SceneLoads);
+
+			Player.finished = false;
+			menu.OnStartGame();
+			RunSeconds(1.1f);
+			Assert.Equal(new[] { "base" }, EngineHost.SceneLoads.ToArray());
+
+			MainMenu menu2 = MakeWithParts<MainMenu>("MainMenu2");
+			menu2.gameObject.SetActive(true);
+			menu2.gameObject.SendMessage("OnCloud");
+			RunSeconds(0.4f);
+			Assert.Equal(CloudSave_Config.cloudSaveSceneName, EngineHost.SceneLoads.Last());
+			Player.DeleteAllSaves(false);
+			Player.Init(); // no saved game for the tests after this one
+		}
+
+		// J15: leaving a mission while testing a level-editor project goes back to the editor.
+		[Fact]
+		public void GameExitWhileTestingGoesBackToTheEditor()
+		{
+			TestWorld.Fresh();
+			MakeFade();
+			LevelEditor.Project.IsTesting = true; // as the editor's Play sets it
+			GameObject exit = new GameObject("ExitMission");
+			exit.AddComponent<ClickGameExit>().fadeTime = 0.1f;
+			exit.SendMessage("Click");
+			RunSeconds(0.2f);
+			LevelEditor.Project.IsTesting = false;
+			Assert.Equal(new[] { "LevelEditor" }, EngineHost.SceneLoads.ToArray());
 		}
 	}
 }

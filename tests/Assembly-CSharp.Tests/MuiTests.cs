@@ -181,7 +181,7 @@ namespace GameTests
 		}
 
 		// The dialogue window of the scenes (inactive until shown).
-		static Dialogue StartDialogue(int maxLines)
+		internal static Dialogue StartDialogue(int maxLines)
 		{
 			GameObject root = new GameObject("Dialogue");
 			root.SetActive(false);

@@ -149,5 +149,48 @@ namespace GameTests
 			Skills.AddExperience(100000);
 			Assert.Equal(40, Skills.GetLevel());
 		}
+
+		// the dialogue's text without the line breaks it was wrapped with
+		static string Plain(string text) => text.Replace("\n", "").Replace(" ", "");
+
+		// J21: a click on a skill asks to train it with a free point (Yes trains, No keeps it); too low a level only tells the level needed
+		[Fact]
+		public void SkillClickTrainsTheSkillAfterYes()
+		{
+			NewGame();
+			MenuTests.EnglishTexts();
+			Dialogue dialogue = EconomyWorld.DialogueBox();
+			Skills.AddExperience(12); // level 3, 3 points
+			GameObject go = new GameObject("SkillAmmoPrice");
+			go.SetActive(false);
+			SkillTag tag = go.AddComponent<SkillTag>();
+			tag.skill = eSkill.ammoPrice;
+			tag.progress = go.AddComponent<MeshRenderer>();
+			go.SetActive(true);
+
+			go.SendMessage("Click");
+			EngineHost.RunFrames(1);
+			Assert.True(dialogue.buttonYes.activeSelf);
+			Assert.Contains("Trainitto", Plain(dialogue.textPortrait.text));
+			dialogue.Yes();
+			EngineHost.RunFrames(2);
+			Assert.Equal(1, Skills.Get(eSkill.ammoPrice));
+			Assert.Equal(0.25f, tag.progress.material.GetFloat("_progress"));
+
+			go.SendMessage("Click");
+			EngineHost.RunFrames(1);
+			Dialogue.Close(); // No
+			EngineHost.RunFrames(2);
+			Assert.Equal(1, Skills.Get(eSkill.ammoPrice));
+
+			Skills.Upgrade(eSkill.ammoPrice); // the next step needs level 6
+			go.SendMessage("Click");
+			EngineHost.RunFrames(1);
+			Assert.False(dialogue.buttonYes.activeSelf);
+			Assert.Contains("Needspilotlevel<color=white>6</color>", Plain(dialogue.textPortrait.text));
+			dialogue.Next();
+			EngineHost.RunFrames(2);
+			Assert.Equal(2, Skills.Get(eSkill.ammoPrice));
+		}
 	}
 }

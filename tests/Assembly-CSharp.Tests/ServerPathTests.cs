@@ -60,5 +60,41 @@ namespace GameTests
 			Assert.Equal("1.1.0", GameConfig.GetLanguageDataVersion("EN"));
 			Assert.Contains("tServerGreeting", GameConfig.GetLanguageData("EN"));
 		}
+
+		// J12: a valid new name in the settings window is sent through ServerWWW and kept by the server; a name another player has is refused.
+		[Fact]
+		public void SettingsWindowChangesThePlayerNameOnTheServer()
+		{
+			CloudSave_Screen screen = CloudTests.CloudScene();
+			MenuTests.EnglishTexts();
+			using GameServer server = TestServer.Start();
+			Assert.True(CloudTests.Login(screen, true, "first@example.com", "secret1").GetResult());
+			WindowSettings settings = MenuTests.MakeWithParts<WindowSettings>("WindowSettings");
+			GameObject input = new GameObject("InputPlayerName");
+			input.SetActive(false);
+			settings.inputPlayerName = input.AddComponent<MUI_InputText>();
+			settings.resolutionValue = null;
+			settings.gameObject.SetActive(true);
+			EngineHost.RunFrames(2);
+			TextMesh status = settings.playerNameChangeStatus;
+
+			string Change(string name)
+			{
+				status.text = "";
+				settings.inputPlayerName.text = name;
+				settings.gameObject.SendMessage("OnChangePlayerName");
+				TestServer.RunUntil(() => status.text != "");
+				return status.text;
+			}
+
+			Assert.Equal("Your player name has been changed.", Change("Maverick"));
+			Assert.Equal("Maverick", server.Store.FindAccount("first@example.com").PlayerName);
+			Assert.Equal("Maverick", CloudSave_UserSession.logged_player_name);
+
+			CloudSave_UserSession.clearUserAndSession();
+			Assert.True(CloudTests.Login(screen, true, "second@example.com", "secret2").GetResult());
+			Assert.Equal("This name is already used by another player.", Change("maverick"));
+			Assert.Equal("", server.Store.FindAccount("second@example.com").PlayerName);
+		}
 	}
 }

@@ -81,6 +81,7 @@ namespace UnityEngine
 		public void Translate(Vector3 translation) => position += rotation * translation;
 
 		public Transform parent { get => parentTransform; set => SetParent(value, true); }
+		public void SetParent(Transform p) => SetParent(p, true);
 		public void SetParent(Transform p, bool worldPositionStays)
 		{
 			if (p == parentTransform) return;

@@ -274,7 +274,7 @@ public class Missile : MonoBehaviour
         this.shooter = shooter;
         speedMul = startSpeedMul + vel.magnitude;
         aimSpeed = 0f;
-        if (party == eParty.enemy)
+        if (p == eParty.enemy)
         {
             partyID = "e";
         }

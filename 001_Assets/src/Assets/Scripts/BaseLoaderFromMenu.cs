@@ -124,6 +124,7 @@ public class BaseLoaderFromMenu : MonoBehaviour
 
 	private void Update()
 	{
+		if (texts == null) return; // no intro: the scene is going on to "mission"
 		const string colVar = "_Color";
 		for (int i = 0; i < texts.Length; i++)
 		{

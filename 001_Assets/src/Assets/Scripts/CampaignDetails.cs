@@ -429,6 +429,8 @@ class CampaignDetails : Window
 
 		ServerCustomCampaignItem item = (ServerCustomCampaignItem)obj;
 
+		if(item == null) // the server has no such campaign
+			return;
 		if(item.save.Length == 0)
 			return;
 

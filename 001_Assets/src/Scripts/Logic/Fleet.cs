@@ -40,9 +40,9 @@ public class Fleet {
 		: this(id, SpaceMap.GetDefaultStarSystem(), locId, st, isStation) {
 	}
 
+	// in open space: the star system is the default one when FleetManager.Add adds the fleet
 	public Fleet(string id, Vector3 pos, eFleetState st) {
 		this.id = id;
-		system = SpaceMap.GetDefaultStarSystem();
 		position = pos;
 		state = st;
 	}

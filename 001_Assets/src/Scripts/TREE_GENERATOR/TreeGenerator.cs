@@ -76,7 +76,7 @@ public class TreeGenerator : MonoBehaviour {
 		TreeLeaf leaf = new TreeLeaf();
 		leaf.pos = pos;
 		leaf.ISL = Vector3.zero;
-		leaf.ISL.x = Random.Range(0,4);
+		leaf.ISL.x = Random.Range(0,sprites);
 		leaf.ISL.y = Random.Range(leafScale.x,leafScale.y)*0.1f;
 		leaf.ISL.z = Mathf.Lerp(shadowValue,1f,(m-fS)/(fL-fS));
 

@@ -144,6 +144,9 @@ namespace LevelEditor
             
             for(int i = 0; i < list.Count; i++)
             {
+                list[i].gameObject = Instantiate(starIcon, galaxyMap); // a star icon on the galaxy map (as RestoreMapScroll places stars)
+                list[i].gameObject.transform.localPosition = new Vector3(list[i].GetPosition().x, list[i].GetPosition().z) * 2;
+                list[i].gameObject.SetActive(true);
                 list[i].gameObject.AddComponent<SphereCollider>().radius = list[i].GetScale() * 0.25f;
 
                 MUI_click_CallFunction_String c = list[i].gameObject.AddComponent<MUI_click_CallFunction_String>();

@@ -42,7 +42,7 @@ public class ModuleTag : MonoBehaviour {
 			icon2.material = WareIcons.GetIcon(ware);
 		}
 		ware = FactoryManager.GetFactoryMaterial(factory, 2);
-		if (FactoryManager.GetFactoryMaterial(factory, 3) == eWare.unknown) {
+		if (ware == eWare.num) {
 			icon3.transform.parent.gameObject.SetActive(false);
 		} else {
 			icon3.material = WareIcons.GetIcon(ware);

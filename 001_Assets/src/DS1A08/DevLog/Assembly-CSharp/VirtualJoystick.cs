@@ -32,7 +32,7 @@ public class VirtualJoystick : MonoBehaviour {
                         return;
                 }
                 //check if current finger id is still present
-                if (fingerID >= 0 && fingerID < Input.touchCount) {
+                if (fingerID >= 0) {
                         foreach (var touch in Input.touches) {
                                 if (touch.fingerId == fingerID) {
                                         axis = Delta(touch.position);

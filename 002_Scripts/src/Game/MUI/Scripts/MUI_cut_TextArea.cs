@@ -165,7 +165,7 @@ public class MUI_cut_TextArea : MonoBehaviour
 		int i = 0;
 		while (i < txt.Length)
 		{
-			if (textMesh.richText && txt[i] == '<')
+			while (i < txt.Length && textMesh.richText && txt[i] == '<')
 			{
 				while (i < txt.Length && txt[i] != '>')
 				{
@@ -177,6 +177,7 @@ public class MUI_cut_TextArea : MonoBehaviour
 					break;
 				}
 			}
+			if (i >= txt.Length) break;
 			result += GetCharWidth(txt[i], restoreOldText && i == txt.Length - 1);
 			i++;
 		}

@@ -44,6 +44,7 @@ public class DialogueHolder : MonoBehaviour
 
     public IEnumerator ShowHoldedDialogueCoroutine()
     {
+        if (dialogs == null) yield break;
         while (dialogs.Count > 0)
         {
             if (dialogs[0].yesNo)

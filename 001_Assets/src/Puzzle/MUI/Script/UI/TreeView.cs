@@ -43,6 +43,7 @@ namespace UI {
 				}
 				if (navItem.next == null) {
 					navItem = navItem.parent;
+					while (navItem != null && navItem.next == null) navItem = navItem.parent;
 					if (navItem != null)
 						navItem = navItem.next;
 				} else

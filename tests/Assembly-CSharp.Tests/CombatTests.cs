@@ -1,0 +1,349 @@
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace GameTests
+{
+	// Wingmen orders, aim assist, enemy waves and capital ships, ground units, the flight tutorial.
+	// The battle scene is FlightTests.MissionScene.
+	public class CombatTests
+	{
+		static ShipSteeringInterface Steering() => FlightTests.Steering();
+
+		// the ship list window as the game holds it: a PlanesList inside PlaneSteering.shipList with one plane tag to copy
+		static PlanesList ShipList()
+		{
+			GameObject list = PlaneSteering.instance.shipList;
+			GameObject tagGo = new GameObject("planeTag");
+			tagGo.transform.parent = list.transform;
+			PlaneTag tag = tagGo.AddComponent<PlaneTag>();
+			GameObject Child(string name)
+			{
+				GameObject go = new GameObject(name);
+				go.transform.parent = tagGo.transform;
+				go.AddComponent<MeshRenderer>();
+				return go;
+			}
+			tag.tn = Child("name").AddComponent<TextMesh>();
+			tag.ts = Child("type").AddComponent<TextMesh>();
+			tag.buttons = new GameObject[6];
+			for (int i = 0; i < 6; i++) tag.buttons[i] = Child("button" + i);
+			tag.jumpedOutInfo = Child("jumpedOut");
+			tag.hp = Child("hp").GetComponent<Renderer>();
+			tag.selector = Child("selector").transform;
+			PlanesList pl = list.AddComponent<PlanesList>();
+			pl.planeTag = tagGo;
+			return pl;
+		}
+
+		static PlaneTag TagOf(PlaneBody pb)
+		{
+			foreach (PlaneTag t in Object.FindObjectsOfType<PlaneTag>())
+				if (t.gameObject.activeInHierarchy && t.tn.text.StartsWith(pb.GetPlaneName())) return t;
+			return null;
+		}
+
+		// J127: the list flag opens the ship list with a tag per ship; the wingman's tag switches off its guns
+		// and fighter attacks, and "control" hands the player that ship
+		[Fact]
+		public void WingmanTagGivesOrdersAndTakesControl()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A, eShip.P_interceptor_A);
+			ShipList();
+			EngineHost.RunFrames(130);
+			PlaneBody[] planes = PlayerSquadron.GetPlanes();
+			planes[1].myName = "Wing";
+			Steering().openList = true;
+			EngineHost.RunFrames(3);
+			Assert.True(PlaneSteering.instance.shipList.activeSelf);
+			PlaneTag wing = TagOf(planes[1]);
+			Assert.NotNull(wing);
+			Assert.True(wing.buttons[4].activeSelf);	// "send home" only for wingmen
+			Assert.Contains(Trl.Get("tActivePlane"), TagOf(planes[0]).tn.text);
+			AIPilot pilot = planes[1].GetComponent<AIPilot>();
+			bool guns = pilot.useProjectiles, fighters = pilot.attackFighters;
+			wing.PressButton(2);
+			wing.PressButton(0);
+			Assert.Equal(!guns, pilot.useProjectiles);
+			Assert.Equal(!fighters, pilot.attackFighters);
+			Assert.Equal(pilot.attackFighters ? 1 : 0, planes[1].GetPlayerPlane().attackFighters);
+			Assert.Equal(pilot.useProjectiles ? 1f : 0.5f, wing.buttons[2].GetComponent<Renderer>().material.GetFloat("_Alpha"));
+			wing.PressButton(5);
+			Assert.Same(planes[1], PlayerSquadron.GetPlaneBody());
+			Assert.Equal(ShipInputInterface.eContolledBy.player, planes[1].sii.controlledBy);
+			Assert.False(wing.buttons[4].activeSelf);
+		}
+
+		// the crosshair around the aimed target as the mission UI holds it
+		static CrosshairAimNew AimCrosshair()
+		{
+			new GameObject("AimComputer").AddComponent<AimComputer>();
+			GameObject go = new GameObject("CrosshairAim");
+			CrosshairAimNew c = go.AddComponent<CrosshairAimNew>();
+			c.distance = new GameObject("distance").AddComponent<TextMesh>();
+			c.right = new GameObject("right").transform;
+			c.left = new GameObject("left").transform;
+			c.right.parent = c.left.parent = go.transform;
+			c.hp = new GameObject("hp").AddComponent<MeshRenderer>();
+			c.shield = new GameObject("shield").AddComponent<MeshRenderer>();
+			return c;
+		}
+
+		// J129: with the aim flag the enemy near the screen centre is locked: the steering is pulled towards it,
+		// the crosshair marks it with its distance in green (near) and its HP bar follows the hits
+		[Fact]
+		public void AimLocksTheEnemyAheadAndSteersTowardsIt()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			CrosshairAimNew cross = AimCrosshair();
+			EngineHost.RunFrames(60);
+			PlaneBody me = PlayerSquadron.GetPlaneBody();
+			Hull enemy = FlightTests.EnemyAhead(150);
+			enemy.GetComponent<AIPilot>().enabled = false;
+			enemy.transform.position += me.transform.right * 20f;
+			for (int i = 0; i < 5; i++)
+			{
+				Steering().aim = true;
+				EngineHost.RunFrames(1);
+			}
+			Assert.Same(enemy, AimComputer.GetAimTarget());
+			Assert.True(AimComputer.IsAiming());
+			Assert.True(AimComputer.ModifyJoystick(Vector2.zero).x < 0f);	// turn right
+			Assert.StartsWith("<color=#22FF22>", cross.distance.text);
+			Assert.True(cross.right.gameObject.activeSelf);
+			enemy.Hit(30f);
+			Steering().aim = true;
+			EngineHost.RunFrames(1);
+			Assert.Equal(enemy.GetDamage(), cross.hp.material.GetFloat("_progress"));
+			Assert.True(enemy.GetDamage() > 0f);
+			EngineHost.RunFrames(3);	// no aim flag: the lock is let go and the crosshair hides
+			Assert.Null(AimComputer.GetAimTarget());
+			Assert.False(cross.right.gameObject.activeSelf);
+		}
+
+		// a squadron as Fleet.SpawnSquadrons sets one up; the mission task starts it
+		static Squadron SquadronOf(eShip ship, int count, int waveSize, eParty party, Vector3 pos, bool now = true)
+		{
+			GameObject go = new GameObject("Squadron " + ship);
+			go.transform.position = pos;
+			Squadron sq = go.AddComponent<Squadron>();
+			sq.prefab = ShipsManager.GetPrefab(ship, false);
+			sq.countStart = count;
+			sq.waveSize = waveSize;
+			sq.party = party;
+			sq.nation = party == eParty.enemy ? eNation.pirates : eNation.union;
+			sq.fleetID = "";
+			sq.deployImmediately = now;
+			sq.Refresh();
+			new Task { type = eTask.destroyEnemy, squadron = sq }.Reset();
+			return sq;
+		}
+
+		static List<GameObject> Spawned(string prefabName)
+		{
+			List<GameObject> list = new List<GameObject>();
+			foreach (PlaneBody pb in Object.FindObjectsOfType<PlaneBody>())
+				if (pb.name.StartsWith(prefabName) && pb.IsAlive()) list.Add(pb.gameObject);
+			return list;
+		}
+
+		// J137: a squadron sends its ships in waves: the first wave in column, the next one when the first is down
+		[Fact]
+		public void SquadronSendsWavesInColumn()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			EngineHost.RunFrames(60);
+			Squadron sq = SquadronOf(eShip.pirate_class_1, 3, 2, eParty.enemy, new Vector3(0, 500, 2000), false);
+			sq.formation = eFormation.column;
+			EngineHost.RunFrames(60 * 3 + 15);
+			List<GameObject> wave = Spawned("pirate_class_1");
+			Assert.Equal(2, wave.Count);
+			Assert.Equal(3, sq.GetCount());
+			Vector3 d = wave[1].transform.position - wave[0].transform.position;
+			Assert.True(Mathf.Abs(Vector3.Dot(d, sq.transform.forward)) > 30f);	// one behind the other, 60 m apart
+			Assert.True(Mathf.Abs(Vector3.Dot(d, sq.transform.right)) < 15f);
+			sq.Eliminate();
+			EngineHost.RunFrames(60 * 4);
+			Assert.Equal(1, sq.GetFlyingCount());
+			Assert.Equal(1, sq.GetCount());
+		}
+
+		// J137: capital ships join their party's formation and sail the naval track of the scene
+		[Fact]
+		public void CapitalShipsTakeFormationSlotsAndSailTheTrack()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			GameObject trackGo = new GameObject("EnemyTrack");
+			TrackBoat track = trackGo.AddComponent<TrackBoat>();
+			track.enemyShip = true;
+			Vector3[] corners = { new Vector3(0, 0, 3000), new Vector3(4000, 0, 3000), new Vector3(4000, 0, 7000), new Vector3(0, 0, 7000) };
+			track.point = new Transform[4];
+			for (int i = 0; i < 4; i++)
+			{
+				track.point[i] = new GameObject("node" + i).transform;
+				track.point[i].position = corners[i];
+			}
+			Squadron sq = SquadronOf(eShip.cruiser, 2, 2, eParty.enemy, new Vector3(100, 0, 3200));
+			EngineHost.RunFrames(20);
+			List<GameObject> ships = Spawned("cruiser");
+			Assert.Equal(2, ships.Count);
+			Vector3 start0 = ships[0].transform.position;
+			Assert.InRange((ships[1].transform.position - start0).magnitude, 830f, 890f);	// slots 0 and 1 of the formation
+			Assert.Equal(0f, start0.y, 1);
+			EngineHost.RunFrames(60 * 3);
+			Vector3 moved = ships[0].transform.position - start0;
+			Assert.True(Vector3.Dot(moved, Vector3.right) > 30f, moved + " " + start0 + " " + ships[0].transform.forward);	// towards the next node (east)
+		}
+
+		// J137: two capital ships too close are pushed apart; a friendly carrier with no targets around moves to the centre
+		[Fact]
+		public void CapitalShipsKeepApartAndTheCarrierIsCentred()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			Squadron carrier = SquadronOf(eShip.carrier, 1, 1, eParty.friend, new Vector3(900, 300, -800));
+			EngineHost.RunFrames(10);
+			GameObject c = Spawned("carrier")[0];
+			Assert.True(new Vector2(c.transform.position.x, c.transform.position.z).magnitude < 50f);	// was 1200 m out
+			Squadron cruisers = SquadronOf(eShip.cruiser, 2, 2, eParty.enemy, new Vector3(0, 800, 3000));
+			EngineHost.RunFrames(20);
+			List<GameObject> ships = Spawned("cruiser");
+			ships[1].transform.position = ships[0].transform.position + Vector3.right * 100f;
+			EngineHost.RunFrames(60 * 6);
+			Assert.True((ships[1].transform.position - ships[0].transform.position).magnitude > 150f);
+		}
+
+		// the message box of the mission UI, where the tutorial texts show
+		static Message MessageBox()
+		{
+			GameObject go = new GameObject("Message");
+			go.SetActive(false);
+			Message m = go.AddComponent<Message>();
+			m.text = new GameObject("text").AddComponent<TextMesh>();
+			m.bkg = new GameObject("bkg");
+			go.SetActive(true);
+			return m;
+		}
+
+		// J139: the campaign enables the tutorial; in flight it asks to turn, then to find the enemy, to target it,
+		// and ends when the enemy is down; the step goes into the save
+		[Fact]
+		public void FlightTutorialLeadsFromTurningToTheKill()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			new A_EnableTutorial().LogicAction_Execute();
+			Message msg = MessageBox();
+			new GameObject("AimComputer").AddComponent<AimComputer>();
+			new GameObject("Tutorial").AddComponent<Tutorial>();
+			EngineHost.RunFrames(60 * 3);	// steering is enabled 2 s into the mission
+			Assert.Equal((int)eTutorial.go_for_it, Tutorial.GetStep());
+			Assert.Equal(Trl.Get("tTutorial_PC_1"), msg.text.text);
+			PlaneBody me = PlayerSquadron.GetPlaneBody();
+			me.SetHeading(me.heading + 60f);	// what the fly input turns
+			EngineHost.RunFrames(12);
+			Assert.Equal((int)eTutorial.flying, Tutorial.GetStep());
+			Assert.Equal(Trl.Get("tTutorial_2"), msg.text.text);
+			Hull enemy = FlightTests.EnemyAhead(300);
+			enemy.GetComponent<AIPilot>().enabled = false;
+			EngineHost.RunFrames(12);
+			Assert.Equal((int)eTutorial.enemy_near_targeting, Tutorial.GetStep());
+			for (int i = 0; i < 12; i++)
+			{
+				Steering().aim = true;
+				EngineHost.RunFrames(1);
+			}
+			Assert.Equal((int)eTutorial.find_target, Tutorial.GetStep());
+			EngineHost.RunFrames(12);	// the lock let go: back to targeting
+			Assert.Equal((int)eTutorial.enemy_near_targeting, Tutorial.GetStep());
+			enemy.Kill();
+			EngineHost.RunFrames(30);
+			Assert.True(Tutorial.IsFinished());
+			Player.Save();
+			Tutorial.SetStep(eTutorial.start);
+			Player.Init();
+			Assert.True(Tutorial.IsFinished());
+		}
+
+		static Transform[] Nodes(params Vector3[] at)
+		{
+			Transform[] nodes = new Transform[at.Length];
+			for (int i = 0; i < at.Length; i++)
+			{
+				nodes[i] = new GameObject("node" + i).transform;
+				nodes[i].position = at[i];
+			}
+			return nodes;
+		}
+
+		// J138: ground stations of a base are laid out on a hex grid around the first, on the asteroid base in space
+		[Fact]
+		public void GroundStationsFormAHexLayoutOnTheAsteroidBase()
+		{
+			TestWorld.Fresh();
+			new GameObject("Masks").AddComponent<Masks>();
+			GroundStation.Reset();
+			GroundStation[] st = new GroundStation[8];
+			for (int i = 0; i < st.Length; i++)
+				st[i] = new GameObject("station" + i).AddComponent<GroundStation>();
+			Assert.NotNull(GameObject.Find("Asteroid_Base(Clone)"));
+			Assert.Equal(0f, new Vector2(st[0].transform.position.x, st[0].transform.position.z).magnitude, 1);
+			Assert.Equal(250f, new Vector2(st[3].transform.position.x, st[3].transform.position.z).magnitude, 1);
+			Assert.Equal(500f, new Vector2(st[7].transform.position.x, st[7].transform.position.z).magnitude, 1);
+			Assert.True(GroundStation.Exist());
+		}
+
+		// J138: a vehicle drives its track loop node to node; a boat sails the traffic track (not the warships' one)
+		[Fact]
+		public void VehiclesAndBoatsFollowTheirLoops()
+		{
+			TestWorld.Fresh();
+			Track road = new GameObject("road").AddComponent<Track>();
+			road.point = Nodes(new Vector3(0, 0, 0), new Vector3(0, 0, 100), new Vector3(100, 0, 100));
+			TrackVehicle car = new GameObject("car").AddComponent<TrackVehicle>();
+			car.transform.position = new Vector3(0, 0, 5);
+			TrackBoat warships = new GameObject("warships").AddComponent<TrackBoat>();
+			warships.enemyShip = true;
+			warships.point = Nodes(new Vector3(0, 0, 5000), new Vector3(100, 0, 5000));
+			TrackBoat sea = new GameObject("sea").AddComponent<TrackBoat>();
+			sea.point = Nodes(new Vector3(1000, 0, 0), new Vector3(1000, 0, 800), new Vector3(1800, 0, 800));
+			TrackVehicleBoat boat = new GameObject("boat").AddComponent<TrackVehicleBoat>();
+			boat.transform.position = new Vector3(1000, 0, 10);
+			EngineHost.RunFrames(2);
+			Assert.Same(road.point[1], car.node);
+			Assert.Same(sea.point[1], boat.node);
+			EngineHost.RunFrames(60 * 10);	// 100 m at 10 m/s: at the second node, heading for the third
+			Assert.Same(road.point[2], car.node);
+			Assert.True(car.transform.position.z > 80f);
+			Assert.True(boat.transform.position.z > 50f);
+		}
+
+		// J138: artillery fires its shot animation after its first wait; the army registry gives a nation's equipment
+		[Fact]
+		public void ArtilleryFiresAndTheArmyGivesEquipment()
+		{
+			TestWorld.Fresh();
+			GameObject gun = new GameObject("artillery");
+			gun.SetActive(false);
+			Artillery a = gun.AddComponent<Artillery>();
+			a.anim = gun.AddComponent<Animation>();
+			a.anim.clip = new AnimationClip { name = "shoot", length = 100f };
+			a.shootAnimName = "shoot";
+			a.shootPos = gun.transform;
+			gun.SetActive(true);
+			EngineHost.RunFrames(60 * 10);
+			Assert.False(a.anim.isPlaying);	// waits 15-25 s
+			EngineHost.RunFrames(60 * 16);
+			Assert.True(a.anim.isPlaying);
+			GameObject fighter = ArmyManager.Get(eNation.pirates, eqType.fighter);
+			Assert.StartsWith("pirate_class_", fighter.name);
+			Assert.Equal("cruiser", ArmyManager.Get(eNation.pirates, eqType.capitalShip).name);
+			Assert.False(ArmyManager.Has(eNation.mars, eqType.station));
+			Assert.Null(ArmyManager.Get(eNation.mars, eqType.station));
+		}
+	}
+}
