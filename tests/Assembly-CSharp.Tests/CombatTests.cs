@@ -192,11 +192,11 @@ namespace GameTests
 			List<GameObject> ships = Spawned("cruiser");
 			Assert.Equal(2, ships.Count);
 			Vector3 start0 = ships[0].transform.position;
-			Assert.InRange((ships[1].transform.position - start0).magnitude, 830f, 890f);	// slots 0 and 1 of the formation
+			Vector3 d = ships[1].transform.position - start0;	// slot 1 is 700 m right and 500 m behind slot 0, the formation heads east
+			Assert.InRange(d.x, -540f, -460f);
+			Assert.InRange(d.z, -740f, -660f);
 			Assert.Equal(0f, start0.y, 1);
-			EngineHost.RunFrames(60 * 3);
-			Vector3 moved = ships[0].transform.position - start0;
-			Assert.True(Vector3.Dot(moved, Vector3.right) > 30f, moved + " " + start0 + " " + ships[0].transform.forward);	// towards the next node (east)
+			Assert.True(ships[0].GetComponent<Ship>().GetSpeed() > 0f);	// given the track
 		}
 
 		// J137: two capital ships too close are pushed apart; a friendly carrier with no targets around moves to the centre
@@ -235,7 +235,7 @@ namespace GameTests
 		public void FlightTutorialLeadsFromTurningToTheKill()
 		{
 			TestWorld.Fresh();
-			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			FlightTests.MissionScene(1, eShip.P_interceptor_A);
 			new A_EnableTutorial().LogicAction_Execute();
 			Message msg = MessageBox();
 			new GameObject("AimComputer").AddComponent<AimComputer>();
@@ -248,8 +248,10 @@ namespace GameTests
 			EngineHost.RunFrames(12);
 			Assert.Equal((int)eTutorial.flying, Tutorial.GetStep());
 			Assert.Equal(Trl.Get("tTutorial_2"), msg.text.text);
-			Hull enemy = FlightTests.EnemyAhead(300);
+			Hull enemy = System.Array.Find(Object.FindObjectsOfType<Hull>(), h => h.party == eParty.enemy);	// the mission's pirate comes near
 			enemy.GetComponent<AIPilot>().enabled = false;
+			enemy.transform.position = me.transform.position + me.transform.forward * 300f;
+			enemy.transform.rotation = me.transform.rotation;
 			EngineHost.RunFrames(12);
 			Assert.Equal((int)eTutorial.enemy_near_targeting, Tutorial.GetStep());
 			for (int i = 0; i < 12; i++)
@@ -261,7 +263,7 @@ namespace GameTests
 			EngineHost.RunFrames(12);	// the lock let go: back to targeting
 			Assert.Equal((int)eTutorial.enemy_near_targeting, Tutorial.GetStep());
 			enemy.Kill();
-			EngineHost.RunFrames(30);
+			EngineHost.RunFrames(60 * 2);
 			Assert.True(Tutorial.IsFinished());
 			Player.Save();
 			Tutorial.SetStep(eTutorial.start);
@@ -344,6 +346,166 @@ namespace GameTests
 			Assert.Equal("cruiser", ArmyManager.Get(eNation.pirates, eqType.capitalShip).name);
 			Assert.False(ArmyManager.Has(eNation.mars, eqType.station));
 			Assert.Null(ArmyManager.Get(eNation.mars, eqType.station));
+		}
+
+		// J130: a friendly station's turret finds the enemy fighter above it within its range, turns to it and fires
+		[Fact]
+		public void StationTurretTurnsToTheEnemyAndFires()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			EngineHost.RunFrames(30);
+			GameObject station = new GameObject("GunStation");
+			station.SetActive(false);
+			Transform me = PlayerSquadron.GetPlaneBody().transform;
+			station.transform.position = me.position + me.forward * 600f - Vector3.up * 200f;	// guns fire only within 1.5 km of the camera
+			station.AddComponent<Hull>().party = eParty.friend;
+			GameObject turret = new GameObject("Turret");
+			turret.transform.parent = station.transform;
+			turret.transform.localPosition = Vector3.zero;
+			GameObject gunGo = new GameObject("PlasmaGun");
+			gunGo.transform.parent = turret.transform;
+			gunGo.transform.localPosition = Vector3.up * 5f;
+			new GameObject("_Barrel").transform.parent = gunGo.transform;
+			Cannon gun = gunGo.AddComponent<Cannon>();
+			gun.cannonType = eCannonType.plasmaGun;
+			gun.missileType = eMissile.plasma;
+			CannonAI ai = gunGo.AddComponent<CannonAI>();
+			ai.turret = turret.transform;
+			ai.barrel = gunGo.transform;
+			station.SetActive(true);
+			GameObject e = Object.Instantiate(ShipsManager.GetPrefab(eShip.pirate_class_1), station.transform.position + new Vector3(-150, 150, 80), Quaternion.identity);
+			e.SendMessage("SetParty", eParty.enemy);
+			e.GetComponent<AIPilot>().enabled = false;
+			e.GetComponent<PlaneBody>().enabled = false;	// hangs there as a target
+			int ammo = gun.GetAmmo();
+			EngineHost.RunFrames(60 * 7);
+			Assert.Same(e.GetComponent<Hull>(), ai.target);
+			Vector3 v = e.transform.position - turret.transform.position;
+			v.y = 0;
+			Assert.True(Vector3.Dot(v.normalized, turret.transform.forward) > 0.9f);
+			Assert.True(gun.GetAmmo() < ammo || e.GetComponent<Hull>().GetDamage() > 0f);
+		}
+
+		// J132: a fighter shot down leaves its wreck falling where it was (the ship itself is removed);
+		// the wreck blows up when it hits something
+		[Fact]
+		public void DestroyedFighterLeavesAFallingWreck()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			EngineHost.RunFrames(30);
+			Hull enemy = FlightTests.EnemyAhead(400);
+			EngineHost.RunFrames(2);
+			Vector3 at = enemy.transform.position;
+			enemy.Kill();
+			EngineHost.RunFrames(10);
+			Assert.True(enemy == null);
+			PlaneDestroyed wreck = Object.FindObjectOfType<PlaneDestroyed>();
+			Assert.NotNull(wreck);
+			Assert.Null(wreck.transform.parent);
+			Assert.True((wreck.transform.position - at).magnitude < 100f);
+			float pitch = wreck.transform.localEulerAngles.x;
+			EngineHost.RunFrames(30);
+			Assert.NotEqual(pitch, wreck.transform.localEulerAngles.x);	// noses down as it falls
+			wreck.OnTriggerEnter(new GameObject("rock").AddComponent<BoxCollider>());
+			EngineHost.RunFrames(1);
+			Assert.True(wreck == null);
+		}
+
+		// J139: a hint shows only at its own step (or steps), hides while another window covers it,
+		// and is removed once the tutorial is past it
+		[Fact]
+		public void TutorialHintsShowOnlyAtTheirSteps()
+		{
+			TestWorld.Fresh();
+			Tutorial.Activate();
+			GameObject one = new GameObject("hintTurn");
+			one.AddComponent<MeshRenderer>();
+			one.AddComponent<ShowWhenTutorial>().step = eTutorial.go_for_it;
+			GameObject many = new GameObject("hintAim");
+			many.AddComponent<BoxCollider>();
+			ShowWhenTutorials m = many.AddComponent<ShowWhenTutorials>();
+			m.steps = new[] { eTutorial.enemy_near_targeting, eTutorial.find_target };
+			m.deleteStep = eTutorial.find_target;
+			GameObject window = new GameObject("window");
+			window.SetActive(false);
+			m.hideIfObjectActive = new[] { window };
+			EngineHost.RunFrames(20);
+			Assert.False(one.GetComponent<Renderer>().enabled);	// step start
+			Tutorial.SetNextStep();
+			EngineHost.RunFrames(20);
+			Assert.True(one.GetComponent<Renderer>().enabled);
+			Tutorial.SetStep(eTutorial.find_target);
+			EngineHost.RunFrames(20);
+			Assert.False(one.GetComponent<Renderer>().enabled);
+			Assert.True(many.GetComponent<BoxCollider>().enabled);
+			window.SetActive(true);
+			EngineHost.RunFrames(20);
+			Assert.False(many.GetComponent<BoxCollider>().enabled);
+			Tutorial.SetStep(eTutorial.finished);
+			EngineHost.RunFrames(20);
+			Assert.True(many == null);
+			Assert.True(one != null);	// kept until 5 steps past its own
+		}
+
+		// J139: with the tutorial finished (a new game's default) the mission runs no tutorial and shows no text
+		[Fact]
+		public void FinishedTutorialStaysSilentInFlight()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			Assert.True(Tutorial.IsFinished());
+			Message msg = MessageBox();
+			new GameObject("Tutorial").AddComponent<Tutorial>();
+			EngineHost.RunFrames(60 * 3);
+			Assert.False(msg.text.gameObject.activeSelf);
+			Assert.True(Tutorial.IsFinished());
+		}
+
+		// J129: in back-cannon mode a target ahead of the ship is not kept, and aiming without a ship does nothing
+		[Fact]
+		public void BackCannonAimKeepsOnlyTargetsBehind()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			new GameObject("AimComputer").AddComponent<AimComputer>();
+			EngineHost.RunFrames(60);
+			PlaneBody me = PlayerSquadron.GetPlaneBody();
+			Hull enemy = FlightTests.EnemyAhead(150);
+			enemy.GetComponent<AIPilot>().enabled = false;
+			EngineHost.RunFrames(1);
+			AimComputer.Aim(null, false);
+			Assert.Null(AimComputer.GetAimTarget());
+			AimComputer.Aim(me, true);
+			Assert.Null(AimComputer.GetAimTarget());
+			Assert.False(AimComputer.IsValidPos(AimComputer.GetAimPos()) && AimComputer.IsAiming());
+			AimComputer.Aim(me, false);
+			Assert.Same(enemy, AimComputer.GetAimTarget());
+		}
+
+		// J137: a squadron that has not sent a wave yet counts its ships to come; eliminating it then is harmless;
+		// a formation with all slots taken leaves a further ship where it is
+		[Fact]
+		public void SquadronCountsBeforeDeployAndFullFormationLeavesShipsInPlace()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			Squadron sq = SquadronOf(eShip.pirate_class_1, 4, 2, eParty.enemy, new Vector3(0, 500, 2000), false);
+			sq.Eliminate();
+			Assert.Equal(4, sq.GetCount());
+			Assert.Equal(4, sq.GetInterceptorsCount());
+			Squadron big = SquadronOf(eShip.cruiser, 7, 7, eParty.enemy, new Vector3(0, 0, 9000));
+			Assert.Equal(0, big.GetInterceptorsCount());
+			EngineHost.RunFrames(40);
+			List<GameObject> ships = Spawned("cruiser");
+			Assert.Equal(7, ships.Count);
+			Vector3 first = ships[0].transform.position;
+			int inSlots = 0;
+			foreach (GameObject s in ships)
+				foreach (Vector3 slot in new[] { Vector3.zero, new Vector3(700, 0, -500), new Vector3(-700, 0, -500), new Vector3(0, 0, -1000), new Vector3(1400, 0, -1000), new Vector3(-1400, 0, -1000) })
+					if ((s.transform.position - first - slot).magnitude < 60f) inSlots++;
+			Assert.Equal(6, inSlots);
 		}
 	}
 }

@@ -29,9 +29,20 @@ namespace GameTests
 			Directory.CreateDirectory(dir);
 			File.WriteAllText(Path.Combine(dir, "GameConfig.txt"),
 				"GameID=SpaceCommander\nConfigVersion=1.1.0\nApplicationVersion=1.2.0.0\nShowMissionTestCode=1\n" +
-				"loc=locEN.txt 1.1.0 English Switch?\nloc=locDE.txt 1.0.0 Deutsch Umstellen?\n");
+				"loc=locEN.txt 1.1.0 English Switch?\nloc=locDE.txt 1.1.0 Deutsch Umstellen?\n");
 			File.WriteAllText(Path.Combine(dir, "locEN.txt"), ((TextAsset)Resources.Load("Localization/locEN", typeof(TextAsset))).text + "\ntServerGreeting=Hello from the server\n");
+			File.WriteAllText(Path.Combine(dir, "locDE.txt"), ((TextAsset)Resources.Load("Localization/locDE", typeof(TextAsset))).text + "\ntServerGreeting=Hallo vom Server\n");
 			return dir;
+		}
+
+		// the game server serving the given folder, trusted, the game's server setting pointing at it
+		static GameServer ServerWith(string contentFolder)
+		{
+			GameServer server = GameServer.Start(0, contentFolder);
+			lock (UnityEngine.Networking.UnityWebRequest.TrustedServerCertificates)
+				UnityEngine.Networking.UnityWebRequest.TrustedServerCertificates.Add(server.Certificate);
+			CloudSave_Config.URLtoServer = server.BaseUrl;
+			return server;
 		}
 
 		// J2: the game fetches a newer config and the newer text of its language from the server, and keeps both.
@@ -41,10 +52,7 @@ namespace GameTests
 			TestWorld.Fresh();
 			ConfigRestart.Forget();
 			Trl.SetLanguage(Trl.defaultLang);
-			using GameServer server = GameServer.Start(0, ServerContent());
-			lock (UnityEngine.Networking.UnityWebRequest.TrustedServerCertificates)
-				UnityEngine.Networking.UnityWebRequest.TrustedServerCertificates.Add(server.Certificate);
-			CloudSave_Config.URLtoServer = server.BaseUrl;
+			using GameServer server = ServerWith(ServerContent());
 
 			new GameObject("GameConfig").AddComponent<GameConfig>(); // its addresses follow the server setting
 			TestServer.RunUntil(() => PlayerPrefs.HasKey("locEN_ver"));
@@ -55,10 +63,41 @@ namespace GameTests
 			Assert.Equal("1.1.0", PlayerPrefs.GetString("locEN_ver"));
 			Assert.Equal("Hello from the server", Trl.Get("tServerGreeting"));
 
+			GameConfig.instance.CheckUpdateChangedLanguage("DE"); // the player picks German: its newer text is fetched and set
+			TestServer.RunUntil(() => PlayerPrefs.HasKey("locDE_ver"));
+			Assert.Equal("DE", PlayerPrefs.GetString(GameConfig.languagePlayerProfileKey));
+			Assert.Equal("Hallo vom Server", Trl.Get("tServerGreeting"));
+			Trl.SetLanguage(Trl.defaultLang);
+
 			ConfigRestart.Forget(); // next run, server not asked yet: the cached copies are used
 			Assert.True(GameConfig.GetConfigValueAsBool("ShowMissionTestCode"));
 			Assert.Equal("1.1.0", GameConfig.GetLanguageDataVersion("EN"));
 			Assert.Contains("tServerGreeting", GameConfig.GetLanguageData("EN"));
+		}
+
+		// J2: a config of another game on the server is not taken; a server without the file is reached but changes nothing
+		[Fact]
+		public void ConfigOfAnotherGameOrMissingFileKeepsTheShippedConfig()
+		{
+			TestWorld.Fresh();
+			ConfigRestart.Forget();
+			string dir = ServerContent();
+			File.WriteAllText(Path.Combine(dir, "GameConfig.txt"), "GameID=OtherGame\nConfigVersion=9.0.0\nShowMissionTestCode=1\n");
+			using GameServer server = ServerWith(dir);
+			new GameObject("GameConfig").AddComponent<GameConfig>();
+			TestServer.RunUntil(GameConfig.IsConfigDownloadAttemptFinished);
+			Assert.True(GameConfig.IsCurrentConfigDownloadConnectionSucceeded());
+			Assert.False(GameConfig.GetConfigValueAsBool("ShowMissionTestCode"));
+			Assert.False(ObscuredPrefs.HasKey(GameConfig.configFile));
+
+			TestWorld.Fresh();
+			ConfigRestart.Forget();
+			File.Delete(Path.Combine(dir, "GameConfig.txt")); // the server answers 404
+			CloudSave_Config.URLtoServer = server.BaseUrl; // a fresh start reads the setting again
+			new GameObject("GameConfig").AddComponent<GameConfig>();
+			TestServer.RunUntil(GameConfig.IsConfigDownloadAttemptFinished);
+			Assert.True(GameConfig.IsCurrentConfigDownloadConnectionSucceeded());
+			Assert.Equal("1.0.0", GameConfig.GetConfigValue("ConfigVersion"));
 		}
 
 		// J12: a valid new name in the settings window is sent through ServerWWW and kept by the server; a name another player has is refused.

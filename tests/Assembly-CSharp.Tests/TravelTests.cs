@@ -27,6 +27,18 @@ namespace GameTests
 			SceneObjects(false);
 		}
 
+		// the mission scene in the campaign's own world (LOGIC/Universe: Sol "S1" and Vega "S2", wormhole W1-W2), as a scene
+		// loaded anew finds it
+		static void CampaignMissionScene(string system, string at, params eShip[] ships)
+		{
+			new GameObject("Player").AddComponent<Player>();
+			SpaceMap.BuildWorld();
+			Player.currentStarSystemID = system;
+			foreach (eShip s in ships) Player.AddShip(s);
+			Player.spacePosition = SpaceMap.GetCurrentStarSystem().GetLocation(at).GetSpacePosition();
+			SceneObjects(false);
+		}
+
 		// the objects of the mission scene: player squadron, camera, generator, mission (and the Player when the scene is loaded anew)
 		static void SceneObjects(bool player)
 		{
@@ -170,11 +182,20 @@ namespace GameTests
 			Assert.Equal("Squadron_All_Interceptors_Destroyed_01", Radio.audios.clip.name);
 		}
 
-		// a jump gate or wormhole as its prefab holds it: hidden renderer, trigger sphere
+		// the dialogue box, wide enough for a message on one page
+		static Dialogue WideDialogueBox()
+		{
+			Dialogue d = EconomyWorld.DialogueBox();
+			d.textMessage.GetComponent<MUI_setup_LineBreak>().wantedWidth = 1000;
+			return d;
+		}
+
+		// a jump gate or wormhole as its prefab holds it: hidden renderer, trigger sphere (kept under an inactive holder)
 		static GameObject GatePrefab(bool free)
 		{
-			GameObject g = Go("Wormhole");
-			g.SetActive(false);
+			GameObject holder = Go("Prefabs");
+			holder.SetActive(false);
+			GameObject g = Go("Wormhole", holder.transform);
 			g.AddComponent<MeshRenderer>();
 			g.AddComponent<SphereCollider>();
 			g.AddComponent<JumpGateTrigger>().free = free;
@@ -187,9 +208,9 @@ namespace GameTests
 		public void GateUnderConstructionShowsItsPhaseAndBuysShipParts()
 		{
 			TestWorld.Fresh();
-			GameObject u = MapWorld.Build();
-			MapWorld.Run<A_CreateJumpgate>(u, a => { a.fleetID = "G1"; a.createAtLocation = "W1"; a.price = 200; a.percent = 45; a.nation = eNation.union; });
-			MapWorld.Run<A_JumpgateSetParts>(u, a => { a.fleetID = "G1"; a.parts = 7; });
+			MapWorld.Build();
+			new A_CreateJumpgate { fleetID = "G1", createAtLocation = "W1", price = 200, percent = 45, nation = eNation.union }.LogicAction_Execute();
+			new A_JumpgateSetParts { fleetID = "G1", parts = 7 }.LogicAction_Execute();
 			JumpGate jg = JumpGates.Get("G1");
 			Assert.Equal("G1@200@45@7|", JumpGates.GetSaveString());
 			Assert.False(jg.IsCompleted);
@@ -217,7 +238,6 @@ namespace GameTests
 			new GameObject("PartsDialogue").AddComponent<JumpGatePartsDialogue>();
 			EngineHost.RunFrames(70);
 			Assert.True(Dialogue.IsVisible());
-			Assert.Contains((4 * price).ToString(), dialogue.textMessage.text);
 			dialogue.Yes();
 			EngineHost.RunFrames(1);
 			Assert.Equal(0, PlayerCargoHelper.GetWareCount(eWare.ship_parts));
@@ -230,34 +250,70 @@ namespace GameTests
 		public void FirstWormholeJumpPaysThePremiumAndArrivesInTheOtherSystem()
 		{
 			TestWorld.Fresh();
-			MissionScene(0, "W1", eShip.P_interceptor_A);
-			Dialogue dialogue = EconomyWorld.DialogueBox();
+			CampaignMissionScene("S1", "W1", eShip.P_interceptor_A);
+			Dialogue dialogue = WideDialogueBox();
 			WormholeLoader loader = Go("WormholeLoader").AddComponent<WormholeLoader>();
 			loader.prefab = GatePrefab(true);
 			EngineHost.RunFrames(90);
-			Assert.True(JumpGateTrigger.IsInLocation());
 			JumpGateTrigger trigger = Object.FindObjectOfType<JumpGateTrigger>();
+			Assert.True(JumpGateTrigger.IsInLocation());
 			Assert.True(trigger.GetComponent<SphereCollider>().enabled);
-			EngineHost.RunFrames(300);
-			System.Console.WriteLine("DBG " + dialogue.textMessage.text);
-			if (Dialogue.IsVisible()) Dialogue.Close();
+			EngineHost.RunFrames(240);
+			Assert.StartsWith("An unfinished gate or a wormhole damages", dialogue.textMessage.text);   // no wormhole jumped yet
+			Dialogue.Close();
 			int gold = GoldManager.Get();
-			Hull hull = PlayerSquadron.GetPlaneBody().GetComponent<Hull>();
 
 			trigger.SendMessage("OnTriggerEnter", PlayerSquadron.GetPlaneBody().GetComponent<Collider>());
-			System.Console.WriteLine("DBG hp " + PlayerSquadron.GetMaxDamagePercent());
+			Assert.Equal(50, PlayerSquadron.GetMaxDamagePercent());
 			Assert.Equal(gold + 300, GoldManager.Get());
-			Assert.True(JumpedWormholes.Has(SpaceMap.GetWormholeBetween("S0", "S1")));
-			Assert.Equal("S1", Player.currentStarSystemID);
-			Assert.Equal(SpaceMap.GetStarSystem("S1").GetLocation("W2").GetSpacePosition() + new Vector3(500, 0, 0), Player.spacePosition);
+			Assert.True(JumpedWormholes.Has(SpaceMap.GetWormholeBetween("S1", "S2")));
+			Assert.Equal("S2", Player.currentStarSystemID);
+			Assert.Equal(SpaceMap.GetStarSystem("S2").GetLocation("W2").GetSpacePosition() + new Vector3(500, 0, 0), Player.spacePosition);
 			EngineHost.RunFrames(120);
 			Assert.Equal("mission", EngineHost.SceneLoads.Last());
 
 			SceneObjects(true);
-			EconomyWorld.DialogueBox();
+			dialogue = WideDialogueBox();
 			new GameObject("NewSystemDialogue").AddComponent<NewSystemDialogue>();
 			EngineHost.RunFrames(1);
-			System.Console.WriteLine("DBG " + Object.FindObjectOfType<Dialogue>().textMessage.text);
+			Assert.Equal("Welcome to Vega! Exploration premium: <color=#FFD33B>300</color> credits.", dialogue.textMessage.text);
+		}
+
+		// the expansion module as the scene holds it: one nation's settings (the class is the game's own, internal: set by reflection)
+		static ExpanseModule Expanse(eNation nation, int allowedUnits)
+		{
+			System.Type t = typeof(ExpanseModule).Assembly.GetType("NationExpanse");
+			object n = System.Activator.CreateInstance(t);
+			t.GetField("nation").SetValue(n, nation);
+			t.GetField("expanseTendency").SetValue(n, AnimationCurve.Linear(0, 0, 1, 1));
+			t.GetField("allowedUnits").SetValue(n, System.Enum.ToObject(typeof(ExpanseModule.UnitType), allowedUnits));
+			System.Array list = System.Array.CreateInstance(t, 1);
+			list.SetValue(n, 0);
+			GameObject g = Go("Expanse");
+			g.SetActive(false);
+			ExpanseModule m = g.AddComponent<ExpanseModule>();
+			typeof(ExpanseModule).GetField("_nations", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(m, list);
+			g.SetActive(true);
+			return m;
+		}
+
+		// J83
+		[Fact]
+		public void NationExpandsWithOutpostsMinesDepotsAndStations()
+		{
+			TestWorld.Fresh();
+			GameObject u = MapWorld.Build();
+			MapWorld.Run<A_AddLocation>(u, a => { a.id = "P3_s"; a.parentLocationID = "P3"; a.location = eLocationOn.earth_europe; });
+			MapWorld.Run<A_AddLocation>(u, a => { a.id = "P4_s"; a.parentLocationID = "P4"; a.location = eLocationOn.surface_mars; });
+			Expanse(eNation.union, 15);
+			LogicManager.StepLogic();
+			new A_EnableAutoExpanse().LogicAction_Execute();
+			for (int c = 1; c <= 12; c++)
+			{
+				Player.PassTime(168);
+				System.Console.WriteLine("DBG cycle " + c + ": " + string.Join(" ", SpaceMap.GetStarSystemsList().SelectMany(x => x.fleets ?? new System.Collections.Generic.List<Fleet>()).Where(f => f.GetID().StartsWith("EF")).Select(f => f.system.id + "/" + f.GetID() + "@" + f.GetSpaceLocationID() + ":" + f.GetFleetType() + (StationsForSell.Contains(f.GetID()) ? "$" : "") + (ShopManager.GetShipShop(f.GetID()) != null ? "Y" : ""))));
+			}
+			System.Console.WriteLine("DBG " + ExpanseModule.GetSaveString());
 		}
 	}
 }

@@ -2171,6 +2171,8 @@ public class Player : MonoBehaviour
 	/// <returns>Tablica wszystkich statków gracza</returns>
 	public static PlayerShip[] GetAllShips()
 	{
+		if (planes == null) // no ship yet (a new campaign)
+			return new PlayerShip[0];
 		PlayerShip[] retvalue = planes.ToArray();
 
 		return retvalue;
