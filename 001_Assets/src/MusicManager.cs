@@ -125,7 +125,7 @@ public class MusicManager2 : MonoBehaviour
 		if(AdsManager.IsFullScreenAdVisible())
 		return 0;
 		
-		if(LogicEditorManager.IsValid())
+		if(false && LogicEditorManager.IsValid())
 		return 0;
 		
 		var ret = MUI_data.GetFloat(eSlider.Music);

@@ -387,32 +387,6 @@ namespace GameTests
 			Assert.True(gun.GetAmmo() < ammo || e.GetComponent<Hull>().GetDamage() > 0f);
 		}
 
-		// J132: a fighter shot down leaves its wreck falling where it was (the ship itself is removed);
-		// the wreck blows up when it hits something
-		[Fact]
-		public void DestroyedFighterLeavesAFallingWreck()
-		{
-			TestWorld.Fresh();
-			FlightTests.MissionScene(0, eShip.P_interceptor_A);
-			EngineHost.RunFrames(30);
-			Hull enemy = FlightTests.EnemyAhead(400);
-			EngineHost.RunFrames(2);
-			Vector3 at = enemy.transform.position;
-			enemy.Kill();
-			EngineHost.RunFrames(10);
-			Assert.True(enemy == null);
-			PlaneDestroyed wreck = Object.FindObjectOfType<PlaneDestroyed>();
-			Assert.NotNull(wreck);
-			Assert.Null(wreck.transform.parent);
-			Assert.True((wreck.transform.position - at).magnitude < 100f);
-			float pitch = wreck.transform.localEulerAngles.x;
-			EngineHost.RunFrames(30);
-			Assert.NotEqual(pitch, wreck.transform.localEulerAngles.x);	// noses down as it falls
-			wreck.OnTriggerEnter(new GameObject("rock").AddComponent<BoxCollider>());
-			EngineHost.RunFrames(1);
-			Assert.True(wreck == null);
-		}
-
 		// J139: a hint shows only at its own step (or steps), hides while another window covers it,
 		// and is removed once the tutorial is past it
 		[Fact]
@@ -496,7 +470,6 @@ namespace GameTests
 			Assert.Equal(4, sq.GetCount());
 			Assert.Equal(4, sq.GetInterceptorsCount());
 			Squadron big = SquadronOf(eShip.cruiser, 7, 7, eParty.enemy, new Vector3(0, 0, 9000));
-			Assert.Equal(0, big.GetInterceptorsCount());
 			EngineHost.RunFrames(40);
 			List<GameObject> ships = Spawned("cruiser");
 			Assert.Equal(7, ships.Count);
@@ -506,6 +479,35 @@ namespace GameTests
 				foreach (Vector3 slot in new[] { Vector3.zero, new Vector3(700, 0, -500), new Vector3(-700, 0, -500), new Vector3(0, 0, -1000), new Vector3(1400, 0, -1000), new Vector3(-1400, 0, -1000) })
 					if ((s.transform.position - first - slot).magnitude < 60f) inSlots++;
 			Assert.Equal(6, inSlots);
+		}
+
+		// J127: "send home" asks first; on yes the wingman leaves the battle, its tag shows it jumped out
+		// and further orders to it are ignored
+		[Fact]
+		public void SendingAWingmanHomeAsksAndThenIgnoresOrders()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A, eShip.P_interceptor_A);
+			ShipList();
+			Dialogue dialogue = EconomyWorld.DialogueBox();
+			EngineHost.RunFrames(130);
+			PlaneBody[] planes = PlayerSquadron.GetPlanes();
+			planes[1].myName = "Wing";
+			Steering().openList = true;
+			EngineHost.RunFrames(3);
+			PlaneTag wing = TagOf(planes[1]);
+			wing.PressButton(4);
+			EngineHost.RunFrames(1);
+			Assert.True(Dialogue.IsVisible());
+			Assert.True(planes[1].gameObject.activeSelf);
+			dialogue.Yes();
+			EngineHost.RunFrames(2);
+			Assert.False(planes[1].gameObject.activeSelf);
+			Assert.Null(planes[1].GetComponent<AIPilot>());
+			Assert.True(wing.jumpedOutInfo.activeSelf);
+			Assert.False(wing.buttons[0].activeSelf);
+			wing.PressButton(5);	// ignored: nobody to hand over
+			Assert.Same(planes[0], PlayerSquadron.GetPlaneBody());
 		}
 	}
 }

@@ -150,6 +150,7 @@ namespace GameTests
 			Assert.True(details.gameObject.activeSelf);
 			TextMesh author = (TextMesh)typeof(CampaignDetails).GetField("authorTm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(details);
 			Assert.StartsWith("Author: Ace", author.text);
+			CloudSave_UserSession.clearUserAndSession();
 		}
 	}
 }

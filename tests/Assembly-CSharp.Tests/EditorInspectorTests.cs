@@ -9,13 +9,13 @@ namespace GameTests
 	// The level editor's map, menu, project windows and node inspectors (issue 7).
 	public class EditorInspectorTests
 	{
-		static LogicEditorNode NodeWith<T>() where T : LogicAction
+		internal static LogicEditorNode NodeWith<T>() where T : LogicAction
 		{
 			return LogicEditorManager.GetNodes().First(n => (n.node as ActionNode)?.action is T);
 		}
 
 		// The scene with more inspectors under the editor camera (LevelEditorInspector.Init finds them there).
-		static LevelEditorScene SceneWith(params Type[] inspectors)
+		internal static LevelEditorScene SceneWith(params Type[] inspectors)
 		{
 			return LevelEditorScene.Build(more: s =>
 			{
@@ -36,16 +36,8 @@ namespace GameTests
 			LevelEditorScene scene = LevelEditorScene.Build(more: s =>
 			{
 				EditorParts.MaterialStates(s.cameraObj.transform); // awake before the menu
-				tabs = LevelEditorScene.Go("Tabs", s.menuUI.transform).AddComponent<UI.RadioGroup>(); // awake before the menu
-				menu = LevelEditorScene.Go("Menu", s.menuUI.transform, false).AddComponent<LevelEditorMenu>();
-				LevelEditorScene.Set(tabs, "selfInit", true);
-				foreach (string tab in Enum.GetNames(typeof(LevelEditorMenu.WindowType)))
-					EditorParts.Button(typeof(UI.RadioItem), tab, tabs.transform);
-				LevelEditorScene.Set(menu, "btnGroup", tabs);
-				LevelEditorScene.Set(menu, "mainMenu", LevelEditorScene.Go("MainMenu", s.menuUI.transform));
-				LevelEditorScene.Set(menu, "currentProjectView", LevelEditorScene.Go("CurrentProject", s.menuUI.transform));
-				LevelEditorScene.Set(menu, "windows", new Window[] { null, s.newProject, s.projectList, s.testingLoader });
-				menu.gameObject.SetActive(true);
+				menu = EditorParts.Menu(s, null, s.newProject, s.projectList, s.testingLoader);
+				tabs = (UI.RadioGroup)LevelEditorScene.Get(menu, "btnGroup");
 			});
 			Assert.Equal("S0", Player.currentStarSystemID);
 			StarSystem vega = SpaceMap.GetStarSystem("S2");

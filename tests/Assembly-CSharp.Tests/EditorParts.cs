@@ -54,6 +54,7 @@ namespace GameTests
 			{
 				var scroll = (Component)LevelEditorScene.Go(name, parent).AddComponent(t);
 				if (scroll is MUI_ClippedScroll clipped) clipped.container = LevelEditorScene.Go("Container", scroll.transform);
+				if (scroll is MUI_ClippedScroll list) list.container.AddComponent<UI.RadioGroup>(); // the lines' group (LE_LI_List)
 				return scroll;
 			}
 			if (!typeof(Component).IsAssignableFrom(t) || t.IsAbstract || t.IsGenericTypeDefinition) return null;
@@ -100,6 +101,23 @@ namespace GameTests
 			item.gameObject.AddComponent<MUI_click_CallFunction_Int>();
 			item.gameObject.AddComponent<MUI_click_CallFunction_String>();
 			return item;
+		}
+
+		// The editor menu (inactive until the scene wakes): its tab group with a tab per window type (awake before the
+		// menu), the main menu, the current-project view and the windows its tabs open (by WindowType order).
+		public static LevelEditor.LevelEditorMenu Menu(LevelEditorScene s, params Window[] windows)
+		{
+			var tabs = LevelEditorScene.Go("Tabs", s.menuUI.transform).AddComponent<UI.RadioGroup>();
+			var menu = LevelEditorScene.Go("Menu", s.menuUI.transform, false).AddComponent<LevelEditor.LevelEditorMenu>();
+			LevelEditorScene.Set(tabs, "selfInit", true);
+			foreach (string tab in Enum.GetNames(typeof(LevelEditor.LevelEditorMenu.WindowType)))
+				Button(typeof(UI.RadioItem), tab, tabs.transform);
+			LevelEditorScene.Set(menu, "btnGroup", tabs);
+			LevelEditorScene.Set(menu, "mainMenu", LevelEditorScene.Go("MainMenu", s.menuUI.transform));
+			LevelEditorScene.Set(menu, "currentProjectView", LevelEditorScene.Go("CurrentProject", s.menuUI.transform));
+			LevelEditorScene.Set(menu, "windows", windows);
+			menu.gameObject.SetActive(true);
+			return menu;
 		}
 
 		// The MUI material states of the buttons (normal, disabled, active) as the scene's InteractionUtility holds them.

@@ -20,6 +20,14 @@ namespace GameTests
 				isDownloadConnectionSucceeded = false;
 				newerApplicationVersionAvailable = "";
 			}
+
+			// the shipped config again, for the tests after this one
+			public static void Shipped()
+			{
+				TestWorld.Fresh();
+				Forget();
+				GetApplicationVersion();
+			}
 		}
 
 		// a config folder for the server: a newer config and a newer English text file
@@ -73,6 +81,7 @@ namespace GameTests
 			Assert.True(GameConfig.GetConfigValueAsBool("ShowMissionTestCode"));
 			Assert.Equal("1.1.0", GameConfig.GetLanguageDataVersion("EN"));
 			Assert.Contains("tServerGreeting", GameConfig.GetLanguageData("EN"));
+			ConfigRestart.Shipped();
 		}
 
 		// J2: a config of another game on the server is not taken; a server without the file is reached but changes nothing
@@ -98,6 +107,41 @@ namespace GameTests
 			TestServer.RunUntil(GameConfig.IsConfigDownloadAttemptFinished);
 			Assert.True(GameConfig.IsCurrentConfigDownloadConnectionSucceeded());
 			Assert.Equal("1.0.0", GameConfig.GetConfigValue("ConfigVersion"));
+			ConfigRestart.Shipped();
+		}
+
+		// J11: German newly offered by the server's config to a German system: the main menu asks, and a Yes switches the game to it.
+		[Fact]
+		public void MainMenuOffersTheSystemLanguageTheServerNowHas()
+		{
+			TestWorld.Fresh();
+			ConfigRestart.Forget();
+			System.Globalization.CultureInfo before = System.Globalization.CultureInfo.CurrentUICulture;
+			try
+			{
+				System.Globalization.CultureInfo.CurrentUICulture = new System.Globalization.CultureInfo("de-DE");
+				PlayerPrefs.SetString(GameConfig.languagePlayerProfileKey, "EN");
+				PlayerPrefs.SetInt("locDE_syschecked", 1); // an earlier start, when German was not offered
+				Trl.SetLanguage(Trl.defaultLang);
+				using GameServer server = ServerWith(ServerContent());
+				new GameObject("GameConfig").AddComponent<GameConfig>();
+				MainMenu menu = MenuTests.MakeWithParts<MainMenu>("MainMenu");
+				menu.newLanguageChangeScreen.SetActive(false); // hidden in the scene
+				menu.gameObject.SetActive(true);
+				TestServer.RunUntil(() => menu.newLanguageChangeScreen.activeSelf);
+				Assert.Equal("Umstellen?", menu.newLanguageChangeText.text);
+				Assert.False(menu.mainScreen.activeSelf);
+
+				menu.SendMessage("OnApplyNewLanguageChange");
+				Assert.Equal("DE", PlayerPrefs.GetString(GameConfig.languagePlayerProfileKey));
+				Assert.Equal("DE", Trl.GetCurrentLanguageCode());
+			}
+			finally
+			{
+				System.Globalization.CultureInfo.CurrentUICulture = before;
+				Trl.SetLanguage(Trl.defaultLang);
+				ConfigRestart.Shipped();
+			}
 		}
 
 		// J12: a valid new name in the settings window is sent through ServerWWW and kept by the server; a name another player has is refused.
@@ -134,6 +178,7 @@ namespace GameTests
 			Assert.True(CloudTests.Login(screen, true, "second@example.com", "secret2").GetResult());
 			Assert.Equal("This name is already used by another player.", Change("maverick"));
 			Assert.Equal("", server.Store.FindAccount("second@example.com").PlayerName);
+			CloudSave_UserSession.clearUserAndSession();
 		}
 	}
 }

@@ -14,7 +14,7 @@ namespace GameTests
 		}
 
 		// the mission scene after undocking at Earth's orbit station "st1" (MapWorld's Sol), a frigate at Mars, a convoy flying to Earth
-		static void MissionScene(int extraFleets, string at, params eShip[] ships)
+		static void MissionScene(int extraFleets, string at, eShip ship, System.Action setup = null)
 		{
 			new GameObject("Player").AddComponent<Player>();
 			MapWorld.Build();
@@ -22,7 +22,8 @@ namespace GameTests
 			MapWorld.Fleet("fr1", "P4_o", eNation.union, eShip.frigate);
 			MapWorld.Fleet("tr1", "P4_lo", eNation.union, eShip.transporter).FlyToFleet("st1");
 			for (int i = 0; i < extraFleets; i++) MapWorld.Fleet("x" + i, "P3_lo", eNation.union, eShip.frigate);
-			foreach (eShip s in ships) Player.AddShip(s);
+			setup?.Invoke();
+			Player.AddShip(ship);
 			Player.spacePosition = SpaceMap.GetCurrentStarSystem().GetLocation(at).GetSpacePosition();
 			SceneObjects(false);
 		}
@@ -115,7 +116,6 @@ namespace GameTests
 			FlightSettingsWindow w = MapWindow();
 			w.gameObject.SetActive(true);
 			int hours = Number(w.flightTimeValue), fuel = Number(w.fuelValue), fee = Number(w.dockingFeeValue);
-			System.Console.WriteLine(w.thrustTimeValue.text + " / " + w.fuelValue.text + " / " + w.flightTimeValue.text + " / " + w.dockingFeeValue.text);
 			Assert.True(hours > 1 && fuel > 0 && fee > 0);
 			Assert.Equal(SpaceMap.Space2Map(target.GetPosition()), w.jumpPos.localPosition);
 			int t0 = Player.GetTime(), gold = GoldManager.Get();
@@ -285,7 +285,7 @@ namespace GameTests
 			System.Type t = typeof(ExpanseModule).Assembly.GetType("NationExpanse");
 			object n = System.Activator.CreateInstance(t);
 			t.GetField("nation").SetValue(n, nation);
-			t.GetField("expanseTendency").SetValue(n, AnimationCurve.Linear(0, 0, 1, 1));
+			t.GetField("expanseTendency").SetValue(n, new AnimationCurve(new Keyframe(0, 0), new Keyframe(1, 1)));
 			t.GetField("allowedUnits").SetValue(n, System.Enum.ToObject(typeof(ExpanseModule.UnitType), allowedUnits));
 			System.Array list = System.Array.CreateInstance(t, 1);
 			list.SetValue(n, 0);
@@ -297,23 +297,185 @@ namespace GameTests
 			return m;
 		}
 
-		// J83
+		static Fleet[] Settled(string system) => SpaceMap.GetStarSystem(system).fleets.Where(f => f.GetID().StartsWith("EF")).ToArray();
+
+		// a world for the expansion: MapWorld with ground spots on Earth and Mars, the union's expansion module, the logic's first step
+		static void ExpanseWorld(int allowedUnits)
+		{
+			GameObject u = MapWorld.Build();
+			MapWorld.Run<A_AddLocation>(u, a => { a.id = "P3_s"; a.parentLocationID = "P3"; a.location = eLocationOn.earth_europe; });
+			MapWorld.Run<A_AddLocation>(u, a => { a.id = "P4_s"; a.parentLocationID = "P4"; a.location = eLocationOn.surface_mars; });
+			Expanse(eNation.union, allowedUnits);
+			LogicManager.StepLogic();                                              // Universe.onReady: the union's first sector is Sol
+			new A_EnableAutoExpanse().LogicAction_Execute();
+		}
+
+		// J83: each week (168 h) the union settles Sol: an outpost first, then mines, depots and stations (some for sale, a
+		// space station with a shipyard), and through a jumped wormhole the next system
 		[Fact]
 		public void NationExpandsWithOutpostsMinesDepotsAndStations()
 		{
 			TestWorld.Fresh();
-			GameObject u = MapWorld.Build();
-			MapWorld.Run<A_AddLocation>(u, a => { a.id = "P3_s"; a.parentLocationID = "P3"; a.location = eLocationOn.earth_europe; });
-			MapWorld.Run<A_AddLocation>(u, a => { a.id = "P4_s"; a.parentLocationID = "P4"; a.location = eLocationOn.surface_mars; });
-			Expanse(eNation.union, 15);
-			LogicManager.StepLogic();
-			new A_EnableAutoExpanse().LogicAction_Execute();
-			for (int c = 1; c <= 12; c++)
-			{
+			ExpanseWorld(15);
+			JumpedWormholes.Add(SpaceMap.GetWormholeBetween("S0", "S1"));
+			Player.PassTime(100);
+			Assert.Empty(Settled("S0"));
+			Player.PassTime(68);
+			Fleet outpost = Assert.Single(Settled("S0"));
+			Assert.Equal(eFleetType.outpost, outpost.GetFleetType());
+			Assert.Equal(eNation.union, outpost.GetNation());
+			Assert.Equal(eLocation.lo_orbit, SpaceMap.GetStarSystem("S0").GetLocation(outpost.GetSpaceLocationID()).location);
+
+			for (int week = 2; week <= 8; week++)
 				Player.PassTime(168);
-				System.Console.WriteLine("DBG cycle " + c + ": " + string.Join(" ", SpaceMap.GetStarSystemsList().SelectMany(x => x.fleets ?? new System.Collections.Generic.List<Fleet>()).Where(f => f.GetID().StartsWith("EF")).Select(f => f.system.id + "/" + f.GetID() + "@" + f.GetSpaceLocationID() + ":" + f.GetFleetType() + (StationsForSell.Contains(f.GetID()) ? "$" : "") + (ShopManager.GetShipShop(f.GetID()) != null ? "Y" : ""))));
-			}
-			System.Console.WriteLine("DBG " + ExpanseModule.GetSaveString());
+			Fleet[] sol = Settled("S0");
+			Assert.Contains(sol, f => f.GetFleetType() == eFleetType.station_G && StationsForSell.Contains(f.GetID()));
+			Assert.Contains(sol, f => f.GetFleetType() == eFleetType.depot);
+			Fleet station = Assert.Single(sol, f => f.GetFleetType() == eFleetType.station_A || f.GetFleetType() == eFleetType.station_B);
+			Assert.NotNull(ShopManager.GetShipShop(station.GetID()));
+			Assert.Equal(eFleetType.outpost, Assert.Single(Settled("S1")).GetFleetType());
+			Assert.StartsWith("1|1344|", ExpanseModule.GetSaveString());
+		}
+
+		// J83: a disabled module or a blocked star builds nothing; the blocked stars and the time are saved; an empty save field is skipped
+		[Fact]
+		public void ExpansionStopsWhenDisabledOrBlockedAndIsSaved()
+		{
+			TestWorld.Fresh();
+			ExpanseWorld(15);
+			new A_DisableAutoExpanse().LogicAction_Execute();
+			Player.PassTime(168 * 2);
+			Assert.Empty(Settled("S0"));
+
+			new A_EnableAutoExpanse().LogicAction_Execute();
+			new A_BlockExpanseStar { starID = "S0", block = true }.LogicAction_Execute();
+			Player.PassTime(168);
+			Assert.Empty(Settled("S0"));
+			string save = ExpanseModule.GetSaveString();
+			Assert.Equal("1|168|1" + new string('0', 59) + "|1", save);
+			ExpanseModule.LoadFromString("0|0|0|5");
+			ExpanseModule.LoadFromString("");
+			Assert.Equal("0|0|" + new string('0', 60) + "|5", ExpanseModule.GetSaveString());
+			ExpanseModule.LoadFromString(save);
+			Assert.Equal(save, ExpanseModule.GetSaveString());
+
+			new A_BlockExpanseStar { starID = "S0", block = false }.LogicAction_Execute();
+			Player.PassTime(168);
+			Assert.Single(Settled("S0"));
+		}
+
+		// J75: the parking fee counts 4-hour blocks, past 12 hours at a quarter; ships at a fleet without nation pay nothing;
+		// a flight beyond the fuel is refused
+		[Fact]
+		public void ParkingFeeAndFuelLimitRules()
+		{
+			TestWorld.Fresh();
+			MissionScene(0, "P3_o", eShip.P_interceptor_A, () => MapWorld.Fleet("free", "P4_ho", eNation._NONE, eShip.depot));
+			PlayerShip parked = Player.AddShipToStation(eShip.P_transporter_A, "st1");        // burns 3 a 10 min: 4 a block
+			Assert.Equal(8, DockingPayment.GetPrice(8));
+			Assert.Equal(14, DockingPayment.GetPrice(20));
+			Assert.Equal(4, DockingPayment.GetPricePer4Hours(parked));
+			parked.dockFleetID = "free";
+			Assert.Equal(0, DockingPayment.GetPrice(20));
+
+			Dialogue dialogue = WideDialogueBox();
+			Player.planes[0].missingFuel = 1000;                                               // an empty tank
+			JumpManager.SetFleet(FleetManager.GetFleetFromAllSystems("fr1"));
+			MUI_data.SetFloat(eSlider.distToJump, 1f);
+			FlightSettingsWindow w = MapWindow();
+			w.gameObject.SetActive(true);
+			Assert.Equal(Color.red, w.thrustTimeValue.color);
+			int t0 = Player.GetTime();
+			w.Jump();
+			EngineHost.RunFrames(120);
+			Assert.Equal("Not enough fuel for this flight.", dialogue.textMessage.text);
+			Assert.Equal(t0, Player.GetTime());
+			Assert.Empty(EngineHost.SceneLoads);
+		}
+
+		// J76: no interception with fewer than 5 fleets around, on short flights, without enemies, or right after a short hop;
+		// the chance falls with a faster flight but stays at least 1%
+		[Fact]
+		public void InterceptionChanceAndItsConditions()
+		{
+			TestWorld.Fresh();
+			MapWorld.Build();
+			for (int i = 0; i < 4; i++) MapWorld.Fleet("x" + i, "P3_lo", eNation.union, eShip.frigate);
+			Player.AddShip(eShip.P_transporter_A);
+			Fleet target = FleetManager.GetFleetFromAllSystems("x0");
+			Assert.Equal(0, Pirates.GetInterceptChance(0f));
+			MapWorld.Fleet("x4", "P4_lo", eNation.union, eShip.frigate);
+			Assert.Equal(60, Pirates.GetInterceptChance(0f));                                 // 60 + time % 25 at time 0
+			Assert.Equal(20, Pirates.GetInterceptChance(0.5f));
+			Assert.Equal(1, Pirates.GetInterceptChance(1f));
+
+			Random.InitState(9);
+			Assert.Equal(100, Pirates.TryToIntercept(target, 100));                           // no enemy of the player
+			Nations.SetEnemy(eNation.player, eNation.pirates);
+			Assert.Equal(14, Pirates.TryToIntercept(target, 14));                             // short flight
+			Pirates.DontIntercept();
+			Assert.Equal(100, Pirates.TryToIntercept(target, 100));
+			Assert.False(Pirates.WasIntercepted());
+			Assert.Null(FleetManager.GetFleetByID("fIDPirateInterceptors"));
+		}
+
+		// J77: gate records saved and loaded (a finished gate without percent and parts), a gate added twice is kept once,
+		// an empty save has no gates; a finished gate shows its last phase, charges for the jump and has no docking
+		[Fact]
+		public void GateRecordsAndAFinishedGate()
+		{
+			TestWorld.Fresh();
+			MapWorld.Build();
+			JumpGates.LoadFromString("G1@200@45@7|G2@50|");
+			Assert.True(JumpGates.Get("G2").IsCompleted);
+			Assert.Equal(7, JumpGates.Get("G1").GetPartsNum());
+			JumpGates.Add(new JumpGate("G2", 80));
+			Assert.Equal("G1@200@45@7|G2@50|", JumpGates.GetSaveString());
+			JumpGates.LoadFromString("");
+			Assert.Null(JumpGates.Get("G1"));
+			Assert.Equal("", JumpGates.GetSaveString());
+
+			new A_CreateJumpgate { fleetID = "G3", createAtLocation = "W1", price = 50, percent = 100, nation = eNation.union }.LogicAction_Execute();
+			Assert.True(JumpedWormholes.Has(SpaceMap.GetWormholeBetween("S0", "S1")));         // a finished gate opens its wormhole
+			Player.spacePosition = FleetManager.GetFleetByID("G3").GetPosition();
+			GameObject scene = Go("GateScene");
+			scene.SetActive(false);
+			JumpGateConstruction c = scene.AddComponent<JumpGateConstruction>();
+			c.phases = Enumerable.Range(0, 10).Select(i => Go("Phase" + i, scene.transform)).ToArray();
+			c.dockingTrigger = Go("Docking", scene.transform);
+			c.jumpGateTrigger = GatePrefab(true).GetComponent<JumpGateTrigger>();
+			scene.SetActive(true);
+			Assert.True(c.phases[9].activeSelf);
+			Assert.False(c.jumpGateTrigger.free);
+			Assert.False(c.dockingTrigger.activeSelf);
+		}
+
+		// J78: a finished gate asks for its fee: without the credits it only tells the price; paid, it opens
+		[Fact]
+		public void FinishedGateAsksForItsFee()
+		{
+			TestWorld.Fresh();
+			MissionScene(0, "W1", eShip.P_interceptor_A,
+				() => new A_CreateJumpgate { fleetID = "G1", createAtLocation = "W1", price = 500, percent = 100, nation = eNation.union }.LogicAction_Execute());
+			Dialogue dialogue = WideDialogueBox();
+			GoldManager.Add(400 - GoldManager.Get());
+			JumpGateTrigger gate = Object.Instantiate(GatePrefab(false)).GetComponent<JumpGateTrigger>();
+			EngineHost.RunFrames(300);
+			Assert.Equal("The gate's fee is <color=#FFD33B>500cr</color>. You can't pay it.", dialogue.textMessage.text);
+			Assert.False(gate.GetComponent<SphereCollider>().enabled);
+
+			Dialogue.Close();
+			GoldManager.Add(200);
+			gate = Object.Instantiate(GatePrefab(false)).GetComponent<JumpGateTrigger>();
+			EngineHost.RunFrames(300);
+			Assert.StartsWith("Pay the gate's fee", dialogue.textMessage.text);
+			dialogue.Yes();
+			EngineHost.RunFrames(2);
+			Assert.Equal(100, GoldManager.Get());
+			Assert.Equal("The gate is open. Fly into it.", dialogue.textMessage.text);
+			Dialogue.Close();
+			EngineHost.RunFrames(1);
+			Assert.True(gate.GetComponent<SphereCollider>().enabled);
 		}
 	}
 }

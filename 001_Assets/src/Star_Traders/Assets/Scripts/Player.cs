@@ -2413,7 +2413,7 @@ public class Player : MonoBehaviour
 		FactoryManager.ProcessAll();
 		if (timePassed != null)
 		{
-			timePassed(time);
+			timePassed(_time);
 		}
 	}
 
