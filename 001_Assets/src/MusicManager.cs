@@ -125,7 +125,7 @@ public class MusicManager2 : MonoBehaviour
 		if(AdsManager.IsFullScreenAdVisible())
 		return 0;
 		
-		if(false && LogicEditorManager.IsValid())
+		if(LogicEditorManager.IsValid())
 		return 0;
 		
 		var ret = MUI_data.GetFloat(eSlider.Music);
