@@ -76,6 +76,9 @@ namespace SpaceCommander.GameServer
 
 		static string FindDefaultContentFolder()
 		{
+			string resources = Environment.GetEnvironmentVariable("UNITY_RESOURCES_ROOT");
+			if (Directory.Exists(resources ?? ""))
+				return Path.Combine(resources, "Localization");
 			foreach (string start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
 				for (DirectoryInfo dir = new DirectoryInfo(start); dir != null; dir = dir.Parent)
 				{
