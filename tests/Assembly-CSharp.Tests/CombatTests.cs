@@ -196,7 +196,14 @@ namespace GameTests
 			Assert.InRange(d.x, -540f, -460f);
 			Assert.InRange(d.z, -740f, -660f);
 			Assert.Equal(0f, start0.y, 1);
-			Assert.True(ships[0].GetComponent<Ship>().GetSpeed() > 0f);	// given the track
+			float v = ships[0].GetComponent<Ship>().GetSpeed();
+			Assert.True(v > 0f);	// given the track
+			Assert.Equal(0, new Task { type = eTask.destroyEnemy, squadron = sq }.GetInterceptorsCount());	// cruisers are no interceptors
+			EngineHost.RunFrames(60 * 5);
+			Vector3 moved = ships[0].transform.position - start0;	// sails east along the first leg at its track speed
+			Assert.InRange(moved.x, v * 4f, v * 5.5f);
+			Assert.InRange(Mathf.Abs(moved.z), 0f, v);
+			Assert.Equal(0f, ships[0].transform.position.y, 1);
 		}
 
 		// J137: two capital ships too close are pushed apart; a friendly carrier with no targets around moves to the centre

@@ -10,7 +10,7 @@ namespace GameTests
 	public class EditorPickerTests
 	{
 		// Opens the inspector of a new action node as a view of the node does.
-		static T Inspect<T>(LogicEditorNode node) where T : LevelEditorInspector
+		internal static T Inspect<T>(LogicEditorNode node) where T : LevelEditorInspector
 		{
 			LevelEditorGestureHandler.UserSelect(node);
 			LogicEditorManager.ProcessNodeAction(LogicEditorManager.NodeOpenAction.View);
@@ -20,7 +20,7 @@ namespace GameTests
 		}
 
 		// The line of a pick list as the scene has it: a radio item with the path check's mark.
-		static void ListLine(WindowItem line)
+		internal static void ListLine(WindowItem line)
 		{
 			EditorParts.Fill(line.objects[0].AddComponent<LogicEditorValidationInfo>(), 1);
 			line.gameObject.AddComponent<MeshRenderer>();

@@ -199,16 +199,28 @@ namespace GameTests
 			Assert.Equal(Trl.Get("tFailReason_PlaneDestroyed"), Mission.instance.failText.text);
 		}
 
-		// J128: an enemy fighter picks the player's ship as its target within a few seconds
+		// J128: an enemy fighter coming at the player's ship beside its line picks it as its target, steers toward it and fires
 		[Fact]
-		public void EnemyPilotTargetsThePlayer()
+		public void EnemyPilotTargetsThePlayerSteersToItAndFires()
 		{
 			TestWorld.Fresh();
 			MissionScene(0, eShip.P_interceptor_A);
 			EngineHost.RunFrames(60);
-			AIPilot pilot = EnemyAhead(300).GetComponent<AIPilot>();
-			EngineHost.RunFrames(60 * 8);
+			Transform me = PlayerSquadron.GetPlaneBody().transform;
+			AIPilot pilot = EnemyAhead(2500).GetComponent<AIPilot>();
+			pilot.transform.position += me.right * 60f;
+			pilot.SendMessage("SetHeading", me.eulerAngles.y + 180f);
+			bool fired = false;
+			for (int i = 0; i < 60 * 10 && !fired; i++)
+			{
+				EngineHost.RunFrames(1);
+				foreach (Missile m in Object.FindObjectsOfType<Missile>())
+					fired |= m.GetShooter() == pilot.gameObject && m.GetParty() == eParty.enemy;
+			}
+			Assert.True(fired);
 			Assert.Same(PlayerSquadron.GetPlayerShipHull(), pilot.target);
+			Assert.True((me.position - pilot.transform.position).magnitude < 350f);
+			Assert.True(pilot.myJoystick.x < -0.02f);	// turning right, to the player's line
 		}
 
 		// J131/J133: an enemy shot at the player's ship is stopped by its shield; the hull keeps its HP

@@ -855,6 +855,7 @@ class IAPManager : MonoBehaviour
 
         }
 
+        checkingAddItemsFromCloud = !hasDevParts;
         if (hasDevParts)
             yield break;
 

@@ -26,7 +26,7 @@ namespace LevelEditor
 			int depth = 1;
 			int maxdepth = 1;
 			Node cu = node;
-			Node prevcu = null;
+			Node prevcu = node;
 
 			do
 			{
