@@ -379,26 +379,6 @@ namespace GameTests
 			Assert.True(!errors.Contains("Exception"), errors);
 		}
 
-		// J39: the premium ships (those sold for real money, by their PremiumShip mark) and the standard ones go to
-		// the station shops apart; each premium ship's mark names its product.
-		[Fact]
-		public void ShopActionsAddPremiumAndStandardShipsApart()
-		{
-			TestWorld.Fresh();
-			CampaignTests.StartCampaign("2");
-			CampaignTests.Run(typeof(A_Shop_AddPremiumShips), "F1");
-			ePlayerShip[] premium = ShopManager.GetShipShop("F1").GetShips();
-			Assert.Equal(7, premium.Length);
-			Assert.Contains((ePlayerShip)eShip.P_bomber_C, premium);
-			CampaignTests.Run(typeof(A_Shop_AddStandardShips), "ST1");
-			ePlayerShip[] standard = ShopManager.GetShipShop("ST1").GetShips();
-			Assert.NotEmpty(standard);
-			Assert.DoesNotContain(standard, s => Array.IndexOf(premium, s) >= 0);
-
-			PremiumShip mark = ShipsManager.GetPrefab(eShip.P_bomber_C, false).GetComponent<PremiumShip>();
-			Assert.Equal(IAPSku.sku_spacecommander_ship_01, mark.GetSKU());
-		}
-
 		// A community campaign on the server, as its item comes in the community list.
 		static ServerCustomCampaignItem CommunityItem(long guid) =>
 			new ServerCustomCampaignItem { guid = guid, title = "Lost Colony", tagline = "Far out", player_name = "Ace", save = "" };

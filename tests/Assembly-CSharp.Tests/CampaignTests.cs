@@ -217,11 +217,15 @@ namespace GameTests
 			StartCampaign();
 
 			Run(typeof(A_Shop_AddStandardShips), "ST1");
-			int standard = ShopManager.GetShipShop("ST1").GetShipsNum();
-			Assert.True(standard > 3);
+			ePlayerShip[] standard = ShopManager.GetShipShop("ST1").GetShips();
+			Assert.True(standard.Length > 3);
 			Run(typeof(ShopAddGroupShip), "ST1|470;2|480;1");
-			Assert.Equal(standard + 3, ShopManager.GetShipShop("ST1").GetShipsNum());
-			Run(typeof(A_Shop_AddPremiumShips), "F1");
+			Assert.Equal(standard.Length + 3, ShopManager.GetShipShop("ST1").GetShipsNum());
+			Run(typeof(A_Shop_AddPremiumShips), "F1"); // the ships with a PremiumShip mark, apart from the standard ones
+			ePlayerShip[] premium = ShopManager.GetShipShop("F1").GetShips();
+			Assert.Equal(7, premium.Length);
+			Assert.Contains((ePlayerShip)eShip.P_bomber_C, premium);
+			Assert.DoesNotContain(standard, s => Array.IndexOf(premium, s) >= 0);
 			Assert.StartsWith("F1@100@1@0@", ShopManager.GetShipShop("F1").GetSaveString());
 			Run(typeof(ShopAddGroupWare), "ST1|" + (int)eWare.water + ";20");
 			Assert.Equal(20, ShopManager.GetShop("ST1").GetNum(eWare.water));

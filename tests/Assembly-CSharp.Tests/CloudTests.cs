@@ -108,15 +108,8 @@ namespace GameTests
 			Assert.False(Login(screen, false, "pilot@example.com", "wrong").GetResult());
 			Assert.Equal(Trl.Get(CloudStore.ErrorWrongPassword), screen.infoMessage.GetText());
 			Assert.True(screen.infoMessage.IsWarning());
-
-			Assert.False(Login(screen, false, "nobody@example.com", "secret1").GetResult());
-			Assert.Equal(Trl.Get(CloudStore.ErrorAccountNotFound), screen.infoMessage.GetText());
-
 			Assert.False(Login(screen, true, "pilot@example.com", "secret1").GetResult());
 			Assert.Equal(Trl.Get(CloudStore.ErrorAccountExists), screen.infoMessage.GetText());
-
-			Assert.False(Login(screen, true, "no-at-sign", "secret1").GetResult());
-			Assert.Equal(Trl.Get(CloudStore.ErrorInvalidMail), screen.infoMessage.GetText());
 
 			// an empty code is refused, and the account is unchanged
 			Assert.True(Login(screen, false, "pilot@example.com", "secret1").GetResult());

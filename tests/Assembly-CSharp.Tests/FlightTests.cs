@@ -67,18 +67,6 @@ namespace GameTests
 			return m;
 		}
 
-		// J123
-		[Fact]
-		public void BattleSpawnsTheSquadronsAndThePlayerShips()
-		{
-			TestWorld.Fresh();
-			MissionScene(2, eShip.P_interceptor_A, eShip.P_interceptor_A);
-			EngineHost.RunFrames(120);
-			Assert.Equal(2, Mission.GetTargetsCount());
-			Assert.NotNull(PlayerSquadron.GetPlaneBody());
-			Assert.Equal(2, PlayerSquadron.GetPlanes().Length);
-		}
-	
 		static List<Hull> Enemies()
 		{
 			List<Hull> list = new List<Hull>();
@@ -87,13 +75,16 @@ namespace GameTests
 			return list;
 		}
 
-		// J123: all enemies down: the mission ends, the fleets take the losses and the game is saved
+		// J123: the battle spawns the enemy squadrons and the player's ships; all enemies down: the mission ends,
+		// the fleets take the losses and the game is saved
 		[Fact]
 		public void WonBattleUpdatesTheFleetsAndTheSave()
 		{
 			TestWorld.Fresh();
-			MissionScene(2, eShip.P_interceptor_A);
+			MissionScene(2, eShip.P_interceptor_A, eShip.P_interceptor_A);
 			EngineHost.RunFrames(120);
+			Assert.Equal(2, Mission.GetTargetsCount());
+			Assert.Equal(2, PlayerSquadron.GetPlanes().Length);
 			Assert.Equal(2, Enemies().Count);
 			Assert.True(Mission.IsAnyEnemyAlive());
 			Assert.Contains("PIR", SaveWrapper.GetString(Player.GetSaveKey()));
@@ -104,7 +95,7 @@ namespace GameTests
 			Assert.DoesNotContain("PIR", SaveWrapper.GetString(Player.GetSaveKey()));
 			Player.Init();
 			Assert.Null(FleetManager.GetFleetFromAllSystems("PIR"));
-			Assert.Equal(1, Player.GetPlanesCount());
+			Assert.Equal(2, Player.GetPlanesCount());
 		}
 	
 		// an enemy fighter where a squadron would put one: the registry's prefab, given its party as Squadron does

@@ -109,16 +109,13 @@ namespace GameTests
 			Assert.Equal(0, Player.GetScore());
 		}
 
-		// J19: a campaign's "upgrade all hulls" step before the player has a ship changes nothing; with ships it upgrades each
+		// J19: a campaign's "upgrade all hulls" step before the player has a ship changes nothing (with ships: CampaignTests, J38)
 		[Fact]
 		public void UpgradeAllStepBeforeAnyShipIsHarmless()
 		{
 			NewGame();
 			new A_UpgradeAllHull().LogicAction_Execute();
 			Assert.Empty(Player.GetAllShips());
-			PlayerShip ship = Player.AddShip(eShip.P_fighter_A);
-			new A_UpgradeAllHull().LogicAction_Execute();
-			Assert.True(ship.GetUpgrade(eShipParam.HP) > 0);
 		}
 
 		// J20: the ship record loads back into the same ship

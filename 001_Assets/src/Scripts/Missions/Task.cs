@@ -6,7 +6,15 @@ public class Task {
     public Squadron squadron;
 
     public static eqType GetEqType(eShip ship){
-        return (eqType) ShipsManager.GetGroup(ship);
+        switch (ShipsManager.GetGroup(ship)){
+            case ShipsManager.Group.SpaceStation:
+            case ShipsManager.Group.GroundStation:
+            case ShipsManager.Group.Static: return eqType.station;
+            case ShipsManager.Group.Carrier:
+            case ShipsManager.Group.Capital: return eqType.capitalShip;
+            case ShipsManager.Group.Minor: return eqType.fighter;
+        }
+        return eqType.none;
     }
 
     // spawns the squadron

@@ -2,6 +2,5 @@ namespace UI
 {
 	public interface UIClickable
 	{
-		void Click();
 	}
 }

@@ -7,6 +7,5 @@ namespace LevelEditor
 
 	public interface ILogicClonable<T> : ILogicClonable
 	{
-		void CloneFrom(T obj);
 	}
 }

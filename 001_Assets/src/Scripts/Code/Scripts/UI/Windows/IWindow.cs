@@ -1,6 +1,3 @@
 public interface IWindow
 {
-	bool IsVisible { get; }
-	void Show();
-	void Hide();
 }
