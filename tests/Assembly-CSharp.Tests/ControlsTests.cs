@@ -8,27 +8,6 @@ namespace GameTests
 	// Issue 13: editor layout tools, gamepad navigation, controls help, HUD layout editor, old input model, small show/hide scripts.
 	public class ControlsTests
 	{
-		static T Make<T>(string name, Action<T> setup, Transform parent = null) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			if (parent != null) go.transform.SetParent(parent, false);
-			T c = go.AddComponent<T>();
-			setup(c);
-			go.SetActive(true);
-			return c;
-		}
-
-		static GameObject Quad(string name, Transform parent, Vector3 localPos, Vector3 size)
-		{
-			GameObject go = Child(parent.gameObject, name);
-			go.transform.localPosition = localPos;
-			go.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, size) };
-			go.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = name };
-			go.AddComponent<BoxCollider>().size = size;
-			return go;
-		}
-
 		// J155, J160: Enter clicks the nearest OK button; objects shown and hidden on enable/disable, after a delay, by a setup
 		// or a saved key; children deleted at load.
 		[Fact]
@@ -188,8 +167,8 @@ namespace GameTests
 			Vector3 from = new Vector3(100, 100, 5), to = centre + new Vector3(0, 0, 5);
 			Vector3 start = cam.ScreenToWorldPoint(from), end = cam.ScreenToWorldPoint(to);
 			GameObject hud = new GameObject("HUD");
-			GameObject fire = Quad("Fire", hud.transform, start, new Vector3(1, 1, 0.1f));
-			GameObject rocket = Quad("Rocket", hud.transform, end + new Vector3(0.05f, 0.5f, 0), new Vector3(1, 1, 0.1f));
+			GameObject fire = Quad("Fire", hud.transform, start, new Vector3(1, 1, 0.1f), "Fire");
+			GameObject rocket = Quad("Rocket", hud.transform, end + new Vector3(0.05f, 0.5f, 0), new Vector3(1, 1, 0.1f), "Rocket");
 			IngameUICustomize customize = Customize(new[] { fire, rocket, null });
 			IngameUIEditor editor = Make<IngameUIEditor>("Editor", e =>
 			{

@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static GameTests.MuiTests;
 
 namespace GameTests
 {
@@ -83,13 +84,6 @@ namespace GameTests
 			d.textMessage = Text(go, "message");
 			go.SetActive(true);
 			return d;
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject c = new GameObject(name);
-			c.transform.parent = parent.transform;
-			return c;
 		}
 
 		static TextMesh Text(GameObject parent, string name)

@@ -9,29 +9,6 @@ namespace GameTests
 	// Issue 13, second part: scrolling, text input, panels, carousel, widgets, windows, conditional objects, pad and touch input.
 	public class MuiKitTests
 	{
-		// A component on a new object, its fields set before Awake as a scene or prefab has them.
-		static T Make<T>(string name, Action<T> setup, Transform parent = null) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			if (parent != null) go.transform.SetParent(parent, false);
-			T c = go.AddComponent<T>();
-			setup(c);
-			go.SetActive(true);
-			return c;
-		}
-
-		static GameObject Quad(string name, Transform parent, Vector3 localPos, Vector3 size, string material)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent;
-			go.transform.localPosition = localPos;
-			go.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, size) };
-			go.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = material };
-			go.AddComponent<BoxCollider>().size = size;
-			return go;
-		}
-
 		// J150: dragging the pointer moves a MUI_Scroll within its size; the wheel scrolls it back; the wheel zooms a MUI_zoom panel.
 		[Fact]
 		public void DragAndWheelScrollWithinSizeAndWheelZooms()

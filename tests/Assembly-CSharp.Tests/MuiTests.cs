@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.Events;
@@ -156,6 +157,29 @@ namespace GameTests
 			Assert.Equal(new[] { "https://play.google.com/store/apps/developer?id=Sample+Studio" }, EngineHost.OpenedURLs.ToArray());
 		}
 	
+		// A component on a new object, its fields set before Awake as a scene or prefab has them.
+		internal static T Make<T>(string name, Action<T> setup, Transform parent = null) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			if (parent != null) go.transform.SetParent(parent, false);
+			T c = go.AddComponent<T>();
+			setup(c);
+			go.SetActive(true);
+			return c;
+		}
+
+		internal static GameObject Quad(string name, Transform parent, Vector3 localPos, Vector3 size, string material)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent;
+			go.transform.localPosition = localPos;
+			go.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(Vector3.zero, size) };
+			go.AddComponent<MeshRenderer>().sharedMaterial = new Material { name = material };
+			go.AddComponent<BoxCollider>().size = size;
+			return go;
+		}
+
 		internal static GameObject Child(GameObject parent, string name)
 		{
 			GameObject go = new GameObject(name);

@@ -4,6 +4,7 @@ using SpaceCommander.GameServer;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using Xunit;
+using static GameTests.MuiTests;
 
 namespace GameTests
 {
@@ -361,13 +362,6 @@ namespace GameTests
 				games = null;
 				configRequest = null;
 			}
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
 		}
 
 		static GamesPromoListScreen StartPromoList()
