@@ -255,8 +255,8 @@ namespace GameTests
 			Assert.All(line.meshes, m => Assert.Equal(line.treesCount * 4, m.vertexCount));
 			Assert.Equal(line.palmPos.Max(p => p.z), line.meshes[0].vertices[0].z);
 			Assert.Equal(line.palmPos.Min(p => p.z), line.meshes[2].vertices[0].z);
-			Assert.True(TreeCollision.Check(new Vector3(100, 5, 200)));
-			Assert.False(TreeCollision.Check(new Vector3(130, 5, 200)));
+			Assert.True(TreeCollision.Check(new Vector3(100, 25, 200)));	// on the ground at 20 m
+			Assert.False(TreeCollision.Check(new Vector3(130, 25, 200)));
 			Assert.False(TreeCollision.Check(new Vector3(100, 50, 200)));
 		}
 

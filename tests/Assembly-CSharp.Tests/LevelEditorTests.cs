@@ -129,6 +129,7 @@ namespace GameTests
 			Project.Create("Undo Campaign");
 			scene.ShowLogic();
 			scene.AddAction<A_AddGold>();
+			LevelEditorScene.CtrlKey(KeyCode.Y); // nothing to redo: the graph stays
 			Assert.Equal(4, LogicEditorManager.GetNodes().Count);
 
 			LevelEditorScene.CtrlKey(KeyCode.Z); // the action set, then the node added: two versions

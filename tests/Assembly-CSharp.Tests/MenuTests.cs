@@ -163,7 +163,7 @@ namespace GameTests
 			EngineHost.RunFrames(4);
 			Assert.Equal(3, PlayerPrefs.GetInt("UnityGraphicsQuality"));
 			Assert.Equal(3, QualitySettings.GetQualityLevel());
-			Assert.False(settings.monitorValue.gameObject.activeSelf); // Linux: one window, no monitor choice
+			Assert.True(settings.monitorValue.gameObject.activeSelf); // Windows: the monitor choice
 
 			ShowWhenScriptConditionResult result = new ShowWhenScriptConditionResult();
 			settings.Condition_CanShowPCSettings(result);

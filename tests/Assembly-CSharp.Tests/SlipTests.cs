@@ -44,5 +44,28 @@ namespace GameTests
 			Assert.Equal(PathTracer_V1.Trace(node).Count, paths);
 			Assert.Equal(new Node[] { a, root, b }, found);
 		}
+
+		// J158: an empty text opens no dialogue.
+		[Fact]
+		public void EmptyDialogueIsNotShown()
+		{
+			TestWorld.Fresh();
+			MuiTests.StartDialogue(10);
+			Dialogue.Show("");
+			Assert.False(Dialogue.IsVisible());
+		}
+
+		// J109: at the player's own station the inbox brings no job market.
+		[Fact]
+		public void NoJobsMessageAtTheOwnStation()
+		{
+			EconomyWorld.Build();
+			Quest.trans = true;
+			EconomyWorld.Station("ST_OWN", "L5", eNation.player, "Own");
+			Player.DockToFleetID("ST_OWN");
+			new GameObject("InboxMsgSender").AddComponent<InboxMsgSender>();
+			EngineHost.RunFrames(1);
+			Assert.Null(EconomyWorld.Message(InboxMessage.eType.jobs));
+		}
 	}
 }

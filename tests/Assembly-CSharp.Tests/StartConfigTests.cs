@@ -16,9 +16,10 @@ namespace GameTests
 			steamOnly.SetActive(false);
 			PlatformCondition pc = steamOnly.AddComponent<PlatformCondition>();
 			pc.destroyIfNotShow = true;
+			pc.showIfWindowsOther = false;
 			steamOnly.SetActive(true);
 			EngineHost.RunFrames(1);
-			Assert.True(steamOnly == null); // Linux without Steam: hidden and removed
+			Assert.True(steamOnly == null); // Windows without Steam: hidden and removed
 
 			GameObject cam = new GameObject("ShaderTestCamera");
 			cam.AddComponent<Camera>();

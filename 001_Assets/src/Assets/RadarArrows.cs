@@ -1,5 +1,6 @@
 using UnityEngine;
 
+[DefaultExecutionOrder(100)]	// LateUpdate after RadarSymbol and DockingTrigger have offered their targets
 public class RadarArrows : MonoBehaviour
 {
 	private static RadarArrows instance;

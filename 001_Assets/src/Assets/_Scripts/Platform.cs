@@ -2,7 +2,7 @@ using System.IO;
 using UnityEngine;
 
 /**
- * Flags of the platform this build is made for: a Linux standalone PC release (no store, no ads, no touch).
+ * Flags of the platform this build is made for: a Windows standalone PC release, not on Steam (no store, no ads, no touch).
  */
 public static class Platform {
     public static bool editor = false;
@@ -15,9 +15,9 @@ public static class Platform {
     public static bool android = false;
     public static bool iOS = false;
     public static bool nintendoSwitch = false;
-    public static bool winStandalone = false;
+    public static bool winStandalone = true;
     public static bool macOsStandalone = false;
-    public static bool linuxStandalone = true;
+    public static bool linuxStandalone = false;
     public static bool winStore = false;
 
     public static bool steam = false;

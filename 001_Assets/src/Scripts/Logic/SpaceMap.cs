@@ -152,7 +152,7 @@ public class StarSystem{
  float farOrbit;
  public GameObject gameObject;
  public List<SpaceLocation> loc;
- public List<Fleet> fleets;
+ public List<Fleet> fleets = new List<Fleet>();
 
  public float GetScale(){ return scale; }
  public string GetMyName(){ return Trl.Get( myName ); }

@@ -36,7 +36,7 @@ public class InboxMsgSender : MonoBehaviour
         if(fleet == null)
             return false;
 
-        if(fleet.GetNation() == eNation._NONE)
+        if(fleet.GetNation() == eNation._NONE || fleet.IsPlayerFleet())
             return false;
 
         eFleetType ftype = fleet.GetFleetType();

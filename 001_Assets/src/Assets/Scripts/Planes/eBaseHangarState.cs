@@ -1,6 +1,6 @@
-// Values of PlayerShip.state: 0 docked here, 1 in another base or in transit.
+// Values of PlayerShip.state: 0 docked here, 1 ready to fly (PlayerShip, Player), 2 in another base or in transit.
 public enum eBaseHangarState
 {
 	docked = 0,
-	other = 1
+	other = 2
 }

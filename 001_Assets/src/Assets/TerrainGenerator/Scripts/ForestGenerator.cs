@@ -38,8 +38,12 @@ public class ForestGenerator : MonoBehaviour
 		return instance != null;
 	}
 
-	ForestChunk GetChunk( Vector3 pos )
+	// the chunk for pos, pos put on the ground where the chunk will plant it (so TreeCollision gets the tree's height)
+	ForestChunk GetChunk( ref Vector3 pos )
 	{
+		RaycastHit hit;
+		if ( Physics.Raycast( new Vector3( pos.x, 1010f, pos.z ), -Vector3.up, out hit, 1000f, (int)Masks.groundLayerMask ) )
+			pos.y = hit.point.y;
 		float size = terrainHalfSize * 2f / chunksInRow;
 		int x = Mathf.Clamp( (int)( ( pos.x + terrainHalfSize ) / size ), 0, chunksInRow - 1 );
 		int z = Mathf.Clamp( (int)( ( pos.z + terrainHalfSize ) / size ), 0, chunksInRow - 1 );
@@ -64,7 +68,7 @@ public class ForestGenerator : MonoBehaviour
 			Vector3 p = pos;
 			if ( random )
 				p += new Vector3( Random.Range( -1f, 1f ), 0, Random.Range( -1f, 1f ) ) * instance.treesDistance * 2f;
-			instance.GetChunk( p ).AddTreePos( p );
+			instance.GetChunk( ref p ).AddTreePos( p );
 		}
 	}
 
@@ -76,7 +80,7 @@ public class ForestGenerator : MonoBehaviour
 		for ( int i = 0; i <= n; i++ )
 		{
 			Vector3 p = Vector3.Lerp( a, b, (float)i / n );
-			instance.GetChunk( p ).AddTreePos( p );
+			instance.GetChunk( ref p ).AddTreePos( p );
 		}
 	}
 
@@ -84,7 +88,7 @@ public class ForestGenerator : MonoBehaviour
 	{
 		if ( instance == null )
 			return;
-		instance.GetChunk( pos ).AddTreeTown( pos );
+		instance.GetChunk( ref pos ).AddTreeTown( pos );
 	}
 
 	void LateUpdate()

@@ -86,6 +86,7 @@ namespace LevelEditor
 
         public void Undo()
         {
+            if (!logicUndo.CanUndo) return;
             if (Project.Current.campaignData.type == Campaign.Type.Standard)
             {
                 StandardCampaignLocalization.Save(Project.Current);
@@ -104,6 +105,7 @@ namespace LevelEditor
 
         public void Redo()
         {
+            if (!logicUndo.CanRedo) return;
             LevelEditorInspector.HideAll();
             NodeGroupUtility.Load(nodeGroupUndo.Redo());
             Project.Current.CacheNotes(editorNoteUndo.Redo());

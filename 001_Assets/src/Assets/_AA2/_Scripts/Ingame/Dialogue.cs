@@ -194,9 +194,9 @@ public class Dialogue : MonoBehaviour
                 line.text += lines[j + (i * maxLines)] + '\n';
             }
 
+            line.text = line.text?.Trim();
             if (!string.IsNullOrEmpty(line.text))
             {
-                line.text = line.text.Trim();
                 dialogueLines.Add(line);
             }
         }

@@ -2,6 +2,6 @@
 public enum eParty
 {
 	none = 0,
-	enemy = 1,
-	friend = 2
+	friend = 1,
+	enemy = 2
 }
