@@ -1,7 +1,8 @@
 using System;
+using CodeStage.AntiCheat.ObscuredTypes;
 using UnityEngine;
 
-// Ads facade. This platform has no ad network: no ad is ever loaded, so nothing is shown and rewarded ads grant nothing.
+// Ads facade over the ad network (AdNetwork): ads are shown only when the network has one loaded; rewarded ads grant their reward when watched to the end.
 public static class AdsManager
 {
 	public static bool testMode = false;	// shows ads even when they were removed by a purchase
@@ -22,12 +23,12 @@ public static class AdsManager
 
 	static bool IsAdLoaded()
 	{
-		return false;
+		return AdNetwork.IsAdLoaded();
 	}
 
 	public static bool IsFullScreenAdVisible()
 	{
-		return false;
+		return AdNetwork.IsAdShowing();
 	}
 
 	public static bool IsFullScreenAdRequested()
@@ -48,9 +49,9 @@ public static class AdsManager
 			return;
 		}
 		fullScreenRequested = true;
-		onShowFullScreenEvent?.Invoke(true);
+		AdNetwork.ShowAd(watched => onShowFullScreenEvent?.Invoke(false));
 		fullScreenRequested = false;
-		onShowFullScreenEvent?.Invoke(false);
+		onShowFullScreenEvent?.Invoke(true);
 	}
 
 	public static bool CanShowRewardedVideo(eVideoRewardType type)
@@ -60,8 +61,13 @@ public static class AdsManager
 
 	public static void ShowRewardedVideo(eVideoRewardType type, int param1, int param2, Action<bool, eVideoRewardType, int, int> callback)
 	{
-		Log("ShowRewardedVideo " + type + " - no ad available");
-		callback?.Invoke(false, type, param1, param2);
+		if (!IsAdLoaded())
+		{
+			Log("ShowRewardedVideo " + type + " - no ad available");
+			callback?.Invoke(false, type, param1, param2);
+			return;
+		}
+		AdNetwork.ShowAd(watched => callback?.Invoke(watched, type, param1, param2));
 	}
 
 	public static bool CanShowRewardedInterstitialAd()
@@ -77,8 +83,13 @@ public static class AdsManager
 
 	public static void ShowRewardedInterstitialAd(eVideoRewardType type, int param1, int param2, Action<bool, eVideoRewardType, int, int> callback)
 	{
-		Log("ShowRewardedInterstitialAd " + type + " - no ad available");
-		callback?.Invoke(false, type, param1, param2);
+		if (!IsAdLoaded())
+		{
+			Log("ShowRewardedInterstitialAd " + type + " - no ad available");
+			callback?.Invoke(false, type, param1, param2);
+			return;
+		}
+		AdNetwork.ShowAd(watched => callback?.Invoke(watched, type, param1, param2));
 	}
 
 	public static void OnSkipShowRewardedInterstitialAd()
@@ -88,21 +99,32 @@ public static class AdsManager
 
 	public static bool IsIronSourceOfferWallAvailable()
 	{
-		return IsAdLoaded();
+		return AdNetwork.IsOfferWallAvailable();
 	}
 
+	// credits earned on the offer wall wait in "IronSrcOfferWallValue" until the base grants them (BaseMenu.Update)
 	public static void ShowIronSourceOfferWall()
 	{
-		Log("ShowIronSourceOfferWall - no offer wall available");
+		if (!IsIronSourceOfferWallAvailable())
+		{
+			Log("ShowIronSourceOfferWall - no offer wall available");
+			return;
+		}
+		AdNetwork.ShowOfferWall(credits =>
+		{
+			ObscuredPrefs.SetInt("IronSrcOfferWallValue", ObscuredPrefs.GetInt("IronSrcOfferWallValue") + credits);
+			ObscuredPrefs.Save();
+		});
 	}
 
 	public static bool IsEditAdsConsentWindowAvailable()
 	{
-		return false;
+		return AdNetwork.IsConsentFormAvailable();
 	}
 
 	public static void EditAdsConsentWindow()
 	{
-		Log("EditAdsConsentWindow - no ads consent window on this platform");
+		Log("EditAdsConsentWindow");
+		AdNetwork.ShowConsentForm();
 	}
 }
