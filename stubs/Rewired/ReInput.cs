@@ -1,7 +1,9 @@
-// Stand-in for Rewired (input devices): ReInput, players and actions. No joystick is attached and no controller map is loaded,
-// so every action reads idle; the game reads keyboard and mouse through UnityEngine.Input itself.
+// Stand-in for Rewired (input devices): ReInput, players and actions. The Input Manager's data gives player 0 its keyboard and mouse
+// maps; an action's value comes from the elements bound to it, read through UnityEngine.Input. No joystick is attached.
+using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 
 namespace Rewired
 {
@@ -9,6 +11,32 @@ namespace Rewired
 	{
 		public static readonly PlayerHelper players = new PlayerHelper();
 		public static readonly MappingHelper mapping = new MappingHelper();
+		static InputManager manager;
+
+		// The Input Manager starts Rewired: its actions, and player 0 assigned the system keyboard and mouse with their maps.
+		internal static void Initialize(InputManager inputManager)
+		{
+			manager = inputManager;
+			players.Clear();
+			mapping.Clear();
+			foreach (string a in inputManager.actions)
+				mapping.AddAction(a);
+			Player.ControllerHelper controllers = players.GetPlayer(0).controllers;
+			foreach (InputManager.MapData map in inputManager.keyboardMaps)
+				controllers.maps.Add(controllers.Keyboard, map, controllers.Keyboard.MapElement);
+			foreach (InputManager.MapData map in inputManager.mouseMaps)
+				controllers.maps.Add(controllers.Mouse, map, controllers.Mouse.MapElement);
+		}
+
+		// Rewired shuts down with its Input Manager.
+		internal static void Shutdown(InputManager inputManager)
+		{
+			if (manager != inputManager)
+				return;
+			manager = null;
+			players.Clear();
+			mapping.Clear();
+		}
 
 		public class PlayerHelper
 		{
@@ -20,6 +48,8 @@ namespace Rewired
 					list.Add(new Player(list.Count));
 				return list[playerId];
 			}
+
+			internal void Clear() => list.Clear();
 		}
 
 		public class MappingHelper
@@ -33,6 +63,8 @@ namespace Rewired
 				if (GetAction(actionName) == null)
 					actions.Add(new InputAction(actions.Count, actionName));
 			}
+
+			internal void Clear() => actions.Clear();
 		}
 	}
 
@@ -47,11 +79,23 @@ namespace Rewired
 			controllers = new ControllerHelper(id == 0);
 		}
 
-		// An action's value comes from the element maps of attached controllers: there are none, so it is idle and has no input source.
-		public float GetAxis(string actionName) => 0f;
-		public bool GetButton(string actionName) => false;
-		public bool GetButtonDown(string actionName) => false;
-		public bool IsCurrentInputSource(string actionName, ControllerType controllerType) => false;
+		// An action's value: of the elements bound to it in the enabled maps of the player's controllers, the one pushed furthest.
+		public float GetAxis(string actionName)
+		{
+			float value = 0f;
+			foreach (ActionElementMap e in ActiveElementMaps(actionName))
+				if (Mathf.Abs(e.Value()) > Mathf.Abs(value))
+					value = e.Value();
+			return value;
+		}
+
+		public bool GetButton(string actionName) => ActiveElementMaps(actionName).Any(e => e.Value() != 0f);
+		public bool GetButtonDown(string actionName) => ActiveElementMaps(actionName).Any(e => e.controllerMap.controller.GetButtonDown(e));
+		public bool IsCurrentInputSource(string actionName, ControllerType controllerType)
+			=> ActiveElementMaps(actionName).Any(e => e.controllerMap.controllerType == controllerType && e.Value() != 0f);
+
+		IEnumerable<ActionElementMap> ActiveElementMaps(string actionName)
+			=> controllers.maps.ElementMapsWithAction(actionName, true).Where(e => controllers.IsAssigned(e.controllerMap.controller));
 
 		// Vibration drives joystick motors; no joystick is attached (ControllerInput checks for one first).
 		public void SetVibration(int motorIndex, float motorLevel, float duration, bool stopOtherMotors)
@@ -63,6 +107,7 @@ namespace Rewired
 			// Player 0 owns the system keyboard and mouse, as Rewired assigns them on start.
 			public bool hasKeyboard { get; set; }
 			public bool hasMouse { get; set; }
+			internal Keyboard Keyboard { get; } = new Keyboard();
 			public Mouse Mouse { get; } = new Mouse(3);
 			public IList<Joystick> Joysticks { get; } = new List<Joystick>();
 			public int joystickCount => Joysticks.Count;
@@ -73,12 +118,23 @@ namespace Rewired
 				hasKeyboard = systemDevices;
 				hasMouse = systemDevices;
 			}
+
+			internal bool IsAssigned(Controller controller)
+				=> controller.type == ControllerType.Keyboard ? hasKeyboard : controller.type == ControllerType.Mouse ? hasMouse : Joysticks.Contains(controller as Joystick);
 		}
 
-		// Controller maps come from Rewired's editor data, which the stand-in does not have: the list stays empty.
+		// The player's controller maps, loaded from the Input Manager's data.
 		public class MapHelper
 		{
 			readonly List<ControllerMap> list = new List<ControllerMap>();
+
+			internal void Add(Controller controller, InputManager.MapData data, Func<ControllerMap, int, string, Pole, ActionElementMap> bind)
+			{
+				ControllerMap map = new ControllerMap(controller, data.categoryId);
+				foreach (InputManager.ElementData e in data.elements)
+					map.AllMaps.Add(bind(map, ReInput.mapping.GetAction(e.action).id, e.element, e.axisContribution));
+				list.Add(map);
+			}
 
 			public void SetMapsEnabled(bool state, ControllerType controllerType, int categoryId)
 			{

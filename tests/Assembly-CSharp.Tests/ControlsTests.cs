@@ -105,12 +105,14 @@ namespace GameTests
 			Assert.Equal(33, label.fontSize);
 		}
 
-		// J164: the controls help lists one line per help action (both directions of flying) and goes back to the settings;
-		// with no pad the pad picture shows no button.
+		// J164: the controls help lists one line per help action (both directions of flying) with its key or mouse button
+		// and goes back to the settings; with no pad the pad picture shows no button.
 		[Fact]
 		public void ControlsHelpListsActionsAndPadWindowHidesUnmappedButtons()
 		{
 			TestWorld.Fresh();
+			ControllerInput.ForceCreate();
+			EngineHost.RunFrames(3);
 			GameObject settings = new GameObject("Settings");
 			settings.SetActive(false);
 			GameObject root = new GameObject("ControlsHelp");
@@ -132,6 +134,8 @@ namespace GameTests
 			Assert.Equal(ControllerInput.helpActions.Length - 1, lines.Length);	// the base camera axis is left out
 			ControlsHelpLine flyUp = Array.Find(lines, l => l.action == ControllerInput.eAction.FlyVertical && l.actionDir != 0);
 			Assert.NotNull(flyUp);
+			Assert.All(Array.FindAll(lines, l => l.actionDir == 0), l => Assert.NotEqual("", l.textNormal.text));
+			Assert.Equal("M", Array.Find(lines, l => l.action == ControllerInput.eAction.Map).textNormal.text);
 			Assert.Equal(-0.5f * (lines.Length - 1), lines[lines.Length - 1].transform.position.y, 3);	// stacked at the line spacing
 			root.SendMessage("OnClose");
 			Assert.False(root.activeSelf);
@@ -223,8 +227,33 @@ namespace GameTests
 		}
 	
 
+		// J162/J124: in a mission the keyboard and mouse maps bring the keys to the ship: D turns it, the left mouse button
+		// fires plasma, R launches a rocket, M opens the map.
+		[Fact]
+		public void KeysTurnAndFireTheMissionShip()
+		{
+			TestWorld.Fresh();
+			FlightTests.MissionScene(0, eShip.P_interceptor_A);
+			PlaneSteering ps = PlaneSteering.instance;
+			Make<IO_Controller>("IO", c => { c.ssi = ps.ssi; c.ingameUI = ps.ingameUI; });
+			EngineHost.RunFrames(150);	// steering is enabled 2 s into the mission
+			PlaneBody pb = PlayerSquadron.GetPlaneBody();
+			float heading = pb.heading;
+			Cannon plasma = pb.weapons.GetFirstCannon(eCannonType.plasmaGun, false);
+			int shots = plasma.GetAmmo(), rockets = pb.weapons.GetAmmoCount(true);
+			foreach (KeyCode key in new[] { KeyCode.D, KeyCode.Mouse0, KeyCode.R })
+				InputHost.SetKey(key, true);
+			EngineHost.RunFrames(30);
+			Assert.True(Mathf.DeltaAngle(heading, pb.heading) > 5f);
+			Assert.True(plasma.GetAmmo() < shots);
+			Assert.Equal(rockets - 1, pb.weapons.GetAmmoCount(true));	// a rocket a key press
+			InputHost.SetKey(KeyCode.M, true);
+			EngineHost.RunFrames(1);
+			Assert.True(ps.map.activeSelf);
+		}
+
 		// J163: with no pad the window only takes focus; with a pad plugged in it selects its top control, framed, and
-		// moves the selection to a control of its own.
+		// moves the selection down by the arrow key, only to a control of its own.
 		[Fact]
 		public void PadSelectsTopControlOfFocusWindow()
 		{
@@ -253,7 +282,8 @@ namespace GameTests
 				EngineHost.RunFrames(3);
 				Assert.True(ControllerInput.HaveUIInputFromJoystick());
 				Assert.Same(top, window.GetSelectedObject());
-				window.SelectObject(bottom);
+				InputHost.SetKey(KeyCode.DownArrow, true);	// the keyboard's UI map moves the selection too
+				EngineHost.RunFrames(1);
 				Assert.Same(bottom, window.GetSelectedObject());
 				Assert.NotNull(bottom.transform.Find("Selection(Clone)"));
 				window.SelectObject(new GameObject("Elsewhere"));	// not in this window: ignored

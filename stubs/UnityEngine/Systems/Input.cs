@@ -25,7 +25,8 @@ namespace UnityEngine
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-		public static Vector3 mousePosition => InputHost.mousePosition;
+		// A locked cursor stays in the centre of the view.
+		public static Vector3 mousePosition => Cursor.lockState == CursorLockMode.Locked ? new Vector3(Screen.width / 2f, Screen.height / 2f, 0f) : InputHost.mousePosition;
 		public static float GetAxis(string axisName) => InputHost.axes.TryGetValue(axisName, out float v) ? v : 0f;
 		public static int touchCount => InputHost.touches.Count;
 		public static Touch[] touches => InputHost.touches.ToArray();
@@ -104,6 +105,7 @@ namespace UnityEngine
 			inputString = "";
 			TouchScreenKeyboard.last = null;
 			TouchScreenKeyboard.hideInput = false;
+			Cursor.lockState = CursorLockMode.None;
 		}
 	}
 }
