@@ -128,8 +128,10 @@ namespace GameTests
 			PlaneTagBase[] tags = list.GetComponentsInChildren<PlaneTagBase>();
 			Assert.Equal(3, tags.Length);
 			Assert.Equal("Transporter A", tags[1].tn.text);
-			Assert.Equal(Trl.Get("tInTransit"), tags[2].tl.text.Replace("<color=yellow>", "").Replace("</color>", ""));
+			Assert.Equal("Transporter", tags[1].tl.text);	// each ship shows its own type
+			Assert.Equal("<color=yellow>In transit</color>", tags[2].tl.text);
 			Assert.Equal("", away.dockFleetID);
+			Assert.DoesNotContain(away, Player.GetFlyingShips());	// stranded, not ready to fly
 			tags[1].ChangeState();
 			Assert.Equal(0, Player.GetShipsInCurrentBase()[1].state);
 			tags[1].Click();
@@ -156,6 +158,7 @@ namespace GameTests
 			speed.Repair();
 			EngineHost.RunFrames(2);
 			Assert.True(Dialogue.IsVisible());
+			Assert.StartsWith("Youare<color=#FFD33B>130cr</color>short", dialogue.textMessage.text.Replace("\n", "").Replace(" ", ""));
 			dialogue.Yes();
 			EngineHost.RunFrames(40);
 			// 180 for the repair, and the 130 borrowed are paid back twice
@@ -270,7 +273,7 @@ namespace GameTests
 		public void FitWeaponsMountsAnotherCannonOnTheHardpointAndSavesIt()
 		{
 			TestWorld.Fresh();
-			DockedWithShips(eShip.P_interceptor_A);
+			DockedWithShips(eShip.P_fighter_A);
 			GoldManager.Add(1000);
 			Hangar();
 			EngineHost.RunFrames(12);
@@ -286,9 +289,9 @@ namespace GameTests
 			wtb.prefab.reloadButton = Part(wtb.prefab, "reload");
 			list.SetActive(true);
 			CannonTag[] tags = list.GetComponentsInChildren<CannonTag>();
-			Assert.Equal(2, tags.Length);
+			Assert.Equal(3, tags.Length);	// two guns and the rocket pod
 			Assert.False(tags[0].reloadButton.activeSelf);
-			Assert.True(tags[1].reloadButton.activeSelf);
+			Assert.True(tags[2].reloadButton.activeSelf);
 			tags[0].ChangeCannon();
 
 			GameObject mount = new GameObject("Mount");
@@ -313,7 +316,7 @@ namespace GameTests
 			Player.Init();
 			PlayerShipsInBase.RefreshPlayerPlane();
 			Assert.NotNull(HangarCannon(eCannonType.laserGun));
-			Assert.Null(HangarCannon(eCannonType.plasmaGun));
+			Assert.Equal(eCannonType.laserGun, PlayerShipsInBase.planeBody.weapons.GetFirstHardPoint().GetActiveCannon().cannonType);
 		}
 
 		// J119: the ammo shop lists the rockets of the launcher's group; a swap is paid less the loaded rockets' value
@@ -321,7 +324,7 @@ namespace GameTests
 		public void AmmoShopSwapsRocketsForAPriceAndSavesTheType()
 		{
 			TestWorld.Fresh();
-			DockedWithShips(eShip.P_interceptor_A);
+			DockedWithShips(eShip.P_fighter_A);
 			GoldManager.Add(1000);
 			Hangar();
 			EngineHost.RunFrames(12);
@@ -418,7 +421,7 @@ namespace GameTests
 		public void PaintAndDecalAreAppliedAndSaved()
 		{
 			TestWorld.Fresh();
-			DockedWithShips(eShip.P_interceptor_A);
+			DockedWithShips(eShip.P_fighter_B);
 			Hangar();
 			EngineHost.RunFrames(12);
 			PaintDecalList paint = PaintWindow();
@@ -607,7 +610,7 @@ namespace GameTests
 			PlayerShipsInBase h = Hangar();
 			EngineHost.RunFrames(12);
 			h.ChangePlaneState();
-			Assert.Equal(Trl.Get("tShipState_Stay"), h.tmState.text.Split('\n')[0]);
+			Assert.Equal("Stays in the hangar", h.tmState.text.Split('\n')[0]);
 			Add<UnockButton>("Undock").Click();
 			EngineHost.RunFrames(60);
 			Assert.Empty(EngineHost.SceneLoads);

@@ -176,7 +176,7 @@ namespace GameTests
 			ComboKill hud = ComboHud();
 			Assert.Equal(1 + 2, ScoreOfTwoKills());
 			Assert.True(hud.text.gameObject.activeSelf);
-			Assert.Equal(Trl.GetFormat("tComboKillFormat", "2"), hud.text.text);
+			Assert.Equal("COMBO x2", hud.text.text);
 		}
 
 		// J132: without a leaderboard the kills give experience but no score; a missing hull gives nothing

@@ -439,11 +439,11 @@ namespace GameTests
 			Assert.True(LogicManager.GetNode(5).disabled);
 
 			LogicCondition empty = new LogicCondition { condition = LogicCondition.eCondition.fleetAlive };
-			Assert.Equal(Trl.Get("tEditorError_NotAssignedFleet"), empty.ValidateData());
+			Assert.Equal("No fleet chosen.", empty.ValidateData());
 			LogicCondition saved = new LogicCondition { condition = LogicCondition.eCondition.jumpgateProgress, comparer = LogicCondition.Comparer.Less };
 			saved.SetData("G1", 40);
 			Assert.Equal("G1|40;1", saved.Save());
-			Assert.Equal(Trl.GetFormat("tEditorError_WrongCharacterInID", ";"), LogicManager.CheckData_ID("a;b"));
+			Assert.Equal("The ID can't contain \";\".", LogicManager.CheckData_ID("a;b"));
 		}
 
 		// J34: the editor writes an action's picked item back through Identifying (LogicHelper.SetIndexedIdentifiable):

@@ -64,7 +64,7 @@ namespace GameTests
 		{
 			CloudSave_Screen screen = CloudScene();
 			using GameServer server = TestServer.Start();
-			server.Store.AddCode("SPRING", "sku_spacecommander_autodocking");
+			server.Store.AddCode("SPRING", IAPSku.sku_spacecommander_auto_docking);
 
 			Assert.True(Login(screen, true, "pilot@example.com", "secret1").GetResult());
 			Assert.True(CloudSave_UserSession.logged_account_id > 0);
@@ -76,7 +76,7 @@ namespace GameTests
 			var redeem = Request<CloudSave_ServerCoroutine_RedeemCode>(screen, CloudSave_ServerCoroutine.CoroutineType.RedeemCode);
 			redeem.InitParams("SPRING");
 			Assert.True(Run(redeem).GetResult());
-			Assert.Equal("sku_spacecommander_autodocking", redeem.GetResultSku());
+			Assert.Equal(IAPSku.sku_spacecommander_auto_docking, redeem.GetResultSku());
 
 			var change = Request<CloudSave_ServerCoroutine_ChangePassword>(screen, CloudSave_ServerCoroutine.CoroutineType.ChangePassword);
 			change.InitParams("secret1", "secret2");
@@ -106,22 +106,22 @@ namespace GameTests
 			CloudSave_UserSession.clearUser();
 
 			Assert.False(Login(screen, false, "pilot@example.com", "wrong").GetResult());
-			Assert.Equal(Trl.Get(CloudStore.ErrorWrongPassword), screen.infoMessage.GetText());
+			Assert.Equal("Wrong password.", screen.infoMessage.GetText());
 			Assert.True(screen.infoMessage.IsWarning());
 			Assert.False(Login(screen, true, "pilot@example.com", "secret1").GetResult());
-			Assert.Equal(Trl.Get(CloudStore.ErrorAccountExists), screen.infoMessage.GetText());
+			Assert.Equal("An account with this e-mail already exists.", screen.infoMessage.GetText());
 
 			// an empty code is refused, and the account is unchanged
 			Assert.True(Login(screen, false, "pilot@example.com", "secret1").GetResult());
 			var redeem = Request<CloudSave_ServerCoroutine_RedeemCode>(screen, CloudSave_ServerCoroutine.CoroutineType.RedeemCode);
 			redeem.InitParams("");
 			Assert.False(Run(redeem).GetResult());
-			Assert.Equal(Trl.Get(CloudStore.ErrorInvalidCode), screen.infoMessage.GetText());
+			Assert.Equal("This code is not valid.", screen.infoMessage.GetText());
 
 			server.Stop();
 			var load = Request<CloudSave_ServerCoroutine_LoadGameSave>(screen, CloudSave_ServerCoroutine.CoroutineType.LoadGameSave);
 			Assert.False(Run(load).GetResult());
-			Assert.Equal(Trl.Get("tCloudServerCantBeReached"), screen.infoMessage.GetText());
+			Assert.Equal("The server can't be reached. Please check your connection.", screen.infoMessage.GetText());
 		}
 
 		// J23: the controller sends the changed local saves; a login on a clean device brings the game back

@@ -60,7 +60,7 @@ namespace GameTests
 			PlaneTag wing = TagOf(planes[1]);
 			Assert.NotNull(wing);
 			Assert.True(wing.buttons[4].activeSelf);	// "send home" only for wingmen
-			Assert.Contains(Trl.Get("tActivePlane"), TagOf(planes[0]).tn.text);
+			Assert.Contains("(you)", TagOf(planes[0]).tn.text);
 			AIPilot pilot = planes[1].GetComponent<AIPilot>();
 			bool guns = pilot.useProjectiles, fighters = pilot.attackFighters;
 			wing.PressButton(2);
@@ -249,12 +249,12 @@ namespace GameTests
 			new GameObject("Tutorial").AddComponent<Tutorial>();
 			EngineHost.RunFrames(60 * 3);	// steering is enabled 2 s into the mission
 			Assert.Equal((int)eTutorial.go_for_it, Tutorial.GetStep());
-			Assert.Equal(Trl.Get("tTutorial_PC_1"), msg.text.text);
+			Assert.Equal("Turn your ship with the mouse", msg.text.text);
 			PlaneBody me = PlayerSquadron.GetPlaneBody();
 			me.SetHeading(me.heading + 60f);	// what the fly input turns
 			EngineHost.RunFrames(12);
 			Assert.Equal((int)eTutorial.flying, Tutorial.GetStep());
-			Assert.Equal(Trl.Get("tTutorial_2"), msg.text.text);
+			Assert.Equal("Fly on and find the enemy", msg.text.text);
 			Hull enemy = System.Array.Find(Object.FindObjectsOfType<Hull>(), h => h.party == eParty.enemy);	// the mission's pirate comes near
 			enemy.GetComponent<AIPilot>().enabled = false;
 			enemy.transform.position = me.transform.position + me.transform.forward * 300f;

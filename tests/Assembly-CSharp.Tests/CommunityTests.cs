@@ -128,7 +128,7 @@ namespace GameTests
 			Assert.Equal(new[] { "900", "500" }, rows.Select(r => r.points.text).ToArray());
 			Assert.Equal(Color.yellow, rows[0].player.color);
 			Assert.NotEqual(Color.yellow, rows[1].player.color);
-			Assert.Equal(Trl.GetFormat("tCommunityLeaderboardPlayerInfoPosition", "1"), board.playerInfo.text);
+			Assert.Equal("Your position: 1", board.playerInfo.text);
 		}
 
 		static GameObject Line(GameObject parent, string name, float y)

@@ -144,7 +144,7 @@ namespace GameTests
 			var inspector = LevelEditorInspector.Find<LE_LI_Empty>();
 			SimpleNodeHelper helpBox = inspector.GetComponentsInChildren<SimpleNodeHelper>(true).Single();
 			Assert.True(helpBox.IsVisible);
-			Assert.Equal(LogicEditorNodeHelper.GetNodeDescription(fleet), ((TextMesh)LevelEditorScene.Get(helpBox, "tm")).text);
+			Assert.Equal("Creates a fleet of ships at a location.", ((TextMesh)LevelEditorScene.Get(helpBox, "tm")).text);
 
 			EngineHost.RunFrames(1);
 			Assert.True(error.gameObject.activeSelf);

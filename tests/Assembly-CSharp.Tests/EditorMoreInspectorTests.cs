@@ -54,7 +54,7 @@ namespace GameTests
 			Assert.Equal(0, cargo.count);
 			cargoInspector.Add(7);
 			Assert.Equal("3;7", cargo.Save());
-			Assert.Equal(Ware.GetWareName((eWare)3), ((TextMesh)LevelEditorScene.Get(cargoInspector, "tmName")).text);
+			Assert.Equal("Minerals", ((TextMesh)LevelEditorScene.Get(cargoInspector, "tmName")).text);
 
 			var port = (A_Create_Space_Station)scene.AddAction<A_Create_Space_Station>().LogicRef;
 			port.fleetName = "Port";

@@ -12,6 +12,7 @@ namespace GameTests
 
 		internal static Mission MissionScene(int pirates, bool station, params eShip[] ships)
 		{
+			ControllerInput.ForceCreate();	// the input prefab, kept from the menu
 			new GameObject("Player").AddComponent<Player>();
 			GameObject u = new GameObject("Universe");
 			A_AddStarSystem ss = u.AddComponent<A_AddStarSystem>();
@@ -114,7 +115,7 @@ namespace GameTests
 		public void FireFlagShootsPlasmaThatHitsTheEnemyAhead()
 		{
 			TestWorld.Fresh();
-			MissionScene(0, eShip.P_interceptor_A);
+			MissionScene(0, eShip.P_fighter_A);
 			EngineHost.RunFrames(60);
 			Hull enemy = EnemyAhead(120);
 			EngineHost.RunFrames(1);
@@ -187,7 +188,7 @@ namespace GameTests
 			PlayerSquadron.DestroyPlayerShip();
 			EngineHost.RunFrames(60 * 9);
 			Assert.True(GameObject.Find("FailWindow") != null);
-			Assert.Equal(Trl.Get("tFailReason_PlaneDestroyed"), Mission.instance.failText.text);
+			Assert.Equal("Your ship was destroyed.", Mission.instance.failText.text);
 		}
 
 		// J128: an enemy fighter coming at the player's ship beside its line picks it as its target, steers toward it and fires
@@ -273,7 +274,7 @@ namespace GameTests
 			EngineHost.RunFrames(8);
 			RadarSymbol icon = enemy.GetComponentInChildren<RadarSymbol>();
 			Assert.NotNull(icon);
-			Assert.Equal(Radar.c[(int)eParty.enemy], icon.GetComponent<Renderer>().material.GetColor("_Color"));
+			Assert.Equal(Radar.c[2], icon.GetComponent<Renderer>().material.GetColor("_Color"));	// red
 			Assert.True(icon.GetComponent<Renderer>().enabled);
 			RadarSymbol mine = PlayerSquadron.GetPlaneBody().GetComponentInChildren<RadarSymbol>();
 			Assert.False(mine.GetComponent<Renderer>().enabled);

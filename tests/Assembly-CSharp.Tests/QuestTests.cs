@@ -6,7 +6,7 @@ namespace GameTests
 	public class QuestTests
 	{
 		// a job of the wanted type as the board makes it for the corporation
-		static T Generate<T>(eNation corp) where T : class, IQuest
+		internal static T Generate<T>(eNation corp) where T : class, IQuest
 		{
 			for (int i = 0; i < 300; i++)
 				if (QuestFactory.GenerateNewQuest(corp) is T q)
@@ -15,7 +15,7 @@ namespace GameTests
 		}
 
 		// the job board's details window: shown with the job, then its Accept button
-		static void Accept(IQuest q)
+		internal static void Accept(IQuest q)
 		{
 			QuestInfoWindow w = InfoWindow();
 			w.SetQuest(q);
@@ -337,7 +337,7 @@ namespace GameTests
 			Assert.InRange(tags.Length, 1, 2);
 			tags[0].SendMessage("GetQuest");
 			QuestInfoWindow info = w.prefab.questInfoWindow;
-			Assert.StartsWith(Trl.Get("tClient") + ": " + Nations.GetName(eNation.security), info.client.text);
+			Assert.StartsWith("Client: Security", info.client.text);
 			info.SendMessage("Accept");
 			Dialogue.Close();
 			Assert.Equal(eNation.security, Quest.GetCurrentQuest().GetNation());

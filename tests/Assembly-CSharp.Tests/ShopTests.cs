@@ -199,7 +199,7 @@ namespace GameTests
 			EngineHost.RunFrames(3);
 			Assert.True(Player.HasCustomization());
 			Assert.True(button.showObjectsIfPurchased[0].activeSelf);
-			Assert.Equal(Trl.Get("tIAPPurchasedLabel"), button.setPriceText.text);
+			Assert.Equal("Purchased", button.setPriceText.text);
 		}
 
 		// J144: IAP UI is hidden when the build does not use in-app purchases.
@@ -240,13 +240,9 @@ namespace GameTests
 			Assert.Equal(0, GoldManager.Get());
 		}
 
-		// J145: the rewarded interstitial on return to base counts down, then finds no ad: the window closes, no credits.
-		[Fact]
-		public void RewardedInterstitialWithoutAdClosesWithoutCredits()
+		// the rewarded interstitial's window as MUI_click_LoadScene_Fade asks for it on return to base, started
+		internal static ShowRewardedInterstitialAd StartRewardedInterstitial()
 		{
-			TestWorld.Fresh();
-			Player.DeleteAllSaves(false);
-			Player.Init();
 			GameObject holder = new GameObject("RI");
 			holder.SetActive(false);
 			ShowRewardedInterstitialAd ad = holder.AddComponent<ShowRewardedInterstitialAd>();
@@ -259,6 +255,17 @@ namespace GameTests
 			ShowRewardedInterstitialAd.show = true;
 			holder.SetActive(true);
 			EngineHost.RunFrames(2);
+			return ad;
+		}
+
+		// J145: the rewarded interstitial on return to base counts down, then finds no ad: the window closes, no credits.
+		[Fact]
+		public void RewardedInterstitialWithoutAdClosesWithoutCredits()
+		{
+			TestWorld.Fresh();
+			Player.DeleteAllSaves(false);
+			Player.Init();
+			ShowRewardedInterstitialAd ad = StartRewardedInterstitial();
 			Assert.True(ad.wnd.activeSelf);
 			Assert.Equal("The ad starts in 6", ad.textCountdown.text);
 
@@ -432,7 +439,7 @@ namespace GameTests
 			Assert.Equal(2, items.Length);
 			Assert.Equal("Star Traders 2", items[0].title.text);
 			Assert.True(items[0].bkgNewGame.activeSelf);
-			Assert.False(items[0].buttonInstall.activeSelf);	// no store link for this platform
+			Assert.True(items[0].buttonInstall.activeSelf);	// a Windows PC build links to the game's Steam page
 
 			items[1].buttonLink.SendMessage("Click");
 			Assert.Equal(new[] { "https://games.example/orbitminer" }, EngineHost.OpenedURLs.ToArray());

@@ -450,23 +450,26 @@ namespace GameTests
 			Assert.False(c.dockingTrigger.activeSelf);
 		}
 
-		// J78: a finished gate asks for its fee: without the credits it only tells the price; paid, it opens
+		// J78: a finished gate (the gate fleet's own prefab) asks for its fee: without the credits it only tells the price;
+		// paid, it opens and a squadron led by Bomber A passes it into the other system
 		[Fact]
-		public void FinishedGateAsksForItsFee()
+		public void FinishedGateAsksForItsFeeAndIsPassed()
 		{
 			TestWorld.Fresh();
-			MissionScene(0, "W1", eShip.P_interceptor_A,
-				() => new A_CreateJumpgate { fleetID = "G1", createAtLocation = "W1", price = 500, percent = 100, nation = eNation.union }.LogicAction_Execute());
+			MissionScene(0, "W1", eShip.P_interceptor_A, () => {
+				new A_CreateJumpgate { fleetID = "G1", createAtLocation = "W1", price = 500, percent = 100, nation = eNation.union }.LogicAction_Execute();
+				Player.AddShip(eShip.P_bomber_A);
+			});
 			Dialogue dialogue = WideDialogueBox();
 			GoldManager.Add(400 - GoldManager.Get());
-			JumpGateTrigger gate = Object.Instantiate(GatePrefab(false)).GetComponent<JumpGateTrigger>();
 			EngineHost.RunFrames(300);
+			JumpGateTrigger gate = Object.FindObjectOfType<JumpGateTrigger>();
 			Assert.Equal("The gate's fee is <color=#FFD33B>500cr</color>. You can't pay it.", dialogue.textMessage.text);
 			Assert.False(gate.GetComponent<SphereCollider>().enabled);
 
 			Dialogue.Close();
 			GoldManager.Add(200);
-			gate = Object.Instantiate(GatePrefab(false)).GetComponent<JumpGateTrigger>();
+			gate = Object.Instantiate(ShipsManager.GetPrefab(eShip.jumpGate)).GetComponentInChildren<JumpGateTrigger>();	// back at the gate
 			EngineHost.RunFrames(300);
 			Assert.StartsWith("Pay the gate's fee", dialogue.textMessage.text);
 			dialogue.Yes();
@@ -476,6 +479,13 @@ namespace GameTests
 			Dialogue.Close();
 			EngineHost.RunFrames(1);
 			Assert.True(gate.GetComponent<SphereCollider>().enabled);
+
+			PlaneBody lead = PlayerSquadron.GetPlaneBody();
+			Assert.Equal(eShipType.bomber, lead.shipType);
+			gate.SendMessage("OnTriggerEnter", lead.GetComponent<Collider>());
+			Assert.Equal("S1", Player.currentStarSystemID);
+			EngineHost.RunFrames(120);
+			Assert.Equal("mission", EngineHost.SceneLoads.Last());
 		}
 	}
 }
