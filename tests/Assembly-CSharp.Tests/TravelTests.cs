@@ -28,7 +28,7 @@ namespace GameTests
 			SceneObjects(false);
 		}
 
-		// the mission scene in the campaign's own world (LOGIC/Universe: Sol "S1" and Vega "S2", wormhole W1-W2), as a scene
+		// the mission scene in the campaign's own world (LOGIC/Universe: Alpha Centauri "S1" and Vega "S2", wormhole W1-W2), as a scene
 		// loaded anew finds it
 		static void CampaignMissionScene(string system, string at, params eShip[] ships)
 		{
