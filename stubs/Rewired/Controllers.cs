@@ -33,11 +33,12 @@ namespace Rewired
 		internal ActionElementMap MapElement(ControllerMap map, int actionId, string elementName, Pole axisContribution)
 		{
 			KeyCode key = Enum.Parse<KeyCode>(elementName.Replace(" ", ""));
-			return new ActionElementMap(map, actionId, (int)key, elementName, ControllerElementType.Button, axisContribution) { keyCode = key };
+			return new ActionElementMap(map, actionId, (int)key, elementName, ControllerElementType.Button, axisContribution);
 		}
 
-		internal override float GetValue(ActionElementMap element) => Input.GetKey(element.keyCode) ? 1f : 0f;
-		internal override bool GetButtonDown(ActionElementMap element) => Input.GetKeyDown(element.keyCode);
+		// a key's element identifier id is its KeyCode
+		internal override float GetValue(ActionElementMap element) => Input.GetKey((KeyCode)element.elementIdentifierId) ? 1f : 0f;
+		internal override bool GetButtonDown(ActionElementMap element) => Input.GetKeyDown((KeyCode)element.elementIdentifierId);
 	}
 
 	// Rewired's mouse elements by id: the X and Y axes and the wheel (moved this frame), then the buttons.
@@ -105,7 +106,6 @@ namespace Rewired
 		public string elementIdentifierName { get; }
 		public ControllerElementType elementType { get; }
 		public Pole axisContribution { get; }
-		internal KeyCode keyCode { get; init; }
 
 		public ActionElementMap(ControllerMap controllerMap, int actionId, int elementIdentifierId, string elementIdentifierName, ControllerElementType elementType, Pole axisContribution)
 		{

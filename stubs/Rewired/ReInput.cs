@@ -84,8 +84,11 @@ namespace Rewired
 		{
 			float value = 0f;
 			foreach (ActionElementMap e in ActiveElementMaps(actionName))
-				if (Mathf.Abs(e.Value()) > Mathf.Abs(value))
-					value = e.Value();
+			{
+				float v = e.Value();
+				if (Mathf.Abs(v) > Mathf.Abs(value))
+					value = v;
+			}
 			return value;
 		}
 
