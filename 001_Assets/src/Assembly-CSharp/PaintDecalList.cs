@@ -159,6 +159,10 @@ public class PaintDecalList : MonoBehaviour
 		this.InitializePlaneColorSetup();
 		PlayerShip playerPlane = PlayerShipsInBase.playerPlane;
 		GameObject currentShip = PlayerShipsInBase.currentShip;
+		if (this.colorID < 0)
+		{
+			return;
+		}
 		playerPlane.colorSetup.colors[this.colorID] = c;
 		PaintDecalList.updateNow = true;
 	}
