@@ -158,6 +158,9 @@ public class PlayerShip {
 			hardPointSaveString = weapons.GetHardPointsSaveString();
 		} else {
 			hardPointSaveString = "0";
+			missingAmmo = null;
+			missileType = null;
+			return;
 		}
 		missingAmmo = new int[weapons.GetCannonsCount()];
 		missileType = new int[weapons.GetCannonsCount()];
@@ -188,12 +191,15 @@ public class PlayerShip {
 			return;
 		}
 		
+		if (weapons == null) {
+			return;
+		}
 		weapons.LoadHardPointsFromString(hardPointSaveString);
 		int n = Mathf.Min(missingAmmo.Length, weapons.GetCannonsCount());
 		for (int i = 0; i < n; i++) {
 			var cannon = weapons.GetCannon(i);
 			if (cannon == null) {
-				return;
+				continue;
 			}
 			cannon.SetMissingAmmo(missingAmmo[i]);
 			cannon.SetMissileType(missileType[i]);
@@ -202,7 +208,7 @@ public class PlayerShip {
 		for (int i = 0; i < weapons.GetCannonsCount(); i++) {
 			var cannon = weapons.GetCannon(i);
 			if (cannon == null || !cannon.IsEnergetic()) {
-				return;
+				continue;
 			}
 			cannon.SetShootTime(pb.shootTime + shootTimeUpgrade);
 		}
