@@ -272,7 +272,7 @@ public class Missile : MonoBehaviour
         shootTime = Time.time;
         hullDamage = damage;
         this.shooter = shooter;
-        speedMul = startSpeedMul + vel.magnitude;
+        speedMul = startSpeedMul + vel.magnitude / speed;
         aimSpeed = 0f;
         if (p == eParty.enemy)
         {
