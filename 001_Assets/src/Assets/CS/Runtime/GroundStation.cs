@@ -61,7 +61,7 @@ public class GroundStation : MonoBehaviour
         }
         else if (posID < 19)
         {
-            transform.position = (list[posID - 6].transform.position + list[posID - 5].transform.position) / 2;
+            transform.position = (list[posID - 6].transform.position + list[7 + (posID - 12) % 6].transform.position) / 2;
 
             if (connector)
             {
