@@ -600,6 +600,19 @@ namespace GameTests
 			Assert.Equal(0, ps.GetUpgrade(eShipParam.shootTime));
 		}
 
+		// J116: a ship with an empty cargo hold has the cargo system mounted, so its cargo can be upgraded
+		[Fact]
+		public void EmptyCargoHoldCountsAsMounted()
+		{
+			TestWorld.Fresh();
+			DockedWithShips(eShip.P_interceptor_A);
+			Hangar();
+			EngineHost.RunFrames(12);
+			ParamTag cargo = Add<ParamTag>("cargo");
+			cargo.param = eShipParam.cargo;
+			Assert.True(cargo.HasSystem());
+		}
+
 		// J113/J121: a parked ship cannot undock; an empty hardpoint record keeps the prefab's cannons
 		[Fact]
 		public void ParkedShipCannotUndockAndEmptyHardpointRecordKeepsDefaults()

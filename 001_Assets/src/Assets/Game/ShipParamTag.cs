@@ -211,7 +211,7 @@ public class ParamTag : MonoBehaviour
 			case eShipParam.shield:
 				return PlayerShipsInBase.currentShip.GetComponent<EnergyShieldGenerator>() != null;
 			case eShipParam.cargo:
-				return GetCargo() > 0f;
+				return PlayerShipsInBase.currentShip.GetComponent<CargoHold>() != null;
 			case eShipParam.shootTime:
 				return PlayerShipsInBase.planeBody.weapons.HasEnergetic();
 			default:
