@@ -49,9 +49,12 @@ public static class AdsManager
 			return;
 		}
 		fullScreenRequested = true;
-		AdNetwork.ShowAd(watched => onShowFullScreenEvent?.Invoke(false));
-		fullScreenRequested = false;
 		onShowFullScreenEvent?.Invoke(true);
+		AdNetwork.ShowAd(watched =>
+		{
+			fullScreenRequested = false;
+			onShowFullScreenEvent?.Invoke(false);
+		});
 	}
 
 	public static bool CanShowRewardedVideo(eVideoRewardType type)
