@@ -118,6 +118,11 @@ namespace GameTests
 			Assert.False(FleetManager.GetFleetFromAllSystems("F2")?.IsAlive() ?? false);
 			Run(typeof(A_DestroyFleet), "F1");
 			Assert.Null(FleetManager.GetFleetFromAllSystems("F1"));
+			Run(typeof(A_FleetAddShip), "F1;307;2;0"); // the named fleet is gone: nothing to change, no exception
+			Run(typeof(A_SetFleetNation), "F1;7");
+			int ships = Player.GetPlanesCount();
+			Run(typeof(A_AddPlayerShip), "470;F1"); // no station to dock at: the player gets the ship
+			Assert.Equal(ships + 1, Player.GetPlanesCount());
 		}
 
 		// J37: nation names and relations, reputation, war, docking blocks and expansion.

@@ -19,7 +19,7 @@ public class A_AddPlayerShip : LogicAction, ILogicNodeSerializable, ILogicNodeId
         else
         {
             Fleet fleet = FleetManager.GetFleetFromAllSystems(toFleet);        
-            if (fleet.HasHangar() && !Nations.AreEnemy(fleet.GetNation(), eNation.player))
+            if (fleet != null && fleet.HasHangar() && !Nations.AreEnemy(fleet.GetNation(), eNation.player))
                 Player.AddShipToStation((eShip)ship, toFleet);                         
             else 
                 Player.AddShip( (eShip) ship);

@@ -34,6 +34,8 @@ public class A_FleetAddShip : LogicAction, ILogicNodeSerializable, ILogicNodeIde
     public override void LogicAction_Execute()
     {
        Fleet fl = FleetManager.GetFleetFromAllSystems(fleetID);
+        if (fl == null)
+            return;
         for (int i = 0; i < ships.Length; i++)
         {
             fl.AddShips(ships[i], count[i], models[i]);
