@@ -53,7 +53,10 @@ public class A_SetFleetNation : LogicAction, ILogicNodeSerializable, ILogicNodeI
     public override void LogicAction_Execute()
     {
         Fleet fl = FleetManager.GetFleetFromAllSystems(fleetID);
-        fl.SetNation(nation);
+        if (fl != null)
+        {
+            fl.SetNation(nation);
+        }
     }
 
     public string Save()
