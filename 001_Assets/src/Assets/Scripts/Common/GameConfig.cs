@@ -732,8 +732,8 @@ public class GameConfig : MonoBehaviour
           li.availableSoon = lans.array1[i].IndexOf('-') >= 0;
           li.fileName = partsNonEmpty[0];
           if(camp) {
-              int dotTxt = li.fileName.IndexOf('.');
-              if(dotTxt >= 0)
+              int dotTxt = li.fileName.LastIndexOf('.');
+              if(dotTxt >= 2)
                   li.languageCode = li.fileName.Substring(dotTxt-2, 2); // get 'Homeland.en.txt' => 'en' part
               else
                   Debug.LogError("GetLocalizationsInfo - .txt missing " + lans.array2[i]);
