@@ -158,6 +158,19 @@ namespace GameTests
 			Assert.Equal(0f, Time.timeScale);
 		}
 
+		// J124: next ship with no current ship while every ship has jumped out: none is found, nothing breaks
+		[Fact]
+		public void NextShipWithNoCurrentShipAndAllJumpedOutFindsNone()
+		{
+			TestWorld.Fresh();
+			MissionScene(0, eShip.P_interceptor_A, eShip.P_interceptor_A);
+			EngineHost.RunFrames(130);
+			foreach (PlaneBody p in PlayerSquadron.GetPlanes()) p.transform.position = new Vector3(0, 0, 10000);
+			typeof(PlayerSquadron).GetField("plane", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+			PlayerSquadron.SelectNextShip(true);
+			Assert.Null(PlayerSquadron.GetPlaneBody());
+		}
+
 		// J125: the ship flies ahead under its own engines, boost raises the throttle and heats the engine
 		[Fact]
 		public void ShipFliesAheadAndBoostHeatsTheEngine()

@@ -325,7 +325,7 @@ public class PlayerSquadron : MonoBehaviour
         }
         if (next)
         {
-            if (i == planes.Length - 1)
+            if (i >= planes.Length - 1)
 	    {
                 i = 0;
 	    }
