@@ -150,6 +150,19 @@ namespace GameTests
 			Assert.Equal(0, production[(int)eWare.nutrients]);
 		}
 
+		// J85: the farm takes its two inputs from one stock of water: one unit is not enough, the stock never goes negative
+		[Fact]
+		public void FarmWithOneWaterDoesNotRun()
+		{
+			EconomyWorld.Build(0);
+			EconomyWorld.Station("ST_OWN", "L5", eNation.player, "Own", eShip.station_A_capital, eShip.station_A_farm, eShip.station_A_landing_hangar);
+			Shop shop = ShopManager.AddShop("ST_OWN");
+			shop.Set(eWare.water, 1);
+			Player.PassTime(1);
+			Assert.Equal(1, shop.GetNum(eWare.water));
+			Assert.Equal(0, shop.GetNum(eWare.nutrients));
+		}
+
 		// J85 prices: 1.3× the base price when the stock is empty, down to 0.7× when plenty, never under 4
 		[Fact]
 		public void WarePriceFollowsStock()

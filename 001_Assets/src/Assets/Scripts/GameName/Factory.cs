@@ -263,7 +263,7 @@ public class FactoryManager {
         }
 
         var mat2 = chain[(int)type * 4 + 1];
-        if (mat2 != eWare.num && shop.GetNum(mat2) < 1) {
+        if (mat2 != eWare.num && shop.GetNum(mat2) < (mat2 == mat1 ? 2 : 1)) {
             return;
         }
 
