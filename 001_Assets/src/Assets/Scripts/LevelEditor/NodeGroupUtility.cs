@@ -132,6 +132,7 @@ namespace LevelEditor
                 
                 SetMaterial(node, LogicNodeDrawer.SelectType.Default);
                 addWithinRange.RemoveAt(i);
+                creatingGroup.Remove(node);
                 node.nodeGroup = null;
             }
         }
