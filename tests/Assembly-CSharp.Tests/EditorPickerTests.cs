@@ -309,6 +309,10 @@ namespace GameTests
 			inspector.Hide();
 			Inspect<LE_LI_Dialog>(node);
 			Assert.Equal("Welcome, pilot.\nDock at the port.", inspector.GetComponentsInChildren<MultilineInputColliderSink>().Single().GetText());
+
+			LogicEditorDialogs.Set("7", "#Nova_Two\nHi.\n#Nova\nSee \\#Nova there.\n"); // a renamed character: only its own marks change
+			LevelEditorScene.Call(inspector, "AlterCharacterId", new DialogCharacter("#Nova"), "#Star");
+			Assert.Equal("#Nova_Two\nHi.\n#Star\nSee \\#Nova there.\n", LogicEditorDialogs.Get("7"));
 		}
 		// J53: the shop's ware inspector lists all 15 wares at 0; a ware's count goes up and never below 0 (its minus
 		// button off at 0).

@@ -236,7 +236,13 @@ namespace LevelEditor
             int[] ids = new int[LogicEditorDialogs.dialogs.Count];
             LogicEditorDialogs.dialogs.Keys.CopyTo(ids, 0);
             foreach(var id in ids)
-                LogicEditorDialogs.dialogs[id] = LogicEditorDialogs.dialogs[id].Replace(oldId, newId);
+            {
+                string[] parts = LogicEditorDialogs.dialogs[id].Split('\n');
+                for (int k = 0; k < parts.Length; k++)
+                    if (parts[k].Trim() == oldId)
+                        parts[k] = parts[k].Replace(oldId, newId);
+                LogicEditorDialogs.dialogs[id] = string.Join("\n", parts);
+            }
 
             foreach(var line in lines)
             {
@@ -362,6 +368,8 @@ namespace LevelEditor
         void RemoveDialogueLine(DialogueLine dialogueLine)
         {
             lines.Remove(dialogueLine);
+            for (int i = 0; i < lines.Count; i++)
+                lines[i].inputSink.GetComponent<MUI_click_CallFunction_Int>().param = i;
             
             DestroyImmediate(dialogueLine.gameObject);
             
@@ -502,7 +510,7 @@ namespace LevelEditor
         {
             base.Hide();
             characterCreator.gameObject.SetActive(true);
-            editingCharacter = characterCreator.Create(string.Format("#{0}", new Unity.Mathematics.Random(874892375).NextInt()));
+            editingCharacter = characterCreator.Create(string.Format("#{0}", UnityEngine.Random.Range(int.MinValue, int.MaxValue)));
             characterCreator.onModified = FinishCharacterEditing;
             characterCreator.SetNameFromID(string.Empty);
         }
@@ -566,6 +574,7 @@ namespace LevelEditor
             {
                 A_Dialoque_Question q = LogicAction.Create<A_Dialoque_Question>(dialog.Node);
                 q.textID = dialog.textID;
+                q.useNotification = dialog.useNotification;
                 dialogQuestion = q;
                 dialog = q;
             }
@@ -573,6 +582,7 @@ namespace LevelEditor
             {
                 A_Dialoque q = LogicAction.Create<A_Dialoque>(dialog.Node);
                 q.textID = dialog.textID;
+                q.useNotification = dialog.useNotification;
                 dialogQuestion = null;
                 dialog = q;
             }
