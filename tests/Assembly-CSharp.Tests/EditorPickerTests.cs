@@ -279,6 +279,12 @@ namespace GameTests
 			Assert.Equal(port.GetID(), ((ShopAddGroupShip)node.LogicRef).Identifying);
 			Assert.True(inspector.gameObject.activeSelf);
 			Assert.Equal("Port", ((TextMesh)LevelEditorScene.Get(inspector, "shopNameTm")).text);
+
+			list.Show(string.Empty, LE_LI_FilteredLogicList.SpaceWithJumpgates);
+			list.NextType();
+			list.NextType(); // jumpgates, the fifth type
+			list.Show(string.Empty, LE_LI_FilteredLogicList.DefaultSpaceUnits); // four types: back to all units
+			Assert.Contains("Port", Lines());
 		}
 		// J55: the dialogue inspector starts with one empty page; pasted text fills its pages, Finish keeps it under the
 		// node's text id (character mark and text), and the dialogue opens again with it.

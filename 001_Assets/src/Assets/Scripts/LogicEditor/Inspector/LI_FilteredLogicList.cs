@@ -51,6 +51,8 @@ namespace LevelEditor
         {
             identifying = null;
             this.types = types;
+            if (currentFilterIndex >= types.Length)
+                currentFilterIndex = 0;
             this.titles = titles;
             this.filter = filter;
             this.sort = sort;
