@@ -23,9 +23,14 @@ public class MultilineInputColliderSink : MonoBehaviour
     {
         List<MultilineInputColliderSinkSender> pages = Ordered();
         string[] texts = new string[pages.Count];
+        int used = 0;
         for (int i = 0; i < pages.Count; i++)
+        {
             texts[i] = pages[i].GetText();
-        return string.Join("\n", texts);
+            if (!string.IsNullOrEmpty(texts[i]))
+                used = i + 1;
+        }
+        return string.Join("\n", texts, 0, used);
     }
 
     public void CopyText()
