@@ -205,7 +205,7 @@ namespace LevelEditor
 
 		private void SetCount(int count)
 		{
-			if (IsBigShip()) return;
+			if (currentIdx == -1 || IsBigShip()) return;
 			
 			fleet.count[currentIdx] = Math.clamp(count, 1, 100);
             scroll.container.transform.GetChild(currentIdx).GetComponent<WindowItem>().textMeshes[1].text = fleet.count[currentIdx].ToString();
