@@ -34,6 +34,7 @@ namespace LevelEditor
 		{
 			base.Show(_entity);
 
+			if (!ReferenceEquals(action, _entity)) currentIdx = -1;
 			action = (A_FleetAddShip)_entity;
 			tmTitle.text = LogicEditorNodeHelper.GetNodeTitle(action);
 			
@@ -240,7 +241,7 @@ namespace LevelEditor
 
 		private void SetCount(int count)
 		{
-			if (IsBigShip()) return;
+			if (currentIdx == -1 || IsBigShip()) return;
 
 			int cnt = math.clamp(count, 1, 100);
 			action.count[currentIdx] = cnt;
