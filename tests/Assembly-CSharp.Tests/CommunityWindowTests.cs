@@ -152,5 +152,22 @@ namespace GameTests
 			Assert.StartsWith("Author: Ace", author.text);
 			CloudSave_UserSession.clearUserAndSession();
 		}
+
+		// J25: the window closed and opened again while its list loads asks for the list again and shows it.
+		[Fact]
+		public void CommunityWindowReopenedWhileLoadingShowsList()
+		{
+			CloudTests.CloudScene();
+			MenuTests.EnglishTexts();
+			using GameServer server = TestServer.Start();
+			WindowCommunity wnd = CommunityWindow();
+			wnd.gameObject.SetActive(true);
+			EngineHost.RunFrames(1);
+			Assert.True(Requesting(wnd));
+			wnd.gameObject.SetActive(false);
+			wnd.gameObject.SetActive(true);
+			TestServer.RunUntil(() => !Requesting(wnd));
+			Assert.Equal("No campaigns found.", wnd.requestStatus.text);
+		}
 	}
 }

@@ -98,6 +98,8 @@ public class WindowCommunity : MonoBehaviour
 	void OnDisable()
 	{
 		MUI_data.Save();
+		if (requestCampaigns != null)
+			requestCampaignsAfterEnable = true;
 		CancelRequestCampaigns();
 	}
 
