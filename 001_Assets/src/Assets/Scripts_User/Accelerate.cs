@@ -14,7 +14,7 @@ public class Accelerate : MonoBehaviour {
 	}
 
 	void Update () {
-		if(temperature > 0 && working < 1) temperature = Mathf.Max(0, temperature - Time.deltaTime * (0.3f * EnergyConfig.GetEngineMul() / PlayerSquadron.GetPlaneBody().overdrive));
+		if(temperature > 0 && working < 1 && PlayerSquadron.GetPlaneBody() != null) temperature = Mathf.Max(0, temperature - Time.deltaTime * (0.3f * EnergyConfig.GetEngineMul() / PlayerSquadron.GetPlaneBody().overdrive));
 		if(working > 0) working--;
 
 		BoostAudio();
