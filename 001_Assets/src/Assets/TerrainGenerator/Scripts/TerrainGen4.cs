@@ -515,6 +515,7 @@ public class TerrainGen4 : MonoBehaviour
 		{
 			Debug.Log( "Iterations>20 at " + t + " / " + tIndex );
 			BreakTriangle( t, vIndex );
+			vIndex += 1;
 			return;
 		}
 		int ti2 = FindConnectedTriangle( t );
