@@ -51,6 +51,9 @@ public class Dialogue : MonoBehaviour
         if (Fade.IsFadingOut())
             return;
 
+        if (IsVisible())
+            Close();
+
         yesNo = true;
 
         instance.closeCallback = _closeCallback;
