@@ -64,7 +64,7 @@ namespace GameTests
 			variants.AddComponent<DeleteRandomChildren>();
 			variants.SetActive(true);
 			EngineHost.RunFrames(1);
-			Assert.Equal(0, variants.transform.childCount);	// every child goes (§g "maybe meant": left as written)
+			Assert.Equal(1, variants.transform.childCount);	// one child, chosen at random, stays
 
 			ShowPCMapIcon noIcon = Make<ShowPCMapIcon>("MapIcon", s => { });
 			EngineHost.RunFrames(1);

@@ -11,7 +11,9 @@ public class DeleteRandomChildren : MonoBehaviour {
 		if (cnt < 2)
 			return;
 		
+		int keep = Random.Range(0, cnt);
 		for (int i = 0; i < cnt; i ++)
+			if (i != keep)
 				Destroy(children[i].gameObject);
 	}
 }
