@@ -205,6 +205,15 @@ public class HullManager : MonoBehaviour {
 			}
 		}
 
+		if(nearest == null && lastForMissile != null)
+		{
+			for(int i=0; i<num; i++)
+			{
+				if(data[i] == lastForMissile && lastForMissile.party != party && dist > (p0 - lastForMissile.transform.position).sqrMagnitude)
+					nearest = lastForMissile;
+			}
+		}
+
 		lastForMissile = nearest;
 		return nearest;
 	}
