@@ -85,6 +85,17 @@ namespace GameTests
 			Assert.True(SpaceMap.CanShowWormholes());
 		}
 
+		// The logic stepped after the current campaign changed runs the nodes of the new campaign.
+		[Fact]
+		public void LogicSteppedAfterCampaignChangeRunsTheNewCampaign()
+		{
+			TestWorld.Fresh();
+			StartCampaign();
+			Campaign.SetCurrent("1");
+			LogicManager.StepLogic();
+			Assert.Null(LogicManager.GetNode(5)); // campaign 1 has one node only
+		}
+
 		// J36: fleets and stations made, changed, sent, marked and removed by the logic.
 		[Fact]
 		public void FleetActionsChangeTheFleetsTheyName()

@@ -154,6 +154,8 @@ public class LogicManager : MonoBehaviour
         if (instance != null)
         {
             Destroy(instance.gameObject);
+            instance = null;
+            nodes = null;
         }
 
         CampaignLocalization.LoadLogicTranslations(Campaign.Factory.Create(Campaign.CurrentId));
