@@ -120,7 +120,7 @@ namespace LevelEditor
             mesh.SetVertices(vertices);
             mesh.SetUVs(0, uv);
 
-            mesh.bounds = new Bounds(Vector3.zero, new Vector3(math.abs(p.x - q.x), math.abs(p.y - q.y), 0));
+            mesh.RecalculateBounds();
         }
     }
 }
