@@ -75,6 +75,7 @@ namespace LevelEditor
 			if ( idx != 0 || identifyingString.IndexOf(':') != -1 )
 			{
 				string[] split = identifyingString.Split(':');
+				if ( idx >= split.Length ) Array.Resize(ref split, idx + 1);
 				split[idx] = val;
 				val = "";
 
