@@ -74,7 +74,7 @@ namespace LevelEditor
             else
             {
                 string[] jumpgateName = GetJumpgateName();
-                tmLocation.text = jumpgateName[0] + " - " + jumpgateName[1];
+                tmLocation.text = (jumpgateName.Length >= 2) ? (jumpgateName[0] + " - " + jumpgateName[1]) : string.Empty;
                 tmLocation.gameObject.GetComponent<MUI_setup_TextArea>().Calculate();
                 btnLocation.SetIcon(LogicIcons.EditorMain.Find);
             }
