@@ -240,6 +240,7 @@ namespace LevelEditor
 
             currentStyle = style;
 
+            BuildCurrentPartList();
             UpdateStationBuilder();
             UpdateStyleText();
             SetDirty();
