@@ -25,7 +25,7 @@ public class MUI_CreateTextShadow : MonoBehaviour {
 			if (tmThis != null && tmShadow != null) {
 				if (tmThis.text != tmShadow.text) {
 					tmShadow.text = tmThis.text;
-					tmShadow.transform.localScale = tmThis.transform.localScale;
+					tmShadow.transform.localScale = new Vector3(1, 1, 1);
 				}
 			}
 		}
