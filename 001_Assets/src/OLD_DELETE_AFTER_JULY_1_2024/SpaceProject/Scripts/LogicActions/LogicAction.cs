@@ -41,7 +41,7 @@ public abstract class LogicAction : ILogicAction, ILogicEntity
     public static LogicAction Create(Type type, LogicEditorNode node = null)
     {
         LogicAction desc = __Create(type);
-        desc?._node = node; // null for the MonoBehaviour world actions (LOGIC/Universe only): their nodes are dropped
+        if (desc != null) desc._node = node; // null for the MonoBehaviour world actions (LOGIC/Universe only): their nodes are dropped
         return desc;
     }
 
