@@ -220,23 +220,23 @@ public class ControllerGlyphs
             new DeviceGlyphElement(1, (char)'h'), //-left
             new DeviceGlyphElement(2, (char)'c'), //+right
             new DeviceGlyphElement(3, (char)'c'), //-right
-            new DeviceGlyphElement(4, (char)'w'), //left trigger
-            new DeviceGlyphElement(5, (char)'r'), //right trigger
-            new DeviceGlyphElement(6, (char)'y'), //west button
-            new DeviceGlyphElement(7, (char)'i'), //south button
-            new DeviceGlyphElement(8, (char)'f'), //north button
-            new DeviceGlyphElement(9, (char)'j'), //east button
-            new DeviceGlyphElement(10, (char)'z'), //left shoulder
-            new DeviceGlyphElement(11, (char)'v'), //right shoulder
+            new DeviceGlyphElement(4, (char)'j'), //left trigger
+            new DeviceGlyphElement(5, (char)'v'), //right trigger
+            new DeviceGlyphElement(6, (char)'w'), //west button
+            new DeviceGlyphElement(7, (char)'r'), //south button
+            new DeviceGlyphElement(8, (char)'y'), //north button
+            new DeviceGlyphElement(9, (char)'i'), //east button
+            new DeviceGlyphElement(10, (char)'f'), //left shoulder
+            new DeviceGlyphElement(11, (char)'z'), //right shoulder
             new DeviceGlyphElement(12, (char)'n'), //select
             new DeviceGlyphElement(13, (char)'l'), //start
-            new DeviceGlyphElement(14, (char)'n'), //left stick button
-            new DeviceGlyphElement(15, (char)'g'), //right stick button
-            new DeviceGlyphElement(16, (char)'x'), //dpad up
-            new DeviceGlyphElement(17, (char)'s'), //dpad down
-            new DeviceGlyphElement(18, (char)'a'), //dpad left
-            new DeviceGlyphElement(19, (char)'o'), //dpad right
-            new DeviceGlyphElement(20, (char)'p'), //left stick horizontal
+            new DeviceGlyphElement(14, (char)'g'), //left stick button
+            new DeviceGlyphElement(15, (char)'x'), //right stick button
+            new DeviceGlyphElement(16, (char)'s'), //dpad up
+            new DeviceGlyphElement(17, (char)'a'), //dpad down
+            new DeviceGlyphElement(18, (char)'o'), //dpad left
+            new DeviceGlyphElement(19, (char)'p'), //dpad right
+            new DeviceGlyphElement(20, (char)'h'), //left stick horizontal
             new DeviceGlyphElement(21, (char)'h'), //left stick vertical
             new DeviceGlyphElement(22, (char)'c'), //right stick horizontal
         }),
