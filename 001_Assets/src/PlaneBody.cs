@@ -443,7 +443,7 @@ public class PlaneBody : MonoBehaviour
                         }
                         avoidJoystick.x = Vector3.Dot(lastCollisionNormal, transform.right);
                         avoidJoystick.y = Vector3.Dot(lastCollisionNormal, transform.up);
-                        if (avoidMul < 1)
+                        if (avoidMul < 1 && speed > 0)
                         {
                             avoidMul += Time.deltaTime * 3 * ((speed * 2 - length) / speed);
                         }
