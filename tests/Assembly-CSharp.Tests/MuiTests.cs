@@ -320,5 +320,14 @@ namespace GameTests
 			EngineHost.RunFrames(1);
 			Assert.False(ControllerInput.GetMenu());	// only on the frame the key goes down
 		}
+
+		// J162: the menu key is asked for in the first frames, before the input object has its player: no request, no error.
+		[Fact]
+		public void MenuKeyBeforeControlsStartIsNotAnError()
+		{
+			TestWorld.Fresh();
+			Assert.False(ControllerInput.GetPause());	// creates the input object from its prefab
+			Assert.False(ControllerInput.GetMenu());
+		}
 	}
 }

@@ -875,7 +875,7 @@ public class ControllerInput : MonoBehaviour
 				(Platform.google_ChromeOS && !Platform.ChromeOS_keyboard_folded))
 		{
 			if (!IngameUIEditor.IsEditing())
-				if (instance != null)
+				if (instance != null && instance.rplayer != null)
 				if (instance.rplayer.controllers.maps.GetFirstElementMapWithAction(ControllerType.Keyboard, ACTION_BUTTONS[(int)eAction.Menu], true) == null)
 				if (MUI_Input.backKeyCode != KeyCode.None)
 				if (Input.GetKeyDown( MUI_Input.backKeyCode ))
