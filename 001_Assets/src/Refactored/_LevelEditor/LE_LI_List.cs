@@ -51,6 +51,7 @@ namespace LevelEditor
             onDisable   = null;
             onEnable    = null;
             this.sort   = sort;
+            selectedIdx = -1;
 
             Show();
 
