@@ -73,16 +73,9 @@ public class LogicEditorManager : MonoBehaviour {
         Clear();
         EnableNodeSelection();
 
-        LevelEditorGestureHandler.OnMove += delegate (IMovable movable, Vector2 position) {
-            if (!ui.activeInHierarchy) return;
-            if (movable != null) movable.OnMove(CalculatePosition(position));
-        };
-        LevelEditorGestureHandler.OnLeaveMovable += delegate (IMovable movable) {
-            AlterChange();
-        };
-        LevelEditorGestureHandler.OnBeginMove += delegate (IMovable movable) {
-            nodePopup.HideImmedietly();
-        };
+        LevelEditorGestureHandler.OnMove += HandleMove;
+        LevelEditorGestureHandler.OnLeaveMovable += HandleLeaveMovable;
+        LevelEditorGestureHandler.OnBeginMove += HandleBeginMove;
 
         SetupAmbient();
 
@@ -103,7 +96,21 @@ public class LogicEditorManager : MonoBehaviour {
     void OnApplicationQuit() {
         quitting = true;
     }
+    private void HandleMove(IMovable movable, Vector2 position) {
+        if (!ui.activeInHierarchy) return;
+        if (movable != null) movable.OnMove(CalculatePosition(position));
+    }
+    private void HandleLeaveMovable(IMovable movable) {
+        AlterChange();
+    }
+    private void HandleBeginMove(IMovable movable) {
+        nodePopup.HideImmedietly();
+    }
     void OnDestroy () {
+        LevelEditorGestureHandler.OnMove -= HandleMove;
+        LevelEditorGestureHandler.OnLeaveMovable -= HandleLeaveMovable;
+        LevelEditorGestureHandler.OnBeginMove -= HandleBeginMove;
+        DisableNodeSelection();
         instance = null;
         if (!quitting && restoreLanguage.Length > 0) Trl.SetLanguage(restoreLanguage, false);
     }
