@@ -147,7 +147,7 @@ public abstract class Window : MonoBehaviour, IWindow
 			c.y = (rows - 1) * offsetY * 0.5f;
 
 			x -= c.x;
-			y -= c.y;
+			y += c.y;
 		}
 
 		int idx = 0;
@@ -196,7 +196,7 @@ public abstract class Window : MonoBehaviour, IWindow
 			c.y = (rows - 1) * offsetY * 0.5f;
 
 			x -= c.x;
-			y -= c.y;
+			y += c.y;
 		}
 
 		int idx = 0;
