@@ -661,6 +661,22 @@ namespace GameTests
 			Assert.False(helper.gameObject.activeSelf);
 		}
 
+		// J157: a default frame around a control with no default text shows without an error.
+		[Fact]
+		public void HelpOverlayShowsDefaultFrameWithoutDefaultText()
+		{
+			TestWorld.Fresh();
+			StartPointer().GetComponent<Camera>().nearClipPlane = 0.01f;
+			GameObject target = Button("Undock", new Vector3(3, 0, 5));
+			WindowHelper helper = Make<WindowHelper>("Help", h =>
+			{
+				SetField(h, "defaultDescriptor", new WindowHelper.Descriptor { target = target.GetComponent<Collider>() });
+				SetField(h, "container", Child(h.gameObject, "Container").transform);
+			});
+			helper.Show();
+			Assert.True(helper.transform.Find("Holder").GetChild(0).gameObject.activeSelf);
+		}
+
 		// J158: queued dialogues show one after another as each is closed.
 		[Fact]
 		public void QueuedDialoguesShowInTurn()

@@ -96,7 +96,7 @@ public class WindowHelper : MonoBehaviour
 			else return;
 		}
 
-		descriptions[idx].Toggle(toggle);
+		if (descriptions[idx] != null) descriptions[idx].Toggle(toggle);
 		if (frames[idx] != null)
 		{
 			frames[idx].Toggle(toggle);
