@@ -47,6 +47,8 @@ public static class FleetManager {
 		if (ss.fleets == null)
 			ss.fleets = new List<Fleet>();
 		ss.fleets.RemoveAll(o => o.GetID() == f.GetID());
+		if (f.system != null && f.system != ss && f.system.fleets != null)
+			f.system.fleets.RemoveAll(o => o.GetID() == f.GetID());
 		f.system = ss;
 		ss.fleets.Add(f);
 	}
