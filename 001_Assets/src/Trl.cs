@@ -508,12 +508,12 @@ public class Trl : MonoBehaviour {
 		pos = 0;
 		while( (p = text.IndexOf('#',pos))>=0 ) {
 			q = text.IndexOf('\n',p);
-			if( q<0 ) break;
+			if( q<0 ) q = text.Length;
 			r = text.IndexOf('>',p);
 			if( r>=0 && r<q)
 				q = r;
 			tags.Add(text.Substring(p,q-p));
-			pos = q+1;
+			pos = Math.Min(q+1, text.Length);
 		}
 		return tags;
 	}
