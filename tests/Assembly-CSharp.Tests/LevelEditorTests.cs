@@ -74,6 +74,22 @@ namespace GameTests
 			Assert.Contains(start.actions, a => a is A_Node_Activate activate && activate.id == end.id);
 		}
 	
+		// A node left without an action is not saved, nor the link to it: the project opens again.
+		[Fact]
+		public void LinkToNodeWithoutActionIsNotSaved()
+		{
+			TestWorld.Fresh();
+			LevelEditorScene scene = LevelEditorScene.Build();
+			Project.Create("Empty Node");
+			string id = Project.Current.ID;
+			scene.ShowLogic();
+			scene.drawer.ConnectNodes(NodeWith<PlayerAddGroupShip>(), scene.manager.AddNode((int)LogicEditorNode.Type.Action), default(Color), isInitialization: true, skipLogicalConnection: false);
+			LevelEditorScene.CtrlKey(KeyCode.S);
+			Project.Unload();
+			Project.Load(id);
+			Assert.Equal(3, LogicEditorManager.GetNodes().Count);
+		}
+
 		// J67: test-play from the editor starts the project as the current campaign (mission scene), its logic runs;
 		// back in the editor the project is reloaded and the test state can be kept and picked again.
 		[Fact]

@@ -852,7 +852,11 @@ public static class LogicEditorSerializer
 			JSONObject connections = new JSONObject(JSONObject.Type.ARRAY);
 			for (int j = 0; j < nodes[i].node.next.Count; j++)
 			{
-				connections.Add(IndexOf(nodes, nodes[i].node.next[j]));
+				int target = IndexOf(nodes, nodes[i].node.next[j]);
+				if (target != -1)
+				{
+					connections.Add(target);
+				}
 			}
 			nodeSave.AddField("t", (int)nodes[i].node.type);
 			nodeSave.AddField("n", connections);
