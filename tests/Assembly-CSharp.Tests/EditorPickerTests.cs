@@ -65,6 +65,10 @@ namespace GameTests
 			Assert.Equal(new[] { 2, 2 }, shop.items.Select(i => i.amount));
 			var scroll = (MUI_ClippedScroll)LevelEditorScene.Get(inspector, "scroll");
 			Assert.Equal("2", scroll.container.transform.GetChild(0).GetComponent<WindowItem>().textMeshes[1].text);
+
+			drawer.Show(); // a fleet's drawer after the player's ships, the fleet unchanged: the list is redrawn
+			var drawn = ((MUI_ClippedScroll)LevelEditorScene.Get(drawer, "scroll")).container.GetComponentsInChildren<WindowItem>().Select(w => w.textMeshes[0].text);
+			Assert.DoesNotContain(ShipsManager.GetPrefab(eShip.P_fighter_B, true).GetComponent<PlaneBody>().GetPlaneName(), drawn);
 		}
 			// J57 (and the jumpgate inspector): choosing the location opens the chooser on the map; a click near a wormhole
 		// lists the locations there, a pick hands the id back and the inspector names the gate's two systems.

@@ -347,6 +347,7 @@ namespace LevelEditor
       {
         onlyPlayer = false;
         GroupModels();
+        ChangeGroup(0);
       }
       cam.targetTexture = rt;
       cam.enabled = true;
@@ -474,7 +475,8 @@ namespace LevelEditor
       scroll.AutoAdjustToContents (true);
       scroll.ResetPosition();
       
-      SelectShip(0);
+      if (group.Count > 0)
+        SelectShip(0);
     }
 
     public void SetCurrentShip(eShip ship)
