@@ -130,6 +130,7 @@ public class LogicNodeDrawer : MonoBehaviour {
         if (moveMode == MoveMode.Child) {
             var movedNodes = data.movedChildrenNodes;
             movedNodes.Clear ();
+            movedNodes.Add (node.id);
 
             var groupMovingNodes = data.groupMovingNodes;
             groupMovingNodes.Clear ();
