@@ -280,6 +280,9 @@ namespace GameTests
 			label.text = "";
 			cut.TextChanged();
 			Assert.Equal("", label.text);
+			label.text = "Hello world >";	// a '>' with no tag before it is a visible character
+			cut.TextChanged();
+			Assert.Equal("Hell...", label.text);
 
 			TextMesh title = Make<TextMesh>("Title", t => { t.text = "Very long window title"; t.gameObject.AddComponent<MUI_setup_TextArea>().W = 5; });
 			EngineHost.RunFrames(1);

@@ -39,7 +39,7 @@ public class MUI_cut_TextArea : MonoBehaviour
 		string[] lines;
 		if (textMesh.text.IndexOf('\r') >= 0)
 		{
-			lines = textMesh.text.Split('\r');
+			lines = textMesh.text.Replace("\r\n", "\r").Split('\r');
 		}
 		else
 		{
@@ -55,21 +55,29 @@ public class MUI_cut_TextArea : MonoBehaviour
 			bool cut = false;
 			for (float width = GetTextWidth(line, restoreOldText: false); width + suffixWidth > maxWidth && line.Length > 0; width -= GetCharWidth(line[line.Length - 1], restoreOldText: false), line = line.Remove(line.Length - 1), suffixWidth = textWidth, cut = true)
 			{
-				if (!textMesh.richText || line[line.Length - 1] != '>')
+				while (textMesh.richText && line.Length > 0 && line[line.Length - 1] == '>')
 				{
-					continue;
-				}
-				int tagStart = line.Length - 1;
-				while (tagStart > 0)
-				{
+					int tagStart = line.Length - 1;
+					while (tagStart > 0)
+					{
+						if (line[tagStart] != '<')
+						{
+							tagStart--;
+							continue;
+						}
+						break;
+					}
 					if (line[tagStart] != '<')
 					{
-						tagStart--;
-						continue;
+						break;
 					}
+					line = line.Substring(0, tagStart);
+				}
+				if (line.Length == 0)
+				{
+					cut = true;
 					break;
 				}
-				line = line.Substring(0, tagStart);
 			}
 			if (i > 0)
 			{
