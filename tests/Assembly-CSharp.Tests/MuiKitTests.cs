@@ -158,6 +158,8 @@ namespace GameTests
 			EngineHost.RunFrames(2);
 			field.SendMessage("Click");
 			EngineHost.RunFrames(1);
+			field.SendMessage("ControllerClick");	// a pad click on the field already reading keys: still one reader
+			EngineHost.RunFrames(1);
 			Type("Hello");
 			Type("\b");
 			Key(KeyCode.LeftArrow);

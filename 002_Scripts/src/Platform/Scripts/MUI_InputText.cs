@@ -266,6 +266,10 @@ public class MUI_InputText : MonoBehaviour {
             }
 
             // otherwise call coroutine for reading from input
+            if (selected)
+            {
+                return;
+            }
             StartCoroutine(ReadKbdInputCoroutine(textVal.Length));
         }
 
@@ -443,6 +447,7 @@ public class MUI_InputText : MonoBehaviour {
                 pos -= GetCharWidth( textField[0], false );
                 textField = textField.Substring( 1 );
                 firstVisibleTextIndex++;
+                cursorPos--;
             }
 
 
