@@ -19,7 +19,7 @@ public static class EnumExt
   {
     if (value == null)
       throw new ArgumentNullException("value");
-    if (!Enum.IsDefined(variable.GetType(), value))
+    if (value.GetType() != variable.GetType())
       throw new ArgumentException(String.Format(
          "Enumeration type mismatch.  The flag is of type '{0}', was expecting '{1}'.",
          value.GetType(), variable.GetType()));
