@@ -245,6 +245,10 @@ namespace GameTests
 			Assert.Equal(60, field.GetText().Length);
 			Assert.StartsWith("the quick brown fox jumps over the lazy dog\nagain", field.GetText());
 			Assert.Equal("60/60", counter.text);
+			field.text = "ab\ncd";	// cursor at the start: End goes before the line break
+			Key(KeyCode.End);
+			Type("X");
+			Assert.Equal("abX\ncd", field.GetText());
 		}
 
 		// J152: a long text is wrapped and paged (Next shows the following lines, Close on the last page), a too long label is cut with "...",

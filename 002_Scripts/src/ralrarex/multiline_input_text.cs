@@ -659,14 +659,15 @@ public class MUI_MultilineInputText : MonoBehaviour
 			
 			yield return new WaitForSeconds(.3f);
 			
-			touchKeyboard.text = textVal;
+			if (touchKeyboard != null)
+				touchKeyboard.text = textVal;
 		}
 
         if (touchKeyboard != null && !hideTouchScreenKbdInput)
 		{
 			while (selected && touchKeyboard.active)
 				yield return null;
-			if (touchKeyboard.status == TouchScreenKeyboard.Status.Done)
+			if (touchKeyboard != null && touchKeyboard.status == TouchScreenKeyboard.Status.Done)
 			{
 				SetText(touchKeyboard.text, 0);
 			}
@@ -851,7 +852,7 @@ public class MUI_MultilineInputText : MonoBehaviour
 	                    if (!cursorAtEndLine)
 	                    {
 		                    int line = GetCursorLine();
-		                    cPos = GetLineStartCharIndex(line) + textLines[line].Length;
+		                    cPos = GetLineStartCharIndex(line) + textLines[line].TrimEnd('\n').Length;
 		                    cursorAtLine = line;
 	                    }
                     }
