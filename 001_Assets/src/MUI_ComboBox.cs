@@ -118,7 +118,7 @@ public class MUI_ComboBox : MonoBehaviour {
 			itemPos.y -= Mathf.Max(items.Count-1,0) * translateY;
 		}
 		for(int i=0;i<items.Count;i++) {
-			GameObject item = Object.Instantiate(listItemPrefab, itemPos, listItemPrefab.transform.rotation, listItemPrefab.transform.parent) as GameObject;
+			GameObject item = Object.Instantiate(listItemPrefab, itemPos, listItemPrefab.transform.rotation, listItemPrefab.transform.parent);
 			itemsObjects.Add(item);
 			itemPos.y += translateY;
 			MUI_ComboBoxItem itemScript = item.GetComponent<MUI_ComboBoxItem>();

@@ -40,7 +40,7 @@ public class MUI_CreateTextShadow : MonoBehaviour {
 	}
 
 	private void CreateShadow() {
-		GameObject shadow = (GameObject) UnityEngine.Object.Instantiate(gameObject, transform.position, transform.rotation);
+		GameObject shadow = UnityEngine.Object.Instantiate(gameObject, transform.position, transform.rotation);
 		shadow.transform.parent = gameObject.transform;
 		shadow.name = "Shadow";
 		Component comp = shadow.GetComponent<MUI_CreateTextShadow>();

@@ -430,7 +430,7 @@ public class PlaneBody : MonoBehaviour
                         if (length < speed * Time.deltaTime * 3)
                         {
                             if (!dead && this == PlayerSquadron.GetPlaneBody())
-                                gameObject.SendMessage("HitNoArmor", (float)(speed * Mathf.Abs(Vector3.Dot(hitLength.normal, transform.forward))));
+                                gameObject.SendMessage("HitNoArmor", speed * Mathf.Abs(Vector3.Dot(hitLength.normal, transform.forward)));
 
                             transform.rotation = Quaternion.LookRotation(hitLength.normal);
                             transform.Rotate(new Vector3(UnityEngine.Random.Range(-30, 30), UnityEngine.Random.Range(-30, 30), 0));
@@ -703,7 +703,7 @@ public class PlaneBody : MonoBehaviour
             return false;
         if (mr.sharedMaterial.shader.name != "Custom/Engine_animated")
             return false;
-        GameObject newObj = (GameObject)Instantiate(engine, engine.transform.parent);
+        GameObject newObj = Instantiate(engine, engine.transform.parent);
         newObj.transform.localScale *= 2;
         mr = newObj.GetComponent<MeshRenderer>();
         mr.sharedMaterial = EngineHeatMaterial.Get(mr.sharedMaterial);

@@ -71,7 +71,7 @@ public class SoundManager : MonoBehaviour
         
         for(int i = 0; i < 16; ++i)
         {
-            GameObject go = Instantiate(instance.source) as GameObject;
+            GameObject go = Instantiate(instance.source);
             sources[i] = go.GetComponent<AudioSource>();
             go.transform.parent = transform;
         }

@@ -164,7 +164,7 @@ public class CannonTag : MonoBehaviour
 			tm.text = tm.text + text + num + "</color>   " + Trl.Get("tShieldDamage") + ": " + text + num2 + "</color>";
 			return;
 		}
-		float num3 = (float)cannon.GetAmmo() * 1f / (float)cannon.maxAmmo;
+		float num3 = cannon.GetAmmo() * 1f / cannon.maxAmmo;
 		if ((double)num3 > 0.8)
 		{
 			tm.text += "<color=#93FDA1>";

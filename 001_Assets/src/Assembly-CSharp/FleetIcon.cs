@@ -27,7 +27,7 @@ public class FleetIcon : MonoBehaviour
 		if (num >= this.mat.Length)
 		{
 			num = 0;
-			Debug.LogError((object)("Wrong fleet type: " + fleet.GetFleetType()));
+			Debug.LogError("Wrong fleet type: " + fleet.GetFleetType());
 		}
 		Material mat = this.mat[num];
 		_renderer = gameObject.GetComponent<Renderer>();
@@ -118,7 +118,7 @@ public class FleetIcon : MonoBehaviour
 			Vector3[] array = new Vector3[num + 1];
 			for (int i = 0; i <= num; i++)
 			{
-				array[i] = SpaceMap.Space2Map(fleet.GetPositionInTime((float)(i * flyTime) / (float)num, 0));
+				array[i] = SpaceMap.Space2Map(fleet.GetPositionInTime(i * flyTime / (float)num, 0));
 			}
 			path.transform.parent = transform.parent;
 			path.transform.localScale = new Vector3(1f, 1f, 1f);

@@ -31,7 +31,7 @@ public class FleetMapPath : MonoBehaviour
 			array[num - 1] = destination.localPosition;
 			for (int i = 1; i < num - 1; i++)
 			{
-				array[i] = (array[0] * (num - 1 - i) + array[num - 1] * i) / (float)(num - 1);
+				array[i] = (array[0] * (num - 1 - i) + array[num - 1] * i) / (num - 1);
 			}
 			GetComponent<MapPath>().BuildPath(array);
 		}

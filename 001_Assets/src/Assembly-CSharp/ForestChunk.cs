@@ -253,7 +253,7 @@ public class ForestChunk : MonoBehaviour
 			int num2 = palmSortedIdx[i];
 			Vector3 vector = palmPos[num2];
 			float num3 = palmSI[num2].x;
-			colRight.r = num3 / (float)(spriteNum * 5);
+			colRight.r = num3 / (spriteNum * 5);
 			colLeft.r = colRight.r;
 			Vector3 vector2 = new Vector3(0f, 0f, 0f);
 			Vector3 vector3 = new Vector3(0f, num3, 0f);
@@ -263,12 +263,12 @@ public class ForestChunk : MonoBehaviour
 			array[num5 + 1] = vector - vector2;
 			array[num5 + 2] = vector + vector2 + vector3;
 			array[num5 + 3] = vector - vector2 + vector3;
-			float x = (float)(num4 % spriteNum) * 1f / (float)spriteNum;
-			float y = (float)(num4 / spriteNum) * 0.5f;
+			float x = num4 % spriteNum * 1f / spriteNum;
+			float y = num4 / spriteNum * 0.5f;
 			array3[num5] = new Vector2(x, y);
-			array3[num5 + 1] = new Vector2(x + 1f / (float)spriteNum, y);
+			array3[num5 + 1] = new Vector2(x + 1f / spriteNum, y);
 			array3[num5 + 2] = new Vector2(x, y + 0.5f);
-			array3[num5 + 3] = new Vector2(x + 1f / (float)spriteNum, y + 0.5f);
+			array3[num5 + 3] = new Vector2(x + 1f / spriteNum, y + 0.5f);
 			array4[num5] = colRight;
 			array4[num5 + 1] = colLeft;
 			array4[num5 + 2] = colRight;

@@ -19,11 +19,11 @@ public class PaintDecalList : MonoBehaviour
 		if (this.checkMaxWidth && this.maxWidthLimit != null && this.maxWidthLimit.GetComponent<Renderer>() != null)
 		{
 			this.checkMaxWidth = false;
-			float num = this.prefab.transform.position.x + MUI_data.scale * this.distY * (float)(ColorsList.GetList().Length / 3);
+			float num = this.prefab.transform.position.x + MUI_data.scale * this.distY * (ColorsList.GetList().Length / 3);
 			float x = this.maxWidthLimit.GetComponent<Renderer>().bounds.min.x;
 			if (num > x)
 			{
-				float d = (x - this.prefab.transform.position.x) / (MUI_data.scale * (float)(ColorsList.GetList().Length / 3));
+				float d = (x - this.prefab.transform.position.x) / (MUI_data.scale * (ColorsList.GetList().Length / 3));
 				this.prefab.transform.localScale *= d / this.distY;
 				this.distY = d;
 			}
@@ -115,7 +115,7 @@ public class PaintDecalList : MonoBehaviour
 			x = 0f;
 			while (num2-- > 0)
 			{
-				this.buttons[num2] = (UnityEngine.Object.Instantiate(this.prefab, this.prefab.transform.position + MUI_data.scale * new Vector3(x + (float)(num2 / 3) * this.distY, (float)(num2 % 3) * this.distY, 0f), this.prefab.transform.rotation) as GameObject);
+				this.buttons[num2] = UnityEngine.Object.Instantiate(this.prefab, this.prefab.transform.position + MUI_data.scale * new Vector3(x + num2 / 3 * this.distY, num2 % 3 * this.distY, 0f), this.prefab.transform.rotation);
 				ColorButton component = this.buttons[num2].GetComponent<ColorButton>();
 				component.SetOwner(this);
 				component.SetPaintColor(this.colors[num2]);
@@ -127,10 +127,10 @@ public class PaintDecalList : MonoBehaviour
 		{
 			num2 = DecalsManager.GetCount();
 			this.buttons = new GameObject[num2];
-			x = -((float)num2 * this.distY) / 4f;
+			x = -(num2 * this.distY) / 4f;
 			while (num2-- > 0)
 			{
-				this.buttons[num2] = (UnityEngine.Object.Instantiate(this.prefab, this.prefab.transform.position + new Vector3(x + (float)(num2 / 2) * this.distY, (float)(num2 % 2) * this.distY, 0f), this.prefab.transform.rotation) as GameObject);
+				this.buttons[num2] = UnityEngine.Object.Instantiate(this.prefab, this.prefab.transform.position + new Vector3(x + num2 / 2 * this.distY, num2 % 2 * this.distY, 0f), this.prefab.transform.rotation);
 				ColorButton component2 = this.buttons[num2].GetComponent<ColorButton>();
 				component2.SetOwner(this);
 				component2.SetDecal(num2);
@@ -241,7 +241,7 @@ public class PaintDecalList : MonoBehaviour
 			num2 = 0f;
 			while (num-- > 0)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(this.colorCustomizeButtonPrefab, this.colorCustomizeButtonPrefab.transform.position + MUI_data.scale * new Vector3(num2 + (float)(num / 3) * this.distY_org, (float)(num % 3) * this.distY_org, 0f), this.colorCustomizeButtonPrefab.transform.rotation) as GameObject;
+				GameObject gameObject = UnityEngine.Object.Instantiate(this.colorCustomizeButtonPrefab, this.colorCustomizeButtonPrefab.transform.position + MUI_data.scale * new Vector3(num2 + num / 3 * this.distY_org, num % 3 * this.distY_org, 0f), this.colorCustomizeButtonPrefab.transform.rotation);
 				ColorButton component = gameObject.GetComponent<ColorButton>();
 				this.colorCustomizedButtons[num] = component;
 				gameObject.transform.parent = this.colorCustomizeButtonPrefab.transform.parent;
@@ -433,8 +433,8 @@ public class PaintDecalList : MonoBehaviour
 		{
 			return null;
 		}
-		int num = (int)(this.customizePaletteColor.transform.lossyScale.x / Camera.main.orthographicSize * (float)MUI_Screen.height / 2f);
-		int num2 = (int)(this.customizePaletteColor.transform.lossyScale.y / Camera.main.orthographicSize * (float)MUI_Screen.height / 2f);
+		int num = (int)(this.customizePaletteColor.transform.lossyScale.x / Camera.main.orthographicSize * MUI_Screen.height / 2f);
+		int num2 = (int)(this.customizePaletteColor.transform.lossyScale.y / Camera.main.orthographicSize * MUI_Screen.height / 2f);
 		num = (num + 1) / 2 * 2;
 		num2 = (num2 + 1) / 2 * 2;
 		Texture2D texture2D = new Texture2D(num, num2, TextureFormat.RGBA32, false);
@@ -455,40 +455,40 @@ public class PaintDecalList : MonoBehaviour
 			{
 			case 0:
 				num3 = 255;
-				num4 = (int)(255f * ((float)i / ((float)num / 6f)));
+				num4 = (int)(255f * (i / (num / 6f)));
 				num5 = 0;
 				break;
 			case 1:
-				num3 = (int)(255f - 255f * (((float)i - (float)num / 6f) / ((float)num / 6f)));
+				num3 = (int)(255f - 255f * ((i - num / 6f) / (num / 6f)));
 				num4 = 255;
 				num5 = 0;
 				break;
 			case 2:
 				num3 = 0;
 				num4 = 255;
-				num5 = (int)(255f * (((float)i - (float)num / 6f * 2f) / ((float)num / 6f)));
+				num5 = (int)(255f * ((i - num / 6f * 2f) / (num / 6f)));
 				break;
 			case 3:
 				num3 = 0;
-				num4 = (int)(255f - 255f * (((float)i - (float)num / 6f * 3f) / ((float)num / 6f)));
+				num4 = (int)(255f - 255f * ((i - num / 6f * 3f) / (num / 6f)));
 				num5 = 255;
 				break;
 			case 4:
-				num3 = (int)(255f * (((float)i - (float)num / 6f * 4f) / ((float)num / 6f)));
+				num3 = (int)(255f * ((i - num / 6f * 4f) / (num / 6f)));
 				num4 = 0;
 				num5 = 255;
 				break;
 			case 5:
 				num3 = 255;
 				num4 = 0;
-				num5 = (int)(255f - 255f * (((float)i - (float)num / 6f * 5f) / ((float)num / 6f)));
+				num5 = (int)(255f - 255f * ((i - num / 6f * 5f) / (num / 6f)));
 				break;
 			}
-			Color color3 = new Color((float)num3 / 255f, (float)num4 / 255f, (float)num5 / 255f, 1f);
+			Color color3 = new Color(num3 / 255f, num4 / 255f, num5 / 255f, 1f);
 			for (int j = 0; j < num2; j++)
 			{
 				int num7 = (num2 - j - 1) * num + i;
-				float num8 = (float)j / ((float)num2 / 2f);
+				float num8 = j / (num2 / 2f);
 				Color color4;
 				if (j >= num2 / 2)
 				{
@@ -525,7 +525,7 @@ public class PaintDecalList : MonoBehaviour
 		UnityEngine.Object.Destroy(gameObject);
 		if (this.customizePaletteTexture != null)
 		{
-			Color pixel = this.customizePaletteTexture.GetPixel((int)(num * (float)this.customizePaletteTexture.width), (int)(num2 * (float)this.customizePaletteTexture.height));
+			Color pixel = this.customizePaletteTexture.GetPixel((int)(num * customizePaletteTexture.width), (int)(num2 * customizePaletteTexture.height));
 			pixel.a = Player.GetCustomizedShipColor(this.currCustomizeIndex).a;
 			this.SetCurrCustomColor(pixel, true, true);
 		}

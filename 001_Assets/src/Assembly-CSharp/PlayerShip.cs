@@ -268,7 +268,7 @@ public class PlayerShip {
 		if (missingAmmo == null || missileType == null || missingAmmo.Length < 1) {
 			result += "0|";
 		} else {
-			result += (int)missingAmmo.Length + "|";
+			result += missingAmmo.Length + "|";
 			foreach (int x in missingAmmo) {
 				result += x + "|";
 			}

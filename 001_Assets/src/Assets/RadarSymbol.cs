@@ -46,7 +46,7 @@ public class RadarSymbol : MonoBehaviour
 	public void SetType(eRadarType typei)
 	{
 		type = Mathf.Min(3, (int)(typei - 1));
-		r.material.mainTextureOffset = new Vector2(0.25f * (float)type, 0.5f);
+		r.material.mainTextureOffset = new Vector2(0.25f * type, 0.5f);
 		hull = Hull.Get(base.transform);
 		if ((bool)hull)
 		{
@@ -165,7 +165,7 @@ public class RadarSymbol : MonoBehaviour
 							base.transform.localScale = 0.5f * iconScale * (new Vector3(1f, 1f, 1f) * magnitude * PlaneCamera.currentFOV / 60f) / base.transform.parent.localScale.x;
 							if (!far)
 							{
-								r.material.mainTextureOffset = new Vector2(0.25f * (float)type, 0f);
+								r.material.mainTextureOffset = new Vector2(0.25f * type, 0f);
 							}
 							far = AimComputer.GetAimTarget() != hull;
 						}
@@ -174,7 +174,7 @@ public class RadarSymbol : MonoBehaviour
 							base.transform.localScale = iconScale * (new Vector3(1f, 1f, 1f) * magnitude * PlaneCamera.currentFOV / 60f) / base.transform.parent.localScale.x;
 							if (far)
 							{
-								r.material.mainTextureOffset = new Vector2(0.25f * (float)type, 0.5f);
+								r.material.mainTextureOffset = new Vector2(0.25f * type, 0.5f);
 							}
 							far = false;
 						}

@@ -175,7 +175,7 @@ namespace LevelEditor
 
         void UpdateStateText()
         {
-            stateTm.text = Trl.Get("tFleetState" + ((eFleetState)station.state).ToStringFast().UppercaseFirst());
+            stateTm.text = Trl.Get("tFleetState" + station.state.ToStringFast().UppercaseFirst());
         }
 
         void UpdateNationText()

@@ -14,63 +14,63 @@ public class ControllerGlyphs
     #region Xbox
     
     protected static DeviceGlyphElement[] glyphsXbox = new[]{
-        new DeviceGlyphElement(0, (char)'h'), //+left
-        new DeviceGlyphElement(1, (char)'h'), //-left
-        new DeviceGlyphElement(2, (char)'c'), //+right
-        new DeviceGlyphElement(3, (char)'c'), //-right
-        new DeviceGlyphElement(4, (char)'j'), //left trigger
-        new DeviceGlyphElement(5, (char)'v'), //right trigger
-        new DeviceGlyphElement(6, (char)'w'), //west button
-        new DeviceGlyphElement(7, (char)'r'), //south button
-        new DeviceGlyphElement(8, (char)'y'), //north button
-        new DeviceGlyphElement(9, (char)'i'), //east button
-        new DeviceGlyphElement(10, (char)'f'), //left shoulder
-        new DeviceGlyphElement(11, (char)'z'), //right shoulder
-        new DeviceGlyphElement(12, (char)'n'), //select
-        new DeviceGlyphElement(13, (char)'l'), //start
-        new DeviceGlyphElement(22, (char)'m'), //home
-        new DeviceGlyphElement(14, (char)'g'), //left stick button
-        new DeviceGlyphElement(15, (char)'x'), //right stick button
-        new DeviceGlyphElement(16, (char)'s'), //dpad up
-        new DeviceGlyphElement(17, (char)'a'), //dpad down
-        new DeviceGlyphElement(18, (char)'o'), //dpad left
-        new DeviceGlyphElement(19, (char)'p'), //dpad right
-        new DeviceGlyphElement(20, (char)'h'), //left stick horizontal
-        new DeviceGlyphElement(21, (char)'c'), //right stick horizontal
+        new DeviceGlyphElement(0, 'h'), //+left
+        new DeviceGlyphElement(1, 'h'), //-left
+        new DeviceGlyphElement(2, 'c'), //+right
+        new DeviceGlyphElement(3, 'c'), //-right
+        new DeviceGlyphElement(4, 'j'), //left trigger
+        new DeviceGlyphElement(5, 'v'), //right trigger
+        new DeviceGlyphElement(6, 'w'), //west button
+        new DeviceGlyphElement(7, 'r'), //south button
+        new DeviceGlyphElement(8, 'y'), //north button
+        new DeviceGlyphElement(9, 'i'), //east button
+        new DeviceGlyphElement(10, 'f'), //left shoulder
+        new DeviceGlyphElement(11, 'z'), //right shoulder
+        new DeviceGlyphElement(12, 'n'), //select
+        new DeviceGlyphElement(13, 'l'), //start
+        new DeviceGlyphElement(22, 'm'), //home
+        new DeviceGlyphElement(14, 'g'), //left stick button
+        new DeviceGlyphElement(15, 'x'), //right stick button
+        new DeviceGlyphElement(16, 's'), //dpad up
+        new DeviceGlyphElement(17, 'a'), //dpad down
+        new DeviceGlyphElement(18, 'o'), //dpad left
+        new DeviceGlyphElement(19, 'p'), //dpad right
+        new DeviceGlyphElement(20, 'h'), //left stick horizontal
+        new DeviceGlyphElement(21, 'c'), //right stick horizontal
     };
     #endregion
 
     #region Nintendo Switch
 
     protected static DeviceGlyphElement[] glyphsSwitchDual = new[]{
-        new DeviceGlyphElement(0, (char)'q'), //+left
-        new DeviceGlyphElement(1, (char)'q'), //-left
-        new DeviceGlyphElement(2, (char)'e'), //+right
-        new DeviceGlyphElement(3, (char)'e'), //-right
-        new DeviceGlyphElement(4, (char)'B'), //south button
-        new DeviceGlyphElement(5, (char)'A'), //east button
-        new DeviceGlyphElement(6, (char)'Y'), //west button
-        new DeviceGlyphElement(7, (char)'X'), //north button
-        new DeviceGlyphElement(8, (char)'T'), //left trigger
-        new DeviceGlyphElement(9, (char)'U'), //right trigger
-        new DeviceGlyphElement(10, (char)'V'), //left shoulder
-        new DeviceGlyphElement(11, (char)'G'), //right shoulder
-        new DeviceGlyphElement(12, (char)'M'), //select
-        new DeviceGlyphElement(13, (char)'P'), //start
-        new DeviceGlyphElement(14, (char)'C'), //left stick button
-        new DeviceGlyphElement(15, (char)'H'), //right stick button
-        new DeviceGlyphElement(16, (char)'q'), //dpad up
-        new DeviceGlyphElement(17, (char)'e'), //dpad down
-        new DeviceGlyphElement(18, (char)'I'), //dpad left
-        new DeviceGlyphElement(19, (char)'L'), //dpad right
-        new DeviceGlyphElement(20, (char)'K'), //left stick up
-        new DeviceGlyphElement(21, (char)'J'), //left stick down
-        new DeviceGlyphElement(22, (char)'q'), //left stick left
-        new DeviceGlyphElement(23, (char)'e'), //left stick right
-        new DeviceGlyphElement(24, (char)'N'), //right stick up
-        new DeviceGlyphElement(25, (char)'N'), //right stick down
-        new DeviceGlyphElement(26, (char)'N'), //right stick left
-        new DeviceGlyphElement(27, (char)'N'), //right stick right
+        new DeviceGlyphElement(0, 'q'), //+left
+        new DeviceGlyphElement(1, 'q'), //-left
+        new DeviceGlyphElement(2, 'e'), //+right
+        new DeviceGlyphElement(3, 'e'), //-right
+        new DeviceGlyphElement(4, 'B'), //south button
+        new DeviceGlyphElement(5, 'A'), //east button
+        new DeviceGlyphElement(6, 'Y'), //west button
+        new DeviceGlyphElement(7, 'X'), //north button
+        new DeviceGlyphElement(8, 'T'), //left trigger
+        new DeviceGlyphElement(9, 'U'), //right trigger
+        new DeviceGlyphElement(10, 'V'), //left shoulder
+        new DeviceGlyphElement(11, 'G'), //right shoulder
+        new DeviceGlyphElement(12, 'M'), //select
+        new DeviceGlyphElement(13, 'P'), //start
+        new DeviceGlyphElement(14, 'C'), //left stick button
+        new DeviceGlyphElement(15, 'H'), //right stick button
+        new DeviceGlyphElement(16, 'q'), //dpad up
+        new DeviceGlyphElement(17, 'e'), //dpad down
+        new DeviceGlyphElement(18, 'I'), //dpad left
+        new DeviceGlyphElement(19, 'L'), //dpad right
+        new DeviceGlyphElement(20, 'K'), //left stick up
+        new DeviceGlyphElement(21, 'J'), //left stick down
+        new DeviceGlyphElement(22, 'q'), //left stick left
+        new DeviceGlyphElement(23, 'e'), //left stick right
+        new DeviceGlyphElement(24, 'N'), //right stick up
+        new DeviceGlyphElement(25, 'N'), //right stick down
+        new DeviceGlyphElement(26, 'N'), //right stick left
+        new DeviceGlyphElement(27, 'N'), //right stick right
     };
 
     #endregion
@@ -78,28 +78,28 @@ public class ControllerGlyphs
     #region Sony Dual Shock 4
 
     protected static DeviceGlyphElement[] glyphsSony = new[]{
-        new DeviceGlyphElement(0, (char)'m'), //+left
-        new DeviceGlyphElement(1, (char)'m'), //-left
-        new DeviceGlyphElement(2, (char)'b'), //+right
-        new DeviceGlyphElement(3, (char)'b'), //-right
-        new DeviceGlyphElement(4, (char)'r'), //left trigger
-        new DeviceGlyphElement(5, (char)'w'), //right trigger
-        new DeviceGlyphElement(6, (char)'y'), //west button
-        new DeviceGlyphElement(7, (char)'i'), //south button
-        new DeviceGlyphElement(8, (char)'f'), //north button
-        new DeviceGlyphElement(9, (char)'g'), //east button
-        new DeviceGlyphElement(10, (char)'l'), //left shoulder
-        new DeviceGlyphElement(11, (char)'z'), //right shoulder
-        new DeviceGlyphElement(12, (char)'c'), //select
-        new DeviceGlyphElement(13, (char)'j'), //start
-        new DeviceGlyphElement(14, (char)'h'), //left stick button
-        new DeviceGlyphElement(15, (char)'x'), //right stick button
-        new DeviceGlyphElement(16, (char)'s'), //dpad up
-        new DeviceGlyphElement(17, (char)'a'), //dpad down
-        new DeviceGlyphElement(18, (char)'o'), //dpad left
-        new DeviceGlyphElement(19, (char)'p'), //dpad right
-        new DeviceGlyphElement(20, (char)'m'), //left stick horizontal
-        new DeviceGlyphElement(21, (char)'b'), //right stick horizontal
+        new DeviceGlyphElement(0, 'm'), //+left
+        new DeviceGlyphElement(1, 'm'), //-left
+        new DeviceGlyphElement(2, 'b'), //+right
+        new DeviceGlyphElement(3, 'b'), //-right
+        new DeviceGlyphElement(4, 'r'), //left trigger
+        new DeviceGlyphElement(5, 'w'), //right trigger
+        new DeviceGlyphElement(6, 'y'), //west button
+        new DeviceGlyphElement(7, 'i'), //south button
+        new DeviceGlyphElement(8, 'f'), //north button
+        new DeviceGlyphElement(9, 'g'), //east button
+        new DeviceGlyphElement(10, 'l'), //left shoulder
+        new DeviceGlyphElement(11, 'z'), //right shoulder
+        new DeviceGlyphElement(12, 'c'), //select
+        new DeviceGlyphElement(13, 'j'), //start
+        new DeviceGlyphElement(14, 'h'), //left stick button
+        new DeviceGlyphElement(15, 'x'), //right stick button
+        new DeviceGlyphElement(16, 's'), //dpad up
+        new DeviceGlyphElement(17, 'a'), //dpad down
+        new DeviceGlyphElement(18, 'o'), //dpad left
+        new DeviceGlyphElement(19, 'p'), //dpad right
+        new DeviceGlyphElement(20, 'm'), //left stick horizontal
+        new DeviceGlyphElement(21, 'b'), //right stick horizontal
     };
 
     #endregion
@@ -141,37 +141,37 @@ public class ControllerGlyphs
         new DeviceGlyph("Xbox One", new System.Guid("19002688-7406-4f4a-8340-8d25335406c8"), "INPUT/GlyphFonts/Xbox One", glyphsXbox),
         //Joy-Con L
         new DeviceGlyph("Nintendo Joy-Con (L)", new System.Guid("3eb01142-da0e-4a86-8ae8-a15c2b1f2a04"), "INPUT/GlyphFonts/NintendoSwitch", new[]{
-            new DeviceGlyphElement(0, (char)'q'), //+left
-            new DeviceGlyphElement(1, (char)'q'), //-left
-            new DeviceGlyphElement(2, (char)'K'), //+right
-            new DeviceGlyphElement(3, (char)'L'), //-right
-            new DeviceGlyphElement(4, (char)'J'), //south button
-            new DeviceGlyphElement(5, (char)'I'), //east button
-            new DeviceGlyphElement(6, (char)'N'), //west button
-            new DeviceGlyphElement(7, (char)'N'), //north button
-            new DeviceGlyphElement(8, (char)'T'), //left trigger
-            new DeviceGlyphElement(9, (char)'V'), //left shoulder
-            new DeviceGlyphElement(10, (char)'C'), //select
-            new DeviceGlyphElement(11, (char)'M'), //capture
-            new DeviceGlyphElement(12, (char)'q'), //up
-            new DeviceGlyphElement(13, (char)'q'), //down
+            new DeviceGlyphElement(0, 'q'), //+left
+            new DeviceGlyphElement(1, 'q'), //-left
+            new DeviceGlyphElement(2, 'K'), //+right
+            new DeviceGlyphElement(3, 'L'), //-right
+            new DeviceGlyphElement(4, 'J'), //south button
+            new DeviceGlyphElement(5, 'I'), //east button
+            new DeviceGlyphElement(6, 'N'), //west button
+            new DeviceGlyphElement(7, 'N'), //north button
+            new DeviceGlyphElement(8, 'T'), //left trigger
+            new DeviceGlyphElement(9, 'V'), //left shoulder
+            new DeviceGlyphElement(10, 'C'), //select
+            new DeviceGlyphElement(11, 'M'), //capture
+            new DeviceGlyphElement(12, 'q'), //up
+            new DeviceGlyphElement(13, 'q'), //down
         }),
         //Joy-Con R
         new DeviceGlyph("Nintendo Joy-Con (R)", new System.Guid("605dc720-1b38-473d-a459-67d5857aa6ea"), "INPUT/GlyphFonts/NintendoSwitch", new[]{
-            new DeviceGlyphElement(0, (char)'e'), //+up
-            new DeviceGlyphElement(1, (char)'e'), //-up
-            new DeviceGlyphElement(2, (char)'A'), //+down
-            new DeviceGlyphElement(3, (char)'X'), //-down
-            new DeviceGlyphElement(4, (char)'B'), //south button
-            new DeviceGlyphElement(5, (char)'Y'), //east button
-            new DeviceGlyphElement(6, (char)'N'), //west button
-            new DeviceGlyphElement(7, (char)'N'), //north button
-            new DeviceGlyphElement(8, (char)'U'), //right trigger
-            new DeviceGlyphElement(9, (char)'G'), //right shoulder
-            new DeviceGlyphElement(10, (char)'H'), //start
-            new DeviceGlyphElement(11, (char)'P'), //home
-            new DeviceGlyphElement(12, (char)'e'), //left
-            new DeviceGlyphElement(13, (char)'e'), //right
+            new DeviceGlyphElement(0, 'e'), //+up
+            new DeviceGlyphElement(1, 'e'), //-up
+            new DeviceGlyphElement(2, 'A'), //+down
+            new DeviceGlyphElement(3, 'X'), //-down
+            new DeviceGlyphElement(4, 'B'), //south button
+            new DeviceGlyphElement(5, 'Y'), //east button
+            new DeviceGlyphElement(6, 'N'), //west button
+            new DeviceGlyphElement(7, 'N'), //north button
+            new DeviceGlyphElement(8, 'U'), //right trigger
+            new DeviceGlyphElement(9, 'G'), //right shoulder
+            new DeviceGlyphElement(10, 'H'), //start
+            new DeviceGlyphElement(11, 'P'), //home
+            new DeviceGlyphElement(12, 'e'), //left
+            new DeviceGlyphElement(13, 'e'), //right
         }),
         //Joy-Con (Dual)
         //both glyphs are the same; we'll just change the joystick id to change it
@@ -188,86 +188,86 @@ public class ControllerGlyphs
         new DeviceGlyph("Steam Controller (non-native)", new System.Guid("2694f4b9-9d84-4f55-9ee8-78fbba744b7d"), "INPUT/GlyphFonts/Xbox One", glyphsXbox),
         //DS4 Glyphs
         new DeviceGlyph("Sony DualShock 4", new System.Guid("cd9718bf-a87a-44bc-8716-60a0def28a9f"), "INPUT/GlyphFonts/Play Station 4", new []{
-            new DeviceGlyphElement(0, (char)'m'), //+left stick up
-            new DeviceGlyphElement(1, (char)'m'), //-left stick up
-            new DeviceGlyphElement(2, (char)'b'), //+left stick right
-            new DeviceGlyphElement(3, (char)'b'), //-left stick right
-            new DeviceGlyphElement(6, (char)'r'), //left trigger
-            new DeviceGlyphElement(7, (char)'w'), //right trigger
-            new DeviceGlyphElement(8, (char)'y'), //west button
-            new DeviceGlyphElement(9, (char)'i'), //south button
-            new DeviceGlyphElement(10, (char)'f'), //north button
-            new DeviceGlyphElement(4, (char)'g'), //east button
-            new DeviceGlyphElement(11, (char)'l'), //left shoulder
-            new DeviceGlyphElement(5, (char)'z'), //right shoulder
-            new DeviceGlyphElement(12, (char)'c'), //select
-            new DeviceGlyphElement(13, (char)'j'), //start
-            new DeviceGlyphElement(14, (char)'k'), //left stick button
-            new DeviceGlyphElement(15, (char)'k'), //right stick button
-            new DeviceGlyphElement(16, (char)'h'), //dpad up
-            new DeviceGlyphElement(17, (char)'x'), //dpad down
-            new DeviceGlyphElement(18, (char)'s'), //dpad left
-            new DeviceGlyphElement(19, (char)'a'), //dpad right
-            new DeviceGlyphElement(20, (char)'o'), //left stick horizontal
-            new DeviceGlyphElement(21, (char)'p'), //left stick vertical
-            new DeviceGlyphElement(22, (char)'m'), //right stick horizontal
-            new DeviceGlyphElement(23, (char)'b'), //right stick vertical
+            new DeviceGlyphElement(0, 'm'), //+left stick up
+            new DeviceGlyphElement(1, 'm'), //-left stick up
+            new DeviceGlyphElement(2, 'b'), //+left stick right
+            new DeviceGlyphElement(3, 'b'), //-left stick right
+            new DeviceGlyphElement(6, 'r'), //left trigger
+            new DeviceGlyphElement(7, 'w'), //right trigger
+            new DeviceGlyphElement(8, 'y'), //west button
+            new DeviceGlyphElement(9, 'i'), //south button
+            new DeviceGlyphElement(10, 'f'), //north button
+            new DeviceGlyphElement(4, 'g'), //east button
+            new DeviceGlyphElement(11, 'l'), //left shoulder
+            new DeviceGlyphElement(5, 'z'), //right shoulder
+            new DeviceGlyphElement(12, 'c'), //select
+            new DeviceGlyphElement(13, 'j'), //start
+            new DeviceGlyphElement(14, 'k'), //left stick button
+            new DeviceGlyphElement(15, 'k'), //right stick button
+            new DeviceGlyphElement(16, 'h'), //dpad up
+            new DeviceGlyphElement(17, 'x'), //dpad down
+            new DeviceGlyphElement(18, 's'), //dpad left
+            new DeviceGlyphElement(19, 'a'), //dpad right
+            new DeviceGlyphElement(20, 'o'), //left stick horizontal
+            new DeviceGlyphElement(21, 'p'), //left stick vertical
+            new DeviceGlyphElement(22, 'm'), //right stick horizontal
+            new DeviceGlyphElement(23, 'b'), //right stick vertical
         }),
         //Standard Gamepad (for platform-specific standardized layouts)
         new DeviceGlyph("Standardized Gamepad (for platform-specific standardized layouts)", new System.Guid("04c23ab3-2b99-4404-a5c4-f0df7e62938f"), "INPUT/GlyphFonts/Xbox One", new[]
         {
-            new DeviceGlyphElement(0, (char)'h'), //+left
-            new DeviceGlyphElement(1, (char)'h'), //-left
-            new DeviceGlyphElement(2, (char)'c'), //+right
-            new DeviceGlyphElement(3, (char)'c'), //-right
-            new DeviceGlyphElement(4, (char)'j'), //left trigger
-            new DeviceGlyphElement(5, (char)'v'), //right trigger
-            new DeviceGlyphElement(6, (char)'w'), //west button
-            new DeviceGlyphElement(7, (char)'r'), //south button
-            new DeviceGlyphElement(8, (char)'y'), //north button
-            new DeviceGlyphElement(9, (char)'i'), //east button
-            new DeviceGlyphElement(10, (char)'f'), //left shoulder
-            new DeviceGlyphElement(11, (char)'z'), //right shoulder
-            new DeviceGlyphElement(12, (char)'n'), //select
-            new DeviceGlyphElement(13, (char)'l'), //start
-            new DeviceGlyphElement(14, (char)'g'), //left stick button
-            new DeviceGlyphElement(15, (char)'x'), //right stick button
-            new DeviceGlyphElement(16, (char)'s'), //dpad up
-            new DeviceGlyphElement(17, (char)'a'), //dpad down
-            new DeviceGlyphElement(18, (char)'o'), //dpad left
-            new DeviceGlyphElement(19, (char)'p'), //dpad right
-            new DeviceGlyphElement(20, (char)'h'), //left stick horizontal
-            new DeviceGlyphElement(21, (char)'h'), //left stick vertical
-            new DeviceGlyphElement(22, (char)'c'), //right stick horizontal
+            new DeviceGlyphElement(0, 'h'), //+left
+            new DeviceGlyphElement(1, 'h'), //-left
+            new DeviceGlyphElement(2, 'c'), //+right
+            new DeviceGlyphElement(3, 'c'), //-right
+            new DeviceGlyphElement(4, 'j'), //left trigger
+            new DeviceGlyphElement(5, 'v'), //right trigger
+            new DeviceGlyphElement(6, 'w'), //west button
+            new DeviceGlyphElement(7, 'r'), //south button
+            new DeviceGlyphElement(8, 'y'), //north button
+            new DeviceGlyphElement(9, 'i'), //east button
+            new DeviceGlyphElement(10, 'f'), //left shoulder
+            new DeviceGlyphElement(11, 'z'), //right shoulder
+            new DeviceGlyphElement(12, 'n'), //select
+            new DeviceGlyphElement(13, 'l'), //start
+            new DeviceGlyphElement(14, 'g'), //left stick button
+            new DeviceGlyphElement(15, 'x'), //right stick button
+            new DeviceGlyphElement(16, 's'), //dpad up
+            new DeviceGlyphElement(17, 'a'), //dpad down
+            new DeviceGlyphElement(18, 'o'), //dpad left
+            new DeviceGlyphElement(19, 'p'), //dpad right
+            new DeviceGlyphElement(20, 'h'), //left stick horizontal
+            new DeviceGlyphElement(21, 'h'), //left stick vertical
+            new DeviceGlyphElement(22, 'c'), //right stick horizontal
         }),
         //Gamepad (Template)
         new DeviceGlyph("Gamepad Template", new System.Guid("83b427e4-086f-47f3-bb06-be266abd1ca5"), "INPUT/GlyphFonts/Xbox One", new []{
-            new DeviceGlyphElement(0, (char)'h'), //left stick +x
-            new DeviceGlyphElement(1, (char)'h'), //left stick -x
-            new DeviceGlyphElement(2, (char)'c'), //right stick +x
-            new DeviceGlyphElement(3, (char)'c'), //right stick -x
-            new DeviceGlyphElement(4, (char)'w'), //right trigger
-            new DeviceGlyphElement(5, (char)'r'), //left trigger
-            new DeviceGlyphElement(6, (char)'A'), //face 1
-            new DeviceGlyphElement(7, (char)'y'), //face 2
-            new DeviceGlyphElement(8, (char)'i'), //face 3
-            new DeviceGlyphElement(9, (char)'A'), //face 4
-            new DeviceGlyphElement(10, (char)'f'), //right bumper
-            new DeviceGlyphElement(11, (char)'j'), //left bumper
-            new DeviceGlyphElement(12, (char)'z'), //right stick button
-            new DeviceGlyphElement(13, (char)'v'), //left stick stick button
-            new DeviceGlyphElement(14, (char)'n'), //dpad left
-            new DeviceGlyphElement(15, (char)'l'), //dpad right
-            new DeviceGlyphElement(16, (char)'n'), //dpad up
-            new DeviceGlyphElement(17, (char)'g'), //dpad down
-            new DeviceGlyphElement(18, (char)'x'), //center right
-            new DeviceGlyphElement(19, (char)'s'), //center left
-            new DeviceGlyphElement(20, (char)'a'), //start/menu
-            new DeviceGlyphElement(21, (char)'o'), //select/view
-            new DeviceGlyphElement(22, (char)'p'), //home/system
-            new DeviceGlyphElement(23, (char)'h'), //left stick x
-            new DeviceGlyphElement(24, (char)'c'), //left stick y
-            new DeviceGlyphElement(25, (char)'d'), //right stick x
+            new DeviceGlyphElement(0, 'h'), //left stick +x
+            new DeviceGlyphElement(1, 'h'), //left stick -x
+            new DeviceGlyphElement(2, 'c'), //right stick +x
+            new DeviceGlyphElement(3, 'c'), //right stick -x
+            new DeviceGlyphElement(4, 'w'), //right trigger
+            new DeviceGlyphElement(5, 'r'), //left trigger
+            new DeviceGlyphElement(6, 'A'), //face 1
+            new DeviceGlyphElement(7, 'y'), //face 2
+            new DeviceGlyphElement(8, 'i'), //face 3
+            new DeviceGlyphElement(9, 'A'), //face 4
+            new DeviceGlyphElement(10, 'f'), //right bumper
+            new DeviceGlyphElement(11, 'j'), //left bumper
+            new DeviceGlyphElement(12, 'z'), //right stick button
+            new DeviceGlyphElement(13, 'v'), //left stick stick button
+            new DeviceGlyphElement(14, 'n'), //dpad left
+            new DeviceGlyphElement(15, 'l'), //dpad right
+            new DeviceGlyphElement(16, 'n'), //dpad up
+            new DeviceGlyphElement(17, 'g'), //dpad down
+            new DeviceGlyphElement(18, 'x'), //center right
+            new DeviceGlyphElement(19, 's'), //center left
+            new DeviceGlyphElement(20, 'a'), //start/menu
+            new DeviceGlyphElement(21, 'o'), //select/view
+            new DeviceGlyphElement(22, 'p'), //home/system
+            new DeviceGlyphElement(23, 'h'), //left stick x
+            new DeviceGlyphElement(24, 'c'), //left stick y
+            new DeviceGlyphElement(25, 'd'), //right stick x
         }),
     };
 

@@ -119,7 +119,7 @@ public class ControllerShortcut : MonoBehaviour {
 						defaultColor = tmp.color;
 					}
 				}
-				glyphSubobject = (GameObject)Instantiate (prefabIcon);
+				glyphSubobject = Instantiate(prefabIcon);
 				glyphSubobject.SetActive (true);
 				glyphSubobject.transform.parent = null;
 				glyphSubobject.transform.localScale = prefabIcon.transform.localScale * MUI_data.scale;
@@ -362,7 +362,7 @@ public class ControlsHelpWindow : MonoBehaviour {
 					}
 				}
 			}
-			GameObject l = (GameObject)Instantiate (prefabLine, p, prefabLine.transform.rotation, prefabLine.transform.parent);
+			GameObject l = Instantiate(prefabLine, p, prefabLine.transform.rotation, prefabLine.transform.parent);
 			lines.Add (l);
 			p.y += offs;
 			ControlsHelpLine c = l.GetComponent<ControlsHelpLine> ();

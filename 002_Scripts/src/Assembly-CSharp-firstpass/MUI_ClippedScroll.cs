@@ -921,7 +921,7 @@ public class MUI_ClippedScroll : MonoBehaviour
         {
             return false;
         }
-        Vector3 vector = new Vector3(MUI_Input.GetCamera().transform.position.x + (p.x / (float)Screen.width - 0.5f) * MUI_Input.GetCamera().orthographicSize * 2f * (float)Screen.width / (float)Screen.height, MUI_Input.GetCamera().transform.position.y + (p.y / (float)Screen.height - 0.5f) * MUI_Input.GetCamera().orthographicSize * 2f, 0f);
+        Vector3 vector = new Vector3(MUI_Input.GetCamera().transform.position.x + (p.x / Screen.width - 0.5f) * MUI_Input.GetCamera().orthographicSize * 2f * Screen.width / Screen.height, MUI_Input.GetCamera().transform.position.y + (p.y / Screen.height - 0.5f) * MUI_Input.GetCamera().orthographicSize * 2f, 0f);
         if (vector.x < clipArea.min.x || vector.x > clipArea.max.x || vector.y < clipArea.min.y || vector.y > clipArea.max.y)
         {
             return false;
@@ -987,7 +987,7 @@ public class MUI_ClippedScroll : MonoBehaviour
                     dragScrollbarHorz = false;
                 }
             }
-            Vector2 vector = MUI_Input.vDrag / (float)Screen.height * MUI_Input.GetCamera().orthographicSize * 2f / Scale();
+            Vector2 vector = MUI_Input.vDrag / Screen.height * MUI_Input.GetCamera().orthographicSize * 2f / Scale();
             if (dragScrollbarHorz && scrollbarHorz != null)
             {
                 Vector3 localPosition = scrollbarHorz.transform.localPosition;

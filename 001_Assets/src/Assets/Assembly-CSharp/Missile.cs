@@ -334,7 +334,7 @@ public class Missile : MonoBehaviour
                         {
                             num2 = Skills.IncreaseEnergeticDamage(num2);
                         }
-                        component.Hit((int)(num2 * (float)bulletsNum * damagePerBulletMul[bulletsNum] * num), hitPoint);
+                        component.Hit((int)(num2 * bulletsNum * damagePerBulletMul[bulletsNum] * num), hitPoint);
                         base.transform.position = hitPoint;
                         Bum(null, null, component);
                         Hide();
@@ -371,12 +371,12 @@ public class Missile : MonoBehaviour
                 {
                     num3 = Skills.IncreaseEnergeticDamage(hullDamage);
                 }
-                hull.Hit(num3 * (float)bulletsNum * damagePerBulletMul[bulletsNum] * num);
+                hull.Hit(num3 * bulletsNum * damagePerBulletMul[bulletsNum] * num);
                 ComboKill.Kill(hull, doesCriticalStrike);
             }
             else
             {
-                hull.Hit(hullDamage * (float)bulletsNum * damagePerBulletMul[bulletsNum] * num);
+                hull.Hit(hullDamage * bulletsNum * damagePerBulletMul[bulletsNum] * num);
             }
         }
         else

@@ -124,7 +124,7 @@ public class MissileManager : MonoBehaviour
             Missile missile = data[i];
             if (missile == null)
             {
-                GameObject gameObject = (GameObject)UnityEngine.Object.Instantiate(prefab[(int)type].gameObject);
+                GameObject gameObject = UnityEngine.Object.Instantiate(prefab[(int)type].gameObject);
                 missile = gameObject.GetComponent<Missile>();
                 data[i] = missile;
                 missilesNum++;

@@ -24,7 +24,7 @@ public class ArmyManager : MonoBehaviour
             return;
         }
 
-		GameObject go = (GameObject)GameObject.Instantiate( Resources.Load("_PARAMETERS/ArmyManager") as GameObject);
+		GameObject go = GameObject.Instantiate(Resources.Load("_PARAMETERS/ArmyManager") as GameObject);
 		DontDestroyOnLoad(go);
 		instance = go.GetComponent<ArmyManager>();
 		instance.InitLocal();

@@ -44,9 +44,9 @@ public class AsteroidField : MonoBehaviour
 		GameObject go;
 		for(int i = 0 ; i < bigNum ; i++)
 		{
-			go = (GameObject)Instantiate(prefabBig[n++ % num], Vector3.zero, Quaternion.identity);
+			go = Instantiate(prefabBig[n++ % num], Vector3.zero, Quaternion.identity);
 			go.transform.parent = transform;
-			go.transform.Rotate(Random.Range(-25, 25), (float)(i * 3 * 360 / bigNum), 0);
+			go.transform.Rotate(Random.Range(-25, 25), i * 3 * 360 / bigNum, 0);
 			go.transform.localPosition = go.transform.forward * (800 + i * (1700/ bigNum));
 			go.transform.localScale *= bigScale * Random.Range(0.8f, 1.22f);
 			go.transform.Rotate(Random.Range(0, 40), Random.Range(0, 360), Random.Range(0, 360));
@@ -58,9 +58,9 @@ public class AsteroidField : MonoBehaviour
 
 		for(int i = 0 ; i < smallNum ; i++)
 		{
-			go = (GameObject)Instantiate(prefabSmall[n++ % num], Vector3.zero, Quaternion.identity);
+			go = Instantiate(prefabSmall[n++ % num], Vector3.zero, Quaternion.identity);
 			go.transform.parent = transform;
-			go.transform.Rotate(Random.Range(-40, 40), (float)(i * 3 * 360 / smallNum), 0);
+			go.transform.Rotate(Random.Range(-40, 40), i * 3 * 360 / smallNum, 0);
 			go.transform.localPosition = go.transform.forward * (800 + i * (2000/ smallNum) + Random.Range(-150, 250));
 			go.transform.localScale *= smallScale * Random.Range(0.8f, 1.5f);
 			go.transform.Rotate(Random.Range(0, 40), Random.Range(0, 360), Random.Range(0, 360));

@@ -75,7 +75,7 @@ public class AsteroidFieldFar : MonoBehaviour
 		GameObject go;
 		for(int i = 0 ; i < num ; i++)
 		{
-			go = (GameObject)Instantiate(prefabBig[n++ % np], Vector3.zero, Quaternion.identity);
+			go = Instantiate(prefabBig[n++ % np], Vector3.zero, Quaternion.identity);
 			go.transform.parent = mainRoot;
 			float ss = Random.Range(-1.0f, 1.0f);
 			go.transform.Rotate(ss*ss * (ss<0 ? -60 : 60), Random.Range(0, 360), 0);

@@ -74,7 +74,7 @@ public class AsteroidFieldMicro : MonoBehaviour
 		Vector3 v = new Vector3(0, 180, 0);
 		for(int i = 0 ; i < num ; i++)
 		{
-			go = (GameObject)Instantiate(prefabBig[n++ % np], Vector3.zero, Quaternion.identity);
+			go = Instantiate(prefabBig[n++ % np], Vector3.zero, Quaternion.identity);
 			go.transform.parent = chunk[0].transform;
 			go.name = "A";
 			go.transform.localPosition = new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1.0f, 1.0f) * 0.5f, Random.Range(0, 0.5f)) * radius;

@@ -108,7 +108,7 @@ public class EnergyShieldGenerator : MonoBehaviour
             }
             if (hull.isPlayerShip)
             {
-                rechargeVal += (int)((float)(num * 10) * EnergyConfig.GetShieldMul());
+                rechargeVal += (int)(num * 10 * EnergyConfig.GetShieldMul());
                 num = rechargeVal / 10;
                 rechargeVal %= 10;
             }
@@ -147,7 +147,7 @@ public class EnergyShieldGenerator : MonoBehaviour
 
     public float GetPercentF()
     {
-        return (float)capacity * 1f / (float)maxCapacity;
+        return capacity * 1f / maxCapacity;
     }
 
     public float GetDamage()
@@ -161,7 +161,7 @@ public class EnergyShieldGenerator : MonoBehaviour
         {
             return 0f;
         }
-        return (float)capacity * 1f / (float)maxCapacity;
+        return capacity * 1f / maxCapacity;
     }
 
     public float GetShieldForRadar()
@@ -171,7 +171,7 @@ public class EnergyShieldGenerator : MonoBehaviour
             return 0f;
         }
         int num = Mathf.Max(160, maxCapacity);
-        return (float)capacity * 1f / (float)num;
+        return capacity * 1f / num;
     }
 
     public void RepairShield()

@@ -110,14 +110,14 @@ public class PlaneColorSetup
 		blue = Mathf.Clamp(blue, 0, 255);
 		alpha = Mathf.Clamp(alpha, 0, 255);
 		
-		string hRed = GetHex((int)Mathf.Floor((float)(red / 16)));
-		string lRed = GetHex((int)Mathf.Round((float)(red % 16)));
-		string hGreen = GetHex((int)Mathf.Floor((float)(green / 16)));
-		string lGreen = GetHex((int)Mathf.Round((float)(green % 16)));
-		string hBlue = GetHex((int)Mathf.Floor((float)(blue / 16)));
-		string lBlue = GetHex((int)Mathf.Round((float)(blue % 16)));
-		string hAlpha = GetHex((int)Mathf.Round((float)(alpha / 16)));
-		string lAlpha = GetHex((int)Mathf.Round((float)(alpha % 16)));
+		string hRed = GetHex((int)Mathf.Floor(red / 16));
+		string lRed = GetHex((int)Mathf.Round(red % 16));
+		string hGreen = GetHex((int)Mathf.Floor(green / 16));
+		string lGreen = GetHex((int)Mathf.Round(green % 16));
+		string hBlue = GetHex((int)Mathf.Floor(blue / 16));
+		string lBlue = GetHex((int)Mathf.Round(blue % 16));
+		string hAlpha = GetHex((int)Mathf.Round(alpha / 16));
+		string lAlpha = GetHex((int)Mathf.Round(alpha % 16));
 		return hRed + lRed + hGreen + lGreen + hBlue + lBlue + hAlpha + lAlpha;
 	}
 

@@ -78,7 +78,7 @@ public class PlanesList : MonoBehaviour
 				continue;
 			buttons[i] = Instantiate(planeTag, 
 			                         planeTag.transform.position + new Vector3(0, -num, 0) * lineDy * MUI_data.scale, 
-			                         planeTag.transform.rotation) as GameObject;
+			                         planeTag.transform.rotation);
 
 			num ++;
 

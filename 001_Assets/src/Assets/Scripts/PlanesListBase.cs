@@ -87,7 +87,7 @@ public class PlanesListBase : MonoBehaviour
 				continue;
 			buttons[i] = Instantiate(planeTag, 
 			                         planeTag.transform.position + new Vector3(dx, dy, 0) * MUI_data.scale, 
-			                         planeTag.transform.rotation) as GameObject;
+			                         planeTag.transform.rotation);
 			var tag = buttons[i].GetComponent<PlaneTagBase>();
 
 			// save scale

@@ -46,7 +46,7 @@ public class AmmoShop : MonoBehaviour {
 	}
 
 	float CreateTag(float y, Missile m, int loadedMissilesValue) {
-		GameObject inst = (GameObject)Instantiate(prefab.gameObject, prefab.transform.position + Vector3.up * y, prefab.transform.rotation);
+		GameObject inst = Instantiate(prefab.gameObject, prefab.transform.position + Vector3.up * y, prefab.transform.rotation);
 		inst.transform.parent = tags.transform;
 		inst.SetActive(true);
 		MissileTag tag = inst.GetComponent<MissileTag>();

@@ -74,7 +74,7 @@ public class BigShipBuilder : MonoBehaviour {
 		body.rotation = parent.rotation;
 		body.gameObject.name = "_ShipHull";
 
-		Transform back = ((GameObject)Instantiate(backs[Random.Range(0, backs.Count)], body.position, body.rotation)).transform;
+		Transform back = Instantiate(backs[Random.Range(0, backs.Count)], body.position, body.rotation).transform;
 		back.parent = body;
 		AddAddons(back);
 
@@ -92,7 +92,7 @@ public class BigShipBuilder : MonoBehaviour {
 		Transform temp = null;
 
 		for(int i = midSections; i-- > 0;) {
-			temp = ((GameObject)Instantiate(mids[Random.Range(0, mids.Count)], s.position, s.rotation)).transform;
+			temp = Instantiate(mids[Random.Range(0, mids.Count)], s.position, s.rotation).transform;
 			temp.parent = body;
 			AddAddons(temp);
 
@@ -114,7 +114,7 @@ public class BigShipBuilder : MonoBehaviour {
 			if(s == null) return;
 		}
 
-		temp = ((GameObject)Instantiate(fronts[Random.Range(0, fronts.Count)], s.position, s.rotation)).transform;
+		temp = Instantiate(fronts[Random.Range(0, fronts.Count)], s.position, s.rotation).transform;
 		temp.parent = body;
 		AddAddons(temp);
 		
@@ -162,7 +162,7 @@ public class BigShipBuilder : MonoBehaviour {
 		Instantiate(go, slot.position, slot.rotation).transform.parent = parent;
 		if(!mirror) return;
 
-		Transform mir = ((GameObject)Instantiate(go, slot.position, slot.rotation)).transform;
+		Transform mir = Instantiate(go, slot.position, slot.rotation).transform;
 		mir.parent = parent;
 		Vector3 v3 = mir.localPosition;
 		v3.x *= -1;

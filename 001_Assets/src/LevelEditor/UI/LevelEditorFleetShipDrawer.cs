@@ -229,7 +229,7 @@ namespace LevelEditor
       shipInfo.gameObject = parent;
       shipInfo.id = shipID;
 
-      var go = Instantiate (prefab, parent.transform) as GameObject;
+      var go = Instantiate (prefab, parent.transform);
       go.SetActive (true);
       var planeBody = go.GetComponent<PlaneBody>();
       if (planeBody != null)

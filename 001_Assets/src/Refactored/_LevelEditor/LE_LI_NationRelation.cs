@@ -100,7 +100,7 @@ namespace LevelEditor
                 return false;
 
             if(relation.nationA == eNation.num || relation.nationB == eNation.num) {
-                return Nations.CanChangeRelation((eNation)nation);
+                return Nations.CanChangeRelation(nation);
             }
 
             if(nation == eNation.num)

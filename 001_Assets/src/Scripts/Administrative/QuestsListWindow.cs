@@ -101,7 +101,7 @@ public class QuestsListWindow : MonoBehaviour
 
     float CreateTag(IQuest q, float y)
     {
-        GameObject t       = (GameObject)Instantiate(prefab.gameObject, prefab.transform.position + Vector3.up * y, prefab.transform.rotation);
+        GameObject t       = Instantiate(prefab.gameObject, prefab.transform.position + Vector3.up * y, prefab.transform.rotation);
         t.transform.parent = tags.transform;
         t.SetActive(true);
 

@@ -93,8 +93,8 @@ public class MUI_Slide : MonoBehaviour
 
 		if (useBounds)
 		{
-			var touchX = MUI_Input.dragStart.x / (float)MUI_Screen.width;
-			var touchY = MUI_Input.dragStart.y / (float)MUI_Screen.height;
+			var touchX = MUI_Input.dragStart.x / MUI_Screen.width;
+			var touchY = MUI_Input.dragStart.y / MUI_Screen.height;
 
 			touchX = Mathf.Clamp(touchX, 0, 1);
 			touchY = Mathf.Clamp(touchY, 0, 1);

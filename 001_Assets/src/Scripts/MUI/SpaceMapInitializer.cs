@@ -24,7 +24,7 @@ public class SpaceMapInitializer : MonoBehaviour{
   orbit.SetActive( true );
   ring.SetActive( true );
   GameObject go;
-   go = (GameObject) Instantiate( iconGO );
+   go = Instantiate(iconGO);
    go.transform.parent = parent.transform;
    go.transform.localScale *= SpaceMap.GetCurrentStarSystem().GetScale()*MUI_data.scale;
    go.transform.localPosition = Vector3.zero;
@@ -39,7 +39,7 @@ public class SpaceMapInitializer : MonoBehaviour{
   
   foreach( SpaceLocation sl in locations ){ 
    if( sl.location == eLocation.asteroidsBelt ){
-    go = (GameObject) Instantiate( belt );
+    go = Instantiate(belt);
     go.transform.parent = parent.transform;
     go.transform.localPosition = Vector3.zero;
     RingsCreator2 rc2 = go.GetComponent<RingsCreator2>();
@@ -51,7 +51,7 @@ public class SpaceMapInitializer : MonoBehaviour{
    if( sl.icon == eSpaceLocationIcon.none ) continue;
    if(( sl.icon == eSpaceLocationIcon.wormhole ) && !SpaceMap.CanShowWormholes() ) continue;
 
-   go = (GameObject) Instantiate( iconGO );
+   go = Instantiate(iconGO);
    go.name = sl.icon.ToString();
    go.transform.parent = parent.transform;
    m = Resources.Load( "Planets/planet_" + sl.icon.ToString() ) as Material;
@@ -67,7 +67,7 @@ public class SpaceMapInitializer : MonoBehaviour{
    tr.localScale /= go.transform.localScale.x;
 
    if( sl.HasRing() ){
-    go = (GameObject) Instantiate( ring );
+    go = Instantiate(ring);
     go.transform.parent = parent.transform;
     go.transform.localScale *= 0.5f*sl.scale;
     go.transform.localPosition = sl.GetMapPosition();
@@ -90,7 +90,7 @@ public class SpaceMapInitializer : MonoBehaviour{
    }
 
    if( sl.orbit ){
-    go = (GameObject) Instantiate( orbit );
+    go = Instantiate(orbit);
     go.transform.parent = parent.transform;
     go.transform.localPosition = Vector3.zero;
     RingsCreator rc = go.GetComponent<RingsCreator>();

@@ -142,8 +142,8 @@ public class IAP_click_Purchase : MonoBehaviour
 		if (setPriceText != null)
 			setPriceText.text = "";
 
-		TextMesh setDescriptionTextLongM = (TextMesh) setDescriptionTextLong;
-		TextMesh setInfoTextShortM = (TextMesh) setInfoTextShort;
+		TextMesh setDescriptionTextLongM = setDescriptionTextLong;
+		TextMesh setInfoTextShortM = setInfoTextShort;
 
 		if (setNameText != null)
 		{
@@ -298,7 +298,7 @@ public class IAP_click_Purchase : MonoBehaviour
 			for (int i = 0; i < callbackAfterPurchaseObjects.Length; i++)
 				callbackAfterPurchaseObjects[i].SendMessage(callbackAfterPurchaseFunction, this, SendMessageOptions.DontRequireReceiver);
 
-		TextMesh setDescriptionTextLongM = (TextMesh) setDescriptionTextLong;
+		TextMesh setDescriptionTextLongM = setDescriptionTextLong;
 		if (setDescriptionTextLongM != null)
 		{
 			setDescriptionTextLongM.text = IAPSku.GetDescription(sku);

@@ -97,7 +97,7 @@ public abstract class LogicStation : SpaceLogicUnit
         var arr = new string[num];
         for (int i = 0; i < num; i++)
         {
-            arr[i] = GetStationPartName((eShip)(keys.start + i));
+            arr[i] = GetStationPartName(keys.start + i);
         }
 
 

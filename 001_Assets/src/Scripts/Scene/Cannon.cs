@@ -75,7 +75,7 @@ public class Cannon : MonoBehaviour
         {
             rechargeable = true;
             rechargeTime = Time.time;
-            maxAmmo = (int)((float)overHeatTimeSec * (float)activeBarrelsCount / shootDelay);
+            maxAmmo = (int)(overHeatTimeSec * (float)activeBarrelsCount / shootDelay);
             ammo = maxAmmo;
         }
     }
@@ -85,7 +85,7 @@ public class Cannon : MonoBehaviour
         overHeatTimeSec = i;
         rechargeable = true;
         rechargeTime = Time.time;
-        maxAmmo = (int)((float)overHeatTimeSec * (float)activeBarrelsCount / shootDelay);
+        maxAmmo = (int)(overHeatTimeSec * (float)activeBarrelsCount / shootDelay);
         ammo = maxAmmo;
     }
 
@@ -179,7 +179,7 @@ public class Cannon : MonoBehaviour
         {
 			if (slot != null && i<ammo)
 			{
-				dummies[i] = Instantiate(dummyPrefab, slot.position, slot.rotation) as GameObject;
+				dummies[i] = Instantiate(dummyPrefab, slot.position, slot.rotation);
 				dummies[i].transform.parent = slot;
 				i++;
 			}

@@ -9,7 +9,7 @@ public class Cap_FPS : MonoBehaviour {
 	
     private void CapFPS()
     {
-        if((bool)MUI_data.Get(eCheck.simple_camera))
+        if(MUI_data.Get(eCheck.simple_camera))
             Application.targetFrameRate = 30;
         else
             Application.targetFrameRate = 60;

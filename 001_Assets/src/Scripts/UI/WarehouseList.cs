@@ -159,7 +159,7 @@ public class WarehouseList : MonoBehaviour
 		while (i-- > 0)
 		{
 
-			tags[i] = Instantiate(tagPrefab, tagPrefab.transform.position + (float)i * scaleDirection, tagPrefab.transform.rotation);
+			tags[i] = Instantiate(tagPrefab, tagPrefab.transform.position + i * scaleDirection, tagPrefab.transform.rotation);
 						
 			tags[i].transform.parent = tagPrefab.transform.parent;
 			tags[i].transform.localScale *= MUI_data.scale;

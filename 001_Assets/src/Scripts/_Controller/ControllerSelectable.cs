@@ -185,7 +185,7 @@ public class ControllerSelectable : MonoBehaviour
 		}
 		else
 		{
-			icon = (GameObject)GameObject.Instantiate(prefabIcon);
+			icon = GameObject.Instantiate(prefabIcon);
 		}
 
 		var it = icon.GetComponentInChildren<TextMesh>();

@@ -611,7 +611,7 @@ public class ControllerSelectionWindow : MonoBehaviour {
 		}
 
 		if (showActionIconOnSelection) {
-			GameObject createdIcon=ControllerSelectable.CreateActionIcon(selFrame,uiClickAction,(ControllerSelectable.eIconLocation)((controllerSelectable!=null && controllerSelectable.iconLocation!=ControllerSelectable.eIconLocation.Default)?controllerSelectable.iconLocation:ControllerSelectable.eIconLocation.Right),selectionActionIcon,true,selDirRepeatNextTime);
+			GameObject createdIcon=ControllerSelectable.CreateActionIcon(selFrame,uiClickAction, (controllerSelectable != null && controllerSelectable.iconLocation != ControllerSelectable.eIconLocation.Default) ? controllerSelectable.iconLocation : ControllerSelectable.eIconLocation.Right, selectionActionIcon,true,selDirRepeatNextTime);
 			if (createdIcon!=null) {
 				selectionActionIcon=createdIcon;
 			} else if (selectionActionIcon!=null) {

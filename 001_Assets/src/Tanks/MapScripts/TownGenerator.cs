@@ -130,7 +130,7 @@ public class TownGenerator : MonoBehaviour
 				Vector3 pos = pos0 + new Vector3(y, 0, x) * blockSize;
 				GameObject prefab = pref[seed % pref.Length];
 				seed += UnityEngine.Random.Range(1, 3);
-				GameObject go = (GameObject) Instantiate(prefab, pos, prefab.transform.rotation);
+				GameObject go = Instantiate(prefab, pos, prefab.transform.rotation);
 
 				parts[partIndex] = go.transform;
 

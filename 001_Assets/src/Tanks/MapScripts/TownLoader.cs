@@ -24,7 +24,7 @@ public class TownLoader : MonoBehaviour
 		Vector3 pos = transform.position;
 		pos.y = 20.3f;
 
-		GameObject go = (GameObject) Instantiate(prefab, pos, transform.rotation);
+		GameObject go = Instantiate(prefab, pos, transform.rotation);
 
 		go.SendMessage("SetSize", size);
 

@@ -79,7 +79,7 @@ public class WeaponTagBuilder : MonoBehaviour
 
 	float CreateTag(float y, Cannon c, HardPoint hp = null)
 	{
-		GameObject g = Instantiate(prefab.gameObject, prefab.transform.position+Vector3.up*y, prefab.transform.rotation) as GameObject;
+		GameObject g = Instantiate(prefab.gameObject, prefab.transform.position+Vector3.up*y, prefab.transform.rotation);
 		g.transform.parent = tags.transform;
 		g.SetActive(true);
 		

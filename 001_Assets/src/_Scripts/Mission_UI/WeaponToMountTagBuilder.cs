@@ -92,7 +92,7 @@ public class WeaponToMountTagBuilder : MonoBehaviour
 
 	float CreateTag(float y, Cannon c)
 	{
-		GameObject g = Instantiate(prefab.gameObject, prefab.transform.position+Vector3.up*y, prefab.transform.rotation) as GameObject;
+		GameObject g = Instantiate(prefab.gameObject, prefab.transform.position+Vector3.up*y, prefab.transform.rotation);
 		g.transform.parent = tags.transform;
 		g.SetActive(true);
 		

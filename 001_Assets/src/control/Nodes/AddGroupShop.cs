@@ -39,7 +39,7 @@ namespace LevelEditor
 			string createCommand = shopID;
 			for (var idx = 0; idx < items.Count; idx++)
 			{
-				createCommand += "|" + ((ILogicNodeSerializable) items[idx]).Save();
+				createCommand += "|" + items[idx].Save();
 			}
 			return createCommand;
 		}

@@ -570,7 +570,7 @@ public class MUI_InputText : MonoBehaviour {
             }
 
             GameObject origGO = textMesh.gameObject;
-            textMeshCursor = ((GameObject)GameObject.Instantiate(origGO, origGO.transform.position, origGO.transform.rotation)).GetComponent<TextMesh>();
+            textMeshCursor = GameObject.Instantiate(origGO, origGO.transform.position, origGO.transform.rotation).GetComponent<TextMesh>();
             textMeshCursor.gameObject.name = "Cursor";
             textMeshCursor.gameObject.transform.parent = origGO.transform.parent;
             textMeshCursor.gameObject.transform.localScale = origGO.transform.localScale;

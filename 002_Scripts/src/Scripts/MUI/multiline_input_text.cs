@@ -589,7 +589,7 @@ public class MUI_MultilineInputText : MonoBehaviour
 			return;
 		}
 
-		textMeshCursor = ((GameObject)Instantiate(textMesh.gameObject, textMesh.gameObject.transform.position, textMesh.gameObject.transform.rotation)).GetComponent<TextMesh>();
+		textMeshCursor = Instantiate(textMesh.gameObject, textMesh.gameObject.transform.position, textMesh.gameObject.transform.rotation).GetComponent<TextMesh>();
 		textMeshCursor.gameObject.name = "Cursor";
 		textMeshCursor.gameObject.transform.parent = textMesh.gameObject.transform.parent;
 		textMeshCursor.gameObject.transform.localScale = textMesh.gameObject.transform.localScale;

@@ -93,7 +93,7 @@ public static class GameExtensions
     if (cam.orthographic)
     {
       height = 2.0f * cam.orthographicSize;
-      width = height * MUI_Screen.width / (float)MUI_Screen.height;
+      width = height * MUI_Screen.width / MUI_Screen.height;
     }
     else
     {
@@ -388,12 +388,12 @@ public static class GameExtensions
   }
   public static int GetTwoDigits(ulong number, int digit)
   {
-    return (int)(number / (ulong)Mathf.Pow(10, digit)) % (int)100;
+    return (int)(number / (ulong)Mathf.Pow(10, digit)) % 100;
   }
 
   public static int RoundToDigit(int x, int digits)
   {
-    float x2 = (float)x;
+    float x2 = x;
     float digitIDENT = Mathf.Pow(10, digits);
     if (x < digitIDENT)
       return x;

@@ -28,11 +28,11 @@ class DockingPayment
         }
 
         float t1 = Mathf.Min(time, 3*4);
-        float t2 = (time - t1)/(float)4;
+        float t2 = (time - t1)/ 4;
         if (t2 > 0)
             t1 += t2;
 
-        price = price * t1/(float)4;
+        price = price * t1/ 4;
 
         return (int)price;
     }

@@ -84,7 +84,7 @@ public class InboxListWindow : MonoBehaviour
 
     float CreateTag(InboxMessage q, float y)
     {
-        GameObject clone = (GameObject)Instantiate(prefab.gameObject, prefab.transform.position + Vector3.up * y, (prefab.transform.rotation));
+        GameObject clone = Instantiate(prefab.gameObject, prefab.transform.position + Vector3.up * y, (prefab.transform.rotation));
         clone.transform.parent = tags.transform;
         clone.SetActive(true);
 

@@ -45,7 +45,7 @@ public class JumpLocationsInitializer : MonoBehaviour
 
                     if (found)
                     {
-                        GameObject clone = Instantiate(iconGO) as GameObject;
+                        GameObject clone = Instantiate(iconGO);
                         clone.transform.parent = parent.transform;
                         clone.transform.localPosition = l.GetMapPosition();
                         clone.GetComponent<JumpLocationIcon>().Setup(l);

@@ -56,7 +56,7 @@ namespace LevelEditor
                 return;
             }
             
-            nodeArea.objects[0].transform.localScale = (Vector2)node.nodeGroup.GetSize();
+            nodeArea.objects[0].transform.localScale = node.nodeGroup.GetSize();
             nodeArea.transform.localPosition = node.nodeGroup.GetPosition();
             nodeArea.objects[0].GetComponent<MUI_setup_SliceCorners>().Calculate();
             nodeArea.renderers[0].sharedMaterial = areaValid;

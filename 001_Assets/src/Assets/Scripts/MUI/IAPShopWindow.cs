@@ -248,7 +248,7 @@ public class IAPShopWindow : MonoBehaviour
     private GameObject CreateItem(string sku, Vector3 itemPos, bool packPreview)
     {
         IAPSkuItem skuItem = IAPSku.FindItem(sku);
-        GameObject newItem = (GameObject)Instantiate(itemTemplate, itemPos, itemTemplate.transform.rotation);
+        GameObject newItem = Instantiate(itemTemplate, itemPos, itemTemplate.transform.rotation);
         IAP_click_Purchase iap = newItem.GetComponent<IAP_click_Purchase>();
         if (iap == null)
         {

@@ -230,11 +230,11 @@ public class Player : MonoBehaviour
 		}
 		if (Player.progress > -1)
 		{
-			return Mathf.Clamp((float)Player.progress * 0.01f, 0f, 1f);
+			return Mathf.Clamp(progress * 0.01f, 0f, 1f);
 		}
 		if (time >= 1)
 		{
-			float num2 = 1f + (float)time * 1f / 24f;
+			float num2 = 1f + time * 1f / 24f;
 			return 1f - 1f / num2;
 		}
 		return 0f;
@@ -785,8 +785,8 @@ public class Player : MonoBehaviour
 	{
 		if (campaignSaveUID == 0)
 		{
-			campaignSaveUID = (uint)(1f + (UnityEngine.Random.Range(0f, 1f) + (float)DateTime.Now.Second / 60f
-					+ (float)DateTime.Now.Millisecond / 1000f) * 1e+08f);
+			campaignSaveUID = (uint)(1f + (UnityEngine.Random.Range(0f, 1f) + DateTime.Now.Second / 60f
+					+ DateTime.Now.Millisecond / 1000f) * 1e+08f);
 		}
 		if (startCampaignSaveAppVersion == "")
 		{
@@ -1086,8 +1086,8 @@ public class Player : MonoBehaviour
 		string text = commonSaveVer + ";";
 		if (!emptySaveUID && cdata.commonSaveUID == 0)
 		{
-			cdata.commonSaveUID = (uint)(1f + (UnityEngine.Random.Range(0f, 1f) + (float)DateTime.Now.Second / 60f
-					+ (float)DateTime.Now.Millisecond / 1000f) * 1e+08f);
+			cdata.commonSaveUID = (uint)(1f + (UnityEngine.Random.Range(0f, 1f) + DateTime.Now.Second / 60f
+					+ DateTime.Now.Millisecond / 1000f) * 1e+08f);
 		}
 		if (cdata.cloudSaveUserID == 0)
 		{
@@ -2243,7 +2243,7 @@ public class Player : MonoBehaviour
 	private static int StringVal(string s)
 	{
 		int liczba = 0;
-		foreach (char znak in s) liczba += (int)znak;
+		foreach (char znak in s) liczba += znak;
 
 		return liczba;
 	}

@@ -200,7 +200,7 @@ public class MUI_Input : MonoBehaviour
 			}
 			Vector2 currentDelta = Input.GetTouch(0).position - Input.GetTouch(1).position;
 			Vector2 previousDelta = Input.GetTouch(0).position - Input.GetTouch(0).deltaPosition - (Input.GetTouch(1).position - Input.GetTouch(1).deltaPosition);
-			zoomVal = (currentDelta.magnitude - previousDelta.magnitude) * 10f / (float)Screen.height;
+			zoomVal = (currentDelta.magnitude - previousDelta.magnitude) * 10f / Screen.height;
 			zoom = true;
 		}
 	}
@@ -247,7 +247,7 @@ public class MUI_Input : MonoBehaviour
 					if (!drag)
 					{
 						int currentThreshold = ((MUI_Scroll.IsAnyScrollActive() && movable == null && !moveScrollbar) ? dragTreshold : threshold);
-						if (vDrag.sqrMagnitude >= (float)currentThreshold)
+						if (vDrag.sqrMagnitude >= currentThreshold)
 						{
 							drag = true;
 							vDrag = Vector2.zero;
@@ -292,7 +292,7 @@ public class MUI_Input : MonoBehaviour
 				if (!drag)
 				{
 					int currentThreshold = ((MUI_Scroll.IsAnyScrollActive() && movable == null && !moveScrollbar) ? dragTreshold : threshold);
-					if (vDrag.sqrMagnitude >= (float)currentThreshold)
+					if (vDrag.sqrMagnitude >= currentThreshold)
 					{
 						drag = true;
 						vDrag = Vector2.zero;
@@ -348,7 +348,7 @@ public class MUI_Input : MonoBehaviour
 		}
 		if (drag && movable != null)
 		{
-			movable.OnDrag(vDrag * 10f / (float)MUI_Screen.height);
+			movable.OnDrag(vDrag * 10f / MUI_Screen.height);
 		}
 	}
 

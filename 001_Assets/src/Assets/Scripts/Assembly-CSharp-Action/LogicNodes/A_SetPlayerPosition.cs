@@ -71,7 +71,7 @@ public class A_SetPlayerPosition : LogicAction, ILogicNodeSerializable, ILogicNo
         if (string.IsNullOrEmpty(fleetID))
             return string.Empty;
 
-        var saveObj = LogicEditorManager.GetItem((ILogicNodeIdentifying)this) as ILogicLocalizable;
+        var saveObj = LogicEditorManager.GetItem(this) as ILogicLocalizable;
 
         if (saveObj == null)
             return string.Empty;

@@ -27,7 +27,7 @@ public class PlayerSquadron : MonoBehaviour
             this.timeScaleBeforeSteamOverlay = Time.timeScale;
             PauseManager.SetTimeScale(0f);
         }
-        else if ((double) this.timeScaleBeforeSteamOverlay >= 0.0)
+        else if (timeScaleBeforeSteamOverlay >= 0.0)
         {
             PauseManager.SetTimeScale(this.timeScaleBeforeSteamOverlay);
             this.timeScaleBeforeSteamOverlay = -1f;

@@ -118,7 +118,7 @@ public class Progressbar : MonoBehaviour
 	}
         this.animProgressTotal = val;
         this.animDist = val - this.progress;
-        if ((double) this.animDist < 0.0)
+        if (animDist < 0.0)
         {
             this.animPositive = false;
             this.animSecondary = false;

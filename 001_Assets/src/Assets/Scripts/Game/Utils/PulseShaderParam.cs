@@ -10,13 +10,13 @@ public class PulseShaderParam : MonoBehaviour
 
     private void Update()
     {
-        this.currVal += (float) this.currDir * Time.deltaTime * this.speed;
-        if ((double) this.currVal > (double) this.maxVal)
+        this.currVal += currDir * Time.deltaTime * this.speed;
+        if (currVal > (double) this.maxVal)
         {
             this.currVal = this.maxVal;
             this.currDir *= -1;
         }
-        if ((double) this.currVal < (double) this.minVal)
+        if (currVal < (double) this.minVal)
         {
             this.currVal = this.minVal;
             this.currDir *= -1;

@@ -167,7 +167,7 @@ public class Dialogue : MonoBehaviour
         {
             string characterId = allData.Substring(l[i], l[i + 1] - l[i]).Trim();
             int from = l[i + 1] + 1;
-            int to = i + 2 >= HCnt ? (int)allData.Length : l[i + 2];
+            int to = i + 2 >= HCnt ? allData.Length : l[i + 2];
             string content = allData.Substring(from, to - from).Trim();
             
             CreateDialogueLine(content, characterId);

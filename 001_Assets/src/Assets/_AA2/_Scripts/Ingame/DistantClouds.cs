@@ -31,14 +31,14 @@ public class DistantClouds : MonoBehaviour {
 		int r = Random.Range(0, 16);
 		for (int i = 0; i < num; i ++)
 		{
-			float dir = (float)rnd[(r++)%16] * Mathf.PI / 8f;
+			float dir = rnd[(r++) % 16] * Mathf.PI / 8f;
 			Vector3 pos = new Vector3( Mathf.Sin(dir), 0f, Mathf.Cos(dir) );
 			Vector3 w1 = new Vector3( pos.z, 0f, -pos.x );
 			
 			int s = 2500; 
 			
-			Vector3 h = Vector3.up*(float)s/2.5f;
-			w1 *= (float)s;
+			Vector3 h = Vector3.up* s / 2.5f;
+			w1 *= s;
 			pos *= 4000f;
 			
 			int j = i*4;

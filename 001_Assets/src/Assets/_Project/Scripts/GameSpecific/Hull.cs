@@ -175,7 +175,7 @@ public class Hull : MonoBehaviour
 
 	public void Hit(float dam)
 	{
-		dam = Mathf.Max(1f, dam - (float)armor);
+		dam = Mathf.Max(1f, dam - armor);
 
 		if (immune || HP < 1) return;
 
@@ -242,7 +242,7 @@ public class Hull : MonoBehaviour
 
 		if(destroyedObject != null)
 		{
-			GameObject a = (GameObject)Instantiate(destroyedObject, transform.position, transform.rotation);
+			GameObject a = Instantiate(destroyedObject, transform.position, transform.rotation);
 			a.transform.parent = transform.parent;
 			if(scaleDestroyed)
 				a.transform.localScale = transform.localScale;

@@ -30,7 +30,7 @@ public class SimpleNodeHelperButton : UI.Button
 
 		if (helper == null)
 		{
-			helper = SimpleNodeHelper.Create(helpText, windowBackground, gameObject.activeSelf ? Click : (System.Action)null, false);
+			helper = SimpleNodeHelper.Create(helpText, windowBackground, gameObject.activeSelf ? Click : null, false);
 		}
 		helper.Show();
 

@@ -45,7 +45,7 @@ namespace LevelEditor
 
 		private void Repaint()
 		{
-			fleet = LogicEditorManager.GetItem<A_CreateFleet>((ILogicNodeIdentifying)action);
+			fleet = LogicEditorManager.GetItem<A_CreateFleet>(action);
 			if (fleet != null)
 			{
 				tmFleet.text = fleet.Name;
@@ -167,7 +167,7 @@ namespace LevelEditor
 			var prevFleet = fleet;
 			
 			action.fleetID = id;
-			fleet = LogicEditorManager.GetItem<A_CreateFleet>((ILogicNodeIdentifying)action);
+			fleet = LogicEditorManager.GetItem<A_CreateFleet>(action);
 
 			if (CountThisBigShips() > 0 && CountBigShips() > 12)
 			{
