@@ -3,10 +3,10 @@ using Xunit;
 
 namespace GameTests
 {
-	// Issue 19: ads through the ad network stand-in, with an ad loaded by the test.
+	// ads through the ad network stand-in, with an ad loaded by the test.
 	public class AdsTests
 	{
-		// J96: a finished job offers the video; watched to the end it pays the reward and reputation again, closed early it does not.
+		// a finished job offers the video; watched to the end it pays the reward and reputation again, closed early it does not.
 		[Fact]
 		public void WatchedVideoDoublesFinishedJobsReward()
 		{
@@ -33,7 +33,7 @@ namespace GameTests
 			}
 		}
 
-		// J145: the rewarded interstitial on return to base, its ad watched to the end, grants the offered credits, saved.
+		// the rewarded interstitial on return to base, its ad watched to the end, grants the offered credits, saved.
 		[Fact]
 		public void RewardedInterstitialWatchedGrantsCredits()
 		{

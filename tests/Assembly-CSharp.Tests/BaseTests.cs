@@ -83,7 +83,6 @@ namespace GameTests
 			return h;
 		}
 
-		// J113
 		[Fact]
 		public void HangarShowsShipsOfThisStationAndParksThem()
 		{
@@ -102,7 +101,6 @@ namespace GameTests
 			Assert.Equal(0, Player.GetPlayerPlane(1).state);
 		}
 	
-		// J114
 		[Fact]
 		public void RosterListsShipsHereAndElsewhereAndLoadsOneIntoTheHangar()
 		{
@@ -139,7 +137,7 @@ namespace GameTests
 			Assert.False(list.activeSelf);
 		}
 
-		// J116: an upgrade needs a shipyard and is paid; repair with too little money offers a loan
+		// an upgrade needs a shipyard and is paid; repair with too little money offers a loan
 		[Fact]
 		public void UpgradeIsPaidAndSavedRepairOffersALoan()
 		{
@@ -169,7 +167,6 @@ namespace GameTests
 			Assert.Equal(120, Player.GetPlayerPlane(0).HP);
 		}
 
-		// J117
 		[Fact]
 		public void RepairAllAsksThenPaysAndFixesEveryShipHere()
 		{
@@ -188,7 +185,7 @@ namespace GameTests
 			Assert.False(Player.GetPlayerPlane(0).IsDamaged() || Player.GetPlayerPlane(1).IsDamaged());
 		}
 
-		// J117: refuel and reload, each declined once (nothing paid), then free
+		// refuel and reload, each declined once (nothing paid), then free
 		[Fact]
 		public void RefuelAndReloadPriceMissingFuelAndAmmoAndDeclineCostsNothing()
 		{
@@ -210,7 +207,6 @@ namespace GameTests
 			Assert.Equal(1000, GoldManager.Get());
 		}
 
-		// J121
 		[Fact]
 		public void UndockSavesAndAsksForTheMissionScene()
 		{
@@ -230,7 +226,7 @@ namespace GameTests
 			Assert.Equal("", Player.GetDockFleetID());
 		}
 
-		// J121: a ship without fuel for ten minutes keeps the player docked
+		// a ship without fuel for ten minutes keeps the player docked
 		[Fact]
 		public void UndockRefusedWhenAShipIsOutOfFuel()
 		{
@@ -268,7 +264,7 @@ namespace GameTests
 			return close;
 		}
 
-		// J118: the weapons list shows the mounted cannons; "change" opens the hardpoint's choices; mounting is paid and saved
+		// the weapons list shows the mounted cannons; "change" opens the hardpoint's choices; mounting is paid and saved
 		[Fact]
 		public void FitWeaponsMountsAnotherCannonOnTheHardpointAndSavesIt()
 		{
@@ -319,7 +315,7 @@ namespace GameTests
 			Assert.Equal(eCannonType.laserGun, PlayerShipsInBase.planeBody.weapons.GetFirstHardPoint().GetActiveCannon().cannonType);
 		}
 
-		// J119: the ammo shop lists the rockets of the launcher's group; a swap is paid less the loaded rockets' value
+		// the ammo shop lists the rockets of the launcher's group; a swap is paid less the loaded rockets' value
 		[Fact]
 		public void AmmoShopSwapsRocketsForAPriceAndSavesTheType()
 		{
@@ -416,7 +412,7 @@ namespace GameTests
 			return pick;
 		}
 
-		// J120: a preset colour and a decal picked for slots land on the ship, re-tint it, and stay after a save and load
+		// a preset colour and a decal picked for slots land on the ship, re-tint it, and stay after a save and load
 		[Fact]
 		public void PaintAndDecalAreAppliedAndSaved()
 		{
@@ -456,7 +452,7 @@ namespace GameTests
 			Assert.Equal((Color32)picked, (Color32)saved.colors[1]);
 		}
 
-		// J120: custom colours are a paid feature; the billing answers unpaid, so the switch stays off
+		// custom colours are a paid feature; the billing answers unpaid, so the switch stays off
 		[Fact]
 		public void CustomColoursStayLockedWithoutThePurchase()
 		{
@@ -479,7 +475,7 @@ namespace GameTests
 			Assert.False(paint.customizeGroup.activeSelf);
 		}
 	
-		// J122: the hangar scene's objects kept or removed by where the player is docked
+		// the hangar scene's objects kept or removed by where the player is docked
 		[Theory]
 		[InlineData(eNation.neutral, true, false)]
 		[InlineData(eNation.player, false, true)]
@@ -502,7 +498,7 @@ namespace GameTests
 			Assert.Empty(EngineHost.SceneLoads);
 		}
 
-		// J122: the station the player was docked at is gone: the base sends the player to the mission scene
+		// the station the player was docked at is gone: the base sends the player to the mission scene
 		[Fact]
 		public void DestroyedDockStationSendsThePlayerToTheMission()
 		{
@@ -514,7 +510,7 @@ namespace GameTests
 			Assert.Equal(new[] { "mission" }, EngineHost.SceneLoads.ToArray());
 		}
 	
-		// J115: a drag orbits the hangar camera unless a base window is open; offer-wall credits arrive once no window is open
+		// a drag orbits the hangar camera unless a base window is open; offer-wall credits arrive once no window is open
 		[Fact]
 		public void BaseCameraOrbitsUnlessAWindowIsOpenAndOfferWallCreditsArrive()
 		{
@@ -549,7 +545,7 @@ namespace GameTests
 			Assert.False(CodeStage.AntiCheat.ObscuredTypes.ObscuredPrefs.HasKey("IronSrcOfferWallValue"));
 		}
 	
-		// J116/J118: upgrades and mounting need a shipyard at the station; without one nothing is paid
+		// upgrades and mounting need a shipyard at the station; without one nothing is paid
 		[Fact]
 		public void NoShipyardNoUpgradeNoMount()
 		{
@@ -577,7 +573,7 @@ namespace GameTests
 			Assert.NotNull(HangarCannon(eCannonType.plasmaGun));
 		}
 
-		// J116/J117: each parameter takes three upgrades at most; the free speed upgrade leaves hull and weapons alone
+		// each parameter takes three upgrades at most; the free speed upgrade leaves hull and weapons alone
 		[Fact]
 		public void UpgradesStopAtThreeAndFreeSpeedUpgradeTouchesOnlySpeed()
 		{
@@ -600,7 +596,7 @@ namespace GameTests
 			Assert.Equal(0, ps.GetUpgrade(eShipParam.shootTime));
 		}
 
-		// J116: a ship with an empty cargo hold has the cargo system mounted, so its cargo can be upgraded
+		// a ship with an empty cargo hold has the cargo system mounted, so its cargo can be upgraded
 		[Fact]
 		public void EmptyCargoHoldCountsAsMounted()
 		{
@@ -613,7 +609,7 @@ namespace GameTests
 			Assert.True(cargo.HasSystem());
 		}
 
-		// J113/J121: a parked ship cannot undock; an empty hardpoint record keeps the prefab's cannons
+		// a parked ship cannot undock; an empty hardpoint record keeps the prefab's cannons
 		[Fact]
 		public void ParkedShipCannotUndockAndEmptyHardpointRecordKeepsDefaults()
 		{
@@ -636,7 +632,7 @@ namespace GameTests
 			Assert.NotNull(HangarCannon(eCannonType.rocket_sm));
 		}
 
-		// J114: a ship whose type has no prefab any more (old save) is left out of the roster
+		// a ship whose type has no prefab any more (old save) is left out of the roster
 		[Fact]
 		public void RosterSkipsAShipWithoutAPrefab()
 		{

@@ -23,7 +23,7 @@ namespace GameTests
 			return m;
 		}
 
-		// J141: the ambient music fades in; with enemies in the battle the mixer turns it to battle music at the slider's volume
+		// the ambient music fades in; with enemies in the battle the mixer turns it to battle music at the slider's volume
 		[Fact]
 		public void MusicTurnsToBattleWhileEnemiesAreAlive()
 		{
@@ -39,7 +39,7 @@ namespace GameTests
 			Assert.InRange(audio.volume, MUI_data.GetFloat(eSlider.Music) * 0.5f, MUI_data.GetFloat(eSlider.Music) * 0.55f);
 		}
 
-		// J141: the music of the next scene is handed to the one that plays on; in the level editor the music falls silent
+		// the music of the next scene is handed to the one that plays on; in the level editor the music falls silent
 		[Fact]
 		public void NextSceneMusicIsHandedOnAndTheEditorSilencesIt()
 		{
@@ -56,7 +56,7 @@ namespace GameTests
 			Assert.False(audio.isPlaying);
 		}
 
-		// J132: a fighter shot down leaves its wreck flying on; the wreck bursts when it hits something
+		// a fighter shot down leaves its wreck flying on; the wreck bursts when it hits something
 		[Fact]
 		public void ShotDownFighterLeavesAWreckThatBurstsOnContact()
 		{
@@ -92,7 +92,7 @@ namespace GameTests
 			return t;
 		}
 
-		// J132: a destroyed capital ship breaks in two at its middle; the halves drift apart and sink
+		// a destroyed capital ship breaks in two at its middle; the halves drift apart and sink
 		[Fact]
 		public void DestroyedCapitalShipBreaksIntoTwoWrecks()
 		{
@@ -167,7 +167,7 @@ namespace GameTests
 			return Player.GetScore() - score;
 		}
 
-		// J132: on a leaderboard campaign the first kill scores 1, a second within the combo time scores the combo, shown on the HUD
+		// on a leaderboard campaign the first kill scores 1, a second within the combo time scores the combo, shown on the HUD
 		[Fact]
 		public void KillsInQuickSuccessionScoreACombo()
 		{
@@ -179,7 +179,7 @@ namespace GameTests
 			Assert.Equal("COMBO x2", hud.text.text);
 		}
 
-		// J132: without a leaderboard the kills give experience but no score; a missing hull gives nothing
+		// without a leaderboard the kills give experience but no score; a missing hull gives nothing
 		[Fact]
 		public void KillsScoreNothingWithoutLeaderboard()
 		{
@@ -192,7 +192,7 @@ namespace GameTests
 			Assert.False(hud.text.gameObject.activeSelf);
 		}
 
-		// J165: on a device with an accelerometer, calibrating takes the held tilt as level; tilting from it steers the ship
+		// on a device with an accelerometer, calibrating takes the held tilt as level; tilting from it steers the ship
 		[Fact]
 		public void CalibratedTiltSteersTheShip()
 		{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// The campaign menu (issue 6): campaign list, campaign details and the campaign intro (J29-J31).
+	// The campaign menu: campaign list, campaign details and the campaign intro.
 	public class CampaignMenuTests
 	{
 		// The menu scene's parts: the list, its line prefab and the details window, fields set as the scene sets them.
@@ -158,7 +158,7 @@ namespace GameTests
 			return m;
 		}
 
-		// J29: the list shows the built-in campaign with its title and no status mark; a click on it opens its details.
+		// the list shows the built-in campaign with its title and no status mark; a click on it opens its details.
 		[Fact]
 		public void CampaignListShowsCampaignsAndOpensDetailsOnClick()
 		{
@@ -179,7 +179,7 @@ namespace GameTests
 			Assert.Equal("Frontier", m.Text("titleTm").text);
 		}
 
-		// J29: status marks of saved, finished and current campaigns; developer campaigns only in test builds.
+		// status marks of saved, finished and current campaigns; developer campaigns only in test builds.
 		[Fact]
 		public void CampaignListMarksSavesAndHidesDeveloperCampaigns()
 		{
@@ -213,7 +213,7 @@ namespace GameTests
 			Assert.False(m.Line(0).renderers[1].gameObject.activeSelf); // not played
 		}
 
-		// J29: the level editor and the community campaigns open only after their terms of use are accepted.
+		// the level editor and the community campaigns open only after their terms of use are accepted.
 		[Fact]
 		public void TermsOfUseGateLevelEditorAndCommunityCampaigns()
 		{
@@ -240,7 +240,7 @@ namespace GameTests
 			Assert.Equal(new[] { "LevelEditor" }, EngineHost.SceneLoads.ToArray());
 		}
 
-		// J30: the details of a campaign not played yet; Start makes it current and goes to its intro.
+		// the details of a campaign not played yet; Start makes it current and goes to its intro.
 		[Fact]
 		public void CampaignDetailsStartsTheChosenCampaignWithItsIntro()
 		{
@@ -267,7 +267,7 @@ namespace GameTests
 			Assert.Equal(new[] { "intro" }, EngineHost.SceneLoads.ToArray());
 		}
 
-		// J30: a campaign in progress continues where it was; its save is deleted only after the question is answered yes;
+		// a campaign in progress continues where it was; its save is deleted only after the question is answered yes;
 		// a finished one asks before it goes on.
 		[Fact]
 		public void CampaignDetailsContinuesOrDeletesTheSave()
@@ -330,7 +330,7 @@ namespace GameTests
 			return loader;
 		}
 
-		// J31: a new campaign shows its intro pages one after another at reading speed, then Start goes to the mission.
+		// a new campaign shows its intro pages one after another at reading speed, then Start goes to the mission.
 		[Fact]
 		public void IntroShowsPagesAtReadingSpeedThenStarts()
 		{
@@ -365,7 +365,7 @@ namespace GameTests
 			Assert.Equal(new[] { "mission" }, EngineHost.SceneLoads.ToArray());
 		}
 
-		// J31: a campaign already under way skips the intro and goes straight to the mission.
+		// a campaign already under way skips the intro and goes straight to the mission.
 		[Fact]
 		public void IntroIsSkippedWhenTheCampaignIsUnderWay()
 		{
@@ -383,7 +383,7 @@ namespace GameTests
 		static ServerCustomCampaignItem CommunityItem(long guid) =>
 			new ServerCustomCampaignItem { guid = guid, title = "Lost Colony", tagline = "Far out", player_name = "Ace", save = "" };
 
-		// J30: a community campaign not downloaded shows the list's title and author and offers the download; without the
+		// a community campaign not downloaded shows the list's title and author and offers the download; without the
 		// server, or for a campaign the server no longer has, nothing changes; a published one is downloaded and installed.
 		[Fact]
 		public void CommunityCampaignDetailsDownloadTheCampaign()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// Campaigns and the campaign logic runtime (issue 6): built-in campaign "2" (LOGIC/Campaigns/2.txt) in the world of LOGIC/Universe.
+	// Campaigns and the campaign logic runtime: built-in campaign "2" (LOGIC/Campaigns/2.txt) in the world of LOGIC/Universe.
 	public class CampaignTests
 	{
 		// The game's start of a campaign: chosen, loaded, world built, logic stepped once.
@@ -27,7 +27,7 @@ namespace GameTests
 			return action;
 		}
 
-		// J32: a built-in campaign started, stepped and finished through LogicManager.
+		// a built-in campaign started, stepped and finished through LogicManager.
 		[Fact]
 		public void BuiltInCampaignRunsFromStartToFinish()
 		{
@@ -51,7 +51,7 @@ namespace GameTests
 			Assert.Contains("finished", EngineHost.SceneLoads);
 		}
 
-		// J35: the world of LOGIC/Universe (MonoBehaviour actions) and the jump-gate / wormhole actions.
+		// the world of LOGIC/Universe (MonoBehaviour actions) and the jump-gate / wormhole actions.
 		[Fact]
 		public void WorldActionsBuildStarsPlanetsLocationsAndGates()
 		{
@@ -96,7 +96,7 @@ namespace GameTests
 			Assert.Null(LogicManager.GetNode(5)); // campaign 1 has one node only
 		}
 
-		// J36: fleets and stations made, changed, sent, marked and removed by the logic.
+		// fleets and stations made, changed, sent, marked and removed by the logic.
 		[Fact]
 		public void FleetActionsChangeTheFleetsTheyName()
 		{
@@ -136,7 +136,7 @@ namespace GameTests
 			Assert.Equal(ships + 1, Player.GetPlanesCount());
 		}
 
-		// J37: nation names and relations, reputation, war, docking blocks and expansion.
+		// nation names and relations, reputation, war, docking blocks and expansion.
 		[Fact]
 		public void NationActionsChangeRelationsReputationWarDockingAndExpansion()
 		{
@@ -174,7 +174,7 @@ namespace GameTests
 			Assert.StartsWith("0|", ExpanseModule.GetSaveString());
 		}
 
-		// J38: the player's credits, score, ships, place, cargo, service and upgrades.
+		// the player's credits, score, ships, place, cargo, service and upgrades.
 		[Fact]
 		public void PlayerActionsChangeCreditsScoreShipsAndPlace()
 		{
@@ -225,7 +225,7 @@ namespace GameTests
 			Assert.Equal(2, new Shop(ship.cargoSaveString, true).GetNum(eWare.water));
 		}
 
-		// J39: station shops (ships, wares, prices) and the job boards.
+		// station shops (ships, wares, prices) and the job boards.
 		[Fact]
 		public void ShopActionsFillStationShopsAndSwitchJobBoards()
 		{
@@ -256,7 +256,7 @@ namespace GameTests
 			Assert.False(Quest.trans || Quest.security || Quest.syndicate);
 		}
 
-		// J40: dialogues and yes/no branches, quest log, chapters, node switches and tutorials.
+		// dialogues and yes/no branches, quest log, chapters, node switches and tutorials.
 		[Fact]
 		public void StoryActionsShowDialoguesBranchAndSwitchNodes()
 		{
@@ -312,7 +312,7 @@ namespace GameTests
 			Assert.True(message.mapTutorial.activeSelf);
 		}
 
-		// J33: every condition kind checked against the state it reads.
+		// every condition kind checked against the state it reads.
 		[Fact]
 		public void EachConditionKindIsCheckedAgainstGameState()
 		{
@@ -355,7 +355,7 @@ namespace GameTests
 			Assert.Empty(wrong);
 		}
 
-		// J28: the registry finds the built-in campaign and builds its logic object.
+		// the registry finds the built-in campaign and builds its logic object.
 		[Fact]
 		public void RegistryFindsBuiltInCampaignAndCreatesItsLogic()
 		{
@@ -377,7 +377,7 @@ namespace GameTests
 			Assert.Equal(Campaign.Type.Social, Campaign.GetType("Social_0001"));
 		}
 
-		// J28, J32: a user-made campaign loads from its saved project JSON and runs; a world-building node
+		// a user-made campaign loads from its saved project JSON and runs; a world-building node
 		// (MonoBehaviour action, LOGIC/Universe only) in it is dropped with an error, the rest runs.
 		[Fact]
 		public void SocialCampaignLoadsFromSavedJsonAndRuns()
@@ -403,7 +403,7 @@ namespace GameTests
 			Assert.Equal(1010, GoldManager.Get());
 		}
 
-		// J41: the quest log filled by the logic, shown by its window and kept in the campaign save.
+		// the quest log filled by the logic, shown by its window and kept in the campaign save.
 		[Fact]
 		public void QuestLogWindowListsObjectivesFromLogic()
 		{
@@ -424,7 +424,7 @@ namespace GameTests
 			Assert.Equal(1, log.tm.text.Split("\n- ").Length - 1);
 		}
 
-		// J32, J33: conditions of a merged node (any one true), the loop guard, saving the active nodes, editor checks.
+		// conditions of a merged node (any one true), the loop guard, saving the active nodes, editor checks.
 		[Fact]
 		public void LogicNodeRulesAnyConditionLoopGuardAndSave()
 		{
@@ -462,7 +462,7 @@ namespace GameTests
 			Assert.Equal("The ID can't contain \";\".", LogicManager.CheckData_ID("a;b"));
 		}
 
-		// J34: the editor writes an action's picked item back through Identifying (LogicHelper.SetIndexedIdentifiable):
+		// the editor writes an action's picked item back through Identifying (LogicHelper.SetIndexedIdentifiable):
 		// the getter's "id:value" form must keep the id and the value.
 		[Fact]
 		public void IdentifyingKeepsItemAndValueWhenWrittenBack()

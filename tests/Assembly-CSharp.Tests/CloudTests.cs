@@ -58,7 +58,6 @@ namespace GameTests
 			return (T)CloudSave_ServerCoroutine.Instantiate(type, screen);
 		}
 
-		// J22
 		[Fact]
 		public void AccountRequestsChangeTheAccountOnTheServer()
 		{
@@ -96,7 +95,7 @@ namespace GameTests
 			Assert.Null(server.Store.FindAccount("pilot@example.com"));
 		}
 
-		// J22: what the player is shown when a request fails
+		// what the player is shown when a request fails
 		[Fact]
 		public void FailedRequestsShowTheServersError()
 		{
@@ -124,7 +123,7 @@ namespace GameTests
 			Assert.Equal("The server can't be reached. Please check your connection.", screen.infoMessage.GetText());
 		}
 
-		// J23: the controller sends the changed local saves; a login on a clean device brings the game back
+		// the controller sends the changed local saves; a login on a clean device brings the game back
 		[Fact]
 		public void CloudSaveBringsTheGameBackOnAnotherDevice()
 		{
@@ -163,7 +162,7 @@ namespace GameTests
 			return save.Substring(0, a) + save.Substring(b);
 		}
 
-		// J23: comparing saves and merging an import
+		// comparing saves and merging an import
 		[Fact]
 		public void ImportKeepsPurchasesAndComparesByProgress()
 		{

@@ -43,7 +43,7 @@ namespace GameTests
 			return null;
 		}
 
-		// J127: the list flag opens the ship list with a tag per ship; the wingman's tag switches off its guns
+		// the list flag opens the ship list with a tag per ship; the wingman's tag switches off its guns
 		// and fighter attacks, and "control" hands the player that ship
 		[Fact]
 		public void WingmanTagGivesOrdersAndTakesControl()
@@ -90,7 +90,7 @@ namespace GameTests
 			return c;
 		}
 
-		// J129: with the aim flag the enemy near the screen centre is locked: the steering is pulled towards it,
+		// with the aim flag the enemy near the screen centre is locked: the steering is pulled towards it,
 		// the crosshair marks it with its distance in green (near) and its HP bar follows the hits
 		[Fact]
 		public void AimLocksTheEnemyAheadAndSteersTowardsIt()
@@ -149,7 +149,7 @@ namespace GameTests
 			return list;
 		}
 
-		// J137: a squadron sends its ships in waves: the first wave in column, the next one when the first is down
+		// a squadron sends its ships in waves: the first wave in column, the next one when the first is down
 		[Fact]
 		public void SquadronSendsWavesInColumn()
 		{
@@ -171,7 +171,7 @@ namespace GameTests
 			Assert.Equal(1, sq.GetCount());
 		}
 
-		// J137: capital ships join their party's formation and sail the naval track of the scene
+		// capital ships join their party's formation and sail the naval track of the scene
 		[Fact]
 		public void CapitalShipsTakeFormationSlotsAndSailTheTrack()
 		{
@@ -206,7 +206,7 @@ namespace GameTests
 			Assert.Equal(0f, ships[0].transform.position.y, 1);
 		}
 
-		// J137: two capital ships too close are pushed apart; a friendly carrier with no targets around moves to the centre
+		// two capital ships too close are pushed apart; a friendly carrier with no targets around moves to the centre
 		[Fact]
 		public void CapitalShipsKeepApartAndTheCarrierIsCentred()
 		{
@@ -236,7 +236,7 @@ namespace GameTests
 			return m;
 		}
 
-		// J139: the campaign enables the tutorial; in flight it asks to turn, then to find the enemy, to target it,
+		// the campaign enables the tutorial; in flight it asks to turn, then to find the enemy, to target it,
 		// and ends when the enemy is down; the step goes into the save
 		[Fact]
 		public void FlightTutorialLeadsFromTurningToTheKill()
@@ -289,7 +289,7 @@ namespace GameTests
 			return nodes;
 		}
 
-		// J138: ground stations of a base are laid out on a hex grid around the first, on the asteroid base in space
+		// ground stations of a base are laid out on a hex grid around the first, on the asteroid base in space
 		[Fact]
 		public void GroundStationsFormAHexLayoutOnTheAsteroidBase()
 		{
@@ -306,7 +306,7 @@ namespace GameTests
 			Assert.True(GroundStation.Exist());
 		}
 
-		// J138: a vehicle drives its track loop node to node; a boat sails the traffic track (not the warships' one)
+		// a vehicle drives its track loop node to node; a boat sails the traffic track (not the warships' one)
 		[Fact]
 		public void VehiclesAndBoatsFollowTheirLoops()
 		{
@@ -331,7 +331,7 @@ namespace GameTests
 			Assert.True(boat.transform.position.z > 50f);
 		}
 
-		// J138: artillery fires its shot animation after its first wait; the army registry gives a nation's equipment
+		// artillery fires its shot animation after its first wait; the army registry gives a nation's equipment
 		[Fact]
 		public void ArtilleryFiresAndTheArmyGivesEquipment()
 		{
@@ -355,7 +355,7 @@ namespace GameTests
 			Assert.Null(ArmyManager.Get(eNation.mars, eqType.station));
 		}
 
-		// J130: a friendly station's turret finds the enemy fighter above it within its range, turns to it and fires
+		// a friendly station's turret finds the enemy fighter above it within its range, turns to it and fires
 		[Fact]
 		public void StationTurretTurnsToTheEnemyAndFires()
 		{
@@ -394,7 +394,7 @@ namespace GameTests
 			Assert.True(gun.GetAmmo() < ammo || e.GetComponent<Hull>().GetDamage() > 0f);
 		}
 
-		// J139: a hint shows only at its own step (or steps), hides while another window covers it,
+		// a hint shows only at its own step (or steps), hides while another window covers it,
 		// and is removed once the tutorial is past it
 		[Fact]
 		public void TutorialHintsShowOnlyAtTheirSteps()
@@ -430,7 +430,7 @@ namespace GameTests
 			Assert.True(one != null);	// kept until 5 steps past its own
 		}
 
-		// J139: with the tutorial finished (a new game's default) the mission runs no tutorial and shows no text
+		// with the tutorial finished (a new game's default) the mission runs no tutorial and shows no text
 		[Fact]
 		public void FinishedTutorialStaysSilentInFlight()
 		{
@@ -444,7 +444,7 @@ namespace GameTests
 			Assert.True(Tutorial.IsFinished());
 		}
 
-		// J129: in back-cannon mode a target ahead of the ship is not kept, and aiming without a ship does nothing
+		// in back-cannon mode a target ahead of the ship is not kept, and aiming without a ship does nothing
 		[Fact]
 		public void BackCannonAimKeepsOnlyTargetsBehind()
 		{
@@ -465,7 +465,7 @@ namespace GameTests
 			Assert.Same(enemy, AimComputer.GetAimTarget());
 		}
 
-		// J137: a squadron that has not sent a wave yet counts its ships to come; eliminating it then is harmless;
+		// a squadron that has not sent a wave yet counts its ships to come; eliminating it then is harmless;
 		// a formation with all slots taken leaves a further ship where it is
 		[Fact]
 		public void SquadronCountsBeforeDeployAndFullFormationLeavesShipsInPlace()
@@ -488,7 +488,7 @@ namespace GameTests
 			Assert.Equal(6, inSlots);
 		}
 
-		// J127: "send home" asks first; on yes the wingman leaves the battle, its tag shows it jumped out
+		// "send home" asks first; on yes the wingman leaves the battle, its tag shows it jumped out
 		// and further orders to it are ignored
 		[Fact]
 		public void SendingAWingmanHomeAsksAndThenIgnoresOrders()

@@ -39,7 +39,6 @@ namespace GameTests
 			return server.Store.GetCampaigns().Last().Guid;
 		}
 
-		// J24
 		[Fact]
 		public void CommunityServerCallsKeepNamesCampaignsRatingsAndScores()
 		{
@@ -76,7 +75,7 @@ namespace GameTests
 			Assert.Equal("Ace", scores[0].playerName);
 		}
 
-		// J24: errors of the community calls
+		// errors of the community calls
 		[Fact]
 		public void CommunityCallsReportErrors()
 		{
@@ -100,7 +99,7 @@ namespace GameTests
 			Assert.False(called);
 		}
 
-		// J26: the leaderboard window lists the scores, the player's own row coloured
+		// the leaderboard window lists the scores, the player's own row coloured
 		[Fact]
 		public void LeaderboardWindowShowsScoresWithOwnRowColoured()
 		{
@@ -145,7 +144,7 @@ namespace GameTests
 			return go;
 		}
 
-		// J27: a finished user-made campaign's score is queued and sent by the player's update
+		// a finished user-made campaign's score is queued and sent by the player's update
 		[Fact]
 		public void FinishedUserCampaignScoreIsSent()
 		{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// The community window: browse, sort, search, details and rating of user-made campaigns (J25), against the game-server stand-in.
+	// The community window: browse, sort, search, details and rating of user-made campaigns, against the game-server stand-in.
 	public class CommunityWindowTests
 	{
 		// adds a component to an inactive object, its GameObject/TextMesh fields (public or [SerializeField]) filled with new children,
@@ -79,7 +79,7 @@ namespace GameTests
 			return typeof(WindowCommunity).GetField("requestCampaigns", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wnd) != null;
 		}
 
-		// J25: 7 published campaigns: 6 a page, next/previous page, a rating sent from the list, sort by rating, author search, details
+		// 7 published campaigns: 6 a page, next/previous page, a rating sent from the list, sort by rating, author search, details
 		[Fact]
 		public void CommunityWindowBrowsesRatesAndOpensDetails()
 		{
@@ -153,7 +153,7 @@ namespace GameTests
 			CloudSave_UserSession.clearUserAndSession();
 		}
 
-		// J25: the window closed and opened again while its list loads asks for the list again and shows it.
+		// the window closed and opened again while its list loads asks for the list again and shows it.
 		[Fact]
 		public void CommunityWindowReopenedWhileLoadingShowsList()
 		{

@@ -5,10 +5,10 @@ using static GameTests.MuiTests;
 
 namespace GameTests
 {
-	// Issue 13: editor layout tools, gamepad navigation, controls help, HUD layout editor, old input model, small show/hide scripts.
+	// editor layout tools, gamepad navigation, controls help, HUD layout editor, old input model, small show/hide scripts.
 	public class ControlsTests
 	{
-		// J155, J160: Enter clicks the nearest OK button; objects shown and hidden on enable/disable, after a delay, by a setup
+		// Enter clicks the nearest OK button; objects shown and hidden on enable/disable, after a delay, by a setup
 		// or a saved key; children deleted at load.
 		[Fact]
 		public void OkKeyAndShowHideScripts()
@@ -71,7 +71,7 @@ namespace GameTests
 			Assert.True(noIcon == null);	// no icon to pulse: the script removes itself
 		}
 
-		// J161: at run time the grid removes itself; drawn as the editor draws gizmos it snaps an object to its left guide,
+		// at run time the grid removes itself; drawn as the editor draws gizmos it snaps an object to its left guide,
 		// and the button creator styles its parent button and label.
 		[Fact]
 		public void EditorGridSnapsAndButtonCreatorStyles()
@@ -105,7 +105,7 @@ namespace GameTests
 			Assert.Equal(33, label.fontSize);
 		}
 
-		// J164: the controls help lists one line per help action (both directions of flying) with its key or mouse button
+		// the controls help lists one line per help action (both directions of flying) with its key or mouse button
 		// and goes back to the settings; with no pad the pad picture shows no button.
 		[Fact]
 		public void ControlsHelpListsActionsAndPadWindowHidesUnmappedButtons()
@@ -161,7 +161,7 @@ namespace GameTests
 			c.alignTextMeshes = new TextMesh[0];
 		});
 
-		// J166: a HUD item dragged near another snaps to its column, is saved on closing the editor and restored next time,
+		// a HUD item dragged near another snaps to its column, is saved on closing the editor and restored next time,
 		// unless the screen changed.
 		[Fact]
 		public void HudItemDraggedSnapsAndLayoutIsRestored()
@@ -201,7 +201,7 @@ namespace GameTests
 			Assert.Equal(start.x, fire.transform.localPosition.x, 3);
 		}
 
-		// J167: the old input model sets the steering flags from keys and from the HUD buttons.
+		// the old input model sets the steering flags from keys and from the HUD buttons.
 		[Fact]
 		public void OldInputModelSetsSteeringFlags()
 		{
@@ -227,7 +227,7 @@ namespace GameTests
 		}
 	
 
-		// J162/J124: in a mission the keyboard and mouse maps bring the keys to the ship: D turns it, the left mouse button
+		// in a mission the keyboard and mouse maps bring the keys to the ship: D turns it, the left mouse button
 		// fires plasma, R launches a rocket, M opens the map.
 		[Fact]
 		public void KeysTurnAndFireTheMissionShip()
@@ -252,7 +252,7 @@ namespace GameTests
 			Assert.True(ps.map.activeSelf);
 		}
 
-		// J163: with no pad the window only takes focus; with a pad plugged in it selects its top control, framed, and
+		// with no pad the window only takes focus; with a pad plugged in it selects its top control, framed, and
 		// moves the selection down by the arrow key, only to a control of its own.
 		[Fact]
 		public void PadSelectsTopControlOfFocusWindow()

@@ -65,7 +65,7 @@ namespace GameTests
 			return eWare.num;
 		}
 
-		// J87, J88: the cargo screen shows the station's stock beside the hold; buying moves one unit at (100 + spread) % of the price
+		// the cargo screen shows the station's stock beside the hold; buying moves one unit at (100 + spread) % of the price
 		[Fact]
 		public void BuyingAWareMovesOneUnitForTheSpreadPrice()
 		{
@@ -85,7 +85,7 @@ namespace GameTests
 			Assert.Equal(1, EconomyWorld.Cargo(ware));
 		}
 	
-		// J87 rules: a buy the player cannot pay is refused; a ware without demand sells for 1; every 5 trades +1 reputation
+		// rules: a buy the player cannot pay is refused; a ware without demand sells for 1; every 5 trades +1 reputation
 		[Fact]
 		public void TradeRulesRefusalNoDemandAndReputation()
 		{
@@ -121,7 +121,7 @@ namespace GameTests
 				System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(w);
 		}
 
-		// J85: the player's station runs its modules every 12 game hours: a farm turns 2 water into nutrients, a habitat eats oxygen and nutrients for 50 credits
+		// the player's station runs its modules every 12 game hours: a farm turns 2 water into nutrients, a habitat eats oxygen and nutrients for 50 credits
 		[Fact]
 		public void OwnStationProducesEvery12Hours()
 		{
@@ -150,7 +150,7 @@ namespace GameTests
 			Assert.Equal(0, production[(int)eWare.nutrients]);
 		}
 
-		// J85: the farm takes its two inputs from one stock of water: one unit is not enough, the stock never goes negative
+		// the farm takes its two inputs from one stock of water: one unit is not enough, the stock never goes negative
 		[Fact]
 		public void FarmWithOneWaterDoesNotRun()
 		{
@@ -163,7 +163,7 @@ namespace GameTests
 			Assert.Equal(0, shop.GetNum(eWare.nutrients));
 		}
 
-		// J85 prices: 1.3× the base price when the stock is empty, down to 0.7× when plenty, never under 4
+		// prices: 1.3× the base price when the stock is empty, down to 0.7× when plenty, never under 4
 		[Fact]
 		public void WarePriceFollowsStock()
 		{

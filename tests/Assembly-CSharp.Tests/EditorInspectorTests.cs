@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// The level editor's map, menu, project windows and node inspectors (issue 7).
+	// The level editor's map, menu, project windows and node inspectors.
 	public class EditorInspectorTests
 	{
 		internal static LogicEditorNode NodeWith<T>() where T : LogicAction
@@ -25,7 +25,7 @@ namespace GameTests
 			});
 		}
 
-		// J42: the editor scene builds the universe with a clickable star per system; a star click switches the map
+		// the editor scene builds the universe with a clickable star per system; a star click switches the map
 		// to that system; the menu's tabs wait for a project, then open their windows.
 		[Fact]
 		public void StarClickSwitchesTheSystemAndMenuTabsOpenWindows()
@@ -57,7 +57,7 @@ namespace GameTests
 			Assert.False(scene.menuUI.activeSelf);
 		}
 
-		// J51 J52: viewing a node opens the inspector of its action; the fleet inspector renames (an empty name refused),
+		// viewing a node opens the inspector of its action; the fleet inspector renames (an empty name refused),
 		// steps the state and adds a ship; on closing, the change reaches the graph (saved with the project).
 		[Fact]
 		public void FleetInspectorEditsTheNodeAndSavesOnClose()
@@ -99,7 +99,7 @@ namespace GameTests
 			return null;
 		}
 
-		// J50: the new-node window lists the condition tree; Add without a choice does nothing; a chosen condition
+		// the new-node window lists the condition tree; Add without a choice does nothing; a chosen condition
 		// becomes a node with its default settings.
 		[Fact]
 		public void NewNodeWindowAddsTheChosenCondition()
@@ -122,7 +122,7 @@ namespace GameTests
 			Assert.False(window.gameObject.activeSelf);
 		}
 
-		// J66: a node without its own inspector opens the empty one with the node's help; its error button comes up
+		// a node without its own inspector opens the empty one with the node's help; its error button comes up
 		// when the node has errors, and a click shows them over the help.
 		[Fact]
 		public void NodeHelpAndErrorButtonsShowTheirBoxes()

@@ -5,7 +5,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// The level editor's remaining node inspectors, each opened from its node as a view of the node does (issue 7).
+	// The level editor's remaining node inspectors, each opened from its node as a view of the node does.
 	public class EditorMoreInspectorTests
 	{
 		static T Inspect<T>(LogicEditorNode node) where T : LevelEditorInspector => EditorPickerTests.Inspect<T>(node);
@@ -14,7 +14,7 @@ namespace GameTests
 		static int LineParam(LE_LI_List list, string text) =>
 			list.GetComponentsInChildren<WindowItem>().Single(w => w.textMeshes[0].text == text).GetComponent<MUI_click_CallFunction_Int>().param;
 
-		// J53: the player's fleet ships (a ship added, then changed from the drawer), the removed cargo (ware picked,
+		// the player's fleet ships (a ship added, then changed from the drawer), the removed cargo (ware picked,
 		// count never below 0) and the shop's ship discount (a dockable unit picked, the price kept within 1-100 %).
 		[Fact]
 		public void FleetCargoAndDiscountInspectorsFillTheirNodes()
@@ -73,7 +73,7 @@ namespace GameTests
 			Assert.Equal("Port", ((TextMesh)LevelEditorScene.Get(discountInspector, "tmName")).text);
 		}
 
-		// J55: the nation relation (each side picked from its own list, the other side's nation left out), the job
+		// the nation relation (each side picked from its own list, the other side's nation left out), the job
 		// flags (set and cleared by the checkboxes) and the quest-log entry (the text kept as the node's name).
 		[Fact]
 		public void RelationJobsAndQuestLogInspectorsFillTheirNodes()
@@ -138,7 +138,7 @@ namespace GameTests
 			Assert.Equal("Find the lost freighter", ((A_QuestLog_Add)questNode.LogicRef).Name);
 		}
 
-		// J56: the number input of a time condition, and the cargo, reputation and jumpgate comparators: each picks
+		// the number input of a time condition, and the cargo, reputation and jumpgate comparators: each picks
 		// its item, flips ">"/"<", and keeps its amount within its range (never below 0; progress at most 100).
 		[Fact]
 		public void NumberAndComparatorInspectorsFillTheirConditions()

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// The level editor's shop, ship, story and condition inspectors, pickers and map choosers (issue 7).
+	// The level editor's shop, ship, story and condition inspectors, pickers and map choosers.
 	public class EditorPickerTests
 	{
 		// Opens the inspector of a new action node as a view of the node does.
@@ -30,7 +30,7 @@ namespace GameTests
 			line.objects[1].SetActive(false); // the disabled mark, shown by DisableItem
 		}
 
-		// J53: the shop's ship inspector adds a ship with its count from the ship drawer (the count goes to the new
+		// the shop's ship inspector adds a ship with its count from the ship drawer (the count goes to the new
 		// line, not to the one chosen before), then changes the count of the chosen line; the line shows the count.
 		[Fact]
 		public void ShopShipInspectorAddsShipsWithCount()
@@ -70,7 +70,7 @@ namespace GameTests
 			var drawn = ((MUI_ClippedScroll)LevelEditorScene.Get(drawer, "scroll")).container.GetComponentsInChildren<WindowItem>().Select(w => w.textMeshes[0].text);
 			Assert.DoesNotContain(ShipsManager.GetPrefab(eShip.P_fighter_B, true).GetComponent<PlaneBody>().GetPlaneName(), drawn);
 		}
-			// J57 (and the jumpgate inspector): choosing the location opens the chooser on the map; a click near a wormhole
+			// choosing the location opens the chooser on the map; a click near a wormhole
 		// lists the locations there, a pick hands the id back and the inspector names the gate's two systems.
 		[Fact]
 		public void LocationChooserPicksTheWormholeOfTheJumpgate()
@@ -103,7 +103,7 @@ namespace GameTests
 			string other = SpaceMap.GetStarSystem(w.system_A_ID == system.id ? w.system_B_ID : w.system_A_ID).GetMyName();
 			Assert.Equal(system.GetMyName() + " - " + other, ((TextMesh)LevelEditorScene.Get(inspector, "tmLocation")).text);
 		}
-		// J58: the editor map shows the fleets and the placed jumpgates of the current system; a click on a fleet's icon
+		// the editor map shows the fleets and the placed jumpgates of the current system; a click on a fleet's icon
 		// opens its inspector; a ping blinks the icon.
 		[Fact]
 		public void FleetMapShowsTheSystemsUnitsAndOpensTheFleet()
@@ -144,7 +144,7 @@ namespace GameTests
 			EngineHost.RunFrames(1); // the old icons destroyed
 			Assert.Equal(new[] { gate.fleetID }, map.transform.Find("Fleets").GetComponentsInChildren<FleetIcon>().Select(x => x.fleet.GetID()));
 		}
-		// J56: a gold condition opens the number comparator (">" flips to "<", the amount never below 0); a fleet
+		// a gold condition opens the number comparator (">" flips to "<", the amount never below 0); a fleet
 		// condition opens the pick list of fleets: a fleet created only after the condition is disabled, a pick
 		// of one created before sets the condition's id.
 		[Fact]
@@ -186,7 +186,7 @@ namespace GameTests
 			Assert.Equal(((A_CreateFleet)fleetNode.LogicRef).fleetID, ((ConditionNode)destroyed.node).condition.id);
 			Assert.False(list.gameObject.activeSelf);
 		}
-		// J55: the reputation inspector picks the nation from the campaign's nations and keeps the amount within ±100.
+		// the reputation inspector picks the nation from the campaign's nations and keeps the amount within ±100.
 		[Fact]
 		public void ReputationInspectorPicksNationAndClampsAmount()
 		{
@@ -214,7 +214,7 @@ namespace GameTests
 			inspector.Add(-300);
 			Assert.Equal(-100, action.amount);
 		}
-		// J54: the station designer names the station, adds modules from the style's part list (a second hangar not
+		// the station designer names the station, adds modules from the style's part list (a second hangar not
 		// offered), and a style change moves the modules to the other style.
 		[Fact]
 		public void StationDesignerAddsModulesAndChangesStyle()
@@ -250,7 +250,7 @@ namespace GameTests
 			EngineHost.RunFrames(4); // the 3D preview built from the modules
 			Assert.NotNull(LevelEditorScene.Get(designer, "stationBuilder"));
 		}
-		// J53 J56: the shop's station pick lists only units a ship can dock at (a station without a hangar left out),
+		// the shop's station pick lists only units a ship can dock at (a station without a hangar left out),
 		// steps through the unit types, and the pick names the shop's station.
 		[Fact]
 		public void ShopStationPickListsDockableUnitsByType()
@@ -290,7 +290,7 @@ namespace GameTests
 			list.Show(string.Empty, LE_LI_FilteredLogicList.DefaultSpaceUnits); // four types: back to all units
 			Assert.Contains("Port", Lines());
 		}
-		// J55: the dialogue inspector starts with one empty page; pasted text fills its pages, Finish keeps it under the
+		// the dialogue inspector starts with one empty page; pasted text fills its pages, Finish keeps it under the
 		// node's text id (character mark and text), and the dialogue opens again with it.
 		[Fact]
 		public void DialogInspectorKeepsTheWrittenLines()
@@ -324,7 +324,7 @@ namespace GameTests
 			LevelEditorScene.Call(inspector, "AlterCharacterId", new DialogCharacter("#Nova"), "#Star");
 			Assert.Equal("#Nova_Two\nHi.\n#Star\nSee \\#Nova there.\n", LogicEditorDialogs.Get("7"));
 		}
-		// J53: the shop's ware inspector lists all 15 wares at 0; a ware's count goes up and never below 0 (its minus
+		// the shop's ware inspector lists all 15 wares at 0; a ware's count goes up and never below 0 (its minus
 		// button off at 0).
 		[Fact]
 		public void ShopWareInspectorCountsWaresFromZero()
@@ -354,7 +354,7 @@ namespace GameTests
 			Assert.Equal("ButtonEnabled", line.objects[0].GetComponent<Renderer>().sharedMaterial.name);
 			Assert.Equal("ButtonDisabled", scroll.container.transform.GetChild(3).GetComponent<WindowItem>().objects[0].GetComponent<Renderer>().sharedMaterial.name);
 		}
-		// J53: the player's ships: the last ship cannot be removed (an alert says so); the ship drawer offers no
+		// the player's ships: the last ship cannot be removed (an alert says so); the ship drawer offers no
 		// unbought premium ship.
 		[Fact]
 		public void PlayerShipInspectorKeepsOneShipAndHidesPremium()

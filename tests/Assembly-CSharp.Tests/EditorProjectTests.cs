@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// The level editor's project windows (issue 7): overview and intro, publishing, translations, nations, characters.
+	// The level editor's project windows: overview and intro, publishing, translations, nations, characters.
 	public class EditorProjectTests
 	{
 		static T Field<T>(object o, string name) => (T)LevelEditorScene.Get(o, name);
@@ -16,7 +16,7 @@ namespace GameTests
 
 		static JSONObject SavedData(string id) => new JSONObject(ProjectUtility.GetProjectData(id)).GetField("ld");
 
-		// J45: the status line names the project in development; the overview (menu tab) refuses a tagline with a bad word
+		// the status line names the project in development; the overview (menu tab) refuses a tagline with a bad word
 		// and saves a clean one; the intro window adds pages (up to ten), drops empty ones on Apply and saves them.
 		[Fact]
 		public void OverviewAndIntroSaveTaglineAndPages()
@@ -72,7 +72,7 @@ namespace GameTests
 			Assert.Equal("Far out in space", Project.Current.Tagline);
 		}
 
-		// J46: after a cloud login on the game server, a project without a tagline cannot be published (its error is
+		// after a cloud login on the game server, a project without a tagline cannot be published (its error is
 		// shown); with a tagline the Publish click saves it as published, and Unpublish takes it back.
 		[Fact]
 		public void PublishAfterLoginNeedsATagline()
@@ -109,7 +109,7 @@ namespace GameTests
 			Assert.False(Project.Current.campaignData.ready);
 		}
 
-		// J47: the base language exported as "//LANGUAGE=EN" text, changed and imported as "de", becomes a translation
+		// the base language exported as "//LANGUAGE=EN" text, changed and imported as "de", becomes a translation
 		// saved with the project; an unknown language code is refused; the translation can be deleted.
 		[Fact]
 		public void TranslationImportedFromTheClipboardIsSaved()
@@ -145,7 +145,7 @@ namespace GameTests
 			Assert.Null(SavedData(id).GetField("loc").GetField("Title_DE"));
 		}
 
-		// J62: the nations window (menu tab) turns a nation off and on and renames it (a too short name refused); a nation a node
+		// the nations window (menu tab) turns a nation off and on and renames it (a too short name refused); a nation a node
 		// uses cannot be turned off (the usage box comes up); on closing, the setup is saved and comes back with the project.
 		[Fact]
 		public void NationWindowEnablesRenamesAndKeepsUsedNations()
@@ -203,7 +203,7 @@ namespace GameTests
 			Assert.Equal("Free Union", LogicEditorNationConfig.names[(int)eNation.union]);
 		}
 
-		// J63: a new face is made and stepped through its parts; a name too short or taken is refused; the confirmed
+		// a new face is made and stepped through its parts; a name too short or taken is refused; the confirmed
 		// character is in the custom list and is saved with the project ("id|face|name").
 		[Fact]
 		public void CreatedCharacterIsSavedWithTheProject()

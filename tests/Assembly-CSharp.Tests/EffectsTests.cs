@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// Visual effects under the player loop (60 frames a second): what each script changes frame by frame (J175-J178).
+	// Visual effects under the player loop (60 frames a second): what each script changes frame by frame.
 	public class EffectsTests
 	{
 		static T Add<T>(string name, bool renderer = true) where T : Component
@@ -18,7 +18,7 @@ namespace GameTests
 			return g.AddComponent<T>();
 		}
 
-		// J175: hologram offset, scrolling textures and a pulsing shader value change with the frames.
+		// hologram offset, scrolling textures and a pulsing shader value change with the frames.
 		[Fact]
 		public void MaterialEffectsChangeShaderValuesEachFrame()
 		{
@@ -49,7 +49,7 @@ namespace GameTests
 			Assert.Equal(-2f, auto.GetComponent<Renderer>().material.GetTextureOffset("_MainTex").x, 2);
 		}
 
-		// J176: a station ring turns, a part swings by a sine, a sinking ship goes down and is removed, a marker moves its parent, a lamp stays upright.
+		// a station ring turns, a part swings by a sine, a sinking ship goes down and is removed, a marker moves its parent, a lamp stays upright.
 		[Fact]
 		public void MotionScriptsMoveTransformsOverTime()
 		{
@@ -85,7 +85,7 @@ namespace GameTests
 			Assert.True(ship == null);
 		}
 
-		// J177: the star sky is one cached mesh of 3000 quads on a 6500 m sphere, tilted 23 degrees; a generated tree's
+		// the star sky is one cached mesh of 3000 quads on a 6500 m sphere, tilted 23 degrees; a generated tree's
 		// leaves use only the columns of its sprite sheet; the tree camera sets its axes for the billboard shader.
 		[Fact]
 		public void SkyStarsAndGeneratedTreesBuildTheirMeshes()
@@ -115,7 +115,7 @@ namespace GameTests
 			Assert.True(((Vector3)(Shader.GetGlobalVector("_CameraRight")) - new Vector3(0, 0, -1)).magnitude < 1e-4f);
 		}
 
-		// J178: a blinking mark shows on its beat only while blinking is asked; an icon shakes after its delay and settles;
+		// a blinking mark shows on its beat only while blinking is asked; an icon shakes after its delay and settles;
 		// a panel flies in from its start mark; a pulse follows its curve.
 		[Fact]
 		public void UiAnimationsFollowTheirTiming()

@@ -76,7 +76,7 @@ namespace GameTests
 			return list;
 		}
 
-		// J123: the battle spawns the enemy squadrons and the player's ships; all enemies down: the mission ends,
+		// the battle spawns the enemy squadrons and the player's ships; all enemies down: the mission ends,
 		// the fleets take the losses and the game is saved
 		[Fact]
 		public void WonBattleUpdatesTheFleetsAndTheSave()
@@ -110,7 +110,7 @@ namespace GameTests
 
 		internal static ShipSteeringInterface Steering() => PlaneSteering.instance.ssi;
 
-		// J124/J130/J131: the fire flag makes the player's plasma gun shoot; the shot flies and hits the enemy ahead
+		// the fire flag makes the player's plasma gun shoot; the shot flies and hits the enemy ahead
 		[Fact]
 		public void FireFlagShootsPlasmaThatHitsTheEnemyAhead()
 		{
@@ -129,7 +129,7 @@ namespace GameTests
 			Assert.True(enemy.GetHP() < hp);
 		}
 	
-		// J124/J126: the next-ship flag hands the player's control to the second ship and the camera follows it;
+		// the next-ship flag hands the player's control to the second ship and the camera follows it;
 		// the menu flag opens the menu and pauses
 		[Fact]
 		public void NextShipFlagSwitchesShipsAndMenuFlagPauses()
@@ -158,7 +158,7 @@ namespace GameTests
 			Assert.Equal(0f, Time.timeScale);
 		}
 
-		// J124: next ship with no current ship while every ship has jumped out: none is found, nothing breaks
+		// next ship with no current ship while every ship has jumped out: none is found, nothing breaks
 		[Fact]
 		public void NextShipWithNoCurrentShipAndAllJumpedOutFindsNone()
 		{
@@ -171,7 +171,7 @@ namespace GameTests
 			Assert.Null(PlayerSquadron.GetPlaneBody());
 		}
 
-		// J125: the ship flies ahead under its own engines, boost raises the throttle and heats the engine
+		// the ship flies ahead under its own engines, boost raises the throttle and heats the engine
 		[Fact]
 		public void ShipFliesAheadAndBoostHeatsTheEngine()
 		{
@@ -191,7 +191,7 @@ namespace GameTests
 			Assert.True(Accelerate.GetTemperature() > 0f);
 		}
 
-		// J132: the player's only ship is destroyed: game over, the fail window opens
+		// the player's only ship is destroyed: game over, the fail window opens
 		[Fact]
 		public void LosingTheOnlyShipEndsInTheFailWindow()
 		{
@@ -204,7 +204,7 @@ namespace GameTests
 			Assert.Equal("Your ship was destroyed.", Mission.instance.failText.text);
 		}
 
-		// J128: an enemy fighter coming at the player's ship beside its line picks it as its target, steers toward it and fires
+		// an enemy fighter coming at the player's ship beside its line picks it as its target, steers toward it and fires
 		[Fact]
 		public void EnemyPilotTargetsThePlayerSteersToItAndFires()
 		{
@@ -228,7 +228,7 @@ namespace GameTests
 			Assert.True(pilot.myJoystick.x < -0.02f);	// turning right, to the player's line
 		}
 
-		// J131/J133: an enemy shot at the player's ship is stopped by its shield; the hull keeps its HP
+		// an enemy shot at the player's ship is stopped by its shield; the hull keeps its HP
 		[Fact]
 		public void EnemyShotHitsTheShieldNotTheHull()
 		{
@@ -260,7 +260,7 @@ namespace GameTests
 			return item;
 		}
 
-		// J135: the HUD shows the player's rocket count and hides the gun counter of a ship without guns
+		// the HUD shows the player's rocket count and hides the gun counter of a ship without guns
 		[Fact]
 		public void HudCountsRocketsAndHidesMissingGuns()
 		{
@@ -276,7 +276,7 @@ namespace GameTests
 			Assert.Equal("7", rockets._textMesh.text);
 		}
 
-		// J134: every ship in the battle gets a radar icon, enemies in the enemy colour; the player's own is hidden
+		// every ship in the battle gets a radar icon, enemies in the enemy colour; the player's own is hidden
 		[Fact]
 		public void RadarMarksEnemiesAndHidesThePlayersOwnIcon()
 		{
@@ -293,7 +293,7 @@ namespace GameTests
 			Assert.False(mine.GetComponent<Renderer>().enabled);
 		}
 
-		// J140: a radio message loads a take of its voice file; the same message again within its delay is dropped
+		// a radio message loads a take of its voice file; the same message again within its delay is dropped
 		[Fact]
 		public void RadioLoadsATakeOfTheMessage()
 		{
@@ -306,7 +306,7 @@ namespace GameTests
 			Assert.True(Radio.radioList.Empty());
 		}
 
-		// J141: a sound effect near the camera plays from the pool; one too far away is not played
+		// a sound effect near the camera plays from the pool; one too far away is not played
 		[Fact]
 		public void SoundEffectPlaysNearTheCameraOnly()
 		{
@@ -323,7 +323,7 @@ namespace GameTests
 			Assert.Null(SoundManager.Play(eSoundFX.shoot_plasma, far));
 		}
 	
-		// J136: with no enemy around, flying into the station's hangar docks: the player is docked there, saved, and the base loads
+		// with no enemy around, flying into the station's hangar docks: the player is docked there, saved, and the base loads
 		[Fact]
 		public void FlyingIntoTheHangarDocksAtTheStation()
 		{
@@ -341,7 +341,7 @@ namespace GameTests
 			Assert.Equal("ST1", Player.GetDockFleetID());
 		}
 	
-		// J136: while an enemy is alive the hangar stays closed
+		// while an enemy is alive the hangar stays closed
 		[Fact]
 		public void HangarStaysClosedWhileEnemiesAreAlive()
 		{

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// Procedural generation: stations, capital ships, terrain, town, forest, asteroid fields, names (J168-J174).
+	// Procedural generation: stations, capital ships, terrain, town, forest, asteroid fields, names.
 	public class GenerationTests
 	{
 		// a quad mesh, the plainest real model part
@@ -36,7 +36,7 @@ namespace GameTests
 			Player.DockToFleetID(id);
 		}
 
-		// J168: sectors of a ring station call StationBuilder_A.AddSector from Start; the builder comes from the ship list,
+		// sectors of a ring station call StationBuilder_A.AddSector from Start; the builder comes from the ship list,
 		// lays the sectors out on a disk between separators, adds modules on its slots and merges the meshes.
 		[Fact]
 		public void RingStationLaysSectorsOnADiskAndMergesThem()
@@ -57,7 +57,7 @@ namespace GameTests
 			Assert.False(sectors[1].GetComponent<MeshRenderer>().enabled);
 		}
 
-		// J168: a slot station starts from a start section; each sector takes the next free "_Slot" and adds its own; free slots get ends.
+		// a slot station starts from a start section; each sector takes the next free "_Slot" and adds its own; free slots get ends.
 		[Fact]
 		public void SlotStationChainsSectorsAndClosesFreeSlots()
 		{
@@ -72,7 +72,7 @@ namespace GameTests
 			Assert.Equal(2, builder.GetComponentsInChildren<StationSlot>().Count(s => s.name.StartsWith("antena_A"))); // one module on each end
 		}
 
-		// J168: a ground station puts one hub up to 6 sectors, two up to 9, three beyond; a station docking sector comes first;
+		// a ground station puts one hub up to 6 sectors, two up to 9, three beyond; a station docking sector comes first;
 		// with no terrain it stands on the asteroid base. Seeded by the player fleet's id: the same fleet gives the same station.
 		[Fact]
 		public void GroundStationHubsFollowSectorCountAndFleetSeed()
@@ -105,7 +105,7 @@ namespace GameTests
 			return t;
 		}
 
-		// J169: a capital ship's CreateBigShip.Awake builds its hull from the builder's sections, seeded by the ship model:
+		// a capital ship's CreateBigShip.Awake builds its hull from the builder's sections, seeded by the ship model:
 		// back, mid sections joined slot to slot, front, side add-ons mirrored, the hull centred on the ship.
 		[Fact]
 		public void CapitalShipHullJoinsSectionsSlotToSlot()
@@ -149,7 +149,7 @@ namespace GameTests
 			return t;
 		}
 
-		// J170: TerrainGen4.Start builds an adaptive mesh from a heightmap: land, shore and water sub-meshes, vertex colours,
+		// TerrainGen4.Start builds an adaptive mesh from a heightmap: land, shore and water sub-meshes, vertex colours,
 		// tangents (Tangent through "CreateTangent"), the collider's mesh and, with no forest, a clear "_Shadows" map.
 		[Fact]
 		public void TerrainMeshSplitsLandShoreAndWater()
@@ -180,7 +180,7 @@ namespace GameTests
 			Assert.Equal(Color.white, ((Texture2D)Shader.GetGlobalTexture("_Shadows")).GetPixel(512, 512));
 		}
 
-		// J171: TownGenerator.Start lays out a grid of blocks: sides facing out, inner blocks, no corners; turned after two frames, then merged.
+		// TownGenerator.Start lays out a grid of blocks: sides facing out, inner blocks, no corners; turned after two frames, then merged.
 		[Fact]
 		public void TownLaysOutBlocksOnAGrid()
 		{
@@ -207,7 +207,7 @@ namespace GameTests
 			Assert.Equal(33f, TownGenerator.GetH(new Vector3(500, 0, 0), 33f));
 		}
 
-		// J171: a house gets a random size and wall/roof textures and builds its mesh along its points, then drops its shadow.
+		// a house gets a random size and wall/roof textures and builds its mesh along its points, then drops its shadow.
 		[Fact]
 		public void HouseBuildsItsMeshAndShadow()
 		{
@@ -227,7 +227,7 @@ namespace GameTests
 			Assert.NotEqual(Color.white, Lightmap.rt.GetPixel((int)(3000 * 1024 / 6000f), (int)(3020 * 1024 / 6000f)));
 		}
 
-		// J172: trees added on a line go to forest chunks; at the end of the frame each chunk drops them on the ground and builds
+		// trees added on a line go to forest chunks; at the end of the frame each chunk drops them on the ground and builds
 		// its billboard meshes, one per viewing quarter (sorted back to front); TreeCollision answers hits near a tree.
 		[Fact]
 		public void ForestPlantsBillboardTreesOnTheGround()
@@ -260,7 +260,7 @@ namespace GameTests
 			Assert.False(TreeCollision.Check(new Vector3(100, 50, 200)));
 		}
 
-		// J173: an asteroid field rings its location with big rotating and small static asteroids; the far field merges 3000 into
+		// an asteroid field rings its location with big rotating and small static asteroids; the far field merges 3000 into
 		// one mesh, kept for the next field of the same size; the micro field shares one mesh over its chunks.
 		[Fact]
 		public void AsteroidFieldsRingTheLocationAndShareMeshes()
@@ -301,7 +301,7 @@ namespace GameTests
 			Assert.Equal(35 * 4, am.chunk[0].GetComponent<MeshFilter>().sharedMesh.vertexCount);
 		}
 
-		// J174: ship names from the shipped name lists (sections joined by the structures of the headers); fixed lists by index.
+		// ship names from the shipped name lists (sections joined by the structures of the headers); fixed lists by index.
 		[Fact]
 		public void NamesComeFromTheShippedListsAndFixedLists()
 		{

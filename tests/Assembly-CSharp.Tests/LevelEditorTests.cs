@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// The level editor (issue 7): projects, the logic graph, its saving, compiling and test-play.
+	// The level editor: projects, the logic graph, its saving, compiling and test-play.
 	public class LevelEditorTests
 	{
 		static LogicEditorNode NodeWith<T>() where T : LogicAction
@@ -37,7 +37,7 @@ namespace GameTests
 			return new JSONObject(ProjectUtility.GetProjectData(id)).GetField("ld").GetField("s").Print();
 		}
 
-		// J48 J64: nodes added and linked, saved with Ctrl+S, the project opened again gives the same graph,
+		// nodes added and linked, saved with Ctrl+S, the project opened again gives the same graph,
 		// and it compiles into runtime nodes (the condition tied to the start chain, the action after it).
 		[Fact]
 		public void EditedGraphIsSavedReopenedAndCompiled()
@@ -90,7 +90,7 @@ namespace GameTests
 			Assert.Equal(3, LogicEditorManager.GetNodes().Count);
 		}
 
-		// J67: test-play from the editor starts the project as the current campaign (mission scene), its logic runs;
+		// test-play from the editor starts the project as the current campaign (mission scene), its logic runs;
 		// back in the editor the project is reloaded and the test state can be kept and picked again.
 		[Fact]
 		public void TestPlayRunsTheProjectAndKeepsTheTestState()
@@ -136,7 +136,7 @@ namespace GameTests
 			Assert.True(Project.IsTesting);
 		}
 
-		// J61: Ctrl+Z takes back the last change, Ctrl+Y brings it again.
+		// Ctrl+Z takes back the last change, Ctrl+Y brings it again.
 		[Fact]
 		public void UndoAndRedoRestoreTheGraph()
 		{
@@ -160,7 +160,7 @@ namespace GameTests
 			Assert.Equal(3, LogicEditorManager.GetNodes().Count);
 		}
 
-		// J59 J60: a group made from selected nodes, collapsed, and a note are kept with the project.
+		// a group made from selected nodes, collapsed, and a note are kept with the project.
 		[Fact]
 		public void GroupsAndNotesAreSavedWithTheProject()
 		{
@@ -201,7 +201,7 @@ namespace GameTests
 			Assert.Equal(("Todo", "Add a shop"), (loadedNote.title, loadedNote.desc));
 		}
 
-		// J48: a node cloned (its action deep-copied) lands where the player taps next.
+		// a node cloned (its action deep-copied) lands where the player taps next.
 		[Fact]
 		public void ClonedNodeCopiesItsAction()
 		{
@@ -224,7 +224,7 @@ namespace GameTests
 			Assert.NotEqual(copies[0].fleetID, copies[1].fleetID);
 		}
 	
-		// J43: the new-project window refuses an empty or taken name, makes a user project, or a built-in one with the next free id.
+		// the new-project window refuses an empty or taken name, makes a user project, or a built-in one with the next free id.
 		[Fact]
 		public void NewProjectWindowChecksTheNameAndCreates()
 		{
@@ -257,7 +257,7 @@ namespace GameTests
 			Assert.Equal("3", Project.Current.ID); // LOGIC/Campaigns holds campaign 2
 		}
 
-		// J44: the list shows the built-in and own projects with their status, opens one and deletes one after the question.
+		// the list shows the built-in and own projects with their status, opens one and deletes one after the question.
 		[Fact]
 		public void ProjectListOpensAndDeletesProjects()
 		{
@@ -291,7 +291,7 @@ namespace GameTests
 			Assert.False(SaveWrapper.HasKey("LEP" + first));
 		}
 
-		// J46: without a cloud login publishing is refused; the export goes to the clipboard and imports as a new project;
+		// without a cloud login publishing is refused; the export goes to the clipboard and imports as a new project;
 		// an edited export is refused.
 		[Fact]
 		public void PublishNeedsLoginAndExportImportsOnlyUnchanged()
@@ -329,7 +329,7 @@ namespace GameTests
 			Assert.Equal(3, LogicEditorManager.GetNodes().Count);
 		}
 
-		// J65: a condition on a fleet is fine after the node that creates the fleet, missing its content on a path without it.
+		// a condition on a fleet is fine after the node that creates the fleet, missing its content on a path without it.
 		[Fact]
 		public void PathCheckFindsTheFleetBeforeTheCondition()
 		{
@@ -351,7 +351,7 @@ namespace GameTests
 			Assert.Equal(PathValidator.Attribute.MissingContent, PathValidator.Validate(loose.node, fleetNode.node));
 		}
 
-		// J49: links keep the rules: no node to itself, no double link, one action after an action.
+		// links keep the rules: no node to itself, no double link, one action after an action.
 		[Fact]
 		public void LinksFollowTheRules()
 		{
@@ -372,7 +372,7 @@ namespace GameTests
 			Assert.Single(gold.node.next);
 		}
 	
-		// J62: the campaign's nation config (everyone against the pirates) is saved with the graph and compiled into the start relations.
+		// the campaign's nation config (everyone against the pirates) is saved with the graph and compiled into the start relations.
 		[Fact]
 		public void NationConfigIsCompiledIntoStartRelations()
 		{

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// Config, language texts and translation (J2-J7).
+	// Config, language texts and translation.
 	public class LocalizationTests
 	{
 		// The game reads its config once a run: this lets a test start it again from Resources and the cached copy.
@@ -57,7 +57,7 @@ namespace GameTests
 			return config;
 		}
 
-		// J2: config server down: the config from Resources, or the newer cached copy, stays in use.
+		// config server down: the config from Resources, or the newer cached copy, stays in use.
 		[Fact]
 		public void ConfigKeepsResourcesAndCachedCopyWhenServerIsDown()
 		{
@@ -76,7 +76,7 @@ namespace GameTests
 			ShippedConfig();
 		}
 
-		// J2: a cached copy older than the shipped config is dropped; Resources values and languages are used.
+		// a cached copy older than the shipped config is dropped; Resources values and languages are used.
 		[Fact]
 		public void OlderCachedConfigIsDroppedForTheShippedOne()
 		{
@@ -97,7 +97,7 @@ namespace GameTests
 			Assert.Equal(0, GameConfig.GetConfigValueAsInt("GameID")); // not a number: logged, 0
 		}
 
-		// J3: texts by key, with translated "t" parameters; an unknown key comes back as itself.
+		// texts by key, with translated "t" parameters; an unknown key comes back as itself.
 		[Fact]
 		public void TextsByKeyWithTranslatedParameters()
 		{
@@ -112,7 +112,7 @@ namespace GameTests
 			Assert.Equal("Ship  lost", Trl.GetFormat("Ship {1} lost", "x")); // placeholder without a parameter: logged, tag dropped
 		}
 
-		// J3: the language chosen in PlayerPrefs, else the OS language if the game has it, else English; missing texts come from English.
+		// the language chosen in PlayerPrefs, else the OS language if the game has it, else English; missing texts come from English.
 		[Fact]
 		public void LanguageComesFromPrefsThenOsThenEnglish()
 		{
@@ -169,7 +169,7 @@ namespace GameTests
 			return d.textMessage;
 		}
 
-		// J4: the language window lists the config's languages; a click on one re-translates the UI; an unready one only tells it is coming.
+		// the language window lists the config's languages; a click on one re-translates the UI; an unready one only tells it is coming.
 		[Fact]
 		public void ChoosingALanguageRetranslatesTheUi()
 		{
@@ -224,7 +224,7 @@ namespace GameTests
 			EnglishTexts();
 		}
 
-		// J5: Translate and TranslateFormat put the text of their key on the TextMesh; ShowLanguageCondition hides what is not for the language.
+		// Translate and TranslateFormat put the text of their key on the TextMesh; ShowLanguageCondition hides what is not for the language.
 		[Fact]
 		public void UiTextsAndLanguageConditionsFollowTheLanguage()
 		{
@@ -258,7 +258,7 @@ namespace GameTests
 			EnglishTexts();
 		}
 
-		// J6: the translator check lists keys missing from a language, and {} and # tags that differ from English.
+		// the translator check lists keys missing from a language, and {} and # tags that differ from English.
 		[Fact]
 		public void TranslatorChecksFindMissingKeysAndBrokenTags()
 		{
@@ -281,7 +281,7 @@ namespace GameTests
 			EnglishTexts();
 		}
 
-		// J6: test builds read loc*.txt beside the build instead of the shipped texts.
+		// test builds read loc*.txt beside the build instead of the shipped texts.
 		[Fact]
 		public void TestBuildLoadsLocalizationBesideTheBuild()
 		{
@@ -306,7 +306,7 @@ namespace GameTests
 			}
 		}
 
-		// J7: standard campaign title, tagline and intro come from its locCamp texts; dialogue keys are "tSC<pid>_<id>".
+		// standard campaign title, tagline and intro come from its locCamp texts; dialogue keys are "tSC<pid>_<id>".
 		[Fact]
 		public void CampaignTextsOfAStandardCampaign()
 		{
@@ -319,7 +319,7 @@ namespace GameTests
 			Assert.Equal(new string[0], CampaignLocalization.GetIntro("6")); // no texts for that campaign
 		}
 
-		// J7: a user-made campaign keeps its languages in the campaign JSON; the player's language wins, else the default one.
+		// a user-made campaign keeps its languages in the campaign JSON; the player's language wins, else the default one.
 		[Fact]
 		public void UserCampaignTextsAreKeptPerLanguage()
 		{

@@ -38,7 +38,7 @@ namespace GameTests
 			return sm;
 		}
 
-		// J68: the world built from the campaign's Universe prefab; map/space scale; planets orbit with game time; names
+		// the world built from the campaign's Universe prefab; map/space scale; planets orbit with game time; names
 		[Fact]
 		public void WorldIsBuiltFromTheUniverseAndPlanetsOrbitWithTime()
 		{
@@ -72,7 +72,7 @@ namespace GameTests
 			Assert.True((SpaceMap.Map2Space(SpaceMap.Space2Map(v)) - v).magnitude < 0.01f);
 		}
 
-		// J68: location names (Sol's planets by name, other systems' from the star list), wormholes jumped and saved
+		// location names (Sol's planets by name, other systems' from the star list), wormholes jumped and saved
 		[Fact]
 		public void LocationNamesAndJumpedWormholes()
 		{
@@ -96,7 +96,7 @@ namespace GameTests
 			Assert.True(JumpedWormholes.Has(w));
 		}
 
-		// J69: the solar-system map: sun, planets, ring, orbit, belt, wormhole, player icon, day text; galaxy lines of unjumped wormholes hidden
+		// the solar-system map: sun, planets, ring, orbit, belt, wormhole, player icon, day text; galaxy lines of unjumped wormholes hidden
 		[Fact]
 		public void SolarSystemMapShowsSunPlanetsAndWormholes()
 		{
@@ -147,7 +147,7 @@ namespace GameTests
 			Assert.DoesNotContain(map.transform.Find("Planets").Cast<Transform>(), t => t.name == "wormhole");
 		}
 
-		// J69: galaxy map: star tags, scroll to the player's system, zoom to it
+		// galaxy map: star tags, scroll to the player's system, zoom to it
 		[Fact]
 		public void GalaxyMapScrollsToThePlayersStar()
 		{
@@ -185,7 +185,7 @@ namespace GameTests
 			return w;
 		}
 
-		// J70: fleet icons coloured by side, blinking when marked, a predicted path for moving fleets; a click opens the fleet window
+		// fleet icons coloured by side, blinking when marked, a predicted path for moving fleets; a click opens the fleet window
 		[Fact]
 		public void FleetIconsShowFleetsPathsAndOpenTheWindow()
 		{
@@ -239,7 +239,7 @@ namespace GameTests
 			Assert.Equal("st1", JumpManager.GetFleet().GetID());
 		}
 
-		// J71: the fleet window: nation, ships, docking, distance, jump button; a repeated click cycles the fleets on one spot
+		// the fleet window: nation, ships, docking, distance, jump button; a repeated click cycles the fleets on one spot
 		[Fact]
 		public void FleetWindowDescribesTheFleetAndCyclesFleetsOnOneSpot()
 		{
@@ -268,7 +268,7 @@ namespace GameTests
 			Assert.False(w.jumpButton.activeSelf);                                 // already there
 		}
 
-		// J72: marked fleets are saved; the map line runs to the last marked fleet that still exists
+		// marked fleets are saved; the map line runs to the last marked fleet that still exists
 		[Fact]
 		public void MarkedFleetGetsALineFromThePlayer()
 		{
@@ -304,7 +304,7 @@ namespace GameTests
 			Assert.False(FleetMapSelection.HasAnyFleet());
 		}
 
-		// J73: the mouse wheel zooms the system map and rescales the fleet icons, hi-res icons when close
+		// the mouse wheel zooms the system map and rescales the fleet icons, hi-res icons when close
 		[Fact]
 		public void WheelZoomsTheMapAndRescalesIcons()
 		{
@@ -336,7 +336,7 @@ namespace GameTests
 			Assert.Equal(6f, zoom.zoom, 3);                                        // clamped
 		}
 
-		// J74: empty jump spots (orbits, space, wormholes) get icons; a click shows a temporary fleet in the window
+		// empty jump spots (orbits, space, wormholes) get icons; a click shows a temporary fleet in the window
 		[Fact]
 		public void EmptyLocationOpensTheWindowWithATemporaryFleet()
 		{
@@ -363,7 +363,7 @@ namespace GameTests
 			Assert.StartsWith("Empty space", ji.fleetWindow.GetComponent<FleetWindow>().text.text);
 		}
 	
-		// J70/J75: fleets fly to their target over game hours, arrive, are found by id in every system, survive save and load
+		// fleets fly to their target over game hours, arrive, are found by id in every system, survive save and load
 		[Fact]
 		public void FleetsFlyArriveAndAreSavedAndLoaded()
 		{

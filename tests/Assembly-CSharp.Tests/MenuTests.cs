@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// Main menu, settings, stored settings, scene change, windows and pause (J11-J16).
+	// Main menu, settings, stored settings, scene change, windows and pause.
 	public class MenuTests
 	{
 		// Receives what MUI checkboxes and MUI_Init send (as the scene's controller object would).
@@ -62,7 +62,7 @@ namespace GameTests
 			EngineHost.RunFrames((int)(seconds / EngineHost.FrameTime) + 2);
 		}
 
-		// J11: the main menu shows the version, fails the licence check, and a new game fades into the campaign intro.
+		// the main menu shows the version, fails the licence check, and a new game fades into the campaign intro.
 		[Fact]
 		public void MainMenuStartsANewGameWithTheIntro()
 		{
@@ -84,7 +84,7 @@ namespace GameTests
 			Assert.Equal(new[] { "intro" }, EngineHost.SceneLoads.ToArray());
 		}
 
-		// J11: Exit saves the settings and quits after the fade; a settings restart opens the settings window first.
+		// Exit saves the settings and quits after the fade; a settings restart opens the settings window first.
 		[Fact]
 		public void MainMenuExitSavesAndQuits()
 		{
@@ -107,7 +107,7 @@ namespace GameTests
 			Assert.True(EngineHost.QuitRequested);
 		}
 
-		// J12: the player name goes to the server only when logged in, 4-15 allowed characters and no bad words.
+		// the player name goes to the server only when logged in, 4-15 allowed characters and no bad words.
 		[Fact]
 		public void SettingsPlayerNameIsCheckedBeforeTheServer()
 		{
@@ -143,7 +143,7 @@ namespace GameTests
 			CloudSave_UserSession.clearUserAndSession();
 		}
 
-		// J12: quality steps are shown in words and saved with Apply; the controls follow the platform.
+		// quality steps are shown in words and saved with Apply; the controls follow the platform.
 		[Fact]
 		public void SettingsQualityIsAppliedAndSaved()
 		{
@@ -173,7 +173,7 @@ namespace GameTests
 			QualitySettings.SetQualityLevel(2);
 		}
 
-		// J13: stored settings: defaults on first run, a checkbox click flips its flag and tells its receiver, save keeps it.
+		// stored settings: defaults on first run, a checkbox click flips its flag and tells its receiver, save keeps it.
 		[Fact]
 		public void CheckboxesAreStoredInPlayerPrefs()
 		{
@@ -217,7 +217,7 @@ namespace GameTests
 			MUI_data.Init();
 		}
 
-		// J13: a damaged saved value keeps its default; a short record keeps the defaults of the missing flags.
+		// a damaged saved value keeps its default; a short record keeps the defaults of the missing flags.
 		[Fact]
 		public void DamagedStoredSettingsKeepDefaults()
 		{
@@ -232,7 +232,7 @@ namespace GameTests
 			MUI_data.Init();
 		}
 
-		// J14: a scene change fades out with a hint, resets the time scale, allows one load at a time and then loads.
+		// a scene change fades out with a hint, resets the time scale, allows one load at a time and then loads.
 		[Fact]
 		public void SceneChangeFadesThenLoadsOnce()
 		{
@@ -262,7 +262,7 @@ namespace GameTests
 			Assert.Single(EngineHost.SceneLoads);
 		}
 
-		// J15: show/hide/toggle windows, the back key clicks the front-most back button, leaving a mission goes to the menu.
+		// show/hide/toggle windows, the back key clicks the front-most back button, leaving a mission goes to the menu.
 		[Fact]
 		public void WindowsOpenCloseAndBackKeyClicksFrontButton()
 		{
@@ -305,7 +305,7 @@ namespace GameTests
 			Assert.Equal(new[] { "menu" }, EngineHost.SceneLoads.ToArray());
 		}
 
-		// J15: a forced deep-link button clicks its receiver when the next screen starts; quit quits.
+		// a forced deep-link button clicks its receiver when the next screen starts; quit quits.
 		[Fact]
 		public void ForcedButtonAndQuit()
 		{
@@ -321,7 +321,7 @@ namespace GameTests
 			ForceButton.id = ForceButton.eButtonID.none;
 		}
 
-		// J16: an open pausing window stops time and syncs transforms; closing it resumes; no tester, no dev pause button.
+		// an open pausing window stops time and syncs transforms; closing it resumes; no tester, no dev pause button.
 		[Fact]
 		public void PauseWhileWindowIsOpen()
 		{
@@ -351,7 +351,7 @@ namespace GameTests
 			Assert.Equal(1f, Time.timeScale);
 		}
 
-		// J11: a saved game continues where it was docked; a finished one asks first (No keeps the menu); Cloud opens the cloud scene.
+		// a saved game continues where it was docked; a finished one asks first (No keeps the menu); Cloud opens the cloud scene.
 		[Fact]
 		public void MainMenuContinuesASavedGameAndOpensTheCloud()
 		{
@@ -397,7 +397,7 @@ namespace GameTests
 			Player.Init(); // no saved game for the tests after this one
 		}
 
-		// J15: leaving a mission while testing a level-editor project goes back to the editor.
+		// leaving a mission while testing a level-editor project goes back to the editor.
 		[Fact]
 		public void GameExitWhileTestingGoesBackToTheEditor()
 		{

@@ -6,10 +6,10 @@ using static GameTests.MuiTests;
 
 namespace GameTests
 {
-	// Issue 13, second part: scrolling, text input, panels, carousel, widgets, windows, conditional objects, pad and touch input.
+	// scrolling, text input, panels, carousel, widgets, windows, conditional objects, pad and touch input.
 	public class MuiKitTests
 	{
-		// J150: dragging the pointer moves a MUI_Scroll within its size; the wheel scrolls it back; the wheel zooms a MUI_zoom panel.
+		// dragging the pointer moves a MUI_Scroll within its size; the wheel scrolls it back; the wheel zooms a MUI_zoom panel.
 		[Fact]
 		public void DragAndWheelScrollWithinSizeAndWheelZooms()
 		{
@@ -40,7 +40,7 @@ namespace GameTests
 			Assert.Equal(6f, scroll.transform.localPosition.y, 3);
 		}
 
-		// J150: a clipped list swaps in the clipped materials with the clip area, turns off colliders of rows out of view,
+		// a clipped list swaps in the clipped materials with the clip area, turns off colliders of rows out of view,
 		// and ScrollTo/EnsureVisible move the container within its margins.
 		[Fact]
 		public void ClippedScrollClipsRowsAndScrollsToThem()
@@ -76,7 +76,7 @@ namespace GameTests
 			Assert.True(scroll.IsScrolledToBottom());
 		}
 
-		// J160: objects shown by a callback's answer, after a delay, while another is visible; deleted by a setting, by time, all but one.
+		// objects shown by a callback's answer, after a delay, while another is visible; deleted by a setting, by time, all but one.
 		[Fact]
 		public void ConditionalObjectsShowHideAndDelete()
 		{
@@ -148,7 +148,7 @@ namespace GameTests
 			InputHost.SetKey(k, false);
 		}
 
-		// J151: a clicked text field takes typed keys with a cursor (backspace, arrows), Enter ends; a password shows dots; the size limit shows n/limit.
+		// a clicked text field takes typed keys with a cursor (backspace, arrows), Enter ends; a password shows dots; the size limit shows n/limit.
 		[Fact]
 		public void TextFieldTakesKeysPasswordDotsAndSizeLimit()
 		{
@@ -182,7 +182,7 @@ namespace GameTests
 			Assert.Equal("secret", pass.GetText());
 		}
 
-		// J151: the on-screen keyboard (opened by the field's MUI_Show_ScreenKeyboard on a pad click) fills the field: keys, SHIFT, BACKSPACE, ENTER.
+		// the on-screen keyboard (opened by the field's MUI_Show_ScreenKeyboard on a pad click) fills the field: keys, SHIFT, BACKSPACE, ENTER.
 		[Fact]
 		public void ScreenKeyboardFillsField()
 		{
@@ -221,7 +221,7 @@ namespace GameTests
 			Assert.False(kbd.gameObject.activeSelf);
 		}
 
-		// J151: a multiline field wraps typed text into lines, Return starts a line, the character limit cuts and the limit label counts.
+		// a multiline field wraps typed text into lines, Return starts a line, the character limit cuts and the limit label counts.
 		[Fact]
 		public void MultilineFieldWrapsAndLimitsCharacters()
 		{
@@ -251,7 +251,7 @@ namespace GameTests
 			Assert.Equal("abX\ncd", field.GetText());
 		}
 
-		// J152: a long text is wrapped and paged (Next shows the following lines, Close on the last page), a too long label is cut with "...",
+		// a long text is wrapped and paged (Next shows the following lines, Close on the last page), a too long label is cut with "...",
 		// a text area shrinks its text to fit, a text under a stretched parent keeps its proportions.
 		[Fact]
 		public void TextIsPagedCutFittedAndUnstretched()
@@ -302,7 +302,7 @@ namespace GameTests
 			Assert.Equal(0.5f, scaled.transform.localScale.x, 3);	// 4 x 0.5 = 2 x 1: no stretch
 		}
 
-		// J152: an icon is placed beside its text; visible items close up in order when one is hidden.
+		// an icon is placed beside its text; visible items close up in order when one is hidden.
 		[Fact]
 		public void IconFollowsTextAndItemsCloseUp()
 		{
@@ -340,7 +340,7 @@ namespace GameTests
 			return go;
 		}
 
-		// J153: a stretched frame keeps its corner and side borders unstretched (9- and 3-slice meshes); a background grows to take in its contents.
+		// a stretched frame keeps its corner and side borders unstretched (9- and 3-slice meshes); a background grows to take in its contents.
 		[Fact]
 		public void SlicedFramesKeepBordersAndBackgroundExtends()
 		{
@@ -380,7 +380,7 @@ namespace GameTests
 			Assert.Equal(1f, bkg.GetComponent<Renderer>().bounds.max.y, 3);	// top edge kept
 		}
 
-		// J153: an anchor on the camera's side edge follows the screen's aspect; the device's turn sets the screen orientation where allowed.
+		// an anchor on the camera's side edge follows the screen's aspect; the device's turn sets the screen orientation where allowed.
 		[Fact]
 		public void AnchorFollowsAspectAndRotationFollowsDevice()
 		{
@@ -406,7 +406,7 @@ namespace GameTests
 			Screen.SetResolution(1920, 1080, true);
 		}
 
-		// J154: a swipe to the left moves the carousel to the next page: OnIndexChanged, the page animates into place, its dot lights up.
+		// a swipe to the left moves the carousel to the next page: OnIndexChanged, the page animates into place, its dot lights up.
 		[Fact]
 		public void SwipeMovesCarouselToNextPage()
 		{
@@ -474,7 +474,7 @@ namespace GameTests
 			return go.AddComponent<T>();
 		}
 
-		// J155: a disabled button turns grey and unclickable; radio items keep one choice and report it; the combo box lists its items
+		// a disabled button turns grey and unclickable; radio items keep one choice and report it; the combo box lists its items
 		// and a click on one selects it and calls the owner with its index.
 		[Fact]
 		public void ButtonRadioAndComboBoxSelect()
@@ -556,7 +556,7 @@ namespace GameTests
 			Assert.Equal(2, result.param);
 		}
 
-		// J155: the tree dropdown opens its levels, a leaf click sets the field and reports the item; a value is found anywhere in the tree.
+		// the tree dropdown opens its levels, a leaf click sets the field and reports the item; a value is found anywhere in the tree.
 		[Fact]
 		public void TreeDropdownSelectsLeafAndFindsValues()
 		{
@@ -602,7 +602,7 @@ namespace GameTests
 			Assert.Equal("", dropdown.transform.Find("Field/Text").GetComponent<TextMesh>().text);
 		}
 
-		// J156: a window shown from another re-opens its caller on Hide; Active follows; list grids place prefab items, skipping filtered ones.
+		// a window shown from another re-opens its caller on Hide; Active follows; list grids place prefab items, skipping filtered ones.
 		[Fact]
 		public void WindowHideReopensCallerAndGridPlacesItems()
 		{
@@ -635,7 +635,7 @@ namespace GameTests
 			Assert.Equal(0, holder.childCount);
 		}
 
-		// J157: the help button shows the overlay with frames around the listed controls; a click on a frame shows its description.
+		// the help button shows the overlay with frames around the listed controls; a click on a frame shows its description.
 		[Fact]
 		public void HelpOverlayFramesControlsAndDescribesClickedOne()
 		{
@@ -670,7 +670,7 @@ namespace GameTests
 			Assert.False(helper.gameObject.activeSelf);
 		}
 
-		// J157: a default frame around a control with no default text shows without an error.
+		// a default frame around a control with no default text shows without an error.
 		[Fact]
 		public void HelpOverlayShowsDefaultFrameWithoutDefaultText()
 		{
@@ -686,7 +686,7 @@ namespace GameTests
 			Assert.True(helper.transform.Find("Holder").GetChild(0).gameObject.activeSelf);
 		}
 
-		// J158: queued dialogues show one after another as each is closed.
+		// queued dialogues show one after another as each is closed.
 		[Fact]
 		public void QueuedDialoguesShowInTurn()
 		{
@@ -706,7 +706,7 @@ namespace GameTests
 			Assert.Equal(new[] { "first", "second" }, closed.ToArray());
 		}
 
-		// J158: a held dialogue waits behind its icon (the HUD hidden) until the icon is clicked; asking to show with none held does nothing.
+		// a held dialogue waits behind its icon (the HUD hidden) until the icon is clicked; asking to show with none held does nothing.
 		[Fact]
 		public void HeldDialogueWaitsBehindIcon()
 		{
@@ -734,7 +734,7 @@ namespace GameTests
 			Assert.False(DialogueHolder.IsActive());
 		}
 
-		// J165: on a touch device a touch off the buttons places the stick; moving that finger (whatever its id) gives the stick axis; lifting hides it.
+		// on a touch device a touch off the buttons places the stick; moving that finger (whatever its id) gives the stick axis; lifting hides it.
 		[Fact]
 		public void TouchStickFollowsItsFinger()
 		{

@@ -6,7 +6,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// Issue 13: the MUI kit, windows, dialogues and input.
+	// the MUI kit, windows, dialogues and input.
 	public class MuiTests
 	{
 		internal static readonly Vector3 centre = new Vector3(Screen.width / 2, Screen.height / 2, 0);
@@ -47,7 +47,7 @@ namespace GameTests
 			EngineHost.RunFrames(1);
 		}
 
-		// J148, J149: a mouse click on a MUI collider becomes Down, Up and Click; the click shows and hides objects.
+		// a mouse click on a MUI collider becomes Down, Up and Click; the click shows and hides objects.
 		[Fact]
 		public void MouseClickOnMuiColliderRunsClickAction()
 		{
@@ -67,7 +67,7 @@ namespace GameTests
 			Assert.Null(MUI_Input.MUIObject);
 		}
 
-		// J148: a press released off the button is no click; a touch tap works as the mouse does; a far drag starts dragging.
+		// a press released off the button is no click; a touch tap works as the mouse does; a far drag starts dragging.
 		[Fact]
 		public void ReleaseOffButtonIsNoClickTouchTapClicksDragStarts()
 		{
@@ -95,7 +95,7 @@ namespace GameTests
 			Assert.True(showHide.objectToShow[0].activeSelf);
 		}
 
-		// J148: the mouse wheel gives a zoom value; a long press calls the long-press function with its parameter.
+		// the mouse wheel gives a zoom value; a long press calls the long-press function with its parameter.
 		[Fact]
 		public void WheelZoomsAndLongPressCallsFunction()
 		{
@@ -120,7 +120,7 @@ namespace GameTests
 			Release(centre);
 		}
 
-		// J149: click actions: a function with an int parameter, a UnityEvent, a URL (from the game config with "#").
+		// click actions: a function with an int parameter, a UnityEvent, a URL (from the game config with "#").
 		[Fact]
 		public void ClickActionsCallFunctionInvokeEventOpenUrl()
 		{
@@ -223,7 +223,7 @@ namespace GameTests
 			return d;
 		}
 
-		// J158, J152: a long text is wrapped to the width and paged; Next/Prev page through; Close on the last page ends it.
+		// a long text is wrapped to the width and paged; Next/Prev page through; Close on the last page ends it.
 		[Fact]
 		public void DialogueWrapsPagesAndCloses()
 		{
@@ -255,7 +255,7 @@ namespace GameTests
 			Assert.False(Dialogue.IsVisible());
 		}
 
-		// J158: a yes/no dialogue answers true on Yes.
+		// a yes/no dialogue answers true on Yes.
 		[Fact]
 		public void DialogueYesNoAnswersYes()
 		{
@@ -271,7 +271,7 @@ namespace GameTests
 			Assert.True(Dialogue.result);
 		}
 
-		// J159: a toast shows its text for its time, then hides; the message box shows OK for a message, Yes/No for a question.
+		// a toast shows its text for its time, then hides; the message box shows OK for a message, Yes/No for a question.
 		[Fact]
 		public void MessageToastTimesOutAndMessageBoxShowsButtons()
 		{
@@ -307,7 +307,7 @@ namespace GameTests
 			Assert.True(MessageBox.yes);
 		}
 	
-		// J162: with no controllers, the controls still answer the keyboard: Escape opens the menu.
+		// with no controllers, the controls still answer the keyboard: Escape opens the menu.
 		[Fact]
 		public void ControlsAnswerKeyboardWithoutControllers()
 		{
@@ -321,7 +321,7 @@ namespace GameTests
 			Assert.False(ControllerInput.GetMenu());	// only on the frame the key goes down
 		}
 
-		// J162: the menu key is asked for in the first frames, before the input object has its player: no request, no error.
+		// the menu key is asked for in the first frames, before the input object has its player: no request, no error.
 		[Fact]
 		public void MenuKeyBeforeControlsStartIsNotAnError()
 		{

@@ -7,7 +7,7 @@ namespace GameTests
 	public class NationTests
 	{
 
-		// J79: names, colours and nation materials come from the _PARAMETERS/Nations prefab; a ship's part painted by nation.
+		// names, colours and nation materials come from the _PARAMETERS/Nations prefab; a ship's part painted by nation.
 		[Fact]
 		public void NationsGiveNamesColoursAndMaterialsFromTheirPrefab()
 		{
@@ -32,7 +32,7 @@ namespace GameTests
 			Assert.NotEqual(Nations.GetColor(eNation.union), c);
 		}
 
-		// J79: existence flags and their save string, fleet and enemy rules
+		// existence flags and their save string, fleet and enemy rules
 		[Fact]
 		public void NationExistenceIsSavedAndEnemiesFollowRelations()
 		{
@@ -56,7 +56,7 @@ namespace GameTests
 			Assert.False(Nations.AreEnemy(eNation.mars, eNation.union));
 		}
 
-		// J80: the relation table and its save string "R|n|a|b|r|"
+		// the relation table and its save string "R|n|a|b|r|"
 		[Fact]
 		public void RelationsAreSymmetricAndSaved()
 		{
@@ -85,7 +85,7 @@ namespace GameTests
 			Assert.False(Relations.HasEnemy(eNation.player));
 		}
 
-		// J81: reputation 0..100 per nation; the window lists nations with their trade spread, enemies in red
+		// reputation 0..100 per nation; the window lists nations with their trade spread, enemies in red
 		[Fact]
 		public void ReputationWindowShowsReputationSpreadOrEnemy()
 		{
@@ -128,7 +128,7 @@ namespace GameTests
 			Assert.False(Reputation.LoadFromString(""));
 		}
 
-		// J82: protected fleets and the docking blacklist, saved as id lists
+		// protected fleets and the docking blacklist, saved as id lists
 		[Fact]
 		public void ProtectedFleetsAndDockingBlacklistAreSaved()
 		{
@@ -170,7 +170,7 @@ namespace GameTests
 			Assert.True(DockingPermission.IsBlocked(station));
 		}
 
-		// J84: the ship registry from _PARAMETERS/ShipsManager: prefabs, ids, names, groups
+		// the ship registry from _PARAMETERS/ShipsManager: prefabs, ids, names, groups
 		[Fact]
 		public void ShipRegistryGivesPrefabsIdsNamesAndGroups()
 		{

@@ -71,7 +71,6 @@ namespace GameTests
 			Assert.True(Player.HasSave());
 		}
 
-		// J98
 		[Fact]
 		public void CargoDeliveryPaysPerUnitOnDocking()
 		{
@@ -93,7 +92,6 @@ namespace GameTests
 			Assert.True(Player.HasSave());
 		}
 	
-		// J99
 		[Fact]
 		public void PassengerDeliveredToTheDestinationStation()
 		{
@@ -108,7 +106,7 @@ namespace GameTests
 			AssertPaid(q, 0, 1);
 		}
 
-		// J100: with good standing the prisoner's friends offer triple pay at their carrier for -20 security reputation
+		// with good standing the prisoner's friends offer triple pay at their carrier for -20 security reputation
 		[Fact]
 		public void PrisonerTwistPaysTripleAtTheSmugglersCarrier()
 		{
@@ -131,7 +129,6 @@ namespace GameTests
 			Assert.Equal(30, Reputation.Get(eNation.security));
 		}
 
-		// J101
 		[Fact]
 		public void SmuggledCargoPaidPerUnitAtTheCarrier()
 		{
@@ -149,7 +146,6 @@ namespace GameTests
 			Assert.Null(F(f[2]));
 		}
 
-		// J102
 		[Fact]
 		public void EscortedTransporterArrivesAfterTheHuntersAreGone()
 		{
@@ -172,7 +168,6 @@ namespace GameTests
 			Assert.Null(F(f[3]));
 		}
 
-		// J103
 		[Fact]
 		public void EliminateEndsWhenEveryEnemyFleetIsDestroyed()
 		{
@@ -195,7 +190,6 @@ namespace GameTests
 			AssertPaid(q, 0, 10);
 		}
 
-		// J104
 		[Fact]
 		public void ProtectedStationSavedWhenTheAttackersAreDestroyed()
 		{
@@ -214,7 +208,6 @@ namespace GameTests
 			AssertPaid(q, 0, 1);
 		}
 
-		// J105
 		[Fact]
 		public void RescuedShipPaysAndLeavingFails()
 		{
@@ -239,7 +232,6 @@ namespace GameTests
 			Assert.Equal(rep - 7, Reputation.Get(eNation.security));
 		}
 
-		// J106
 		[Fact]
 		public void StolenCargoPaysAndArrivalFailsWithSyndicatePenalty()
 		{
@@ -264,7 +256,6 @@ namespace GameTests
 			Assert.Equal(rep - 5, Reputation.Get(eNation.syndicate));
 		}
 
-		// J107
 		[Fact]
 		public void RansomPaidWhenTheEscortIsStoppedBeforeArrival()
 		{
@@ -279,7 +270,7 @@ namespace GameTests
 			AssertPaid(q, 0, 1);
 		}
 	
-		// J112, J108: the inbox brings the war; joining sets the enemy and pays a bounty, then a war battle is offered
+		// the inbox brings the war; joining sets the enemy and pays a bounty, then a war battle is offered
 		[Fact]
 		public void WarJoinedFromTheInboxThenWarBattlePays()
 		{
@@ -314,7 +305,7 @@ namespace GameTests
 			Assert.Null(F(f[2]));
 		}
 
-		// J96, J97: the board offers jobs of the enabled corporations; accepting one shows it as active; cancelling costs 5 reputation
+		// the board offers jobs of the enabled corporations; accepting one shows it as active; cancelling costs 5 reputation
 		[Fact]
 		public void JobBoardListsAcceptsAndCancels()
 		{

@@ -15,7 +15,7 @@ namespace GameTests
 			new GameObject("Player").AddComponent<Player>();
 		}
 
-		// J17: a save written by the game loads back into the same state after the player loop restarts
+		// a save written by the game loads back into the same state after the player loop restarts
 		[Fact]
 		public void CampaignSaveLoadsBackAfterARestart()
 		{
@@ -45,7 +45,7 @@ namespace GameTests
 			Assert.Equal("2024-05-01", ObscuredPrefs.GetString("DailyRewardDate"));
 		}
 
-		// J17: a save of another version is not loaded; a deleted save is gone; a testing save reads its part
+		// a save of another version is not loaded; a deleted save is gone; a testing save reads its part
 		[Fact]
 		public void SavesOfOtherVersionsDeletedAndTestingSaves()
 		{
@@ -68,7 +68,7 @@ namespace GameTests
 			Assert.Equal(0, Player.GetScore());
 		}
 
-		// J18: purchases, promo SKUs and bought ships are kept in the common profile
+		// purchases, promo SKUs and bought ships are kept in the common profile
 		[Fact]
 		public void CommonProfileKeepsPurchasesAndPromoSkus()
 		{
@@ -90,7 +90,7 @@ namespace GameTests
 			Assert.Equal(new[] { "sku_spacecommander_cash_3" }, Player.GetAddPromoSku().ToArray());
 		}
 
-		// J19: ships flying and docked, passing time, score never below zero
+		// ships flying and docked, passing time, score never below zero
 		[Fact]
 		public void ShipsTimeAndScoreFollowThePlayer()
 		{
@@ -109,7 +109,7 @@ namespace GameTests
 			Assert.Equal(0, Player.GetScore());
 		}
 
-		// J19: a campaign's "upgrade all hulls" step before the player has a ship changes nothing (with ships: CampaignTests, J38)
+		// a campaign's "upgrade all hulls" step before the player has a ship changes nothing (with ships: CampaignTests)
 		[Fact]
 		public void UpgradeAllStepBeforeAnyShipIsHarmless()
 		{
@@ -118,7 +118,7 @@ namespace GameTests
 			Assert.Empty(Player.GetAllShips());
 		}
 
-		// J20: the ship record loads back into the same ship
+		// the ship record loads back into the same ship
 		[Fact]
 		public void ShipRecordLoadsBackIntoTheSameShip()
 		{
@@ -137,7 +137,7 @@ namespace GameTests
 			Assert.Equal(record, loaded.GetSaveString());
 		}
 
-		// J21: experience gives levels, levels give skill points, skills are kept as "xp|chars"
+		// experience gives levels, levels give skill points, skills are kept as "xp|chars"
 		[Fact]
 		public void PilotLevelAndSkillsAreSaved()
 		{
@@ -162,7 +162,7 @@ namespace GameTests
 		// the dialogue's text without the line breaks it was wrapped with
 		static string Plain(string text) => text.Replace("\n", "").Replace(" ", "");
 
-		// J21: a click on a skill asks to train it with a free point (Yes trains, No keeps it); too low a level only tells the level needed
+		// a click on a skill asks to train it with a free point (Yes trains, No keeps it); too low a level only tells the level needed
 		[Fact]
 		public void SkillClickTrainsTheSkillAfterYes()
 		{

@@ -7,7 +7,7 @@ using Xunit;
 
 namespace GameTests
 {
-	// What the game fetches from and sends to the game server from the start and the menus (J2, J12).
+	// What the game fetches from and sends to the game server from the start and the menus.
 	public class ServerPathTests
 	{
 		// The game reads its config once a run: this lets a test start it again from Resources and the cached copy.
@@ -53,7 +53,7 @@ namespace GameTests
 			return server;
 		}
 
-		// J2: the game fetches a newer config and the newer text of its language from the server, and keeps both.
+		// the game fetches a newer config and the newer text of its language from the server, and keeps both.
 		[Fact]
 		public void NewerConfigAndLanguageAreDownloadedAndKept()
 		{
@@ -84,7 +84,7 @@ namespace GameTests
 			ConfigRestart.Shipped();
 		}
 
-		// J2: a config of another game on the server is not taken; a server without the file is reached but changes nothing
+		// a config of another game on the server is not taken; a server without the file is reached but changes nothing
 		[Fact]
 		public void ConfigOfAnotherGameOrMissingFileKeepsTheShippedConfig()
 		{
@@ -110,7 +110,7 @@ namespace GameTests
 			ConfigRestart.Shipped();
 		}
 
-		// J11: German newly offered by the server's config to a German system: the main menu asks, and a Yes switches the game to it.
+		// German newly offered by the server's config to a German system: the main menu asks, and a Yes switches the game to it.
 		[Fact]
 		public void MainMenuOffersTheSystemLanguageTheServerNowHas()
 		{
@@ -144,7 +144,7 @@ namespace GameTests
 			}
 		}
 
-		// J12: a valid new name in the settings window is sent through ServerWWW and kept by the server; a name another player has is refused.
+		// a valid new name in the settings window is sent through ServerWWW and kept by the server; a name another player has is refused.
 		[Fact]
 		public void SettingsWindowChangesThePlayerNameOnTheServer()
 		{

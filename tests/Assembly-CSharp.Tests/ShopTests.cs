@@ -8,7 +8,7 @@ using static GameTests.MuiTests;
 
 namespace GameTests
 {
-	// Issue 12: premium shop, store connection, purchase button, ads for credits, daily reward, games promotion.
+	// premium shop, store connection, purchase button, ads for credits, daily reward, games promotion.
 	public class ShopTests
 	{
 		static readonly Type managerType = Type.GetType("IAPManager, Assembly-CSharp");
@@ -36,7 +36,7 @@ namespace GameTests
 			EngineHost.RunFrames(3);
 		}
 
-		// J142: the shop window lists a category's items; a purchase the store approves grants exactly that item and it is saved.
+		// the shop window lists a category's items; a purchase the store approves grants exactly that item and it is saved.
 		[Fact]
 		public void PremiumShopListsCategoryAndGrantsApprovedPurchase()
 		{
@@ -68,7 +68,7 @@ namespace GameTests
 			Assert.Equal(6000, GoldManager.Get());
 		}
 
-		// J142: each kind of item grants its own thing: customization, a premium ship, the full pack (all ships, credits, customization).
+		// each kind of item grants its own thing: customization, a premium ship, the full pack (all ships, credits, customization).
 		[Fact]
 		public void ApprovedPurchasesGrantCustomizationShipAndFullPack()
 		{
@@ -92,7 +92,7 @@ namespace GameTests
 			Assert.Equal(50000, GoldManager.Get());
 		}
 
-		// J143: the store answers unpaid: prices come from it, a purchase fails and grants nothing, a restore finds nothing owned.
+		// the store answers unpaid: prices come from it, a purchase fails and grants nothing, a restore finds nothing owned.
 		[Fact]
 		public void UnpaidStoreGrantsNothingAndRestoreFindsNothing()
 		{
@@ -181,7 +181,7 @@ namespace GameTests
 			return button;
 		}
 
-		// J144: the purchase button shows name and store price, its click buys, an owned item is marked as purchased.
+		// the purchase button shows name and store price, its click buys, an owned item is marked as purchased.
 		[Fact]
 		public void PurchaseButtonShowsPriceBuysAndMarksOwned()
 		{
@@ -202,7 +202,7 @@ namespace GameTests
 			Assert.Equal("Purchased", button.setPriceText.text);
 		}
 
-		// J144: IAP UI is hidden when the build does not use in-app purchases.
+		// IAP UI is hidden when the build does not use in-app purchases.
 		[Fact]
 		public void InAppUiHiddenWhenNotUsingInApps()
 		{
@@ -220,7 +220,7 @@ namespace GameTests
 			}
 		}
 
-		// J145: no ad is available: the rewarded video opens the fallback window and grants no credits.
+		// no ad is available: the rewarded video opens the fallback window and grants no credits.
 		[Fact]
 		public void RewardedVideoWithoutAdGrantsNothing()
 		{
@@ -258,7 +258,7 @@ namespace GameTests
 			return ad;
 		}
 
-		// J145: the rewarded interstitial on return to base counts down, then finds no ad: the window closes, no credits.
+		// the rewarded interstitial on return to base counts down, then finds no ad: the window closes, no credits.
 		[Fact]
 		public void RewardedInterstitialWithoutAdClosesWithoutCredits()
 		{
@@ -290,7 +290,7 @@ namespace GameTests
 
 		static void SetLastRewardDay(DateTime day) => ObscuredPrefs.SetString("DailyRewardDate", day.Date.ToString("s"));
 
-		// J146: after the tutorial, a day after the last reward the claim gives 5 credits, saved; then not again the same day.
+		// after the tutorial, a day after the last reward the claim gives 5 credits, saved; then not again the same day.
 		[Fact]
 		public void DailyRewardClaimedOnceADay()
 		{
@@ -413,7 +413,7 @@ namespace GameTests
 			return screen;
 		}
 
-		// J147: the promo list comes from the config server (address in the game config), is cached, and lists the other games;
+		// the promo list comes from the config server (address in the game config), is cached, and lists the other games;
 		// a game's link opens its page, "more" opens its details.
 		[Fact]
 		public void GamesPromoListDownloadedCachedAndLinksOpen()

@@ -6,10 +6,10 @@ using Xunit;
 
 namespace GameTests
 {
-	// Plain slips of gaps.md §g, each checked through the job that reaches it.
+	// Plain slips, each checked through the job that reaches it.
 	public class SlipTests
 	{
-		// J142: items added from the cloud wait while ship parts cannot be placed, and are granted at a later check.
+		// items added from the cloud wait while ship parts cannot be placed, and are granted at a later check.
 		[Fact]
 		public void CloudItemsAreCheckedAgainAfterShipPartsWereDeferred()
 		{
@@ -30,7 +30,7 @@ namespace GameTests
 			Assert.Equal("", CloudSave_UserSession.add_sku_items);
 		}
 
-		// J53: the logic list's path check traces back every branch that reaches the checked node (as the first version did),
+		// the logic list's path check traces back every branch that reaches the checked node (as the first version did),
 		// not only the first one.
 		[Fact]
 		public void PathCheckTracesEveryBranchBackFromTheNode()
@@ -45,7 +45,7 @@ namespace GameTests
 			Assert.Equal(new Node[] { a, root, b }, found);
 		}
 
-		// J158: an empty text opens no dialogue.
+		// an empty text opens no dialogue.
 		[Fact]
 		public void EmptyDialogueIsNotShown()
 		{
@@ -55,7 +55,7 @@ namespace GameTests
 			Assert.False(Dialogue.IsVisible());
 		}
 
-		// J109: at the player's own station the inbox brings no job market.
+		// at the player's own station the inbox brings no job market.
 		[Fact]
 		public void NoJobsMessageAtTheOwnStation()
 		{

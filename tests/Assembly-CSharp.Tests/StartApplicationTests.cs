@@ -5,7 +5,7 @@ namespace GameTests
 {
 	public class StartApplicationTests
 	{
-		// J1: StartApplication as the first scene runs it (as example/ does): flags set, then the cloud-save scene.
+		// StartApplication as the first scene runs it (as example/ does): flags set, then the cloud-save scene.
 		[Fact]
 		public void StartUpAsksForTheCloudSaveSceneOrMenu()
 		{

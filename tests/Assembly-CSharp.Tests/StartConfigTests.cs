@@ -4,10 +4,10 @@ using Xunit;
 
 namespace GameTests
 {
-	// Platform and graphics setup, shared utilities, developer tools (J8-J10).
+	// Platform and graphics setup, shared utilities, developer tools.
 	public class StartConfigTests
 	{
-		// J8: store-specific objects stay only on their store; the shader test sets the shader level; the frame cap follows simple camera.
+		// store-specific objects stay only on their store; the shader test sets the shader level; the frame cap follows simple camera.
 		[Fact]
 		public void PlatformAndGraphicsSetup()
 		{
@@ -39,7 +39,7 @@ namespace GameTests
 			MUI_data.Set((int)eCheck.simple_camera, false);
 		}
 
-		// J9: shared utilities: number formats, colour hex, the 256-bit set and its text form.
+		// shared utilities: number formats, colour hex, the 256-bit set and its text form.
 		[Fact]
 		public void SharedUtilities()
 		{
@@ -63,7 +63,7 @@ namespace GameTests
 			Assert.Equal(set.ToString(), copy.ToString());
 		}
 
-		// J10: developer tools stay out of a player build: tester ship name and editor-only objects remove themselves.
+		// developer tools stay out of a player build: tester ship name and editor-only objects remove themselves.
 		[Fact]
 		public void DeveloperToolsStayOutOfThePlayerBuild()
 		{

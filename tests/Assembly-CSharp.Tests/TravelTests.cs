@@ -99,7 +99,7 @@ namespace GameTests
 
 		static int Number(TextMesh t) => int.Parse(new string(t.text.TakeWhile(char.IsDigit).ToArray()));
 
-		// J75: the autopilot window shows flight time, fuel, fee and the predicted spot; the jump burns the fuel, passes the time,
+		// the autopilot window shows flight time, fuel, fee and the predicted spot; the jump burns the fuel, passes the time,
 		// pays the parking fee of the docked ship, moves the fleets, saves and loads the mission scene at the target
 		[Fact]
 		public void AutopilotJumpBurnsFuelPassesTimeAndLoadsTheMission()
@@ -131,7 +131,7 @@ namespace GameTests
 			Assert.Equal("mission", EngineHost.SceneLoads.Last());
 		}
 
-		// J76: a long cargo flight through a system with enemies is intercepted: the player is warned, pirates wait on the way,
+		// a long cargo flight through a system with enemies is intercepted: the player is warned, pirates wait on the way,
 		// the flight takes half the time; in the new mission the radio reports when the interceptors are gone
 		[Fact]
 		public void SlowCargoFlightIsInterceptedByPirates()
@@ -202,7 +202,7 @@ namespace GameTests
 			return g;
 		}
 
-		// J77: a gate under construction (logic action) is recorded with price, percent and parts; docked at it the
+		// a gate under construction (logic action) is recorded with price, percent and parts; docked at it the
 		// player sees its build phase and sells the ship parts in the holds to the builders
 		[Fact]
 		public void GateUnderConstructionShowsItsPhaseAndBuysShipParts()
@@ -244,7 +244,7 @@ namespace GameTests
 			Assert.Equal(gold + 4 * price, GoldManager.Get());
 		}
 
-		// J78: flying into a wormhole the first time: the loader places it, the ships take damage, the exploration premium
+		// flying into a wormhole the first time: the loader places it, the ships take damage, the exploration premium
 		// is paid and the player jumps to the other system's side; there the arrival dialogue names the system and the premium
 		[Fact]
 		public void FirstWormholeJumpPaysThePremiumAndArrivesInTheOtherSystem()
@@ -310,7 +310,7 @@ namespace GameTests
 			new A_EnableAutoExpanse().LogicAction_Execute();
 		}
 
-		// J83: each week (168 h) the union settles Sol: an outpost first, then mines, depots and stations (some for sale, a
+		// each week (168 h) the union settles Sol: an outpost first, then mines, depots and stations (some for sale, a
 		// space station with a shipyard), and through a jumped wormhole the next system
 		[Fact]
 		public void NationExpandsWithOutpostsMinesDepotsAndStations()
@@ -337,7 +337,7 @@ namespace GameTests
 			Assert.StartsWith("1|1344|", ExpanseModule.GetSaveString());
 		}
 
-		// J83: a disabled module or a blocked star builds nothing; the blocked stars and the time are saved; an empty save field is skipped
+		// a disabled module or a blocked star builds nothing; the blocked stars and the time are saved; an empty save field is skipped
 		[Fact]
 		public void ExpansionStopsWhenDisabledOrBlockedAndIsSaved()
 		{
@@ -364,7 +364,7 @@ namespace GameTests
 			Assert.Single(Settled("S0"));
 		}
 
-		// J75: the parking fee counts 4-hour blocks, past 12 hours at a quarter; ships at a fleet without nation pay nothing;
+		// the parking fee counts 4-hour blocks, past 12 hours at a quarter; ships at a fleet without nation pay nothing;
 		// a flight beyond the fuel is refused
 		[Fact]
 		public void ParkingFeeAndFuelLimitRules()
@@ -393,7 +393,7 @@ namespace GameTests
 			Assert.Empty(EngineHost.SceneLoads);
 		}
 
-		// J76: no interception with fewer than 5 fleets around, on short flights, without enemies, or right after a short hop;
+		// no interception with fewer than 5 fleets around, on short flights, without enemies, or right after a short hop;
 		// the chance falls with a faster flight but stays at least 1%
 		[Fact]
 		public void InterceptionChanceAndItsConditions()
@@ -419,7 +419,7 @@ namespace GameTests
 			Assert.Null(FleetManager.GetFleetByID("fIDPirateInterceptors"));
 		}
 
-		// J77: gate records saved and loaded (a finished gate without percent and parts), a gate added twice is kept once,
+		// gate records saved and loaded (a finished gate without percent and parts), a gate added twice is kept once,
 		// an empty save has no gates; a finished gate shows its last phase, charges for the jump and has no docking
 		[Fact]
 		public void GateRecordsAndAFinishedGate()
@@ -450,7 +450,7 @@ namespace GameTests
 			Assert.False(c.dockingTrigger.activeSelf);
 		}
 
-		// J78: a finished gate (the gate fleet's own prefab) asks for its fee: without the credits it only tells the price;
+		// a finished gate (the gate fleet's own prefab) asks for its fee: without the credits it only tells the price;
 		// paid, it opens and a squadron led by Bomber A passes it into the other system
 		[Fact]
 		public void FinishedGateAsksForItsFeeAndIsPassed()
