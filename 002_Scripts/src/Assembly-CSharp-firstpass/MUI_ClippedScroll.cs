@@ -92,13 +92,13 @@ public class MUI_ClippedScroll : MonoBehaviour
         {
             return;
         }
-        Renderer component = go.GetComponent<Renderer>();
-        if (component != null && component.sharedMaterial != null && component.sharedMaterial.HasProperty("_ClipMinX") && go.GetComponent<MUI_ClippedScroll_DontClip>() == null)
+        Renderer goRenderer = go.GetComponent<Renderer>();
+        if (goRenderer != null && goRenderer.sharedMaterial != null && goRenderer.sharedMaterial.HasProperty("_ClipMinX") && go.GetComponent<MUI_ClippedScroll_DontClip>() == null)
         {
-            component.material.SetFloat("_ClipMinX", go.transform.position.x - 100f);
-            component.material.SetFloat("_ClipMaxX", go.transform.position.x + 100f);
-            component.material.SetFloat("_ClipMinY", go.transform.position.y - 100f);
-            component.material.SetFloat("_ClipMaxY", go.transform.position.y + 100f);
+            goRenderer.material.SetFloat("_ClipMinX", go.transform.position.x - 100f);
+            goRenderer.material.SetFloat("_ClipMaxX", go.transform.position.x + 100f);
+            goRenderer.material.SetFloat("_ClipMinY", go.transform.position.y - 100f);
+            goRenderer.material.SetFloat("_ClipMaxY", go.transform.position.y + 100f);
         }
         if (go.GetComponent<MUI_ClippedScroll>() != null)
         {
@@ -131,13 +131,13 @@ public class MUI_ClippedScroll : MonoBehaviour
         {
             return;
         }
-        Renderer component = go.GetComponent<Renderer>();
-        if (component != null && component.sharedMaterial != null && component.sharedMaterial.HasProperty("_ClipMinX") && go.GetComponent<MUI_ClippedScroll_DontClip>() == null)
+        Renderer goRenderer = go.GetComponent<Renderer>();
+        if (goRenderer != null && goRenderer.sharedMaterial != null && goRenderer.sharedMaterial.HasProperty("_ClipMinX") && go.GetComponent<MUI_ClippedScroll_DontClip>() == null)
         {
-            component.material.SetFloat("_ClipMinX", go.transform.position.x - 100f);
-            component.material.SetFloat("_ClipMaxX", go.transform.position.x + 100f);
-            component.material.SetFloat("_ClipMinY", go.transform.position.y - 100f);
-            component.material.SetFloat("_ClipMaxY", go.transform.position.y + 100f);
+            goRenderer.material.SetFloat("_ClipMinX", go.transform.position.x - 100f);
+            goRenderer.material.SetFloat("_ClipMaxX", go.transform.position.x + 100f);
+            goRenderer.material.SetFloat("_ClipMinY", go.transform.position.y - 100f);
+            goRenderer.material.SetFloat("_ClipMaxY", go.transform.position.y + 100f);
         }
     }
 
@@ -146,13 +146,13 @@ public class MUI_ClippedScroll : MonoBehaviour
         awakeCalled = true;
         if (clippedMaterials == null)
         {
-            GameObject gameObject = Resources.Load("UI/ClippedMaterials") as GameObject;
-            if (gameObject == null)
+            GameObject clippedMaterialsPrefab = Resources.Load("UI/ClippedMaterials") as GameObject;
+            if (clippedMaterialsPrefab == null)
             {
                 Debug.LogError("Resources/UI/ClippedMaterials not found");
                 return;
             }
-            clippedMaterials = gameObject.GetComponent<MUI_ClippedScroll_Materials>();
+            clippedMaterials = clippedMaterialsPrefab.GetComponent<MUI_ClippedScroll_Materials>();
             if (clippedMaterials == null)
             {
                 Debug.LogError("not found MUI_ClippedScroll_Materials in Resources/UI/ClippedMaterials");
@@ -215,11 +215,11 @@ public class MUI_ClippedScroll : MonoBehaviour
 
     private void OnDrawGizmos()
     {
-        Vector2 vector = Scale();
+        Vector2 scale = Scale();
         Gizmos.color = Color.cyan;
-        Vector3 vector2 = base.transform.position - new Vector3(0f, vector.y * scrollSize.y * 0.5f, 0f);
-        Vector3 vector3 = new Vector3(vector.x * scrollSize.x, vector.y * scrollSize.y, 0.2f);
-        Gizmos.DrawWireCube(vector2, vector3);
+        Vector3 center = base.transform.position - new Vector3(0f, scale.y * scrollSize.y * 0.5f, 0f);
+        Vector3 size = new Vector3(scale.x * scrollSize.x, scale.y * scrollSize.y, 0.2f);
+        Gizmos.DrawWireCube(center, size);
     }
 
     private Vector2 Scale()
@@ -316,9 +316,9 @@ public class MUI_ClippedScroll : MonoBehaviour
     public void ScrollTo(float x, float y)
     {
         Vector3 localPosition = container.transform.localPosition;
-        float x2 = scrollMargin.min.x - localPosition.x + x;
-        float y2 = scrollMargin.min.y - localPosition.y + y;
-        Scroll(x2, y2);
+        float offsetX = scrollMargin.min.x - localPosition.x + x;
+        float offsetY = scrollMargin.min.y - localPosition.y + y;
+        Scroll(offsetX, offsetY);
     }
 
     public bool ScrollTo(int listIdx)
@@ -328,9 +328,9 @@ public class MUI_ClippedScroll : MonoBehaviour
         {
             return false;
         }
-        Vector2 vector = -child.localPosition;
-        vector -= scrollSize * 0.5f;
-        ScrollTo(vector.x, vector.y);
+        Vector2 targetPos = -child.localPosition;
+        targetPos -= scrollSize * 0.5f;
+        ScrollTo(targetPos.x, targetPos.y);
         return true;
     }
 
@@ -370,38 +370,38 @@ public class MUI_ClippedScroll : MonoBehaviour
 
     public void EnsureVisible(Vector3 pos)
     {
-        Vector2 vector = Scale();
+        Vector2 scale = Scale();
         Gizmos.color = Color.cyan;
-        Vector3 vector2 = base.transform.position - new Vector3(0f, vector.y * scrollSize.y * 0.5f, 0f);
-        Vector3 vector3 = new Vector3(vector.x * scrollSize.x, vector.y * scrollSize.y, 0f);
-        Vector3 vector4 = vector2 - vector3 / 2f;
-        Vector3 vector5 = vector2 + vector3 / 2f;
-        Vector2 zero = Vector2.zero;
+        Vector3 center = base.transform.position - new Vector3(0f, scale.y * scrollSize.y * 0.5f, 0f);
+        Vector3 size = new Vector3(scale.x * scrollSize.x, scale.y * scrollSize.y, 0f);
+        Vector3 visibleMin = center - size / 2f;
+        Vector3 visibleMax = center + size / 2f;
+        Vector2 offset = Vector2.zero;
         if (scrollMargin.size.x > 0.001f)
         {
-            if (pos.x < vector4.x)
+            if (pos.x < visibleMin.x)
             {
-                zero.x = vector4.x - pos.x;
+                offset.x = visibleMin.x - pos.x;
             }
-            else if (pos.x > vector5.x)
+            else if (pos.x > visibleMax.x)
             {
-                zero.x = vector5.x - pos.x;
+                offset.x = visibleMax.x - pos.x;
             }
         }
         if (scrollMargin.size.y > 0.001f)
         {
-            if (pos.y < vector4.y)
+            if (pos.y < visibleMin.y)
             {
-                zero.y = vector4.y - pos.y;
+                offset.y = visibleMin.y - pos.y;
             }
-            else if (pos.y > vector5.y)
+            else if (pos.y > visibleMax.y)
             {
-                zero.y = vector5.y - pos.y;
+                offset.y = visibleMax.y - pos.y;
             }
         }
-        if (zero.x != 0f || zero.y != 0f)
+        if (offset.x != 0f || offset.y != 0f)
         {
-            Scroll(zero.x / vector.x, zero.y / vector.y);
+            Scroll(offset.x / scale.x, offset.y / scale.y);
         }
     }
 
@@ -416,11 +416,11 @@ public class MUI_ClippedScroll : MonoBehaviour
 
     public static MUI_ClippedScroll GetActiveScroll(Vector2 atPoint)
     {
-        for (int num = enabledScrolls.Count - 1; num >= 0; num--)
+        for (int i = enabledScrolls.Count - 1; i >= 0; i--)
         {
-            if (enabledScrolls[num].HaveClippedContents() && enabledScrolls[num].IsScreenPointInBounds(atPoint))
+            if (enabledScrolls[i].HaveClippedContents() && enabledScrolls[i].IsScreenPointInBounds(atPoint))
             {
-                return enabledScrolls[num];
+                return enabledScrolls[i];
             }
         }
         return null;
@@ -448,12 +448,12 @@ public class MUI_ClippedScroll : MonoBehaviour
 
     private void LateUpdate()
     {
-        Vector2 vector = scrollSize;
-        Vector3 vector2 = container.transform.localPosition;
-        bool flag = false;
+        Vector2 oldScrollSize = scrollSize;
+        Vector3 oldContainerPos = container.transform.localPosition;
+        bool updated = false;
         if (setAutoAdjustToContents)
         {
-            flag = true;
+            updated = true;
             setAutoAdjustToContents = false;
             AdjustScrollSizeToContents();
             changedContents = true;
@@ -461,19 +461,19 @@ public class MUI_ClippedScroll : MonoBehaviour
         }
         if (doClipBkgToScreen)
         {
-            flag = true;
+            updated = true;
             doClipBkgToScreen = false;
             ClipBkgToScreen();
         }
         if (changedContents)
         {
-            flag = true;
+            updated = true;
             changedContents = false;
             UpdateAfterChanged();
         }
-        if (flag && (vector - scrollSize).magnitude < 0.1f)
+        if (updated && (oldScrollSize - scrollSize).magnitude < 0.1f)
         {
-            container.transform.localPosition = vector2;
+            container.transform.localPosition = oldContainerPos;
             UpdateScroll();
         }
         if (resetScrollPos)
@@ -491,39 +491,39 @@ public class MUI_ClippedScroll : MonoBehaviour
             {
                 clipBkgOrgSizeY = clipBkgToScreen.transform.localScale.y;
             }
-            Renderer component = clipBkgToScreen.GetComponent<Renderer>();
-            if (!(component == null) && !(component.bounds.size.y <= 0f))
+            Renderer bkgRenderer = clipBkgToScreen.GetComponent<Renderer>();
+            if (!(bkgRenderer == null) && !(bkgRenderer.bounds.size.y <= 0f))
             {
-                float num = MUI_Input.GetCamera().transform.position.y - MUI_Input.GetCamera().orthographicSize + clipScreenBottomMargin;
-                if (!(component.bounds.min.y >= num) || !(clipBkgToScreen.transform.localScale.y >= clipBkgOrgSizeY))
+                float screenBottomY = MUI_Input.GetCamera().transform.position.y - MUI_Input.GetCamera().orthographicSize + clipScreenBottomMargin;
+                if (!(bkgRenderer.bounds.min.y >= screenBottomY) || !(clipBkgToScreen.transform.localScale.y >= clipBkgOrgSizeY))
                 {
                     Vector3 localScale = clipBkgToScreen.transform.localScale;
-                    float num2 = (component.bounds.max.y - num) / component.bounds.size.y;
-                    num2 = Mathf.Min(num2, clipBkgOrgSizeY / localScale.y);
-                    localScale.y *= num2;
+                    float scaleFactor = (bkgRenderer.bounds.max.y - screenBottomY) / bkgRenderer.bounds.size.y;
+                    scaleFactor = Mathf.Min(scaleFactor, clipBkgOrgSizeY / localScale.y);
+                    localScale.y *= scaleFactor;
                     Vector3 localPosition = clipBkgToScreen.transform.localPosition;
-                    float num3 = (clipBkgToScreen.transform.localScale.y - localScale.y) / 2f;
-                    localPosition.y += num3;
+                    float offsetY = (clipBkgToScreen.transform.localScale.y - localScale.y) / 2f;
+                    localPosition.y += offsetY;
                     clipBkgToScreen.transform.localPosition = localPosition;
                     clipBkgToScreen.transform.localScale = localScale;
                     clipBkgToScreen.SendMessage("Calculate", SendMessageOptions.DontRequireReceiver);
-                    num2 = (scrollSize.y - num3 * 2f) / scrollSize.y;
-                    num3 = (scrollSize.y - scrollSize.y * num2) / 2f;
+                    scaleFactor = (scrollSize.y - offsetY * 2f) / scrollSize.y;
+                    offsetY = (scrollSize.y - scrollSize.y * scaleFactor) / 2f;
                     if (scrollbarHorz != null)
                     {
                         localPosition = scrollbarHorz.transform.localPosition;
-                        localPosition.y += num3;
+                        localPosition.y += offsetY;
                         scrollbarHorz.transform.localPosition = localPosition;
                     }
-                    scrollSize.y *= num2;
+                    scrollSize.y *= scaleFactor;
                     if (scrollbarVert != null)
                     {
                         localScale = scrollbarVert.transform.localScale;
-                        localScale.y *= num2;
+                        localScale.y *= scaleFactor;
                         scrollbarVert.transform.localScale = localScale;
-                        scrollbarVert_scale *= num2;
+                        scrollbarVert_scale *= scaleFactor;
                         localPosition = scrollbarVert.transform.localPosition;
-                        localPosition.y += num3;
+                        localPosition.y += offsetY;
                         scrollbarVert.transform.localPosition = localPosition;
                     }
                     changedContents = true;
@@ -538,30 +538,30 @@ public class MUI_ClippedScroll : MonoBehaviour
         {
             scrollSizeOrg = scrollSize;
         }
-        Vector2 vector = scrollSize;
-        vector.y = scrollSizeOrg.y;
-        float num = (scrollSize.y - vector.y) / 2f;
-        float num2 = vector.y / scrollSize.y;
+        Vector2 newScrollSize = scrollSize;
+        newScrollSize.y = scrollSizeOrg.y;
+        float offsetY = (scrollSize.y - newScrollSize.y) / 2f;
+        float scaleFactor = newScrollSize.y / scrollSize.y;
         Vector3 localPosition;
         if (scrollbarVert != null)
         {
             Vector3 localScale = scrollbarVert.transform.localScale;
-            localScale.y *= num2;
+            localScale.y *= scaleFactor;
             scrollbarVert.transform.localScale = localScale;
-            scrollbarVert_scale *= num2;
+            scrollbarVert_scale *= scaleFactor;
             localPosition = scrollbarVert.transform.localPosition;
-            localPosition.y += num;
+            localPosition.y += offsetY;
             scrollbarVert.transform.localPosition = localPosition;
         }
         Vector3 localScale2 = clipBkgToScreen.transform.localScale;
-        localScale2.y += vector.y - scrollSize.y;
+        localScale2.y += newScrollSize.y - scrollSize.y;
         clipBkgToScreen.transform.localScale = localScale2;
         localPosition = clipBkgToScreen.transform.localPosition;
-        localPosition.y += num;
+        localPosition.y += offsetY;
         clipBkgToScreen.transform.localPosition = localPosition;
         clipBkgToScreen.SendMessage("Calculate", SendMessageOptions.DontRequireReceiver);
         clipBkgOrgSizeY = 0f;
-        scrollSize = vector;
+        scrollSize = newScrollSize;
     }
 
     private void AdjustScrollSizeToContents()
@@ -574,105 +574,105 @@ public class MUI_ClippedScroll : MonoBehaviour
         localPosition.x = 0f;
         localPosition.y = 0f;
         container.transform.localPosition = localPosition;
-        Vector2 vector = Scale();
+        Vector2 scale = Scale();
         Bounds mergedBounds = default(Bounds);
         UpdateMaterials(container, ref mergedBounds);
         mergedBounds.min -= new Vector3(0f, boundsMarginY, 0f);
-        Vector2 vector2 = scrollSize;
-        vector2.y = Mathf.Max(1f, mergedBounds.size.y / vector.y);
+        Vector2 newScrollSize = scrollSize;
+        newScrollSize.y = Mathf.Max(1f, mergedBounds.size.y / scale.y);
         if (keepMinOrgScrollSize)
         {
-            vector2.y = Mathf.Max(vector2.y, scrollSizeOrg.y);
+            newScrollSize.y = Mathf.Max(newScrollSize.y, scrollSizeOrg.y);
         }
-        float num = (scrollSize.y - vector2.y) / 2f;
-        float num2 = vector2.y / scrollSize.y;
+        float offsetY = (scrollSize.y - newScrollSize.y) / 2f;
+        float scaleFactor = newScrollSize.y / scrollSize.y;
         Vector3 localPosition2;
         if (scrollbarHorz != null)
         {
             localPosition2 = scrollbarHorz.transform.localPosition;
-            localPosition2.y += num;
+            localPosition2.y += offsetY;
             scrollbarHorz.transform.localPosition = localPosition2;
         }
         if (scrollbarVert != null)
         {
             Vector3 localScale = scrollbarVert.transform.localScale;
-            localScale.y *= num2;
+            localScale.y *= scaleFactor;
             scrollbarVert.transform.localScale = localScale;
-            scrollbarVert_scale *= num2;
+            scrollbarVert_scale *= scaleFactor;
             localPosition2 = scrollbarVert.transform.localPosition;
-            localPosition2.y += num;
+            localPosition2.y += offsetY;
             scrollbarVert.transform.localPosition = localPosition2;
         }
         Vector3 localScale2 = clipBkgToScreen.transform.localScale;
-        localScale2.y += vector2.y - scrollSize.y;
+        localScale2.y += newScrollSize.y - scrollSize.y;
         clipBkgToScreen.transform.localScale = localScale2;
         localPosition2 = clipBkgToScreen.transform.localPosition;
-        localPosition2.y += num;
+        localPosition2.y += offsetY;
         clipBkgToScreen.transform.localPosition = localPosition2;
         clipBkgToScreen.SendMessage("Calculate", SendMessageOptions.DontRequireReceiver);
         clipBkgOrgSizeY = 0f;
-        scrollSize = vector2;
+        scrollSize = newScrollSize;
     }
 
     private void UpdateMaterials(GameObject go, ref Bounds mergedBounds)
     {
-        Renderer component = go.GetComponent<Renderer>();
-        if (component != null)
+        Renderer goRenderer = go.GetComponent<Renderer>();
+        if (goRenderer != null)
         {
-            if (component.material != null && go.GetComponent<MUI_ClippedScroll_DontClip>() == null)
+            if (goRenderer.material != null && go.GetComponent<MUI_ClippedScroll_DontClip>() == null)
             {
-                if (!component.material.HasProperty("_ClipMinX") && clippedMaterials != null)
+                if (!goRenderer.material.HasProperty("_ClipMinX") && clippedMaterials != null)
                 {
-                    TextMesh component2 = go.GetComponent<TextMesh>();
-                    if (component2 != null)
+                    TextMesh textMesh = go.GetComponent<TextMesh>();
+                    if (textMesh != null)
                     {
-                        int num = 0;
-                        while (num < clippedMaterials.fonts.Length)
+                        int fontIdx = 0;
+                        while (fontIdx < clippedMaterials.fonts.Length)
                         {
-                            if (clippedMaterials.fonts[num].font == component2.font)
+                            if (clippedMaterials.fonts[fontIdx].font == textMesh.font)
                             {
-                                component.material = clippedMaterials.fonts[num].materialClipped;
+                                goRenderer.material = clippedMaterials.fonts[fontIdx].materialClipped;
                                 break;
                             }
-                            num++;
+                            fontIdx++;
                         }
-                        if (num >= clippedMaterials.fonts.Length)
+                        if (fontIdx >= clippedMaterials.fonts.Length)
                         {
-                            Debug.LogError(go.name + " - font " + component2.font.name + " not found in ClippedMaterials/fonts prefab");
+                            Debug.LogError(go.name + " - font " + textMesh.font.name + " not found in ClippedMaterials/fonts prefab");
                         }
                     }
                     else
                     {
-                        int num2 = 0;
-                        while (num2 < clippedMaterials.materials.Length)
+                        int materialIdx = 0;
+                        while (materialIdx < clippedMaterials.materials.Length)
                         {
-                            if (string.Equals(clippedMaterials.materials[num2].materialOrg.name, component.material.name.Replace(" (Instance)", ""), StringComparison.OrdinalIgnoreCase))
+                            if (string.Equals(clippedMaterials.materials[materialIdx].materialOrg.name, goRenderer.material.name.Replace(" (Instance)", ""), StringComparison.OrdinalIgnoreCase))
                             {
-                                component.material = clippedMaterials.materials[num2].materialClipped;
+                                goRenderer.material = clippedMaterials.materials[materialIdx].materialClipped;
                                 break;
                             }
-                            num2++;
+                            materialIdx++;
                         }
-                        if (num2 >= clippedMaterials.materials.Length)
+                        if (materialIdx >= clippedMaterials.materials.Length)
                         {
-                            Debug.LogError(go.name + " - material " + component.material.name + " not found in ClippedMaterials/materials prefab");
+                            Debug.LogError(go.name + " - material " + goRenderer.material.name + " not found in ClippedMaterials/materials prefab");
                         }
                     }
                 }
-                component.material.SetFloat("_ClipMinX", clipArea.min.x);
-                component.material.SetFloat("_ClipMaxX", clipArea.max.x);
-                component.material.SetFloat("_ClipMinY", clipArea.min.y);
-                component.material.SetFloat("_ClipMaxY", clipArea.max.y);
+                goRenderer.material.SetFloat("_ClipMinX", clipArea.min.x);
+                goRenderer.material.SetFloat("_ClipMaxX", clipArea.max.x);
+                goRenderer.material.SetFloat("_ClipMinY", clipArea.min.y);
+                goRenderer.material.SetFloat("_ClipMaxY", clipArea.max.y);
             }
-            if (go.activeInHierarchy && (component.bounds.size.x > 0f || component.bounds.size.y > 0f))
+            if (go.activeInHierarchy && (goRenderer.bounds.size.x > 0f || goRenderer.bounds.size.y > 0f))
             {
                 if (mergedBounds.size.x > 0f || mergedBounds.size.y > 0f)
                 {
-                    mergedBounds.Encapsulate(component.bounds);
+                    mergedBounds.Encapsulate(goRenderer.bounds);
                 }
                 else
                 {
-                    mergedBounds = component.bounds;
+                    mergedBounds = goRenderer.bounds;
                 }
             }
         }
@@ -703,31 +703,31 @@ public class MUI_ClippedScroll : MonoBehaviour
 
     private void UpdateColliders(GameObject go)
     {
-        bool flag = false;
+        bool ignoreColliders = false;
         if (ignoreCollidersOfSubobjects != null)
         {
             for (int i = 0; i < ignoreCollidersOfSubobjects.Length; i++)
             {
                 if (!(ignoreCollidersOfSubobjects[i] == null) && (ignoreCollidersOfSubobjects[i] == go || go.transform.IsChildOf(ignoreCollidersOfSubobjects[i].transform)))
                 {
-                    flag = true;
+                    ignoreColliders = true;
                     break;
                 }
             }
         }
-        Collider[] components = go.GetComponents<Collider>();
-        if (components != null && !flag)
+        Collider[] colliders = go.GetComponents<Collider>();
+        if (colliders != null && !ignoreColliders)
         {
-            for (int j = 0; j < components.Length; j++)
+            for (int j = 0; j < colliders.Length; j++)
             {
-                if (!(components[j] is BoxCollider))
+                if (!(colliders[j] is BoxCollider))
                 {
                     Debug.LogError("Error - " + go.name + " - collider inside ClippedScroll must be BoxCollider");
                     continue;
                 }
-                BoxCollider boxCollider = components[j] as BoxCollider;
+                BoxCollider boxCollider = colliders[j] as BoxCollider;
                 BoxColliderInfo boxColliderOrgSize = GetBoxColliderOrgSize(boxCollider);
-                Vector2 vector = Scale(go, true);
+                Vector2 scale = Scale(go, true);
                 Bounds bounds = boxColliderOrgSize.bounds;
                 bounds.center = go.transform.position + boxColliderOrgSize.bounds.center;
                 if (bounds.max.x < clipArea.min.x || bounds.min.x > clipArea.max.x || bounds.max.y < clipArea.min.y || bounds.min.y > clipArea.max.y)
@@ -739,13 +739,13 @@ public class MUI_ClippedScroll : MonoBehaviour
                     }
                     continue;
                 }
-                Renderer component = go.GetComponent<Renderer>();
-                MUI_click_Effect component2 = go.GetComponent<MUI_click_Effect>();
-                if (component != null && !component.enabled)
+                Renderer goRenderer = go.GetComponent<Renderer>();
+                MUI_click_Effect clickEffect = go.GetComponent<MUI_click_Effect>();
+                if (goRenderer != null && !goRenderer.enabled)
                 {
                     continue;
                 }
-                if (component2 != null && component2.IsDisabled())
+                if (clickEffect != null && clickEffect.IsDisabled())
                 {
                     continue;
                 }
@@ -761,12 +761,12 @@ public class MUI_ClippedScroll : MonoBehaviour
                     boxCollider.size = boxColliderOrgSize.size;
                     continue;
                 }
-                float num = (Mathf.Max(bounds.min.x, clipArea.min.x) - go.transform.position.x) / vector.x;
-                float num2 = (Mathf.Min(bounds.max.x, clipArea.max.x) - go.transform.position.x) / vector.x;
-                float num3 = (Mathf.Max(bounds.min.y, clipArea.min.y) - go.transform.position.y) / vector.y;
-                float num4 = (Mathf.Min(bounds.max.y, clipArea.max.y) - go.transform.position.y) / vector.y;
-                boxCollider.center = new Vector3((num + num2) / 2f, (num3 + num4) / 2f, boxCollider.center.z);
-                boxCollider.size = new Vector3(num2 - num, num4 - num3, boxCollider.size.z);
+                float minX = (Mathf.Max(bounds.min.x, clipArea.min.x) - go.transform.position.x) / scale.x;
+                float maxX = (Mathf.Min(bounds.max.x, clipArea.max.x) - go.transform.position.x) / scale.x;
+                float minY = (Mathf.Max(bounds.min.y, clipArea.min.y) - go.transform.position.y) / scale.y;
+                float maxY = (Mathf.Min(bounds.max.y, clipArea.max.y) - go.transform.position.y) / scale.y;
+                boxCollider.center = new Vector3((minX + maxX) / 2f, (minY + maxY) / 2f, boxCollider.center.z);
+                boxCollider.size = new Vector3(maxX - minX, maxY - minY, boxCollider.size.z);
             }
         }
         foreach (Transform item in go.transform)
@@ -789,14 +789,14 @@ public class MUI_ClippedScroll : MonoBehaviour
 
     private void UpdateAfterChanged()
     {
-        Vector2 vector = Scale();
-        clipArea.size = vector * scrollSize;
+        Vector2 scale = Scale();
+        clipArea.size = scale * scrollSize;
         clipArea.center = base.transform.position - new Vector3(0f, clipArea.size.y / 2f, 0f);
         Bounds mergedBounds = default(Bounds);
         UpdateMaterials(container, ref mergedBounds);
         if (mergedBounds.size.x > clipArea.size.x)
         {
-            mergedBounds.min += new Vector3(0f, 0.1f, 0f);
+            mergedBounds.min += new Vector3(0f, boundsMarginX, 0f);
         }
         if (mergedBounds.size.y > clipArea.size.y)
         {
@@ -804,41 +804,41 @@ public class MUI_ClippedScroll : MonoBehaviour
         }
         if (mergedBounds.size.x > 0f || mergedBounds.size.y > 0f)
         {
-            mergedBounds.center -= new Vector3(container.transform.localPosition.x * vector.x, container.transform.localPosition.y * vector.y, 0f);
+            mergedBounds.center -= new Vector3(container.transform.localPosition.x * scale.x, container.transform.localPosition.y * scale.y, 0f);
         }
-        Vector3 zero = Vector3.zero;
-        Vector3 zero2 = Vector3.zero;
+        Vector3 marginMin = Vector3.zero;
+        Vector3 marginMax = Vector3.zero;
         Vector3 localScale;
         if (mergedBounds.size.x > clipArea.size.x && scrollbarHorz != null)
         {
             if (mergedBounds.max.x > clipArea.max.x)
             {
-                zero.x = (0f - (mergedBounds.max.x - clipArea.max.x)) / vector.x;
+                marginMin.x = (0f - (mergedBounds.max.x - clipArea.max.x)) / scale.x;
             }
             else
             {
-                zero.x = 0f;
+                marginMin.x = 0f;
             }
-            zero.x = Mathf.Min(zero.x, 0f);
+            marginMin.x = Mathf.Min(marginMin.x, 0f);
             if (mergedBounds.min.x < clipArea.min.x)
             {
-                zero2.x = (clipArea.min.x - mergedBounds.min.x) / vector.x;
+                marginMax.x = (clipArea.min.x - mergedBounds.min.x) / scale.x;
             }
             else
             {
-                zero2.x = 0f;
+                marginMax.x = 0f;
             }
-            zero2.x = Mathf.Max(zero2.x, 0f);
+            marginMax.x = Mathf.Max(marginMax.x, 0f);
             localScale = scrollbarHorz.transform.localScale;
-            localScale.x = scrollbarHorz_scale.x * Mathf.Max(clipArea.size.x / mergedBounds.size.x, 0.2f);
+            localScale.x = scrollbarHorz_scale.x * Mathf.Max(clipArea.size.x / mergedBounds.size.x, minScrollbarSize);
             scrollbarHorz.transform.localScale = localScale;
             scrollbarHorz.SetActive(true);
             scrollbarHorz.SendMessage("Calculate", SendMessageOptions.DontRequireReceiver);
         }
         else
         {
-            zero.x = 0f;
-            zero2.x = 0f;
+            marginMin.x = 0f;
+            marginMax.x = 0f;
             if (scrollbarHorz != null)
             {
                 scrollbarHorz.SetActive(false);
@@ -848,39 +848,39 @@ public class MUI_ClippedScroll : MonoBehaviour
         {
             if (mergedBounds.max.y > clipArea.max.y)
             {
-                zero.y = (0f - (mergedBounds.max.y - clipArea.max.y)) / vector.y;
+                marginMin.y = (0f - (mergedBounds.max.y - clipArea.max.y)) / scale.y;
             }
             else
             {
-                zero.y = 0f;
+                marginMin.y = 0f;
             }
-            zero.y = Mathf.Min(zero.y, 0f);
+            marginMin.y = Mathf.Min(marginMin.y, 0f);
             if (mergedBounds.min.y < clipArea.min.y)
             {
-                zero2.y = (clipArea.min.y - mergedBounds.min.y) / vector.y;
+                marginMax.y = (clipArea.min.y - mergedBounds.min.y) / scale.y;
             }
             else
             {
-                zero2.y = 0f;
+                marginMax.y = 0f;
             }
-            zero2.y = Mathf.Max(zero2.y, 0f);
+            marginMax.y = Mathf.Max(marginMax.y, 0f);
             localScale = scrollbarVert.transform.localScale;
-            localScale.y = scrollbarVert_scale.y * Mathf.Max(clipArea.size.y / mergedBounds.size.y, 0.2f);
+            localScale.y = scrollbarVert_scale.y * Mathf.Max(clipArea.size.y / mergedBounds.size.y, minScrollbarSize);
             scrollbarVert.transform.localScale = localScale;
             scrollbarVert.SetActive(true);
             scrollbarVert.SendMessage("Calculate", SendMessageOptions.DontRequireReceiver);
         }
         else
         {
-            zero.y = 0f;
-            zero2.y = 0f;
+            marginMin.y = 0f;
+            marginMax.y = 0f;
             if (scrollbarVert != null)
             {
                 scrollbarVert.SetActive(false);
             }
         }
-        scrollMargin.min = zero;
-        scrollMargin.max = zero2;
+        scrollMargin.min = marginMin;
+        scrollMargin.max = marginMax;
         UpdateScroll();
     }
 
@@ -921,8 +921,8 @@ public class MUI_ClippedScroll : MonoBehaviour
         {
             return false;
         }
-        Vector3 vector = new Vector3(MUI_Input.GetCamera().transform.position.x + (p.x / Screen.width - 0.5f) * MUI_Input.GetCamera().orthographicSize * 2f * Screen.width / Screen.height, MUI_Input.GetCamera().transform.position.y + (p.y / Screen.height - 0.5f) * MUI_Input.GetCamera().orthographicSize * 2f, 0f);
-        if (vector.x < clipArea.min.x || vector.x > clipArea.max.x || vector.y < clipArea.min.y || vector.y > clipArea.max.y)
+        Vector3 worldPoint = new Vector3(MUI_Input.GetCamera().transform.position.x + (p.x / Screen.width - 0.5f) * MUI_Input.GetCamera().orthographicSize * 2f * Screen.width / Screen.height, MUI_Input.GetCamera().transform.position.y + (p.y / Screen.height - 0.5f) * MUI_Input.GetCamera().orthographicSize * 2f, 0f);
+        if (worldPoint.x < clipArea.min.x || worldPoint.x > clipArea.max.x || worldPoint.y < clipArea.min.y || worldPoint.y > clipArea.max.y)
         {
             return false;
         }
@@ -987,13 +987,13 @@ public class MUI_ClippedScroll : MonoBehaviour
                     dragScrollbarHorz = false;
                 }
             }
-            Vector2 vector = MUI_Input.vDrag / Screen.height * MUI_Input.GetCamera().orthographicSize * 2f / Scale();
+            Vector2 dragDelta = MUI_Input.vDrag / Screen.height * MUI_Input.GetCamera().orthographicSize * 2f / Scale();
             if (dragScrollbarHorz && scrollbarHorz != null)
             {
                 Vector3 localPosition = scrollbarHorz.transform.localPosition;
-                float num = 0.5f * (1f - scrollbarHorz.transform.localScale.x / scrollbarHorz_scale.x) * scrollSize.x;
-                float num2 = (0f - 0.5f) * (1f - scrollbarHorz.transform.localScale.x / scrollbarHorz_scale.x) * scrollSize.x;
-                localPosition.x = Mathf.Clamp(localPosition.x + vector.x, num2, num);
+                float barMaxX = 0.5f * (1f - scrollbarHorz.transform.localScale.x / scrollbarHorz_scale.x) * scrollSize.x;
+                float barMinX = (0f - 0.5f) * (1f - scrollbarHorz.transform.localScale.x / scrollbarHorz_scale.x) * scrollSize.x;
+                localPosition.x = Mathf.Clamp(localPosition.x + dragDelta.x, barMinX, barMaxX);
                 scrollbarHorz.transform.localPosition = localPosition;
                 Vector3 localPosition2 = container.transform.localPosition;
                 localPosition2.x = scrollMargin.min.x - (localPosition.x / Mathf.Max((1f - scrollbarHorz.transform.localScale.x / scrollbarHorz_scale.x) * scrollSize.x, 1E-05f) - 0.5f) * scrollMargin.size.x;
@@ -1004,9 +1004,9 @@ public class MUI_ClippedScroll : MonoBehaviour
             if (dragScrollbarVert && scrollbarVert != null)
             {
                 Vector3 localPosition3 = scrollbarVert.transform.localPosition;
-                float num3 = (-0.5f + 0.5f * (1f - scrollbarVert.transform.localScale.y / scrollbarVert_scale.y)) * scrollSize.y;
-                float num4 = (-0.5f + -0.5f * (1f - scrollbarVert.transform.localScale.y / scrollbarVert_scale.y)) * scrollSize.y;
-                localPosition3.y = Mathf.Clamp(localPosition3.y + vector.y, num4, num3);
+                float barMaxY = (-0.5f + 0.5f * (1f - scrollbarVert.transform.localScale.y / scrollbarVert_scale.y)) * scrollSize.y;
+                float barMinY = (-0.5f + -0.5f * (1f - scrollbarVert.transform.localScale.y / scrollbarVert_scale.y)) * scrollSize.y;
+                localPosition3.y = Mathf.Clamp(localPosition3.y + dragDelta.y, barMinY, barMaxY);
                 scrollbarVert.transform.localPosition = localPosition3;
                 Vector3 localPosition4 = container.transform.localPosition;
                 localPosition4.y = scrollMargin.min.y + (0.5f - (localPosition3.y / Mathf.Max(scrollSize.y, 1E-05f) + 0.5f) / (1f - scrollbarVert.transform.localScale.y / scrollbarVert_scale.y)) * scrollMargin.size.y;
@@ -1016,13 +1016,13 @@ public class MUI_ClippedScroll : MonoBehaviour
             }
             if (scrollMargin.size.x <= 0f)
             {
-                vector.x = 0f;
+                dragDelta.x = 0f;
             }
             if (scrollMargin.size.y <= 0f)
             {
-                vector.y = 0f;
+                dragDelta.y = 0f;
             }
-            Scroll(vector.x, vector.y);
+            Scroll(dragDelta.x, dragDelta.y);
             if (HaveClippedContents() && !scrollingInBoundary)
             {
                 thisScrollingInBoundary = true;
@@ -1038,11 +1038,11 @@ public class MUI_ClippedScroll : MonoBehaviour
         {
             if (scrollMargin.size.y > 0f)
             {
-                Scroll(0f, (0f - axis) * 5f);
+                Scroll(0f, (0f - axis) * mouseWheelSpeed);
             }
             else if (scrollMargin.size.x > 0f)
             {
-                Scroll(axis * 5f, 0f);
+                Scroll(axis * mouseWheelSpeed, 0f);
             }
         }
     }

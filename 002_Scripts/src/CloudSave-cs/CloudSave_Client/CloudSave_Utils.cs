@@ -170,15 +170,15 @@ public static void generateAESkeyAndIV() {
 			if (trimLineTxt.Length == 0)
 				continue;
 			
-			int colon = trimLineTxt.IndexOf('=');
-			if (colon < 0)
+			int equalsPos = trimLineTxt.IndexOf('=');
+			if (equalsPos < 0)
 			{
 				assignedValues[trimLineTxt] = "";
 			}
 			else
 			{
-				string key = trimLineTxt.Substring(0, colon).Trim();
-				string val = trimLineTxt.Substring(colon + 1).Trim();
+				string key = trimLineTxt.Substring(0, equalsPos).Trim();
+				string val = trimLineTxt.Substring(equalsPos + 1).Trim();
 				assignedValues[key] = val;
 			}
 		}
@@ -192,13 +192,13 @@ public static void generateAESkeyAndIV() {
 		int i = text.IndexOf(valTag);
 		if (i >= 0)
 		{
-			int y = text.IndexOf('>', i);
+			int tagEnd = text.IndexOf('>', i);
 
 			
-			if (y >= 0)
+			if (tagEnd >= 0)
 			{
-				String intstring = text.Substring(i + valTag.Length, y - (i + valTag.Length));
-				outval = intstring;
+				String value = text.Substring(i + valTag.Length, tagEnd - (i + valTag.Length));
+				outval = value;
 				return true;
 			}
 		}
@@ -211,12 +211,12 @@ public static void generateAESkeyAndIV() {
 		int i = text.IndexOf(valTag);
 		if (i >= 0)
 		{
-			int y = text.IndexOf('>', i);
+			int tagEnd = text.IndexOf('>', i);
 			
 			
-			if (y >= 0)
+			if (tagEnd >= 0)
 			{
-				String intstring = text.Substring(i + valTag.Length, y - (i + valTag.Length));
+				String intstring = text.Substring(i + valTag.Length, tagEnd - (i + valTag.Length));
 				if (intstring.Length > 0 && Int32.TryParse(intstring, out outval))
 				{
 					return true;

@@ -258,7 +258,7 @@ public class MUI_Input : MonoBehaviour
 							}
 						}
 					}
-					if (!drag && !longdrag && Time.unscaledTime - longDragTime > 0.5f && (bool)MUIObject && (bool)MUIObject.GetComponent<MUI_LongPress_CallFunction>())
+					if (!drag && !longdrag && Time.unscaledTime - longDragTime > longDragTimeDelay && (bool)MUIObject && (bool)MUIObject.GetComponent<MUI_LongPress_CallFunction>())
 					{
 						vDrag = Vector2.zero;
 						drag = true;
@@ -303,7 +303,7 @@ public class MUI_Input : MonoBehaviour
 						}
 					}
 				}
-				if (!drag && !longdrag && Time.unscaledTime - longDragTime > 0.5f && (bool)MUIObject && (bool)MUIObject.GetComponent<MUI_LongPress_CallFunction>())
+				if (!drag && !longdrag && Time.unscaledTime - longDragTime > longDragTimeDelay && (bool)MUIObject && (bool)MUIObject.GetComponent<MUI_LongPress_CallFunction>())
 				{
 					vDrag = Vector2.zero;
 					drag = true;

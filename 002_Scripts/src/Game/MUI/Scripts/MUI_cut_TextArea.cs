@@ -49,11 +49,11 @@ public class MUI_cut_TextArea : MonoBehaviour
 		for (int i = 0; i < lines.Length; i++)
 		{
 			string line = lines[i];
-			float textWidth = GetTextWidth(cutSuffix, restoreOldText: false);
+			float cutSuffixWidth = GetTextWidth(cutSuffix, restoreOldText: false);
 			float suffixWidth = 0f;
 			float maxWidth = W * Scale().x;
 			bool cut = false;
-			for (float width = GetTextWidth(line, restoreOldText: false); width + suffixWidth > maxWidth && line.Length > 0; width -= GetCharWidth(line[line.Length - 1], restoreOldText: false), line = line.Remove(line.Length - 1), suffixWidth = textWidth, cut = true)
+			for (float width = GetTextWidth(line, restoreOldText: false); width + suffixWidth > maxWidth && line.Length > 0; width -= GetCharWidth(line[line.Length - 1], restoreOldText: false), line = line.Remove(line.Length - 1), suffixWidth = cutSuffixWidth, cut = true)
 			{
 				while (textMesh.richText && line.Length > 0 && line[line.Length - 1] == '>')
 				{
@@ -148,11 +148,11 @@ public class MUI_cut_TextArea : MonoBehaviour
 		float width;
 		if (c == ' ')
 		{
-			Renderer component = textMesh.GetComponent<Renderer>();
+			Renderer textRenderer = textMesh.GetComponent<Renderer>();
 			textMesh.text = "a";
-			float charWidth = component.bounds.size.x;
+			float charWidth = textRenderer.bounds.size.x;
 			textMesh.text = "a a";
-			width = component.bounds.size.x - 2f * charWidth;
+			width = textRenderer.bounds.size.x - 2f * charWidth;
 		}
 		else
 		{

@@ -8,11 +8,11 @@ public class MUI_data : MonoBehaviour
 
 	private const int countB = 17;
 
-	private static bool[] statesB = new bool[17];
+	private static bool[] statesB = new bool[countB];
 
 	private const int countF = 8;
 
-	private static float[] statesF = new float[8];
+	private static float[] statesF = new float[countF];
 
 	private const int verNum = 8;
 
@@ -24,7 +24,7 @@ public class MUI_data : MonoBehaviour
 
 	public static bool ready = false;
 
-	private static bool[] statesNS = new bool[2];
+	private static bool[] statesNS = new bool[countNS];
 
 	public static void Init()
 	{
@@ -35,7 +35,7 @@ public class MUI_data : MonoBehaviour
 
 	protected static void InitDefaults()
 	{
-		for (int i = 0; i < 17; i++)
+		for (int i = 0; i < countB; i++)
 		{
 			statesB[i] = false;
 		}
@@ -62,7 +62,7 @@ public class MUI_data : MonoBehaviour
 		{
 			statesB[16] = false;
 		}
-		for (int j = 0; j < 8; j++)
+		for (int j = 0; j < countF; j++)
 		{
 			statesF[j] = 1f;
 		}
@@ -88,7 +88,7 @@ public class MUI_data : MonoBehaviour
 		{
 			Init();
 		}
-		if (i >= 0 && i < 17)
+		if (i >= 0 && i < countB)
 		{
 			statesB[i] = v;
 		}
@@ -123,7 +123,7 @@ public class MUI_data : MonoBehaviour
 
 	public static void SetNS(int i, bool v)
 	{
-		if (i >= 0 && i < 2)
+		if (i >= 0 && i < countNS)
 		{
 			statesNS[i] = v;
 		}
@@ -137,7 +137,7 @@ public class MUI_data : MonoBehaviour
 	public static void Save()
 	{
 		string data = "";
-		for (int i = 0; i < 17; i++)
+		for (int i = 0; i < countB; i++)
 		{
 			if (statesB[i])
 			{
@@ -149,7 +149,7 @@ public class MUI_data : MonoBehaviour
 			}
 		}
 		data += "|";
-		for (int j = 0; j < 8; j++)
+		for (int j = 0; j < countF; j++)
 		{
 			data += statesF[j];
 			if (j < 7)
@@ -157,35 +157,35 @@ public class MUI_data : MonoBehaviour
 				data += "x";
 			}
 		}
-		PlayerPrefs.SetString("MUI_data" + 8, data);
+		PlayerPrefs.SetString("MUI_data" + verNum, data);
 		PlayerPrefs.Save();
 	}
 
 	public static bool CanLoad()
 	{
-		return PlayerPrefs.HasKey("MUI_data" + 8);
+		return PlayerPrefs.HasKey("MUI_data" + verNum);
 	}
 
 	public static void Load()
 	{
 		try
 		{
-			if (!PlayerPrefs.HasKey("MUI_data" + 8))
+			if (!PlayerPrefs.HasKey("MUI_data" + verNum))
 			{
 				return;
 			}
-			string saved = PlayerPrefs.GetString("MUI_data" + 8);
+			string saved = PlayerPrefs.GetString("MUI_data" + verNum);
 			InitDefaults();
 			string[] parts = saved.Split('|');
 			string part = ((parts.Length != 0) ? parts[0] : "");
-			int count = Mathf.Min(17, part.Length);
+			int count = Mathf.Min(countB, part.Length);
 			for (int i = 0; i < count; i++)
 			{
 				statesB[i] = part[i] == '1';
 			}
 			part = ((parts.Length <= 1) ? "" : parts[1]);
 			parts = part.Split('x');
-			count = Mathf.Min(8, parts.Length);
+			count = Mathf.Min(countF, parts.Length);
 			for (int j = 0; j < count; j++)
 			{
 				float v; if (float.TryParse(parts[j].Replace(',', '.'), NumberStyles.Any, CultureInfo.InvariantCulture, out v)) statesF[j] = v;

@@ -11,8 +11,8 @@ public static class EnumExt
     CheckExceptions(variable, value);
 
     // Binary AND: Type has to be converted to ulong.
-    ulong num = Convert.ToUInt64(value);
-    return (Convert.ToUInt64(variable) & num) == num;
+    ulong flagBits = Convert.ToUInt64(value);
+    return (Convert.ToUInt64(variable) & flagBits) == flagBits;
   }
 
   private static void CheckExceptions(Enum variable, Enum value)
