@@ -28,13 +28,13 @@ public class QuestStealCargo : IQuest
 
 	public void LoadFromString(string s)
 	{
-		string[] array = s.Split('|');
-		fleetID = array[1];
-		destignationFleetID = array[2];
-		nation = (eNation)int.Parse(array[3]);
-		escortFleetID = array[4];
-		fleetNameSaved = array[5];
-		startFleetID = array[6];
+		string[] parts = s.Split('|');
+		fleetID = parts[1];
+		destignationFleetID = parts[2];
+		nation = (eNation)int.Parse(parts[3]);
+		escortFleetID = parts[4];
+		fleetNameSaved = parts[5];
+		startFleetID = parts[6];
 	}
 
 	public string GetSaveString()
@@ -200,23 +200,23 @@ public class QuestStealCargo : IQuest
 
 	public string GetDescription()
 	{
-		Fleet fleetByID = FleetManager.GetFleetByID(startFleetID);
-		Fleet fleetByID2 = FleetManager.GetFleetByID(destignationFleetID);
-		string text = "X";
-		string text2 = "X";
-		if (fleetByID != null)
+		Fleet startFleet = FleetManager.GetFleetByID(startFleetID);
+		Fleet destinationFleet = FleetManager.GetFleetByID(destignationFleetID);
+		string startName = "X";
+		string destinationName = "X";
+		if (startFleet != null)
 		{
-			text = fleetByID.GetMyName();
+			startName = startFleet.GetMyName();
 		}
-		if (fleetByID2 != null)
+		if (destinationFleet != null)
 		{
-			text2 = fleetByID2.GetMyName();
+			destinationName = destinationFleet.GetMyName();
 		}
-		string text3 = Trl.GetFormat("tQ_StealCargo", "<color=white>" + fleetNameSaved + "</color>", text, text2);
+		string description = Trl.GetFormat("tQ_StealCargo", "<color=white>" + fleetNameSaved + "</color>", startName, destinationName);
 		if (escortFleetID != "")
 		{
-			text3 = text3 + "\n" + Trl.Get("tQ_StealCargo_Escort");
+			description = description + "\n" + Trl.Get("tQ_StealCargo_Escort");
 		}
-		return text3;
+		return description;
 	}
 }

@@ -31,12 +31,12 @@ public class QuestWarBattle : IQuest
 
 	public void LoadFromString(string s)
 	{
-		string[] array = s.Split('|');
-		goldReward = int.Parse(array[1]);
-		friendFleetID = array[2];
-		escortFleetID = array[3];
-		fleetID = array[4];
-		type = int.Parse(array[5]);
+		string[] parts = s.Split('|');
+		goldReward = int.Parse(parts[1]);
+		friendFleetID = parts[2];
+		escortFleetID = parts[3];
+		fleetID = parts[4];
+		type = int.Parse(parts[5]);
 	}
 
 	public string GetSaveString()
@@ -60,29 +60,28 @@ public class QuestWarBattle : IQuest
 
 	public void Activate()
 	{
-		List<SpaceLocation> list = QuestHelper.FindEmptySpaceLocations();
-		eNation enemy = War.enemy;
+		List<SpaceLocation> locations = QuestHelper.FindEmptySpaceLocations();
 		blockGroundStation = false;
 		string id = SpaceMap.GetDefaultStarSystem().id;
 		SpaceMap.SetDefaultStarSystem(SpaceMap.GetCurrentStarSystem().id);
-		int index = Random.Range(0, list.Count);
-		SpaceLocation spaceLocation = list[index];
-		Fleet fleet = null;
-		Fleet fleet2 = null;
+		int index = Random.Range(0, locations.Count);
+		SpaceLocation spaceLocation = locations[index];
+		Fleet escortFleet = null;
+		Fleet friendFleet = null;
 		blockGroundStation = spaceLocation.IsCloud();
 		Fleet f = QuestHelper.AddFleet(fleetID, spaceLocation.id, eFleetState.known, War.enemy);
 		f.SetName("tQ_enemyFleetName_" + type.ToString());
 		if (type > 1 && type < 6)
 		{
-			fleet = QuestHelper.AddFleet(escortFleetID, spaceLocation.id, eFleetState.hidden, War.enemy);
-			fleet.SetName("tWarFleetEscort");
+			escortFleet = QuestHelper.AddFleet(escortFleetID, spaceLocation.id, eFleetState.hidden, War.enemy);
+			escortFleet.SetName("tWarFleetEscort");
 		}
 		if (type != 3 && type != 4)
 		{
-			fleet2 = QuestHelper.AddFleet(friendFleetID, spaceLocation.id, eFleetState.known, War.friend);
-			fleet2.SetName("tQ_friendFleetName_" + type.ToString());
+			friendFleet = QuestHelper.AddFleet(friendFleetID, spaceLocation.id, eFleetState.known, War.friend);
+			friendFleet.SetName("tQ_friendFleetName_" + type.ToString());
 		}
-		AddShipsToFleets(f, fleet, fleet2);
+		AddShipsToFleets(f, escortFleet, friendFleet);
 		SpaceMap.SetDefaultStarSystem(id);
 	}
 
@@ -251,8 +250,8 @@ public class QuestWarBattle : IQuest
 			ff.AddShips(GetRandomCapitalShip(), 2);
 			AddFighterSqs(ff, 2);
 			DockingPermission.Add(ff.GetID());
-			int num = Random.Range(0, 4);
-			switch (num)
+			int stationChoice = Random.Range(0, 4);
+			switch (stationChoice)
 			{
 			case 0:
 				ff.AddShips(eShip.outpost);
@@ -264,11 +263,11 @@ public class QuestWarBattle : IQuest
 				BuildRandomStation(ff, eShip.station_A_landing_hangar);
 				break;
 			default:
-				if (num > 2 && !blockGroundStation)
+				if (stationChoice > 2 && !blockGroundStation)
 				{
 					BuildRandomStation(ff, eShip.station_G_landing_hangar);
 				}
-				else if (num > 2 && blockGroundStation)
+				else if (stationChoice > 2 && blockGroundStation)
 				{
 					ff.AddShips(eShip.outpost);
 				}
@@ -281,7 +280,7 @@ public class QuestWarBattle : IQuest
 
 	private eShip GetRandomCapitalShip()
 	{
-		return (eShip)(300 + Random.Range(0, 5));
+		return eShip.frigate + Random.Range(0, 5);
 	}
 
 	private void AddFighterSqs(Fleet f, int squadronsNum)
@@ -294,9 +293,9 @@ public class QuestWarBattle : IQuest
 
 	private void BuildRandomStation(Fleet f, eShip hangar)
 	{
-		int num = Random.Range(4, 9);
+		int moduleCount = Random.Range(4, 9);
 		f.AddShips(hangar);
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < moduleCount; i++)
 		{
 			f.AddShips((eShip)((int)hangar - Random.Range(1, 9)));
 		}

@@ -33,12 +33,12 @@ public class Radar : MonoBehaviour
 		}
 		GameObject gameObject = UnityEngine.Object.Instantiate(prefab, pos, Quaternion.identity);
 		gameObject.transform.parent = t;
-		int num = (int)party;
+		int colorIndex = (int)party;
 		if (party == eParty.friend && PlayerSquadron.IsPlayer(t.GetComponent<Hull>()))
 		{
-			num = 0;
+			colorIndex = 0;
 		}
-		gameObject.SendMessage("SetColor", c[num]);
+		gameObject.SendMessage("SetColor", c[colorIndex]);
 		gameObject.SendMessage("SetType", type);
 	}
 }

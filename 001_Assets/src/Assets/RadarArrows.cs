@@ -76,17 +76,17 @@ public class RadarArrows : MonoBehaviour
 		if (show)
 		{
 			arrow.SetActive(true);
-			Vector3 vector = PlaneCamera.t.position - nearest.position;
-			direction = (int)Mathf.Sign(Vector3.Dot(PlaneCamera.t.right, vector));
-			float num = 90f * vector.y / vector.magnitude;
+			Vector3 toCamera = PlaneCamera.t.position - nearest.position;
+			direction = (int)Mathf.Sign(Vector3.Dot(PlaneCamera.t.right, toCamera));
+			float elevationAngle = 90f * toCamera.y / toCamera.magnitude;
 			Vector3 localEulerAngles = base.transform.localEulerAngles;
 			if (direction < 0)
 			{
-				localEulerAngles.z = 0f - num;
+				localEulerAngles.z = 0f - elevationAngle;
 			}
 			else
 			{
-				localEulerAngles.z = 180f + num;
+				localEulerAngles.z = 180f + elevationAngle;
 			}
 			base.transform.localEulerAngles = localEulerAngles;
 		}

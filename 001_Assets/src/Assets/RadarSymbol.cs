@@ -115,12 +115,12 @@ public class RadarSymbol : MonoBehaviour
 		else
 		{
 			r.enabled = true;
-			Vector3 vector = base.transform.position - PlaneCamera.t.position;
-			if (hull.type == eHull.ship_system && Vector3.Dot(vector, hull.transform.up) > 0f)
+			Vector3 fromCamera = base.transform.position - PlaneCamera.t.position;
+			if (hull.type == eHull.ship_system && Vector3.Dot(fromCamera, hull.transform.up) > 0f)
 			{
 				r.enabled = false;
 			}
-			else if (Vector3.Dot(PlaneCamera.t.forward, vector) < 0f)
+			else if (Vector3.Dot(PlaneCamera.t.forward, fromCamera) < 0f)
 			{
 				if (hull.party != eParty.friend)
 				{
@@ -131,7 +131,7 @@ public class RadarSymbol : MonoBehaviour
 			else
 			{
 				base.transform.rotation = PlaneCamera.t.rotation;
-				float magnitude = vector.magnitude;
+				float magnitude = fromCamera.magnitude;
 				if (hull.type == eHull.ship_system && magnitude > 800f)
 				{
 					r.enabled = false;
@@ -142,7 +142,7 @@ public class RadarSymbol : MonoBehaviour
 				}
 				else
 				{
-					if (hull.party != eParty.friend && Vector3.Dot(PlaneCamera.t.forward, vector / magnitude) < 0.85)
+					if (hull.party != eParty.friend && Vector3.Dot(PlaneCamera.t.forward, fromCamera / magnitude) < 0.85)
 					{
 						RadarArrows.AddNearest(base.transform);
 					}
@@ -231,14 +231,14 @@ public class RadarSymbol : MonoBehaviour
 
 	public void UpdateMesh()
 	{
-		MeshFilter component = GetComponent<MeshFilter>();
-		if (component == null)
+		MeshFilter meshFilter = GetComponent<MeshFilter>();
+		if (meshFilter == null)
 		{
 			Debug.LogError("MeshFilter not found!");
 		}
 		else
 		{
-			component.mesh = mesh;
+			meshFilter.mesh = mesh;
 		}
 	}
 }

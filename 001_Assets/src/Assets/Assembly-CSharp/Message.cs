@@ -150,29 +150,29 @@ public class Message : MonoBehaviour
     public void UpdateBkg()
     {
         updateBkg = false;
-        Vector3 vector = text.GetComponent<Renderer>().bounds.size / MUI_data.scale;
-        Vector3 vector2 = vector + new Vector3(1f, 0.4f, 0f);
-        bkg.transform.localScale = vector2;
+        Vector3 textSize = text.GetComponent<Renderer>().bounds.size / MUI_data.scale;
+        Vector3 bkgSize = textSize + new Vector3(1f, 0.4f, 0f);
+        bkg.transform.localScale = bkgSize;
         Vector3 localPosition = posTxtOrg;
-        localPosition.y = (0f - vector2.y) / 2f;
+        localPosition.y = (0f - bkgSize.y) / 2f;
         text.transform.localPosition = localPosition;
         localPosition = posBkgOrg;
-        localPosition.y = (0f - vector2.y) / 2f;
+        localPosition.y = (0f - bkgSize.y) / 2f;
         if (inst.text.anchor == TextAnchor.UpperLeft || inst.text.anchor == TextAnchor.UpperCenter || inst.text.anchor == TextAnchor.UpperRight)
         {
-            localPosition.y -= vector.y / 2f;
+            localPosition.y -= textSize.y / 2f;
         }
         else if (inst.text.anchor == TextAnchor.LowerLeft || inst.text.anchor == TextAnchor.LowerCenter || inst.text.anchor == TextAnchor.LowerRight)
         {
-            localPosition.y += vector.y / 2f;
+            localPosition.y += textSize.y / 2f;
         }
         if (inst.text.anchor == TextAnchor.LowerLeft || inst.text.anchor == TextAnchor.MiddleLeft || inst.text.anchor == TextAnchor.UpperLeft)
         {
-            localPosition.x += vector.x / 2f;
+            localPosition.x += textSize.x / 2f;
         }
         else if (inst.text.anchor == TextAnchor.LowerRight || inst.text.anchor == TextAnchor.MiddleRight || inst.text.anchor == TextAnchor.UpperRight)
         {
-            localPosition.x -= vector.x / 2f;
+            localPosition.x -= textSize.x / 2f;
         }
         bkg.transform.localPosition = localPosition;
 

@@ -80,10 +80,10 @@ public class MessageBox : MonoBehaviour
         base.gameObject.SetActive(true);
         tm.text = t;
         tm.gameObject.SendMessage("TextChanged");
-        ControllerSelectionWindow component = GetComponent<ControllerSelectionWindow>();
-        if ((bool)component)
+        ControllerSelectionWindow selectionWindow = GetComponent<ControllerSelectionWindow>();
+        if ((bool)selectionWindow)
         {
-            component.SelectObject(question ? buttons[2] : null);
+            selectionWindow.SelectObject(question ? buttons[2] : null);
         }
     }
 

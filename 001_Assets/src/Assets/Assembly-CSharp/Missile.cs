@@ -313,10 +313,10 @@ public class Missile : MonoBehaviour
     public void Hit(Collider other,
                     Vector3 hitPoint)
     {
-        float num = 1f;
+        float rangeDamageMul = 1f;
         if (HasRangeDependentDamage())
         {
-            num = Mathf.Max(3f - (Time.time - shootTime) * 10f, 0.5f);
+            rangeDamageMul = Mathf.Max(3f - (Time.time - shootTime) * 10f, 0.5f);
         }
         Hull hull = null;
         if (other != null)
@@ -324,25 +324,25 @@ public class Missile : MonoBehaviour
             hull = other.gameObject.GetComponent<Hull>();
             if (hull == null)
             {
-                EnergyShield component = other.gameObject.GetComponent<EnergyShield>();
-                if ((bool)component)
+                EnergyShield shield = other.gameObject.GetComponent<EnergyShield>();
+                if ((bool)shield)
                 {
                     if (shieldDamage > 0f)
                     {
-                        float num2 = shieldDamage;
+                        float shieldHitDamage = shieldDamage;
                         if (IsPlayer() && IsEnergetic())
                         {
-                            num2 = Skills.IncreaseEnergeticDamage(num2);
+                            shieldHitDamage = Skills.IncreaseEnergeticDamage(shieldHitDamage);
                         }
-                        component.Hit((int)(num2 * bulletsNum * damagePerBulletMul[bulletsNum] * num), hitPoint);
+                        shield.Hit((int)(shieldHitDamage * bulletsNum * damagePerBulletMul[bulletsNum] * rangeDamageMul), hitPoint);
                         base.transform.position = hitPoint;
-                        Bum(null, null, component);
+                        Bum(null, null, shield);
                         Hide();
                         return;
                     }
                     if (shieldThruMul > 0f)
                     {
-                        component.Hit(0, hitPoint);
+                        shield.Hit(0, hitPoint);
                         hullDamage = damage * shieldThruMul;
                         base.transform.position = hitPoint;
                         RaycastHit hitInfo = default(RaycastHit);
@@ -366,17 +366,17 @@ public class Missile : MonoBehaviour
             Bum((hull.type == eHull.smallShip) ? hull.transform : null, hull);
             if (IsPlayer())
             {
-                float num3 = hullDamage;
+                float hitDamage = hullDamage;
                 if (IsEnergetic())
                 {
-                    num3 = Skills.IncreaseEnergeticDamage(hullDamage);
+                    hitDamage = Skills.IncreaseEnergeticDamage(hullDamage);
                 }
-                hull.Hit(num3 * bulletsNum * damagePerBulletMul[bulletsNum] * num);
+                hull.Hit(hitDamage * bulletsNum * damagePerBulletMul[bulletsNum] * rangeDamageMul);
                 ComboKill.Kill(hull, doesCriticalStrike);
             }
             else
             {
-                hull.Hit(hullDamage * bulletsNum * damagePerBulletMul[bulletsNum] * num);
+                hull.Hit(hullDamage * bulletsNum * damagePerBulletMul[bulletsNum] * rangeDamageMul);
             }
         }
         else
@@ -443,15 +443,15 @@ public class Missile : MonoBehaviour
                 }
                 Hide();
             }
-            bool flag = false;
+            bool homedOnTarget = false;
             if (isHoming && target != null)
             {
-                Vector3 vector = target.position - base.transform.position;
+                Vector3 toTarget = target.position - base.transform.position;
                 if (flak)
                 {
-                    vector += target.forward * flakForwardDistance;
+                    toTarget += target.forward * flakForwardDistance;
                 }
-                float magnitude = vector.magnitude;
+                float magnitude = toTarget.magnitude;
                 if (flak && CheckFlak(magnitude))
                 {
                     return;
@@ -461,15 +461,15 @@ public class Missile : MonoBehaviour
                 {
                     position += target.forward * flakForwardDistance;
                 }
-                vector = position - base.transform.position;
-                Quaternion rotation = Quaternion.LookRotation(vector, Vector3.up);
+                toTarget = position - base.transform.position;
+                Quaternion rotation = Quaternion.LookRotation(toTarget, Vector3.up);
                 base.transform.rotation = Quaternion.Lerp(base.transform.rotation, rotation, aimSpeed * Time.deltaTime * 4f);
                 aimSpeed += Time.deltaTime;
                 if (magnitude < 200f)
                 {
                     aimSpeed += Time.deltaTime * 2f;
                 }
-                flag = true;
+                homedOnTarget = true;
             }
             if (startSpeedMul < 1f)
             {
@@ -480,13 +480,13 @@ public class Missile : MonoBehaviour
                 }
             }
             RaycastHit hitInfo = default(RaycastHit);
-            float magnitude2 = vSpeed.magnitude;
-            int num = Masks.hullGroundShieldLayerMask;
+            float speedMagnitude = vSpeed.magnitude;
+            int layerMask = Masks.hullGroundShieldLayerMask;
             if (shieldDamage < 1f)
             {
-                num = Masks.hullGroundLayerMask;
+                layerMask = Masks.hullGroundLayerMask;
             }
-            if (Physics.Raycast(base.transform.position, vSpeed / magnitude2, out hitInfo, magnitude2 * Time.deltaTime, num) && !(hitInfo.collider.gameObject == shooter) && !(hitInfo.collider.gameObject.name == partyID) && (!flag || hitInfo.collider.transform == target))
+            if (Physics.Raycast(base.transform.position, vSpeed / speedMagnitude, out hitInfo, speedMagnitude * Time.deltaTime, layerMask) && !(hitInfo.collider.gameObject == shooter) && !(hitInfo.collider.gameObject.name == partyID) && (!homedOnTarget || hitInfo.collider.transform == target))
             {
                 Hit(hitInfo.collider, hitInfo.point);
             }
@@ -498,10 +498,10 @@ public class Missile : MonoBehaviour
     {
         if (dist < 70f)
         {
-            Hull component = target.gameObject.GetComponent<Hull>();
-            if ((bool)component)
+            Hull hull = target.gameObject.GetComponent<Hull>();
+            if ((bool)hull)
             {
-                component.HitNoArmor(1f);
+                hull.HitNoArmor(1f);
             }
             FX_Effect.Get(explTimeOut, base.transform.position);
             Hide();

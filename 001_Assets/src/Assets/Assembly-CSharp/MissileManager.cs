@@ -18,18 +18,18 @@ public class MissileManager : MonoBehaviour
         instance = this;
     }
 
-    private void FillPrefabs(Transform t0)
+    private void FillPrefabs(Transform root)
     {
         if (prefab == null)
         {
             prefab = new Missile[92];
         }
-        foreach (Transform item in t0)
+        foreach (Transform item in root)
         {
-            Missile component = item.GetComponent<Missile>();
-            if ((bool)component)
+            Missile missile = item.GetComponent<Missile>();
+            if ((bool)missile)
             {
-                prefab[(int)component.type] = component;
+                prefab[(int)missile.type] = missile;
             }
             else
             {
@@ -66,30 +66,28 @@ public class MissileManager : MonoBehaviour
         {
             Initialize();
         }
-        int num = 0;
-        Missile[] array = prefab;
-        foreach (Missile missile in array)
+        int count = 0;
+        foreach (Missile missile in prefab)
         {
             if ((bool)missile && missile.group == mg)
             {
-                num++;
+                count++;
             }
         }
-        if (num < 1)
+        if (count < 1)
         {
             return null;
         }
-        Missile[] array2 = new Missile[num];
-        num = 0;
-        array = prefab;
-        foreach (Missile missile2 in array)
+        Missile[] result = new Missile[count];
+        count = 0;
+        foreach (Missile missile in prefab)
         {
-            if ((bool)missile2 && missile2.group == mg)
+            if ((bool)missile && missile.group == mg)
             {
-                array2[num++] = missile2;
+                result[count++] = missile;
             }
         }
-        return array2;
+        return result;
     }
 
     public static Missile Get(eMissile type)
@@ -118,8 +116,8 @@ public class MissileManager : MonoBehaviour
         {
             return null;
         }
-        int num = Mathf.Min(missilesNum + 1, data.Length);
-        for (int i = 0; i < num; i++)
+        int slotCount = Mathf.Min(missilesNum + 1, data.Length);
+        for (int i = 0; i < slotCount; i++)
         {
             Missile missile = data[i];
             if (missile == null)

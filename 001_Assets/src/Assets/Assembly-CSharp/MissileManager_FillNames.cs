@@ -14,14 +14,14 @@ public class MissileManager_FillNames : MonoBehaviour
         }
     }
 
-    private void UpdateMissileNamesOnAllChildren(Transform t0)
+    private void UpdateMissileNamesOnAllChildren(Transform root)
     {
-        foreach (Transform item in t0)
+        foreach (Transform item in root)
         {
-            Missile component = item.GetComponent<Missile>();
-            if ((bool)component)
+            Missile missile = item.GetComponent<Missile>();
+            if ((bool)missile)
             {
-                item.gameObject.name = component.type.ToString() ?? "";
+                item.gameObject.name = missile.type.ToString() ?? "";
             }
             else
             {

@@ -38,13 +38,13 @@ public class AsteroidField : MonoBehaviour
 	
 	void Start () 
 	{
-		int num = prefabBig.Length;
-		int n = Random.Range(0, num);
+		int prefabCount = prefabBig.Length;
+		int n = Random.Range(0, prefabCount);
 
 		GameObject go;
 		for(int i = 0 ; i < bigNum ; i++)
 		{
-			go = Instantiate(prefabBig[n++ % num], Vector3.zero, Quaternion.identity);
+			go = Instantiate(prefabBig[n++ % prefabCount], Vector3.zero, Quaternion.identity);
 			go.transform.parent = transform;
 			go.transform.Rotate(Random.Range(-25, 25), i * 3 * 360 / bigNum, 0);
 			go.transform.localPosition = go.transform.forward * (800 + i * (1700/ bigNum));
@@ -53,12 +53,12 @@ public class AsteroidField : MonoBehaviour
 			Prepare(go, matBig, false);
 		}
 
-		num = prefabSmall.Length;
-		n = Random.Range(0, num);
+		prefabCount = prefabSmall.Length;
+		n = Random.Range(0, prefabCount);
 
 		for(int i = 0 ; i < smallNum ; i++)
 		{
-			go = Instantiate(prefabSmall[n++ % num], Vector3.zero, Quaternion.identity);
+			go = Instantiate(prefabSmall[n++ % prefabCount], Vector3.zero, Quaternion.identity);
 			go.transform.parent = transform;
 			go.transform.Rotate(Random.Range(-40, 40), i * 3 * 360 / smallNum, 0);
 			go.transform.localPosition = go.transform.forward * (800 + i * (2000/ smallNum) + Random.Range(-150, 250));

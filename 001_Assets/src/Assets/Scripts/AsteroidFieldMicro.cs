@@ -66,21 +66,21 @@ public class AsteroidFieldMicro : MonoBehaviour
 			prefabBig[i].GetComponent<Renderer>().material.SetTextureOffset("_MainTex", new Vector2(i%4, i/4) * 0.25f );
 		}
 
-		int num = 35;
+		int asteroidCount = 35;
 		int np = prefabBig.Length;
 		int n = Random.Range(0, np);
 
 		GameObject go;
-		Vector3 v = new Vector3(0, 180, 0);
-		for(int i = 0 ; i < num ; i++)
+		Vector3 eulerAngles = new Vector3(0, 180, 0);
+		for(int i = 0 ; i < asteroidCount ; i++)
 		{
 			go = Instantiate(prefabBig[n++ % np], Vector3.zero, Quaternion.identity);
 			go.transform.parent = chunk[0].transform;
 			go.name = "A";
 			go.transform.localPosition = new Vector3(Random.Range(-1.5f, 1.5f), Random.Range(-1.0f, 1.0f) * 0.5f, Random.Range(0, 0.5f)) * radius;
 			go.transform.localScale *= aScale;
-			v.z = Random.Range(0, 80);
-			go.transform.localEulerAngles = v;
+			eulerAngles.z = Random.Range(0, 80);
+			go.transform.localEulerAngles = eulerAngles;
 		}
 		for(int i = 0  ; i < 16  ; i++)
 		{
@@ -92,7 +92,7 @@ public class AsteroidFieldMicro : MonoBehaviour
 
 		MergeMesh mm = go.AddComponent<MergeMesh>();
 		mm.mergeToOneMaterial = true;
-		mm.maxObjectsToMerge = num + 16;
+		mm.maxObjectsToMerge = asteroidCount + 16;
 		mm.MergeMeshNow();
 
 		Tangent t = go.AddComponent<Tangent>();

@@ -85,8 +85,8 @@ public class DockingTrigger : MonoBehaviour
         yield return null;
         yield return null;
         yield return null;
-        Hull component = Hull.Get(base.transform);
-        if ((bool)component && component.party == eParty.enemy)
+        Hull hull = Hull.Get(base.transform);
+        if ((bool)hull && hull.party == eParty.enemy)
         {
             Object.Destroy(this);
         }
@@ -138,16 +138,16 @@ public class DockingTrigger : MonoBehaviour
         {
             return;
         }
-        PlaneBody component = other.GetComponent<PlaneBody>();
-        if (component == null)
+        PlaneBody planeBody = other.GetComponent<PlaneBody>();
+        if (planeBody == null)
         {
             return;
         }
-        if (PlayerSquadron.GetPlaneBody() != component)
+        if (PlayerSquadron.GetPlaneBody() != planeBody)
         {
             return;
         }
-        if (landFromFrontOnly  && Vector3.Dot(base.transform.forward, component.transform.forward) > -0.3f)
+        if (landFromFrontOnly  && Vector3.Dot(base.transform.forward, planeBody.transform.forward) > -0.3f)
         {
             return;
         }
@@ -272,15 +272,15 @@ public class DockingTrigger : MonoBehaviour
 
     private void SetCollidersEnable(bool b)
     {
-        CapsuleCollider component = GetComponent<CapsuleCollider>();
-        BoxCollider component2 = GetComponent<BoxCollider>();
-        if ((bool)component)
+        CapsuleCollider capsuleCollider = GetComponent<CapsuleCollider>();
+        BoxCollider boxCollider = GetComponent<BoxCollider>();
+        if ((bool)capsuleCollider)
         {
-            component.enabled = b;
+            capsuleCollider.enabled = b;
         }
-        if ((bool)component2)
+        if ((bool)boxCollider)
         {
-            component2.enabled = b;
+            boxCollider.enabled = b;
         }
     }
 

@@ -101,18 +101,18 @@ public class EnergyShieldGenerator : MonoBehaviour
         while (true)
         {
             yield return new WaitForSeconds(1f);
-            int num = regeneration;
-            if (!on && num < 4)
+            int rechargeAmount = regeneration;
+            if (!on && rechargeAmount < 4)
             {
-                num = 4;
+                rechargeAmount = 4;
             }
             if (hull.isPlayerShip)
             {
-                rechargeVal += (int)(num * 10 * EnergyConfig.GetShieldMul());
-                num = rechargeVal / 10;
+                rechargeVal += (int)(rechargeAmount * 10 * EnergyConfig.GetShieldMul());
+                rechargeAmount = rechargeVal / 10;
                 rechargeVal %= 10;
             }
-            capacity = Mathf.Min(capacity + num, maxCapacity);
+            capacity = Mathf.Min(capacity + rechargeAmount, maxCapacity);
             if (!on && capacity > maxCapacity / 2)
             {
                 ActivateShield();
@@ -170,8 +170,8 @@ public class EnergyShieldGenerator : MonoBehaviour
         {
             return 0f;
         }
-        int num = Mathf.Max(160, maxCapacity);
-        return capacity * 1f / num;
+        int referenceCapacity = Mathf.Max(160, maxCapacity);
+        return capacity * 1f / referenceCapacity;
     }
 
     public void RepairShield()

@@ -39,39 +39,39 @@ internal static class EnumStringFast
 
     public static Enum[] GetFlags(this Enum type)
     {
-        Type type2 = type.GetType();
-        int count = Enum.GetNames(type2).Length;
-        int num = 1 << count;
-        int num2 = 1;
-        int num3 = (int)(object)type;
-        List<Enum> list = new List<Enum>(count);
+        Type enumType = type.GetType();
+        int count = Enum.GetNames(enumType).Length;
+        int endBit = 1 << count;
+        int bit = 1;
+        int flagsValue = (int)(object)type;
+        List<Enum> flags = new List<Enum>(count);
         do
         {
-            if ((num3 & num2) != 0)
+            if ((flagsValue & bit) != 0)
             {
-                list.Add((Enum)Enum.ToObject(type2, num2));
+                flags.Add((Enum)Enum.ToObject(enumType, bit));
             }
         }
-        while ((num2 = num2 << 1) < num);
-        return list.ToArray();
+        while ((bit = bit << 1) < endBit);
+        return flags.ToArray();
     }
 
     public static string[] GetFlagNames(this Enum type)
     {
-        Type type2 = type.GetType();
-        int count = Enum.GetNames(type2).Length;
-        int num = 1 << count;
-        int num2 = 1;
-        int num3 = (int)(object)type;
-        List<string> list = new List<string>(count);
+        Type enumType = type.GetType();
+        int count = Enum.GetNames(enumType).Length;
+        int endBit = 1 << count;
+        int bit = 1;
+        int flagsValue = (int)(object)type;
+        List<string> names = new List<string>(count);
         do
         {
-            if ((num3 & num2) != 0)
+            if ((flagsValue & bit) != 0)
             {
-                list.Add(((Enum)Enum.ToObject(type2, num2)).ToTrlString());
+                names.Add(((Enum)Enum.ToObject(enumType, bit)).ToTrlString());
             }
         }
-        while ((num2 = num2 << 1) < num);
-        return list.ToArray();
+        while ((bit = bit << 1) < endBit);
+        return names.ToArray();
     }
 }

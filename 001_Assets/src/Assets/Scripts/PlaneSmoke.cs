@@ -30,7 +30,7 @@ public class PlaneSmoke : MonoBehaviour
 			transform.localPosition = p;
 		}
 		int frames = UnityEngine.Random.Range(0, 2);
-		fx1 = FX_Effect.Get((eFX)20 + frames, transform.position);
+		fx1 = FX_Effect.Get(eFX.smoke_1 + frames, transform.position);
 		if (fx1 != null)
 		{
 			fx1.transform.parent = transform.parent;
@@ -50,7 +50,7 @@ public class PlaneSmoke : MonoBehaviour
 		eFX type;
 		if (bomber)
 		{
-			type = (eFX)23 + UnityEngine.Random.Range(0, 2);
+			type = eFX.smoke_bomber_1 + UnityEngine.Random.Range(0, 2);
 		}
 		else
 			type = eFX.smoke_BlackFire;

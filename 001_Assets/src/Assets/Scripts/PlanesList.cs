@@ -70,17 +70,17 @@ public class PlanesList : MonoBehaviour
 		buttons = new GameObject[planes.Length];
 		planeTag.SetActive(true);
 
-		int num = 0;
+		int row = 0;
 		for (int i = 0; i < planes.Length; i ++)
 		{
 			var p = planes[i];
 			if (p == null)
 				continue;
 			buttons[i] = Instantiate(planeTag, 
-			                         planeTag.transform.position + new Vector3(0, -num, 0) * lineDy * MUI_data.scale, 
+			                         planeTag.transform.position + new Vector3(0, -row, 0) * lineDy * MUI_data.scale, 
 			                         planeTag.transform.rotation);
 
-			num ++;
+			row ++;
 
 			// save scale
 			Vector3 scale = buttons[i].transform.localScale;

@@ -236,13 +236,13 @@ public class Radio : MonoBehaviour
 	{
 		loadingClip = true;
 		yield return CalculateMaxVersion (r);
-		int num = GetRandomVersion (r);
+		int version = GetRandomVersion (r);
 		string num_str = "";
 		
-		if (num < 10)
-			num_str = "0" + num;
+		if (version < 10)
+			num_str = "0" + version;
 		else
-			num_str = "" + num;
+			num_str = "" + version;
 		
 		string path = "RADIO/" + GetRadioDir () + "/" + r + "_" + num_str;
 		audios.clip = null;

@@ -32,10 +32,10 @@ public class Relations
 		if (p.Length < 4)
 			return false;
 		
-		int num = int.Parse (p [1]);
-		relations = new Relation[num];
+		int relationCount = int.Parse (p [1]);
+		relations = new Relation[relationCount];
 		
-		for (int a =0; a<num*3; a+=3)
+		for (int a =0; a<relationCount*3; a+=3)
 			relations [a / 3] = new Relation ((eNation)int.Parse (p [2 + a]), (eNation)int.Parse (p [3 + a]), (eRelation)int.Parse (p [4 + a]));
 			
 		return true;

@@ -103,10 +103,10 @@ public class AimComputer : MonoBehaviour
 			}
 			if (aimTargetPlane != null)
 			{
-				L_O_D_Fighter component = aimTargetPlane.GetComponent<L_O_D_Fighter>();
-				if (component != null)
+				L_O_D_Fighter lod = aimTargetPlane.GetComponent<L_O_D_Fighter>();
+				if (lod != null)
 				{
-					component.SetCloseLOD();
+					lod.SetCloseLOD();
 				}
 			}
 			if (aimTarget != lastAimTarget)
@@ -131,8 +131,8 @@ public class AimComputer : MonoBehaviour
 		targetDistance = magnitude;
 		if (aimTargetPlane != null)
 		{
-			float num = magnitude / 1300f;
-			aimPos += aimTargetPlane.transform.forward * (num * aimTargetPlane.speed + 2f);
+			float leadTime = magnitude / 1300f;
+			aimPos += aimTargetPlane.transform.forward * (leadTime * aimTargetPlane.speed + 2f);
 			normalized = (aimPos - position + aimTarget.transform.up * aimTarget.centerUpOffset * 4f).normalized;
 			PlaneCamera.SetFOVMin(Mathf.Max(8f, 25f - magnitude / 50f));
 		}
@@ -168,23 +168,23 @@ public class AimComputer : MonoBehaviour
 			aimMul = 0f;
 			return;
 		}
-		float num2 = Vector3.Dot(normalized, plane.transform.forward);
-		if (num2 < 0.86f && aimTargetPlane == null)
+		float forwardDot = Vector3.Dot(normalized, plane.transform.forward);
+		if (forwardDot < 0.86f && aimTargetPlane == null)
 		{
 			aimTarget = null;
 			aimPos.y = -10000f;
 			return;
 		}
-		if (num2 < aimArea)
+		if (forwardDot < aimArea)
 		{
 			aimPos.y = -10000f;
 		}
-		if (TestingHelper.IsTesterAccountLoggedIn() && MUI_data.Get(eCheck.Cheat) && num2 > 0.86)
+		if (TestingHelper.IsTesterAccountLoggedIn() && MUI_data.Get(eCheck.Cheat) && forwardDot > 0.86)
 		{
 			PlaneSteering.ShootPlasmaNow();
 		}
 		aimJoystick.x = 0f - Vector3.Dot(normalized, plane.transform.right);
-		if (num2 < 0f)
+		if (forwardDot < 0f)
 		{
 			aimJoystick.x = Mathf.Sign(aimJoystick.x);
 		}

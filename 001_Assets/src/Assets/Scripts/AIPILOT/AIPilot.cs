@@ -229,8 +229,8 @@ public class AIPilot : MonoBehaviour
 		}
 		else
 		{
-			float num = 1f;
-			if (lastCheckGroundTime + num > Time.time)
+			float checkInterval = 1f;
+			if (lastCheckGroundTime + checkInterval > Time.time)
 			{
 				return;
 			}
@@ -328,39 +328,39 @@ public class AIPilot : MonoBehaviour
 
 	public void SetJoystick(Vector2 j)
 	{
-		Vector2 vector = j - myJoystick;
-		vector.x = Mathf.Clamp(vector.x, -1f, 1f);
-		vector.y = Mathf.Clamp(vector.y, -1f, 1f);
+		Vector2 delta = j - myJoystick;
+		delta.x = Mathf.Clamp(delta.x, -1f, 1f);
+		delta.y = Mathf.Clamp(delta.y, -1f, 1f);
 		if (flyUp)
 		{
-			myJoystick += vector * Time.deltaTime * 5f;
+			myJoystick += delta * Time.deltaTime * 5f;
 		}
 		else if (evasiveTime > Time.time)
 		{
-			myJoystick += vector * Time.deltaTime * 2f;
+			myJoystick += delta * Time.deltaTime * 2f;
 		}
 		else
 		{
-			myJoystick += vector * Time.deltaTime;
+			myJoystick += delta * Time.deltaTime;
 		}
 		sii.joystick = myJoystick;
 	}
 
 	public bool CheckBack()
 	{
-		Vector3 vector = base.transform.position;
-		vector.y = 0f;
-		if (vector.sqrMagnitude < 4000000f)
+		Vector3 horizontalPos = base.transform.position;
+		horizontalPos.y = 0f;
+		if (horizontalPos.sqrMagnitude < 4000000f)
 		{
 			return false;
 		}
-		vector /= vector.magnitude;
-		if (Vector3.Dot(base.transform.forward, -vector) > 0.8f)
+		horizontalPos /= horizontalPos.magnitude;
+		if (Vector3.Dot(base.transform.forward, -horizontalPos) > 0.8f)
 		{
 			return false;
 		}
-		float num = Vector3.Dot(base.transform.right, vector);
-		SetJoystick(new Vector2((num > 0f) ? 0.7f : (-0.7f), (0f - plane.GetPitch()) / 25f));
+		float sideDot = Vector3.Dot(base.transform.right, horizontalPos);
+		SetJoystick(new Vector2((sideDot > 0f) ? 0.7f : (-0.7f), (0f - plane.GetPitch()) / 25f));
 		plane.sii.trottle = 0.7f;
 		SetTarget(null);
 		return true;
@@ -417,34 +417,34 @@ public class AIPilot : MonoBehaviour
 
 	public void AttackAirTarget()
 	{
-		Vector3 vector = target.transform.position;
-		Vector3 vector2 = vector - base.transform.position;
-		float magnitude = vector2.magnitude;
-		vector2 /= magnitude;
-		float num = Vector3.Dot(vector2, base.transform.forward);
-		float num2 = Vector3.Dot(vector2, base.transform.right);
-		if (state == 0 && num < 0f)
+		Vector3 aimPoint = target.transform.position;
+		Vector3 toTarget = aimPoint - base.transform.position;
+		float magnitude = toTarget.magnitude;
+		toTarget /= magnitude;
+		float forwardDot = Vector3.Dot(toTarget, base.transform.forward);
+		float rightDot = Vector3.Dot(toTarget, base.transform.right);
+		if (state == 0 && forwardDot < 0f)
 		{
-			SetJoystick(new Vector2(0f - Mathf.Sign(num2), (0f - plane.GetPitch()) / 45f));
+			SetJoystick(new Vector2(0f - Mathf.Sign(rightDot), (0f - plane.GetPitch()) / 45f));
 			return;
 		}
 		Vector2 zero = Vector2.zero;
-		zero.x = 0f - num2;
-		zero.y = 0f - Vector3.Dot(vector2, base.transform.up);
+		zero.x = 0f - rightDot;
+		zero.y = 0f - Vector3.Dot(toTarget, base.transform.up);
 		if (state == 0)
 		{
-			if (num > 0.95f && magnitude < 350f && Time.time > lastShootTime)
+			if (forwardDot > 0.95f && magnitude < 350f && Time.time > lastShootTime)
 			{
 				lastShootTime = Time.time + 0.2f;
 				if (targetPlane != null && hull.party == eParty.friend)
 				{
-					vector += target.transform.forward * (magnitude / 1300f) * targetPlane.speed;
+					aimPoint += target.transform.forward * (magnitude / 1300f) * targetPlane.speed;
 				}
 				else if (hull.party == eParty.enemy)
 				{
-					vector += Random.insideUnitSphere * 20f;
+					aimPoint += Random.insideUnitSphere * 20f;
 				}
-				Shoot(vector);
+				Shoot(aimPoint);
 				plane.sii.trottle = 0.8f;
 			}
 			if (magnitude < 400f)
@@ -492,28 +492,28 @@ public class AIPilot : MonoBehaviour
 
 	public void AttackGroundTarget()
 	{
-		Vector3 vector = target.transform.position - base.transform.position;
-		float magnitude = vector.magnitude;
-		vector /= magnitude;
-		float num = Vector3.Dot(vector, base.transform.forward);
-		float num2 = Vector3.Dot(vector, base.transform.right);
-		if (state == 0 && num < 0f)
+		Vector3 toTarget = target.transform.position - base.transform.position;
+		float magnitude = toTarget.magnitude;
+		toTarget /= magnitude;
+		float forwardDot = Vector3.Dot(toTarget, base.transform.forward);
+		float rightDot = Vector3.Dot(toTarget, base.transform.right);
+		if (state == 0 && forwardDot < 0f)
 		{
-			if (num2 == 0f)
+			if (rightDot == 0f)
 			{
-				num2 = 1f;
+				rightDot = 1f;
 			}
-			SetJoystick(new Vector2(0f - Mathf.Sign(num2), (0f - plane.GetPitch()) / 45f));
+			SetJoystick(new Vector2(0f - Mathf.Sign(rightDot), (0f - plane.GetPitch()) / 45f));
 			return;
 		}
-		if (num > 0.96f && magnitude < 450f && lastShootTime < Time.time)
+		if (forwardDot > 0.96f && magnitude < 450f && lastShootTime < Time.time)
 		{
 			lastShootTime = Time.time + 0.22f;
 			Shoot(target.transform.position + target.transform.up * target.centerUpOffset);
 		}
 		Vector2 zero = Vector2.zero;
-		zero.x = 0f - num2;
-		zero.y = 0f - Vector3.Dot(vector, base.transform.up);
+		zero.x = 0f - rightDot;
+		zero.y = 0f - Vector3.Dot(toTarget, base.transform.up);
 		if (state == 0)
 		{
 			plane.sii.trottle = 0.7f;

@@ -251,9 +251,9 @@ public class FactoryManager {
         }
 
         var mat = chain[(int)type * 4 + 2];
-        int num = (int)chain[(int)type * 4 + 3];
+        int amount = (int)chain[(int)type * 4 + 3];
 
-        if (shop.GetNum(mat) > 99 || num < 1) {
+        if (shop.GetNum(mat) > 99 || amount < 1) {
             return;
         }
 
@@ -276,9 +276,9 @@ public class FactoryManager {
 
         if (mat == eWare.num) {
             // it is gold
-            GoldManager.Add(num);
-        } else if (num > 0) {
-            shop.Add(mat, num);
+            GoldManager.Add(amount);
+        } else if (amount > 0) {
+            shop.Add(mat, amount);
         }
     }
 

@@ -97,9 +97,9 @@ public class LogicCondition : ILogicEntity, ILogicNodeSerializable, ILogicNodeId
     }
     int ParseInt(string s)
     {
-        int num;
-        if (int.TryParse(s, out num))
-            return num;
+        int value;
+        if (int.TryParse(s, out value))
+            return value;
         else
             return 0;
     }

@@ -92,11 +92,11 @@ public class HouseGen : MonoBehaviour {
 
 		sideTex = Random.Range(0, 4);
 
-		int num = points.Length;
-		wallTex = new int[num];
-		roofTex = new int[num];
-		roofColor = new Color[num];
-		for (int i = 0; i < num; i++) {
+		int pointCount = points.Length;
+		wallTex = new int[pointCount];
+		roofTex = new int[pointCount];
+		roofColor = new Color[pointCount];
+		for (int i = 0; i < pointCount; i++) {
 			wallTex[i] = Random.Range(0, 12);
 			roofTex[i] = Random.Range(0, 5);
 			roofColor[i] = colorsT[Random.Range(0, colorsT.Length)];
@@ -110,8 +110,8 @@ public class HouseGen : MonoBehaviour {
 	}
 
 	public void Init() {
-		int num = points.Length;
-		if (num < 2) return;
+		int pointCount = points.Length;
+		if (pointCount < 2) return;
 		Color emissionC = Color.Lerp(roofColor[0], Color.white, roofColor[0].a);
 		
 		Vector3 size = new Vector3(W, H, 1);
@@ -129,10 +129,10 @@ public class HouseGen : MonoBehaviour {
 		}
 		
 		points[0].LookAt(points[1]);
-		points[num - 1].LookAt(points[num - 2]);
-		points[num - 1].Rotate(0, 180, 0);
+		points[pointCount - 1].LookAt(points[pointCount - 2]);
+		points[pointCount - 1].Rotate(0, 180, 0);
 		
-		for (i = 1; i < num - 1; i++) {
+		for (i = 1; i < pointCount - 1; i++) {
 			points[i].LookAt(points[i + 1]);
 			float a = points[i].localEulerAngles.y;
 			points[i].LookAt(points[i - 1]);
@@ -141,14 +141,14 @@ public class HouseGen : MonoBehaviour {
 			angle.y = (a + b) / 2;
 			points[i].localEulerAngles = angle;
 			float op = a - angle.y;
-			Vector3 vector = points[i].localScale;
-			vector.x *= 1 / Mathf.Cos(op * Mathf.PI / 180);
-			points[i].localScale = vector;
+			Vector3 scale = points[i].localScale;
+			scale.x *= 1 / Mathf.Cos(op * Mathf.PI / 180);
+			points[i].localScale = scale;
 		}
 		
 		// ARRAYS
-		int numVerts = 14 + (num - 1) * 16;
-		int numTri = 6 + (num - 1) * 8;
+		int numVerts = 14 + (pointCount - 1) * 16;
+		int numTri = 6 + (pointCount - 1) * 8;
 		
 		vertices = new Vector3[numVerts];			
 		uv = new Vector2[numVerts];
@@ -205,9 +205,9 @@ public class HouseGen : MonoBehaviour {
 		triNum = 9;
 
 		// T
-		index = num - 1;
-		ytop = 11 / 16f + roofTex[num - 2] * 1f / 16;
-		emissionC = Color.Lerp(roofColor[num - 2], Color.white, roofColor[num - 2].a);
+		index = pointCount - 1;
+		ytop = 11 / 16f + roofTex[pointCount - 2] * 1f / 16;
+		emissionC = Color.Lerp(roofColor[pointCount - 2], Color.white, roofColor[pointCount - 2].a);
 		trans = points[index];
 		vertices[vertNum + 0] = trans.localPosition;
 		vertices[vertNum + 1] = trans.localPosition - trans.right * trans.localScale.x;
@@ -230,8 +230,8 @@ public class HouseGen : MonoBehaviour {
 			uv[vertNum + 5] = new Vector2(0.33f, ytop);
 			uv[vertNum + 6] = new Vector2(0, ytop);
 			colors[vertNum + 4] = emissionC;
-			colors[vertNum + 6] = roofColor[num - 2];
-			colors[vertNum + 5] = roofColor[num - 2];
+			colors[vertNum + 6] = roofColor[pointCount - 2];
+			colors[vertNum + 5] = roofColor[pointCount - 2];
 		}
 		
 		for (i = 0; i < 9; i++) {
@@ -241,7 +241,7 @@ public class HouseGen : MonoBehaviour {
 		triNum += 9;
 
 		index = 0;
-		for (; index < num - 1; index++) {
+		for (; index < pointCount - 1; index++) {
 			// roofColor
 			emissionC = Color.Lerp(roofColor[index], Color.white, roofColor[index].a);
 			Vector3 cornerL = Vector3.zero, cornerR = Vector3.zero;
@@ -253,7 +253,7 @@ public class HouseGen : MonoBehaviour {
 			Vector3 u0 = Vector3.up * trans.localScale.y;
 			
 			trans = points[index + 1];
-			if (index == num - 2)  cornerR = -trans.forward * roofOffsetZ;
+			if (index == pointCount - 2)  cornerR = -trans.forward * roofOffsetZ;
 
 			Vector3 t1 = trans.localPosition;
 			Vector3 r1 = trans.right * trans.localScale.x;
@@ -333,7 +333,7 @@ public class HouseGen : MonoBehaviour {
 				uv[vertNum + 11] = uv[vertNum + 5] + new Vector2(l3 * 2, 0);
 			} else {
 				uv[vertNum + 10] = uv[vertNum + 4] + new Vector2(l2 * 2, 0);
-				if (index == num - 2) uv[vertNum + 11] = uv[vertNum + 5];
+				if (index == pointCount - 2) uv[vertNum + 11] = uv[vertNum + 5];
 				else uv[vertNum + 11] = uv[vertNum + 5] + new Vector2(l3 * 2, 0);
 			}
 			

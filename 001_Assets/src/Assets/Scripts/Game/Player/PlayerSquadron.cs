@@ -149,19 +149,19 @@ public class PlayerSquadron : MonoBehaviour
 	{
             return 0;
 	}
-        float num = 0f;
+        float maxDamage = 0f;
         for (int i = 0; i < planes.Length; i++)
         {
             if (!(planes[i] == null))
 	    {
-                Hull component = planes[i].GetComponent<Hull>();
-                if (!(component == null))
+                Hull hull = planes[i].GetComponent<Hull>();
+                if (!(hull == null))
 	        {
-                    num = Mathf.Max(num, component.GetDamage());
+                    maxDamage = Mathf.Max(maxDamage, hull.GetDamage());
 	        }
 	    }
         }
-        return (int)(num * 100f);
+        return (int)(maxDamage * 100f);
     }
 
     public static void DestroyPlayerShip()
@@ -194,10 +194,10 @@ public class PlayerSquadron : MonoBehaviour
         {
             if (!(planes[i] == null))
 	    {
-                Hull component = planes[i].GetComponent<Hull>();
-                if (!(component == null))
+                Hull hull = planes[i].GetComponent<Hull>();
+                if (!(hull == null))
 	        {
-                    component.ApplyDamagePercent(damagePercent);
+                    hull.ApplyDamagePercent(damagePercent);
 	        }
 	    }
         }
@@ -213,10 +213,10 @@ public class PlayerSquadron : MonoBehaviour
         {
             if (!(planes[i] == null))
 	    {
-                Hull component = planes[i].GetComponent<Hull>();
-                if (!(component == null))
+                Hull hull = planes[i].GetComponent<Hull>();
+                if (!(hull == null))
 	        {
-                    component.ApplyDamagePercent(UnityEngine.Random.Range(0, 30));
+                    hull.ApplyDamagePercent(UnityEngine.Random.Range(0, 30));
 	        }
 	    }
         }
@@ -224,7 +224,7 @@ public class PlayerSquadron : MonoBehaviour
 
     public static int GetShipsCount()
     {
-        int num = 0;
+        int count = 0;
         if (planes == null)
 	{
             return 0;
@@ -233,16 +233,16 @@ public class PlayerSquadron : MonoBehaviour
         {
             if (planes[i] != null)
 	    {
-                num++;
+                count++;
 	    }
         }
-        return num;
+        return count;
     }
 
     public static int GetShipsCount(out string text)
     {
-        int num = 0;
-        int num2 = 0;
+        int count = 0;
+        int presentCount = 0;
         text = "0";
         if (planes == null)
 	{
@@ -252,22 +252,22 @@ public class PlayerSquadron : MonoBehaviour
         {
             if (planes[i] != null)
 	    {
-                num++;
+                count++;
                 if (!IsJumpedOut(planes[i].transform))
 	        {
-                    num2++;
+                    presentCount++;
 	        }
 	    }
         }
-        if (num == num2)
+        if (count == presentCount)
         {
-            text = num.ToString() ?? "";
+            text = count.ToString() ?? "";
         }
         else
 	{
-            text = num2.ToString() + "/" + num.ToString();
+            text = presentCount.ToString() + "/" + count.ToString();
 	}
-        return num;
+        return count;
     }
 
     public static bool IsJumpedOut(Transform t)
@@ -344,26 +344,26 @@ public class PlayerSquadron : MonoBehaviour
 	}
         for (int j = 0; j < planes.Length; j++)
         {
-            int num;
+            int shipIndex;
             if (next)
 	    {
-                num = i + j;
-                if (num >= planes.Length)
+                shipIndex = i + j;
+                if (shipIndex >= planes.Length)
 	        {
-                    num -= planes.Length;
+                    shipIndex -= planes.Length;
 	        }
 	    }
             else
 	    {
-                num = i - j;
-                if (num < 0)
+                shipIndex = i - j;
+                if (shipIndex < 0)
 	        {
-                    num += planes.Length;
+                    shipIndex += planes.Length;
 	        }
 	    }
-            if (planes[num] != null && planes[num].IsAlive() && !IsJumpedOut(planes[num].transform))
+            if (planes[shipIndex] != null && planes[shipIndex].IsAlive() && !IsJumpedOut(planes[shipIndex].transform))
 	    {
-                planeBody = planes[num];
+                planeBody = planes[shipIndex];
                 break;
 	    }
         }
@@ -377,7 +377,7 @@ public class PlayerSquadron : MonoBehaviour
     private static void MovePlaneToSavePosition(Transform t)
     {
         RaycastHit hitInfo = default(RaycastHit);
-        int num = 0;
+        int attempts = 0;
         while (Physics.SphereCast(t.position, 50f, t.forward, out hitInfo, 600f, Masks.hullGroundLayerMask) || (Physics.SphereCast(t.position + 600f * t.forward, 50f, -t.forward, out hitInfo, 600f, Masks.hullGroundLayerMask) && hitInfo.transform != t))
         {
             if (!Physics.SphereCast(t.position, 80f, -t.forward, out hitInfo, 600f, Masks.hullGroundLayerMask))
@@ -386,8 +386,8 @@ public class PlayerSquadron : MonoBehaviour
                 return;
             }
             t.position += t.forward * -600f;
-            num++;
-            if (num > 10)
+            attempts++;
+            if (attempts > 10)
 	    {
                 break;
 	    }

@@ -64,16 +64,16 @@ public class ProtectFleet
 	{
             return "";
 	}
-        string text = "";
+        string saveString = "";
         using (List<string>.Enumerator enumerator = list.GetEnumerator())
         {
             while (enumerator.MoveNext())
             {
-                string str = enumerator.Current;
-                text = text + str + "|";
+                string fleetID = enumerator.Current;
+                saveString = saveString + fleetID + "|";
             }
         }
-        return text;
+        return saveString;
     }
 
     public static void LoadFromString(string s)
@@ -83,10 +83,10 @@ public class ProtectFleet
 	{
             return;
 	}
-        string[] array = s.Split('|', StringSplitOptions.None);
-        for (int i = 0; i < array.Length - 1; i++)
+        string[] fleetIDs = s.Split('|', StringSplitOptions.None);
+        for (int i = 0; i < fleetIDs.Length - 1; i++)
         {
-            list.Add(array[i]);
+            list.Add(fleetIDs[i]);
         }
     }
 

@@ -55,32 +55,32 @@ public class Quest : MonoBehaviour
 
     public static void LoadFromString(string s)
     {
-        string[] array = s.Split('@', StringSplitOptions.None);
-        if (array.Length < 3)
+        string[] parts = s.Split('@', StringSplitOptions.None);
+        if (parts.Length < 3)
         {
             Debug.LogError("Quest - wymagany nowy save gry");
             return;
         }
-        trans = (array[0] == "1");
-        security = (array[1] == "1");
-        syndicate = (array[2] == "1");
-        if (array.Length < 4)
+        trans = (parts[0] == "1");
+        security = (parts[1] == "1");
+        syndicate = (parts[2] == "1");
+        if (parts.Length < 4)
         {
             currentQuest = null;
             return;
         }
-        currentQuest = QuestFactory.LoadQuestFromString(array[3]);
+        currentQuest = QuestFactory.LoadQuestFromString(parts[3]);
     }
 
     public static string GetSaveString()
     {
-        string text = (trans ? "1@" : "0@") + (security ? "1@" : "0@") + (syndicate ? "1" : "0");
+        string saveString = (trans ? "1@" : "0@") + (security ? "1@" : "0@") + (syndicate ? "1" : "0");
         if (currentQuest == null)
 	{
-            return text;
+            return saveString;
 	}
-        text = text + "@" + currentQuest.GetSaveString();
-        return text;
+        saveString = saveString + "@" + currentQuest.GetSaveString();
+        return saveString;
     }
 
     public static int GetQuantity()
@@ -90,34 +90,34 @@ public class Quest : MonoBehaviour
 
     public static eNation GetRandomQuestNation()
     {
-        bool flag = security && !Nations.AreEnemy(eNation.player, eNation.security);
-        bool flag2 = syndicate && !Nations.AreEnemy(eNation.player, eNation.syndicate);
-        bool flag3 = trans && !Nations.AreEnemy(eNation.player, eNation.transport);
-        if (flag && flag3 && flag2)
+        bool securityAvailable = security && !Nations.AreEnemy(eNation.player, eNation.security);
+        bool syndicateAvailable = syndicate && !Nations.AreEnemy(eNation.player, eNation.syndicate);
+        bool transAvailable = trans && !Nations.AreEnemy(eNation.player, eNation.transport);
+        if (securityAvailable && transAvailable && syndicateAvailable)
 	{
-            return (eNation)(8 + UnityEngine.Random.Range(0, 3));
+            return eNation.syndicate + UnityEngine.Random.Range(0, 3);
 	}
-        if (flag && flag2)
+        if (securityAvailable && syndicateAvailable)
 	{
-            return (eNation)(8 + UnityEngine.Random.Range(0, 2));
+            return eNation.syndicate + UnityEngine.Random.Range(0, 2);
 	}
-        if (flag3 && flag2)
+        if (transAvailable && syndicateAvailable)
 	{
-            return (eNation)(8 + UnityEngine.Random.Range(0, 2) * 2);
+            return eNation.syndicate + UnityEngine.Random.Range(0, 2) * 2;
 	}
-        if (flag && flag3)
+        if (securityAvailable && transAvailable)
 	{
-            return (eNation)(9 + UnityEngine.Random.Range(0, 2));
+            return eNation.security + UnityEngine.Random.Range(0, 2);
 	}
-        if (flag)
+        if (securityAvailable)
 	{
             return eNation.security;
 	}
-        if (flag2)
+        if (syndicateAvailable)
 	{
             return eNation.syndicate;
 	}
-        if (flag3)
+        if (transAvailable)
 	{
             return eNation.transport;
 	}
@@ -215,14 +215,14 @@ public class Quest : MonoBehaviour
 	{
             return;
 	}
-        int num = param1;
-        int num2 = param2 >> 16;
-        int num3 = param2 & 65535;
-        GoldManager.Add(num);
-        Reputation.Add((eNation)num3, num2);
+        int gold = param1;
+        int reputationGain = param2 >> 16;
+        int nationId = param2 & 65535;
+        GoldManager.Add(gold);
+        Reputation.Add((eNation)nationId, reputationGain);
         DevLog.Log("Game: CallbackOnFinishedVideoAdReward->Save");
         Player.Save();
-        Dialogue.Show(Trl.GetFormat("tD_DoubleRewardEnd", "<color=#FFD33B>" + num.ToString() + Trl.credits_letter2+"</color>", "+" + num2.ToString()), null);
+        Dialogue.Show(Trl.GetFormat("tD_DoubleRewardEnd", "<color=#FFD33B>" + gold.ToString() + Trl.credits_letter2+"</color>", "+" + reputationGain.ToString()), null);
     }
 
     public static void CancelQuest(int penalty)

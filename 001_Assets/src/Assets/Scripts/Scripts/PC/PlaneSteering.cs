@@ -503,10 +503,10 @@ public class PlaneSteering : MonoBehaviour
 			PlaneBody planeBody = PlayerSquadron.GetPlaneBody();
 			if (!(planeBody == null))
 			{
-				bool flag = IsInBackCannonsMode();
-				if (!flag || !(Crosshair.t == null))
+				bool backCannons = IsInBackCannonsMode();
+				if (!backCannons || !(Crosshair.t == null))
 				{
-					if (!planeBody.weapons.CanShoot(eCannonType.plasmaGun, flag) && !planeBody.weapons.CanShoot(eCannonType.laserGun, flag))
+					if (!planeBody.weapons.CanShoot(eCannonType.plasmaGun, backCannons) && !planeBody.weapons.CanShoot(eCannonType.laserGun, backCannons))
 					{
 						return;
 					}
@@ -514,7 +514,7 @@ public class PlaneSteering : MonoBehaviour
 					PlaneCamera.Shake(3);
 					planeBody.sii.firePlasma = true;
 					planeBody.sii.firePos = AimComputer.GetAimPos();
-					planeBody.sii.fireBack = flag;
+					planeBody.sii.fireBack = backCannons;
 				}
 			}
 		}
@@ -699,18 +699,18 @@ public class PlaneSteering : MonoBehaviour
 		{
 			UI_Mission.Show(eUIMissionItem.firePlasma, firstCannon != null);
 		}
-		Cannon firstCannon2 = plane.weapons.GetFirstCannon(eCannonType.ionCannon, backCannonsMode);
-		if (firstCannon2 != null)
+		Cannon ionCannon = plane.weapons.GetFirstCannon(eCannonType.ionCannon, backCannonsMode);
+		if (ionCannon != null)
 		{
-			UI_Mission.UpdateTemperature(eUIMissionItem.tempIon, firstCannon2.GetTemperature(), true);
+			UI_Mission.UpdateTemperature(eUIMissionItem.tempIon, ionCannon.GetTemperature(), true);
 		}
 		if (onPlaneChange)
 		{
-			UI_Mission.Show(eUIMissionItem.fireIon, firstCannon2 != null);
+			UI_Mission.Show(eUIMissionItem.fireIon, ionCannon != null);
 		}
 		if (onPlaneChange)
 		{
-			UI_Mission.Show(eUIMissionItem.firePlasmaOrIon, firstCannon != null || firstCannon2 != null);
+			UI_Mission.Show(eUIMissionItem.firePlasmaOrIon, firstCannon != null || ionCannon != null);
 		}
 		if (onPlaneChange)
 		{
@@ -741,8 +741,8 @@ public class PlaneSteering : MonoBehaviour
 			}
 			return;
 		}
-		bool flag = TestingHelper.instance != null && TestingHelper.instance.IsUIHidden();
-		if (!ingameUI.activeInHierarchy && !flag && !HiddenUIWindow.IsVisible())
+		bool uiHidden = TestingHelper.instance != null && TestingHelper.instance.IsUIHidden();
+		if (!ingameUI.activeInHierarchy && !uiHidden && !HiddenUIWindow.IsVisible())
 		{
 			return;
 		}
@@ -791,12 +791,12 @@ public class PlaneSteering : MonoBehaviour
 			ssi.Clear();
 			return;
 		}
-		bool flag2 = ControllerInput.HaveAttachedJoystick();
-		if (flag2 != lastJoystickConnected)
+		bool joystickAttached = ControllerInput.HaveAttachedJoystick();
+		if (joystickAttached != lastJoystickConnected)
 		{
-			lastJoystickConnected = flag2;
+			lastJoystickConnected = joystickAttached;
 			SetUIMode(GetExpectedUIMode());
-			if (!flag2)
+			if (!joystickAttached)
 			{
 				PauseManager.SetTimeScale(0f);
 				ingameUI.SetActive(value: false);
@@ -808,7 +808,7 @@ public class PlaneSteering : MonoBehaviour
 			PauseManager.SetTimeScale((!(Time.timeScale > 0f)) ? 1 : 0);
 			ssi.switchPause = false;
 		}
-		if (ingameUI.activeInHierarchy | flag)
+		if (ingameUI.activeInHierarchy | uiHidden)
 		{
 			bool nextShip = ssi.nextShip;
 			if (ssi.nextShip || ssi.prevShip)
@@ -850,7 +850,7 @@ public class PlaneSteering : MonoBehaviour
 			lastTimeScale = Time.timeScale;
 			UpdateLockedMouse();
 		}
-		if (Time.timeScale < 0.1f && planeBody != null && planeBody.pitch > 0f && !HiddenUIWindow.IsVisible() && !pausedMessage.activeInHierarchy && !ingameUI.activeInHierarchy && !flag && timeScaleBeforeSteamOverlay < 0f)
+		if (Time.timeScale < 0.1f && planeBody != null && planeBody.pitch > 0f && !HiddenUIWindow.IsVisible() && !pausedMessage.activeInHierarchy && !ingameUI.activeInHierarchy && !uiHidden && timeScaleBeforeSteamOverlay < 0f)
 		{
 			planeBody.pitch = 0f;
 		}
@@ -871,7 +871,7 @@ public class PlaneSteering : MonoBehaviour
 		{
 			AutoDock();
 		}
-		Vector3 b = joystick;
+		Vector3 previousJoystick = joystick;
 		joystick = Vector2.zero;
 		if (!steeringEnabled)
 		{
@@ -880,20 +880,20 @@ public class PlaneSteering : MonoBehaviour
 		}
 		if (steeringEnabled && !Dialogue.IsVisible())
 		{
-			ControllerInput.GetFlyVector(out var v, out var joystickLerp);
-			v.x = 0f - Mathf.Clamp(v.x, -1f, 1f);
-			v.y = 0f - Mathf.Clamp(v.y, -1f, 1f);
+			ControllerInput.GetFlyVector(out var flyInput, out var joystickLerp);
+			flyInput.x = 0f - Mathf.Clamp(flyInput.x, -1f, 1f);
+			flyInput.y = 0f - Mathf.Clamp(flyInput.y, -1f, 1f);
 			if (MUI_data.Get(eCheck.invert_y))
 			{
-				v.y *= -1f;
+				flyInput.y *= -1f;
 			}
 			if (joystickLerp)
 			{
-				joystick = Vector2.Lerp(b, v, Time.deltaTime * joystickLerpMul);
+				joystick = Vector2.Lerp(previousJoystick, flyInput, Time.deltaTime * joystickLerpMul);
 			}
 			else
 			{
-				joystick = v;
+				joystick = flyInput;
 			}
 			if (Mathf.Abs(joystick.x) > 0.1f || Mathf.Abs(joystick.y) > 0.1f)
 			{
@@ -915,17 +915,17 @@ public class PlaneSteering : MonoBehaviour
 				}
 				else
 				{
-					float num = 2f + 2f * MUI_data.GetFloat(eSlider.accelerometer_sensitivity);
+					float sensitivity = 2f + 2f * MUI_data.GetFloat(eSlider.accelerometer_sensitivity);
 					inputAcceleration = Vector3.Lerp(inputAcceleration, Input.acceleration, Time.deltaTime * 5f);
 					if (changedAccZero)
 					{
-						joystick.x = Mathf.Clamp((0f - inputAcceleration.x) * num, -1f, 1f);
-						joystick.y = Mathf.Clamp((inputAcceleration.z - accZero) * (0f - num), -1f, 1f);
+						joystick.x = Mathf.Clamp((0f - inputAcceleration.x) * sensitivity, -1f, 1f);
+						joystick.y = Mathf.Clamp((inputAcceleration.z - accZero) * (0f - sensitivity), -1f, 1f);
 					}
 					else
 					{
-						joystick.x = Mathf.Clamp((0f - Input.acceleration.x) * num, -1f, 1f);
-						joystick.y = Mathf.Clamp((Input.acceleration.y + 0.7f) * num, -1f, 1f);
+						joystick.x = Mathf.Clamp((0f - Input.acceleration.x) * sensitivity, -1f, 1f);
+						joystick.y = Mathf.Clamp((Input.acceleration.y + 0.7f) * sensitivity, -1f, 1f);
 					}
 				}
 				if (MUI_data.Get(eCheck.invert_y))
@@ -965,18 +965,18 @@ public class PlaneSteering : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = planeBody.transform.position;
-		if (vector.sqrMagnitude > maxDistSqr)
+		Vector3 fromCenter = planeBody.transform.position;
+		if (fromCenter.sqrMagnitude > maxDistSqr)
 		{
-			float num = vector.magnitude;
-			float num2 = (num - maxDist) * 0.01f;
-			vector /= num;
-			float num3 = Vector3.Dot(planeBody.transform.right, vector);
-			if (num3 == 0f)
+			float distance = fromCenter.magnitude;
+			float pullStrength = (distance - maxDist) * 0.01f;
+			fromCenter /= distance;
+			float sideDot = Vector3.Dot(planeBody.transform.right, fromCenter);
+			if (sideDot == 0f)
 			{
-				num3 = 0.5f;
+				sideDot = 0.5f;
 			}
-			joystick = Vector2.Lerp(joystick, new Vector2(num3, 0f), Mathf.Clamp(num2, 0f, 1f));
+			joystick = Vector2.Lerp(joystick, new Vector2(sideDot, 0f), Mathf.Clamp(pullStrength, 0f, 1f));
 		}
 	}
 

@@ -51,62 +51,62 @@ public class Corporation
 
 	public Corporation(string saveString)
 	{
-		string[] array = saveString.Split('@');
-		id = array[0];
-		nation = (eNation)int.Parse(array[1]);
-		lastBoss = int.Parse(array[2]);
+		string[] parts = saveString.Split('@');
+		id = parts[0];
+		nation = (eNation)int.Parse(parts[1]);
+		lastBoss = int.Parse(parts[2]);
 	}
 
 	public string GetCharacterLetter()
 	{
-		string[] array = new string[4] { "A", "B", "C", "D" };
-		return array[GetCharacterIndex()];
+		string[] letters = new string[4] { "A", "B", "C", "D" };
+		return letters[GetCharacterIndex()];
 	}
 
 	private int GetCharacterIndex()
 	{
-		int num = lastBoss;
+		int bossIndex = lastBoss;
 		if (ShowBossIntro_m1_4_9_14())
 		{
-			num++;
+			bossIndex++;
 		}
-		return Mathf.Clamp(num / 5, 0, 3);
+		return Mathf.Clamp(bossIndex / 5, 0, 3);
 	}
 
 	public string GetCharacterID()
 	{
 		int characterIndex = GetCharacterIndex();
-		int num = 0;
+		int nationIndex = 0;
 		if (nation == eNation.security)
 		{
-			num = 1;
+			nationIndex = 1;
 		}
 		if (nation == eNation.transport)
 		{
-			num = 2;
+			nationIndex = 2;
 		}
-		return characterID[num * 4 + characterIndex];
+		return characterID[nationIndex * 4 + characterIndex];
 	}
 
 	public string GetCharacterName()
 	{
 		int characterIndex = GetCharacterIndex();
-		int num = 0;
+		int nationIndex = 0;
 		if (nation == eNation.security)
 		{
-			num = 1;
+			nationIndex = 1;
 		}
 		if (nation == eNation.transport)
 		{
-			num = 2;
+			nationIndex = 2;
 		}
-		string text = characterName[num * 4 + characterIndex];
-		string key = "tChar_" + text.Replace(" ", "");
+		string rawName = characterName[nationIndex * 4 + characterIndex];
+		string key = "tChar_" + rawName.Replace(" ", "");
 		if (Trl.Has(key))
 		{
 			return Trl.Get(key);
 		}
-		return text;
+		return rawName;
 	}
 
 	public string GetSaveString()

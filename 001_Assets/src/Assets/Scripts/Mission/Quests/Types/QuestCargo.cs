@@ -6,14 +6,14 @@ public class QuestCargo : IQuest
 {
     public void LoadFromString(string s)
     {
-        string[] array = s.Split('|', StringSplitOptions.None);
-        this.goldReward = int.Parse(array[1]);
-        this.destinationFleetID = array[2];
-        this.cargo = (eWare)int.Parse(array[3]);
-        this.nation = (eNation)int.Parse(array[4]);
-        if (array.Length > 5)
+        string[] parts = s.Split('|', StringSplitOptions.None);
+        this.goldReward = int.Parse(parts[1]);
+        this.destinationFleetID = parts[2];
+        this.cargo = (eWare)int.Parse(parts[3]);
+        this.nation = (eNation)int.Parse(parts[4]);
+        if (parts.Length > 5)
 	{
-            this.maxCargo = int.Parse(array[5]);
+            this.maxCargo = int.Parse(parts[5]);
 	}
     }
 

@@ -37,12 +37,12 @@ public class QuestFactory
 
     public static IQuest LoadQuestFromString(string s)
     {
-        string[] array = s.Split('|', StringSplitOptions.None);
-        if (array.Length < 2)
+        string[] parts = s.Split('|', StringSplitOptions.None);
+        if (parts.Length < 2)
 	{
             return null;
 	}
-        IQuest quest = CreateNewQuest((QuestFactory.QType)int.Parse(array[0]));
+        IQuest quest = CreateNewQuest((QuestFactory.QType)int.Parse(parts[0]));
         quest.LoadFromString(s);
         return quest;
     }
@@ -80,23 +80,23 @@ public class QuestFactory
 
     private static QuestFactory.QType GetQuestByNation(eNation n)
     {
-        QuestFactory.QType[] array = null;
+        QuestFactory.QType[] questTypes = null;
         switch (n)
         {
             case eNation.syndicate:
-                array = syn;
+                questTypes = syn;
                 break;
             case eNation.security:
-                array = sec;
+                questTypes = sec;
                 break;
             case eNation.transport:
-                array = trn;
+                questTypes = trn;
                 break;
         }
         QuestFactory.QType result = QuestFactory.QType.passenger;
-        if (array != null)
+        if (questTypes != null)
         {
-            result = array[UnityEngine.Random.Range(0, array.Length)];
+            result = questTypes[UnityEngine.Random.Range(0, questTypes.Length)];
         }
         return result;
     }
