@@ -36,7 +36,7 @@ namespace LevelEditor
     {
       Hide();
       var cList = LevelEditorInspector.Find<LE_LI_CustomList>();
-      var wares = new string[15];
+      var wares = new string[(int)eWare.num];
       for (int i = 0; i < wares.Length; i++)
       {
         wares [i] = Ware.GetWareName((eWare) i);

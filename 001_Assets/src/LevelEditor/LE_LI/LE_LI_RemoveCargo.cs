@@ -53,7 +53,7 @@ namespace LevelEditor
 
 			var list = Find<LE_LI_CustomList>();
 
-			var wareNames = new string[15];
+			var wareNames = new string[(int)eWare.num];
 
 			for (int i = 0; i < wareNames.Length; i++) {
 				wareNames[i] = Ware.GetWareName((eWare)i);

@@ -26,7 +26,7 @@ namespace LevelEditor
 
 			tmTitle.text = LogicEditorNodeHelper.GetNodeTitle(action);
 
-			if (action.items.Count != 15)
+			if (action.items.Count != (int)eWare.num)
 				SetupWares();
 
 			UpdateShopName();
@@ -46,7 +46,7 @@ namespace LevelEditor
 		private void SetupWares()
 		{
 			bool fixWares = false;
-			for (eWare ware = eWare.oxygen; (int)ware < 15; ware++) {
+			for (eWare ware = eWare.oxygen; ware < eWare.num; ware++) {
 				bool contain = false;
 				for (int i = 0; i < action.items.Count; i++) {
 					if (action.items[i].ware == ware) {

@@ -57,7 +57,6 @@ public class ColorTypePick : MonoBehaviour
 	}
 	public static void SetColor(Color c)
 	{
-		Color cSave = c;
-		instance.color.material.color = cSave;
+		instance.color.material.color = c;
 	}
 }

@@ -67,19 +67,19 @@ public class A_BeginChapter : LogicAction, ILogicIdentifiable, ILogicNodeIdentif
                 {
                     A_EndChapter end = obj as A_EndChapter;
                 
-                    int num = int.Parse(end.ID.Substring( "CH".Length));
+                    int chapterNumber = int.Parse(end.ID.Substring( "CH".Length));
                     if(end.ID == this.ID)   // попали в удаляемое завершение главы
                         LogicEditorManager.RemoveNode( nodes[i]);
                     else
-                        if(num > removedIndex)
-                            end.ID = "CH" + (num-1);
+                        if(chapterNumber > removedIndex)
+                            end.ID = "CH" + (chapterNumber-1);
                 }
                 else if(obj is A_BeginChapter)
                 {
                     A_BeginChapter begin = (A_BeginChapter)obj;
-                    int num = LogicHelper.PIDToInt( begin);
-                    if(num > removedIndex) 
-                        begin.ID = "CH" + (num-1);
+                    int chapterNumber = LogicHelper.PIDToInt( begin);
+                    if(chapterNumber > removedIndex) 
+                        begin.ID = "CH" + (chapterNumber-1);
                     
                     LogicEditorManager.RegisterItem(begin);
                 }

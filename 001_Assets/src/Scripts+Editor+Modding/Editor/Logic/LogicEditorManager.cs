@@ -686,17 +686,17 @@ public class LogicEditorManager : MonoBehaviour {
                 A_SelectFleet selectFleet = actionNode.action as A_SelectFleet;
                 A_UnselectFleet unselectFleet = actionNode.action as A_UnselectFleet;
                 if (selectFleet != null) {
-                    if (records.TryGetValue(selectFleet.fleetID, out int2 num)) {
-                        num.x++;
-                        records[selectFleet.fleetID] = num;
+                    if (records.TryGetValue(selectFleet.fleetID, out int2 counts)) {
+                        counts.x++;
+                        records[selectFleet.fleetID] = counts;
                     } else {
                         records.Add(selectFleet.fleetID, new int2(1,0));
                     }
                 } 
                 if (unselectFleet != null) {
-                    if (records.TryGetValue(unselectFleet.fleetID, out int2 num)) {
-                        num.y++;
-                        records[unselectFleet.fleetID] = num;
+                    if (records.TryGetValue(unselectFleet.fleetID, out int2 counts)) {
+                        counts.y++;
+                        records[unselectFleet.fleetID] = counts;
                     } else {
                         records.Add(unselectFleet.fleetID, new int2(0, 1));
                     }

@@ -489,19 +489,19 @@ public class Player : MonoBehaviour
 		{
 			return false;
 		}
-		int num = 0;
+		int transporterCount = 0;
 		foreach (PlayerShip plane in planes)
 		{
 			if (plane != null && ShipsManager.IsPlayerTransporter(plane.shipID))
 			{
-				num++;
-				if (num > 1)
+				transporterCount++;
+				if (transporterCount > 1)
 				{
 					return false;
 				}
 			}
 		}
-		return num == 1;
+		return transporterCount == 1;
 	}
 
 	public static bool IsInitialized()
@@ -736,13 +736,13 @@ public class Player : MonoBehaviour
 		_score = 0;
 		_gold = 0;
 		_finished = false;
-		string[] array = save.Split(';');
-		int num = 0;
-		if (campaignSaveVer != int.Parse(array[num++]))
+		string[] parts = save.Split(';');
+		int index = 0;
+		if (campaignSaveVer != int.Parse(parts[index++]))
 		{
 			return;
 		}
-		GetSaveInfo2(array[num++], out _saveUID, out _startAppVer, out _startDate, out _saveVer, out _saveDate, out _changesCounter, out _name, out _planes, out _time, out _score, out _gold, out _finished);
+		GetSaveInfo2(parts[index++], out _saveUID, out _startAppVer, out _startDate, out _saveVer, out _saveDate, out _changesCounter, out _name, out _planes, out _time, out _score, out _gold, out _finished);
 	}
 
 	private static void GetSaveInfo2(string saveInfo, out uint _saveUID, out string _startAppVer, out string _startDate, out string _saveVer, out string _saveDate, out int _changesCounter, out string _name, out int _planes, out int _time, out int _score, out int _gold, out bool _finished)
@@ -759,26 +759,26 @@ public class Player : MonoBehaviour
 		_score = 0;
 		_gold = 0;
 		_finished = false;
-		string[] array = saveInfo.Split('|');
-		if (array.Length < 6)
+		string[] parts = saveInfo.Split('|');
+		if (parts.Length < 6)
 		{
 			return;
 		}
-		int num = 0;
-		_saveUID = uint.Parse(array[num++]);
-		_startAppVer = array[num++];
-		_startDate = array[num++];
-		_saveVer = array[num++];
-		num++;
-		_saveDate = array[num++];
-		num++;
-		_changesCounter = int.Parse(array[num++]);
-		_name = array[num++];
-		_planes = int.Parse(array[num++]);
-		_time = int.Parse(array[num++]);
-		_score = int.Parse(array[num++]);
-		_gold = int.Parse(array[num++]);
-		_finished = int.Parse(array[num++]) > 0;
+		int index = 0;
+		_saveUID = uint.Parse(parts[index++]);
+		_startAppVer = parts[index++];
+		_startDate = parts[index++];
+		_saveVer = parts[index++];
+		index++;
+		_saveDate = parts[index++];
+		index++;
+		_changesCounter = int.Parse(parts[index++]);
+		_name = parts[index++];
+		_planes = int.Parse(parts[index++]);
+		_time = int.Parse(parts[index++]);
+		_score = int.Parse(parts[index++]);
+		_gold = int.Parse(parts[index++]);
+		_finished = int.Parse(parts[index++]) > 0;
 	}
 
 	private static string GetSaveInfo()
@@ -802,61 +802,61 @@ public class Player : MonoBehaviour
 
 	public static string GetSaveString()
 	{
-		string text = campaignSaveVer + ";";
+		string saveString = campaignSaveVer + ";";
 		string saveInfo = GetSaveInfo();
-		text += saveInfo + ";";
-		text = text + score + ";";
-		text += (finished ? "1;" : "0;");
-		text = text + CurrentChapter + ";";
-		text = text + FinishedChapter + ";";
-		text = text + (int)spacePosition.x + ";";
-		text = text + (int)spacePosition.y + ";";
-		text = text + time + ";";
-		text = text + currentStarSystemID + ";";
-		text = text + dockFleetID + ";";
-		text = text + tempStorageShipParts + ";";
-		text = text + Tutorial.GetStep()+ ";";
-		text = text + (SpaceMap.CanShowWormholes() ? "1;" : "0;");
-		text = text + "0;";
-		text = text + "0;";
-		text = text + "0;";
-		text = text + "0;";
-		int num = 0;
+		saveString += saveInfo + ";";
+		saveString = saveString + score + ";";
+		saveString += (finished ? "1;" : "0;");
+		saveString = saveString + CurrentChapter + ";";
+		saveString = saveString + FinishedChapter + ";";
+		saveString = saveString + (int)spacePosition.x + ";";
+		saveString = saveString + (int)spacePosition.y + ";";
+		saveString = saveString + time + ";";
+		saveString = saveString + currentStarSystemID + ";";
+		saveString = saveString + dockFleetID + ";";
+		saveString = saveString + tempStorageShipParts + ";";
+		saveString = saveString + Tutorial.GetStep()+ ";";
+		saveString = saveString + (SpaceMap.CanShowWormholes() ? "1;" : "0;");
+		saveString = saveString + "0;";
+		saveString = saveString + "0;";
+		saveString = saveString + "0;";
+		saveString = saveString + "0;";
+		int planeIndex = 0;
 		if (planes == null)
 		{
-			text += "0;";
+			saveString += "0;";
 		}
 		else
 		{
-			text = text + planes.Count + ";";
-			for (num = 0; num < planes.Count; num++)
+			saveString = saveString + planes.Count + ";";
+			for (planeIndex = 0; planeIndex < planes.Count; planeIndex++)
 			{
-				text = text + planes[num].GetSaveString() + ";";
+				saveString = saveString + planes[planeIndex].GetSaveString() + ";";
 			}
 		}
-		text = text + FleetManager.GetSaveString() + ";";
-		text = text + LogicManager.GetSaveString() + ";";
-		text = text + DockingPermission.GetSaveString() + ";";
-		text = text + ShopManager.GetSaveString() + ";";
-		text = text + FactoryManager.GetSaveString() + ";";
-		text = text + GoldManager.GetSaveString() + ";";
-		text = text + Relations.GetSaveString() + ";";
-		text = text + Reputation.GetSaveString() + ";";
-		text = text + QuestLog.GetSaveString() + ";";
-		text = text + Quest.GetSaveString() + ";";
-		text = text + CorporateStory.GetSaveString() + ";";
-		text = text + Nations.GetSaveString() + ";";
-		text = text + TransportLines.GetSaveString() + ";";
-		text = text + FleetColor.GetSaveString() + ";";
-		text = text + FleetMapSelection.GetSaveString() + ";";
-		text = text + ExpanseModule.GetSaveString() + ";";
-		text = text + JumpedWormholes.GetSaveString() + ";";
-		text = text + JumpGates.GetSaveString() + ";";
-		text = text + Skills.GetSaveString() + ";";
-		text = text + ProtectFleet.GetSaveString() + ";";
-		text = text + StationsForSell.GetSaveString() + ";";
-		text += War.GetSaveString();
-		return text;
+		saveString = saveString + FleetManager.GetSaveString() + ";";
+		saveString = saveString + LogicManager.GetSaveString() + ";";
+		saveString = saveString + DockingPermission.GetSaveString() + ";";
+		saveString = saveString + ShopManager.GetSaveString() + ";";
+		saveString = saveString + FactoryManager.GetSaveString() + ";";
+		saveString = saveString + GoldManager.GetSaveString() + ";";
+		saveString = saveString + Relations.GetSaveString() + ";";
+		saveString = saveString + Reputation.GetSaveString() + ";";
+		saveString = saveString + QuestLog.GetSaveString() + ";";
+		saveString = saveString + Quest.GetSaveString() + ";";
+		saveString = saveString + CorporateStory.GetSaveString() + ";";
+		saveString = saveString + Nations.GetSaveString() + ";";
+		saveString = saveString + TransportLines.GetSaveString() + ";";
+		saveString = saveString + FleetColor.GetSaveString() + ";";
+		saveString = saveString + FleetMapSelection.GetSaveString() + ";";
+		saveString = saveString + ExpanseModule.GetSaveString() + ";";
+		saveString = saveString + JumpedWormholes.GetSaveString() + ";";
+		saveString = saveString + JumpGates.GetSaveString() + ";";
+		saveString = saveString + Skills.GetSaveString() + ";";
+		saveString = saveString + ProtectFleet.GetSaveString() + ";";
+		saveString = saveString + StationsForSell.GetSaveString() + ";";
+		saveString += War.GetSaveString();
+		return saveString;
 	}
 
 	public void SaveGame()
@@ -871,38 +871,38 @@ public class Player : MonoBehaviour
 			UnityEngine.Debug.LogError("Player.Save wywolany z OnDisable? nie mozna tego robic bo to moze byc wywolane przy quit gdy czesc obiektow juz jest skasowana");
 			return;
 		}
-		string text = "";
+		string previousSave = "";
 		if (SaveWrapper.HasKey(GetSaveKey()))
 		{
-			text = SaveWrapper.GetString(GetSaveKey());
+			previousSave = SaveWrapper.GetString(GetSaveKey());
 		}
-		int num = text.IndexOf("<!SAVE_DATE");
-		int num2 = text.IndexOf("SAVE_DATE!>");
-		if (num >= 0 && num2 >= 0)
+		int start = previousSave.IndexOf("<!SAVE_DATE");
+		int end = previousSave.IndexOf("SAVE_DATE!>");
+		if (start >= 0 && end >= 0)
 		{
-			text = text.Substring(0, num) + text.Substring(num2);
+			previousSave = previousSave.Substring(0, start) + previousSave.Substring(end);
 		}
 		string saveString = GetSaveString();
-		num = saveString.IndexOf("<!SAVE_DATE");
-		num2 = saveString.IndexOf("SAVE_DATE!>");
-		string text2;
-		if (num >= 0 && num2 >= 0)
+		start = saveString.IndexOf("<!SAVE_DATE");
+		end = saveString.IndexOf("SAVE_DATE!>");
+		string currentSave;
+		if (start >= 0 && end >= 0)
 		{
-			text2 = saveString.Substring(0, num) + saveString.Substring(num2);
+			currentSave = saveString.Substring(0, start) + saveString.Substring(end);
 		}
 		else
 		{
-			text2 = saveString;
+			currentSave = saveString;
 		}
-		if (text2 != text)
+		if (currentSave != previousSave)
 		{
 			campaignChangesCounter++;
-			num = num2 + "SAVE_DATE!>|".Length;
-			num2 = saveString.IndexOf('|', num);
-			if (num2 >= 0)
+			start = end + "SAVE_DATE!>|".Length;
+			end = saveString.IndexOf('|', start);
+			if (end >= 0)
 			{
-				text2 = saveString;
-				saveString = saveString.Substring(0, num) + campaignChangesCounter + saveString.Substring(num2);
+				currentSave = saveString;
+				saveString = saveString.Substring(0, start) + campaignChangesCounter + saveString.Substring(end);
 			}
 			RaiseCommonChangesCounter();
 		}
@@ -913,16 +913,16 @@ public class Player : MonoBehaviour
 		}
 		if (!LevelEditor.Project.IsTesting)
 		{
-			int num3 = 0;
-			while (num3 < cdata.startedCampaignsIds.Count)
+			int campaignIndex = 0;
+			while (campaignIndex < cdata.startedCampaignsIds.Count)
 			{
-				if (cdata.startedCampaignsIds[num3] == Campaign.CurrentId)
+				if (cdata.startedCampaignsIds[campaignIndex] == Campaign.CurrentId)
 				{
 					break;
 				}
-				num3++;
+				campaignIndex++;
 			}
-			if (num3 >= cdata.startedCampaignsIds.Count)
+			if (campaignIndex >= cdata.startedCampaignsIds.Count)
 			{
 				cdata.startedCampaignsIds.Add(Campaign.CurrentId);
 			}
@@ -949,33 +949,33 @@ public class Player : MonoBehaviour
 
 	public static bool LoadTestingSave(string s)
 	{
-		string[] array = s.Split(';');
-		int num = 0;
-		if (campaignSaveVer != int.Parse(array[num++]))
+		string[] parts = s.Split(';');
+		int index = 0;
+		if (campaignSaveVer != int.Parse(parts[index++]))
 		{
 			return false;
 		}
-		num++;
-		score = int.Parse(array[num++]);
-		finished = array[num++] != "0";
-		num++;
-		FinishedChapter = int.Parse(array[num++]);
-		num++;
-		num++;
-		num++;
-		num++;
-		num++;
-		num++;
-		num++;
-		num++;
-		num++;
-		num++;
-		num++;
-		num++;
-		int num2 = int.Parse(array[num++]);
-		num += num2;
-		num++;
-		LogicManager.LoadFromString(array[num++], true);
+		index++;
+		score = int.Parse(parts[index++]);
+		finished = parts[index++] != "0";
+		index++;
+		FinishedChapter = int.Parse(parts[index++]);
+		index++;
+		index++;
+		index++;
+		index++;
+		index++;
+		index++;
+		index++;
+		index++;
+		index++;
+		index++;
+		index++;
+		index++;
+		int planeCount = int.Parse(parts[index++]);
+		index += planeCount;
+		index++;
+		LogicManager.LoadFromString(parts[index++], true);
 		return true;
 	}
 
@@ -987,28 +987,28 @@ public class Player : MonoBehaviour
 			return false;
 		}
 		SpaceMap.BuildWorld();
-		string[] array2 = SaveWrapper.GetString(GetSaveKey()).Split(';');
-		int num = 0;
-		if (campaignSaveVer != int.Parse(array2[num++]))
+		string[] parts = SaveWrapper.GetString(GetSaveKey()).Split(';');
+		int index = 0;
+		if (campaignSaveVer != int.Parse(parts[index++]))
 		{
 			return false;
 		}
 		string _name;
 		string _saveVer;
 		string _saveDate;
-		GetSaveInfo2(array2[num++], out campaignSaveUID, out startCampaignSaveAppVersion, out startCampaignSaveDate, out _saveVer, out _saveDate, out campaignChangesCounter, out _name, out var _, out var _, out var _, out var _, out var _);
-		score = int.Parse(array2[num++]);
-		finished = array2[num++] != "0";
-		CurrentChapter = int.Parse(array2[num++]);
-		FinishedChapter = int.Parse(array2[num++]);
-		spacePosition.x = int.Parse(array2[num++]);
-		spacePosition.y = int.Parse(array2[num++]);
-		time = int.Parse(array2[num++]);
-		currentStarSystemID = array2[num++];
-		dockFleetID = array2[num++];
-		tempStorageShipParts = int.Parse(array2[num++]);
-		Tutorial.SetStep(int.Parse(array2[num++]));
-		if (array2[num++] == "1")
+		GetSaveInfo2(parts[index++], out campaignSaveUID, out startCampaignSaveAppVersion, out startCampaignSaveDate, out _saveVer, out _saveDate, out campaignChangesCounter, out _name, out var _, out var _, out var _, out var _, out var _);
+		score = int.Parse(parts[index++]);
+		finished = parts[index++] != "0";
+		CurrentChapter = int.Parse(parts[index++]);
+		FinishedChapter = int.Parse(parts[index++]);
+		spacePosition.x = int.Parse(parts[index++]);
+		spacePosition.y = int.Parse(parts[index++]);
+		time = int.Parse(parts[index++]);
+		currentStarSystemID = parts[index++];
+		dockFleetID = parts[index++];
+		tempStorageShipParts = int.Parse(parts[index++]);
+		Tutorial.SetStep(int.Parse(parts[index++]));
+		if (parts[index++] == "1")
 		{
 			SpaceMap.ShowWormholes();
 		}
@@ -1016,48 +1016,48 @@ public class Player : MonoBehaviour
 		{
 			SpaceMap.HideWormholes();
 		}
-		num++;
-		num++;
-		num++;
-		num++;
-		int num2 = int.Parse(array2[num++]);
-		if (num2 > 0)
+		index++;
+		index++;
+		index++;
+		index++;
+		int planeCount = int.Parse(parts[index++]);
+		if (planeCount > 0)
 		{
-			planes = new List<PlayerShip>(num2);
-			for (int i = 0; i < num2; i++)
+			planes = new List<PlayerShip>(planeCount);
+			for (int i = 0; i < planeCount; i++)
 			{
 				PlayerShip playerShip = new PlayerShip();
-				playerShip.LoadFromString(array2[num++]);
+				playerShip.LoadFromString(parts[index++]);
 				planes.Add(playerShip);
 			}
 		}
-		FleetManager.LoadFromString(array2[num++]);
-		LogicManager.LoadFromString(array2[num++]);
-		DockingPermission.LoadFromString(array2[num++]);
-		ShopManager.LoadFromString(array2[num++]);
-		FactoryManager.LoadFromString(array2[num++]);
-		GoldManager.LoadFromString(array2[num++]);
-		Relations.LoadFromString(array2[num++]);
-		Reputation.LoadFromString(array2[num++]);
-		QuestLog.LoadFromString(array2[num++]);
-		Quest.LoadFromString(array2[num++]);
-		CorporateStory.LoadFromString(array2[num++]);
-		Nations.LoadFromString(array2[num++]);
-		TransportLines.LoadFromString(array2[num++]);
-		FleetColor.LoadFromString(array2[num++]);
-		FleetMapSelection.LoadFromString(array2[num++]);
-		ExpanseModule.LoadFromString(array2[num++]);
-		JumpedWormholes.LoadFromString(array2[num++]);
-		JumpGates.LoadFromString(array2[num++]);
-		Skills.LoadFromString(array2[num++]);
-		ProtectFleet.LoadFromString(array2[num++]);
-		StationsForSell.LoadFromString(array2[num++]);
-		if (num == array2.Length)
+		FleetManager.LoadFromString(parts[index++]);
+		LogicManager.LoadFromString(parts[index++]);
+		DockingPermission.LoadFromString(parts[index++]);
+		ShopManager.LoadFromString(parts[index++]);
+		FactoryManager.LoadFromString(parts[index++]);
+		GoldManager.LoadFromString(parts[index++]);
+		Relations.LoadFromString(parts[index++]);
+		Reputation.LoadFromString(parts[index++]);
+		QuestLog.LoadFromString(parts[index++]);
+		Quest.LoadFromString(parts[index++]);
+		CorporateStory.LoadFromString(parts[index++]);
+		Nations.LoadFromString(parts[index++]);
+		TransportLines.LoadFromString(parts[index++]);
+		FleetColor.LoadFromString(parts[index++]);
+		FleetMapSelection.LoadFromString(parts[index++]);
+		ExpanseModule.LoadFromString(parts[index++]);
+		JumpedWormholes.LoadFromString(parts[index++]);
+		JumpGates.LoadFromString(parts[index++]);
+		Skills.LoadFromString(parts[index++]);
+		ProtectFleet.LoadFromString(parts[index++]);
+		StationsForSell.LoadFromString(parts[index++]);
+		if (index == parts.Length)
 		{
 			initialized = true;
 			return true;
 		}
-		War.LoadFromString(array2[num++]);
+		War.LoadFromString(parts[index++]);
 		initialized = true;
 		return true;
 	}
@@ -1223,28 +1223,28 @@ public class Player : MonoBehaviour
 		_cloudSaveUserID = 0u;
 		_changesCounter = 0;
 		_deviceModel = "";
-		string[] array = commonSave.Split(';');
-		if (array.Length < 10)
+		string[] parts = commonSave.Split(';');
+		if (parts.Length < 10)
 		{
 			return;
 		}
-		int num = 0;
-		if (commonSaveVer != int.Parse(array[num++]))
+		int index = 0;
+		if (commonSaveVer != int.Parse(parts[index++]))
 		{
 			return;
 		}
-		_commonSaveUID = uint.Parse(array[num++]);
-		_cloudSaveUserID = uint.Parse(array[num++]);
-		num++;
-		num++;
-		num++;
-		num++;
-		string[] array2 = array[num++].Split('|');
-		if (array2.Length != 0)
+		_commonSaveUID = uint.Parse(parts[index++]);
+		_cloudSaveUserID = uint.Parse(parts[index++]);
+		index++;
+		index++;
+		index++;
+		index++;
+		string[] systemInfo = parts[index++].Split('|');
+		if (systemInfo.Length != 0)
 		{
-			_deviceModel = array2[0];
+			_deviceModel = systemInfo[0];
 		}
-		_changesCounter = int.Parse(array[num++]);
+		_changesCounter = int.Parse(parts[index++]);
 	}
 
 	private static void LoadCommon()
@@ -1380,23 +1380,23 @@ public class Player : MonoBehaviour
 		LoadCommon();
 		for (int i = 0; i < cdata.editorCampaignsIds.Count; i++)
 		{
-			string text = "LEP" + cdata.editorCampaignsIds[i];
-			if (SaveWrapper.HasKey(text))
+			string projectKey = "LEP" + cdata.editorCampaignsIds[i];
+			if (SaveWrapper.HasKey(projectKey))
 			{
-				SaveWrapper.DeleteKey(text);
+				SaveWrapper.DeleteKey(projectKey);
 			}
-			text += "_CHANGES";
-			if (SaveWrapper.HasKey(text))
+			projectKey += "_CHANGES";
+			if (SaveWrapper.HasKey(projectKey))
 			{
-				SaveWrapper.DeleteKey(text);
+				SaveWrapper.DeleteKey(projectKey);
 			}
 		}
 		for (int j = 0; j < cdata.downloadedCampaignsIds.Count; j++)
 		{
-			string text2 = "LEP" + cdata.downloadedCampaignsIds[j];
-			if (SaveWrapper.HasKey(text2))
+			string projectKey = "LEP" + cdata.downloadedCampaignsIds[j];
+			if (SaveWrapper.HasKey(projectKey))
 			{
-				SaveWrapper.DeleteKey(text2);
+				SaveWrapper.DeleteKey(projectKey);
 			}
 		}
 		if (SaveWrapper.HasKey(GetCommonSaveKey()))
@@ -1642,17 +1642,17 @@ public class Player : MonoBehaviour
 		cloudSave_Saves.AddSave(CloudSave_Game.gameplaySaveName, ExportGameplayCloudSave());
 		for (int i = 0; i < cdata.editorCampaignsIds.Count; i++)
 		{
-			string text = "LEP" + cdata.editorCampaignsIds[i];
-			if (SaveWrapper.HasKey(text))
+			string projectKey = "LEP" + cdata.editorCampaignsIds[i];
+			if (SaveWrapper.HasKey(projectKey))
 			{
 				List<KeyValuePair<string, string>> saveCloudProperties = LevelEditor.ProjectUtility.GetSaveCloudProperties(cdata.editorCampaignsIds[i]);
-				cloudSave_Saves.AddSave(text, SaveWrapper.GetString(text), saveCloudProperties);
+				cloudSave_Saves.AddSave(projectKey, SaveWrapper.GetString(projectKey), saveCloudProperties);
 			}
-			text += "_CHANGES";
-			if (SaveWrapper.HasKey(text))
+			projectKey += "_CHANGES";
+			if (SaveWrapper.HasKey(projectKey))
 			{
 				List<KeyValuePair<string, string>> saveCloudProperties2 = LevelEditor.ProjectUtility.GetSaveCloudProperties(cdata.editorCampaignsIds[i] + "_CHANGES");
-				cloudSave_Saves.AddSave(text, SaveWrapper.GetString(text), saveCloudProperties2);
+				cloudSave_Saves.AddSave(projectKey, SaveWrapper.GetString(projectKey), saveCloudProperties2);
 			}
 		}
 		return cloudSave_Saves;
@@ -1662,21 +1662,21 @@ public class Player : MonoBehaviour
 	{
 		JSON.JSONObject jSONObject = new JSON.JSONObject(JSON.JSONObject.Type.OBJECT);
 		LoadCommon();
-		string text;
+		string commonSave;
 		if (SaveWrapper.HasKey(GetCommonSaveKey()))
 		{
-			text = SaveWrapper.GetString(GetCommonSaveKey());
-			if (GetSaveCloudUserId(text) == 0 && CloudSave_UserSession.logged_account_id != 0)
+			commonSave = SaveWrapper.GetString(GetCommonSaveKey());
+			if (GetSaveCloudUserId(commonSave) == 0 && CloudSave_UserSession.logged_account_id != 0)
 			{
 				SaveCommon();
 			}
-			text = SaveWrapper.GetString(GetCommonSaveKey());
+			commonSave = SaveWrapper.GetString(GetCommonSaveKey());
 		}
 		else
 		{
-			text = GetCommonSaveString(emptySaveUID: true);
+			commonSave = GetCommonSaveString(emptySaveUID: true);
 		}
-		jSONObject.AddField("common", text);
+		jSONObject.AddField("common", commonSave);
 		for (int i = 0; i < cdata.startedCampaignsIds.Count; i++)
 		{
 			string saveKey = GetSaveKey(cdata.startedCampaignsIds[i]);
@@ -1687,11 +1687,11 @@ public class Player : MonoBehaviour
 		}
 		for (int i = 0; i < cdata.downloadedCampaignsIds.Count; i++)
 		{
-			string text2 = "LEP" + cdata.downloadedCampaignsIds[i];
-			if (SaveWrapper.HasKey(text2))
+			string projectKey = "LEP" + cdata.downloadedCampaignsIds[i];
+			if (SaveWrapper.HasKey(projectKey))
 			{
-				string val = CloudSave_Utils.EncodeBase64(SaveWrapper.GetString(text2));
-				jSONObject.AddField(text2, val);
+				string val = CloudSave_Utils.EncodeBase64(SaveWrapper.GetString(projectKey));
+				jSONObject.AddField(projectKey, val);
 			}
 		}
 		return jSONObject.Print();
@@ -1713,24 +1713,24 @@ public class Player : MonoBehaviour
 		Dictionary<string, string> dictionary2 = new Dictionary<string, string>();
 		for (int i = 0; i < cdata.downloadedCampaignsIds.Count; i++)
 		{
-			string text = "LEP" + cdata.downloadedCampaignsIds[i];
-			if (SaveWrapper.HasKey(text))
+			string projectKey = "LEP" + cdata.downloadedCampaignsIds[i];
+			if (SaveWrapper.HasKey(projectKey))
 			{
-				dictionary2.Add(cdata.downloadedCampaignsIds[i], SaveWrapper.GetString(text));
+				dictionary2.Add(cdata.downloadedCampaignsIds[i], SaveWrapper.GetString(projectKey));
 			}
 		}
 		Dictionary<string, string> dictionary3 = new Dictionary<string, string>();
 		for (int i = 0; i < cdata.editorCampaignsIds.Count; i++)
 		{
-			string text2 = "LEP" + cdata.editorCampaignsIds[i];
-			if (SaveWrapper.HasKey(text2))
+			string projectKey = "LEP" + cdata.editorCampaignsIds[i];
+			if (SaveWrapper.HasKey(projectKey))
 			{
-				dictionary3.Add(cdata.editorCampaignsIds[i], SaveWrapper.GetString(text2));
+				dictionary3.Add(cdata.editorCampaignsIds[i], SaveWrapper.GetString(projectKey));
 			}
-			text2 += "_CHANGES";
-			if (SaveWrapper.HasKey(text2))
+			projectKey += "_CHANGES";
+			if (SaveWrapper.HasKey(projectKey))
 			{
-				dictionary3.Add(cdata.editorCampaignsIds[i] + "_CHANGES", SaveWrapper.GetString(text2));
+				dictionary3.Add(cdata.editorCampaignsIds[i] + "_CHANGES", SaveWrapper.GetString(projectKey));
 			}
 		}
 		
@@ -1761,13 +1761,13 @@ public class Player : MonoBehaviour
 		for (int i = 0; i < cdata.startedCampaignsIds.Count; i++)
 		{
 			string saveKey2 = GetSaveKey(cdata.startedCampaignsIds[i]);
-			uint num = 0u;
-			int num2 = 0;
+			uint saveUID = 0u;
+			int changesCounter = 0;
 			if (SaveWrapper.HasKey(saveKey2))
 			{
-				GetSaveInfo(SaveWrapper.GetString(saveKey2), out num, out num2);
+				GetSaveInfo(SaveWrapper.GetString(saveKey2), out saveUID, out changesCounter);
 			}
-			dictionary5.Add(cdata.startedCampaignsIds[i], new ValStringUIntInt(cdata.startedCampaignsIds[i], num, num2));
+			dictionary5.Add(cdata.startedCampaignsIds[i], new ValStringUIntInt(cdata.startedCampaignsIds[i], saveUID, changesCounter));
 		}
 		if (commonData.cloudSaveUserID != cdata.cloudSaveUserID || commonData.commonSaveUID != cdata.commonSaveUID)
 		{
@@ -1793,12 +1793,12 @@ public class Player : MonoBehaviour
 			}
 			else
 			{
-				int num3 = 0;
-				while (num3 < cdata.deletedCampaignsSavesUIDs.Count && (!(cdata.deletedCampaignsSavesUIDs[num3].sval == item2.Value.sval) || cdata.deletedCampaignsSavesUIDs[num3].uval != item2.Value.uval))
+				int deletedIndex = 0;
+				while (deletedIndex < cdata.deletedCampaignsSavesUIDs.Count && (!(cdata.deletedCampaignsSavesUIDs[deletedIndex].sval == item2.Value.sval) || cdata.deletedCampaignsSavesUIDs[deletedIndex].uval != item2.Value.uval))
 				{
-					num3++;
+					deletedIndex++;
 				}
-				if (num3 >= cdata.deletedCampaignsSavesUIDs.Count)
+				if (deletedIndex >= cdata.deletedCampaignsSavesUIDs.Count)
 				{
 					if (IsTypeDownloadedSocialCampaignId(item2.Key))
 					{
@@ -1824,17 +1824,17 @@ public class Player : MonoBehaviour
 		}
 		for (int i = 0; i < commonData.editorCampaignsIds.Count; i++)
 		{
-			int num4 = 0;
-			while (num4 < cdata.editorCampaignsIds.Count && !(commonData.editorCampaignsIds[i] == cdata.editorCampaignsIds[num4]))
+			int editorIndex = 0;
+			while (editorIndex < cdata.editorCampaignsIds.Count && !(commonData.editorCampaignsIds[i] == cdata.editorCampaignsIds[editorIndex]))
 			{
-				num4++;
+				editorIndex++;
 			}
-			if (num4 >= cdata.editorCampaignsIds.Count)
+			if (editorIndex >= cdata.editorCampaignsIds.Count)
 			{
-				for (num4 = 0; num4 < cdata.deletedEditorCampaignsIds.Count && !(commonData.editorCampaignsIds[i] == cdata.deletedEditorCampaignsIds[num4]); num4++)
+				for (editorIndex = 0; editorIndex < cdata.deletedEditorCampaignsIds.Count && !(commonData.editorCampaignsIds[i] == cdata.deletedEditorCampaignsIds[editorIndex]); editorIndex++)
 				{
 				}
-				if (num4 >= cdata.deletedEditorCampaignsIds.Count && dictionary3.ContainsKey(commonData.editorCampaignsIds[i]))
+				if (editorIndex >= cdata.deletedEditorCampaignsIds.Count && dictionary3.ContainsKey(commonData.editorCampaignsIds[i]))
 				{
 					cdata.editorCampaignsIds.Add(commonData.editorCampaignsIds[i]);
 					SaveWrapper.SetString("LEP" + commonData.editorCampaignsIds[i], dictionary3[commonData.editorCampaignsIds[i]]);
@@ -1894,17 +1894,17 @@ public class Player : MonoBehaviour
 	public static void ImportGameplayCloudSave(string cloudSave)
 	{
 		JSON.JSONObject jSONObject = new JSON.JSONObject(cloudSave);
-		string value = "";
-		jSONObject.GetField(ref value, "common");
-		SaveWrapper.SetString(GetCommonSaveKey(), value);
+		string commonSave = "";
+		jSONObject.GetField(ref commonSave, "common");
+		SaveWrapper.SetString(GetCommonSaveKey(), commonSave);
 		for (int i = 0; i < jSONObject.keys.Count; i++)
 		{
 			if (jSONObject.keys[i].StartsWith("LEP"))
 			{
-				string value2 = "";
-				jSONObject.GetField(ref value2, jSONObject.keys[i]);
-				string value3 = CloudSave_Utils.DecodeBase64(value2);
-				SaveWrapper.SetString(jSONObject.keys[i], value3);
+				string encodedProject = "";
+				jSONObject.GetField(ref encodedProject, jSONObject.keys[i]);
+				string decodedProject = CloudSave_Utils.DecodeBase64(encodedProject);
+				SaveWrapper.SetString(jSONObject.keys[i], decodedProject);
 			}
 		}
 		SaveWrapper.Save();
@@ -1915,9 +1915,9 @@ public class Player : MonoBehaviour
 			string saveKey = GetSaveKey(cdata.startedCampaignsIds[j]);
 			if ((bool)jSONObject.GetField(saveKey))
 			{
-				string value4 = "";
-				jSONObject.GetField(ref value4, saveKey);
-				SaveWrapper.SetString(saveKey, value4);
+				string campaignSave = "";
+				jSONObject.GetField(ref campaignSave, saveKey);
+				SaveWrapper.SetString(saveKey, campaignSave);
 			}
 			else
 			{
@@ -1954,94 +1954,94 @@ public class Player : MonoBehaviour
 	public static string GetSavePreview(CloudSave_Saves saves, bool includeDevice)
 	{
 		JSON.JSONObject jSONObject = new JSON.JSONObject(saves.GetSave(CloudSave_Game.gameplaySaveName));
-		string value = "";
-		jSONObject.GetField(ref value, "common");
-		GetCommonSaveInfo(value, out var _, out var _cloudSaveUserID, out var _changesCounter, out var _deviceModel);
-		List<string> list = new List<string>();
-		List<long> list2 = new List<long>();
+		string commonSave = "";
+		jSONObject.GetField(ref commonSave, "common");
+		GetCommonSaveInfo(commonSave, out var _, out var _cloudSaveUserID, out var _changesCounter, out var _deviceModel);
+		List<string> entries = new List<string>();
+		List<long> entryGuids = new List<long>();
 		for (int i = 0; i < jSONObject.Count; i++)
 		{
 			if (jSONObject.keys[i].StartsWith("SaveLogic_"))
 			{
-				string text = jSONObject.keys[i].Substring("SaveLogic_".Length);
-				string value2 = "";
-				jSONObject.GetField(ref value2, jSONObject.keys[i]);
-				GetSaveInfo(value2, out var _name, out var _, out var _time);
-				if (!IsTypeDownloadedSocialCampaignId(text))
+				string campaignId = jSONObject.keys[i].Substring("SaveLogic_".Length);
+				string campaignSave = "";
+				jSONObject.GetField(ref campaignSave, jSONObject.keys[i]);
+				GetSaveInfo(campaignSave, out var _name, out var _, out var _time);
+				if (!IsTypeDownloadedSocialCampaignId(campaignId))
 				{
-					string name = CampaignLocalization.GetName(text);
+					string name = CampaignLocalization.GetName(campaignId);
 					if (name.Length > 0)
 					{
 						_name = name;
 					}
 				}
-				GetCampaignCloudGuid(text, out var guid);
+				GetCampaignCloudGuid(campaignId, out var guid);
 				if (guid < 0)
 				{
 					guid = -guid;
 				}
 				int org = 0;
-				for (; org < list2.Count; org++)
+				for (; org < entryGuids.Count; org++)
 				{
-					if (guid < list2[org])
+					if (guid < entryGuids[org])
 					{
 						break;
 					}
 				}
-				list.Insert(org, _name + "\n" + MapText.GetDayTimeText(_time));
-				list2.Insert(org, guid);
+				entries.Insert(org, _name + "\n" + MapText.GetDayTimeText(_time));
+				entryGuids.Insert(org, guid);
 			}
 		}
-		string text2;
-		if (list.Count == 0)
+		string preview;
+		if (entries.Count == 0)
 		{
-			text2 = (includeDevice ? _deviceModel : "") + "\n\n" + Trl.Get("tCloudInfoNoCampaigns");
+			preview = (includeDevice ? _deviceModel : "") + "\n\n" + Trl.Get("tCloudInfoNoCampaigns");
 		}
 		else
 		{
-			text2 = (includeDevice ? (_deviceModel + "\n\n") : "");
-			for (int j = 0; j < list.Count; j++)
+			preview = (includeDevice ? (_deviceModel + "\n\n") : "");
+			for (int j = 0; j < entries.Count; j++)
 			{
 				if (j > 0)
 				{
-					text2 += "\n\n";
+					preview += "\n\n";
 				}
-				text2 += list[j];
+				preview += entries[j];
 			}
 		}
-		return text2;
+		return preview;
 	}
 
 	public static CloudSave_GameInterface.CompareSaveResult CompareSave(CloudSave_Saves saves1, CloudSave_Saves saves2)
 	{
-		string text = saves1.GetSave(CloudSave_Game.gameplaySaveName);
-		string text2 = saves2.GetSave(CloudSave_Game.gameplaySaveName);
-		text = text.Trim();
-		text2 = text2.Trim();
-		if (text == text2)
+		string gameplaySave1 = saves1.GetSave(CloudSave_Game.gameplaySaveName);
+		string gameplaySave2 = saves2.GetSave(CloudSave_Game.gameplaySaveName);
+		gameplaySave1 = gameplaySave1.Trim();
+		gameplaySave2 = gameplaySave2.Trim();
+		if (gameplaySave1 == gameplaySave2)
 		{
 			return CloudSave_GameInterface.CompareSaveResult.Equal;
 		}
-		if (text.Length == 0)
+		if (gameplaySave1.Length == 0)
 		{
-			if (text2.Length > 0)
+			if (gameplaySave2.Length > 0)
 			{
 				return CloudSave_GameInterface.CompareSaveResult.Worse;
 			}
 			return CloudSave_GameInterface.CompareSaveResult.Equal;
 		}
-		if (text2.Length == 0)
+		if (gameplaySave2.Length == 0)
 		{
 			return CloudSave_GameInterface.CompareSaveResult.Better;
 		}
-		JSON.JSONObject jSONObject = new JSON.JSONObject(text);
-		string value = "";
-		jSONObject.GetField(ref value, "common");
-		GetCommonSaveInfo(value, out var _commonSaveUID, out var _cloudSaveUserID, out var _changesCounter, out var _deviceModel);
-		JSON.JSONObject jSONObject2 = new JSON.JSONObject(text2);
-		string value2 = "";
-		jSONObject2.GetField(ref value2, "common");
-		GetCommonSaveInfo(value2, out var _commonSaveUID2, out var _cloudSaveUserID2, out var _changesCounter2, out var _deviceModel2);
+		JSON.JSONObject jSONObject = new JSON.JSONObject(gameplaySave1);
+		string commonSave1 = "";
+		jSONObject.GetField(ref commonSave1, "common");
+		GetCommonSaveInfo(commonSave1, out var _commonSaveUID, out var _cloudSaveUserID, out var _changesCounter, out var _deviceModel);
+		JSON.JSONObject jSONObject2 = new JSON.JSONObject(gameplaySave2);
+		string commonSave2 = "";
+		jSONObject2.GetField(ref commonSave2, "common");
+		GetCommonSaveInfo(commonSave2, out var _commonSaveUID2, out var _cloudSaveUserID2, out var _changesCounter2, out var _deviceModel2);
 		if (_cloudSaveUserID != 0 && _cloudSaveUserID2 != 0 && _cloudSaveUserID != _cloudSaveUserID2)
 		{
 			return CloudSave_GameInterface.CompareSaveResult.ConflictPlayers;
@@ -2058,33 +2058,33 @@ public class Player : MonoBehaviour
 			}
 			return CloudSave_GameInterface.CompareSaveResult.Conflict;
 		}
-		Dictionary<string, ValStringUIntInt> dictionary = new Dictionary<string, ValStringUIntInt>();
+		Dictionary<string, ValStringUIntInt> campaigns1 = new Dictionary<string, ValStringUIntInt>();
 		for (int i = 0; i < jSONObject.Count; i++)
 		{
 			if (jSONObject.keys[i].StartsWith("SaveLogic_"))
 			{
 				string key = jSONObject.keys[i].Substring("SaveLogic_".Length);
-				string value3 = "";
-				jSONObject.GetField(ref value3, jSONObject.keys[i]);
-				GetSaveInfo(value3, out var _saveUID, out var _changesCounter3);
-				dictionary.Add(key, new ValStringUIntInt(key, _saveUID, _changesCounter3));
+				string campaignSave1 = "";
+				jSONObject.GetField(ref campaignSave1, jSONObject.keys[i]);
+				GetSaveInfo(campaignSave1, out var _saveUID, out var _changesCounter3);
+				campaigns1.Add(key, new ValStringUIntInt(key, _saveUID, _changesCounter3));
 			}
 		}
-		Dictionary<string, ValStringUIntInt> dictionary2 = new Dictionary<string, ValStringUIntInt>();
+		Dictionary<string, ValStringUIntInt> campaigns2 = new Dictionary<string, ValStringUIntInt>();
 		for (int i = 0; i < jSONObject2.Count; i++)
 		{
 			if (jSONObject2.keys[i].StartsWith("SaveLogic_"))
 			{
 				string key2 = jSONObject2.keys[i].Substring("SaveLogic_".Length);
-				string value4 = "";
-				jSONObject2.GetField(ref value4, jSONObject2.keys[i]);
-				GetSaveInfo(value4, out var _saveUID2, out var _changesCounter4);
-				dictionary2.Add(key2, new ValStringUIntInt(key2, _saveUID2, _changesCounter4));
+				string campaignSave2 = "";
+				jSONObject2.GetField(ref campaignSave2, jSONObject2.keys[i]);
+				GetSaveInfo(campaignSave2, out var _saveUID2, out var _changesCounter4);
+				campaigns2.Add(key2, new ValStringUIntInt(key2, _saveUID2, _changesCounter4));
 			}
 		}
-		foreach (KeyValuePair<string, ValStringUIntInt> item in dictionary)
+		foreach (KeyValuePair<string, ValStringUIntInt> item in campaigns1)
 		{
-			if (dictionary2.ContainsKey(item.Key) && dictionary2[item.Key].uval != dictionary[item.Key].uval)
+			if (campaigns2.ContainsKey(item.Key) && campaigns2[item.Key].uval != campaigns1[item.Key].uval)
 			{
 				return CloudSave_GameInterface.CompareSaveResult.Conflict;
 			}
@@ -2136,13 +2136,13 @@ public class Player : MonoBehaviour
 
 	public static int GetShipsNumInCurrentFleet()
 	{
-		int num = 0;
+		int shipCount = 0;
 		foreach (PlayerShip plane in planes)
 		{
 			if (plane.dockFleetID == dockFleetID)
-				num++;
+				shipCount++;
 		}
-		return num;
+		return shipCount;
 	}
 
 
@@ -2344,13 +2344,13 @@ public class Player : MonoBehaviour
 	{
 		dockFleetID = "";
 		spacePosition = fleet.GetPosition();
-		int num = planes.Count;
+		int planeIndex = planes.Count;
 		int flying = 0;
-		while (num-- > 0)
+		while (planeIndex-- > 0)
 		{
-			if (planes[num].state == 1)
+			if (planes[planeIndex].state == 1)
 			{
-				planes[num].Jump();
+				planes[planeIndex].Jump();
 				flying ++;
 			}
 		}
@@ -2468,17 +2468,17 @@ public class Player : MonoBehaviour
 			return new List<string>();
 		}
 		LoadCommon();
-		bool flag = false;
+		bool removedAny = false;
 		for (int i = 0; i < cdata.editorCampaignsIds.Count; i++)
 		{
 			if (!SaveWrapper.HasKey("LEP" + cdata.editorCampaignsIds[i]))
 			{
 				cdata.editorCampaignsIds.RemoveAt(i);
-				flag = true;
+				removedAny = true;
 				i--;
 			}
 		}
-		if (flag)
+		if (removedAny)
 		{
 			RaiseCommonChangesCounter();
 			SaveCommon();
@@ -2489,10 +2489,10 @@ public class Player : MonoBehaviour
 	public static void AddDownloadedSocialCampaign(long guid, string save)
 	{
 		LoadCommon();
-		string text = "Social__" + guid;
-		RemoveDownloadedSocialCampaignId(text);
-		cdata.downloadedCampaignsIds.Add(text);
-		SaveWrapper.SetString("LEP" + text, save);
+		string campaignId = "Social__" + guid;
+		RemoveDownloadedSocialCampaignId(campaignId);
+		cdata.downloadedCampaignsIds.Add(campaignId);
+		SaveWrapper.SetString("LEP" + campaignId, save);
 		SaveWrapper.Save();
 		RaiseCommonChangesCounter();
 		SaveCommon();
@@ -2502,10 +2502,10 @@ public class Player : MonoBehaviour
 	public static bool IsDownloadedSocialCampaignAdded(long guid)
 	{
 		LoadCommon();
-		string item = "Social__" + guid;
+		string campaignId = "Social__" + guid;
 		for (int i = 0; i < cdata.downloadedCampaignsIds.Count; i++)
 		{
-			if (cdata.downloadedCampaignsIds[i] == item)
+			if (cdata.downloadedCampaignsIds[i] == campaignId)
 			{
 				return true;
 			}
@@ -2543,17 +2543,17 @@ public class Player : MonoBehaviour
 			return new List<string>();
 		}
 		LoadCommon();
-		bool flag = false;
+		bool removedAny = false;
 		for (int i = 0; i < cdata.downloadedCampaignsIds.Count; i++)
 		{
 			if (!SaveWrapper.HasKey("LEP" + cdata.downloadedCampaignsIds[i]))
 			{
 				cdata.downloadedCampaignsIds.RemoveAt(i);
-				flag = true;
+				removedAny = true;
 				i--;
 			}
 		}
-		if (flag)
+		if (removedAny)
 		{
 			RaiseCommonChangesCounter();
 			SaveCommon();

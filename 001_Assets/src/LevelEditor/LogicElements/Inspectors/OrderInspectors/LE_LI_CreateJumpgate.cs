@@ -90,42 +90,42 @@ namespace LevelEditor
             }
             tmPrice.text = action.price.ToString();
             tmPercent.text = action.percent.ToString() + "%";
-            int num = 0;
-            int num2 = 0;
+            int currentValue = 0;
+            int maxValue = 0;
             if (mode == AddMode.Price)
             {
-                num = action.price;
-                num2 = int.MaxValue;
+                currentValue = action.price;
+                maxValue = int.MaxValue;
             }
             else if (mode == AddMode.Percent)
             {
-                num = action.percent;
-                num2 = 100;
+                currentValue = action.percent;
+                maxValue = 100;
             }
             for (int i = 0; i < btnSubs.Length; i++)
             {
-                btnSubs[i].Toggle(num > 0);
+                btnSubs[i].Toggle(currentValue > 0);
             }
             for (int j = 0; j < btnAdds.Length; j++)
             {
-                btnAdds[j].Toggle(num < num2);
+                btnAdds[j].Toggle(currentValue < maxValue);
             }
         }
 
         private string[] GetJumpgateName()
         {
             StarSystem starSystem = SpaceMap.GetStarSystem("S" + ((ILogicLocalizable)action).SystemID);
-            string myName = starSystem.GetMyName();
+            string systemName = starSystem.GetMyName();
             Wormhole wormhole = SpaceMap.GetWormhole(starSystem.id, action.createAtLocation);
             if (wormhole == null)
             {
                 return new string[0];
             }
-            string myName2 = (wormhole.system_A_ID != starSystem.id) ? SpaceMap.GetStarSystem(wormhole.system_A_ID).GetMyName() : SpaceMap.GetStarSystem(wormhole.system_B_ID).GetMyName();
+            string otherSystemName = (wormhole.system_A_ID != starSystem.id) ? SpaceMap.GetStarSystem(wormhole.system_A_ID).GetMyName() : SpaceMap.GetStarSystem(wormhole.system_B_ID).GetMyName();
             return new string[]
             {
-            myName,
-            myName2
+            systemName,
+            otherSystemName
             };
         }
 

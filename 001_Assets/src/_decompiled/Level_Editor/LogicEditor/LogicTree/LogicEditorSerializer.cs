@@ -250,8 +250,8 @@ public static class LogicEditorSerializer
 
 	private static string DebugNode(NodeData data)
 	{
-		string text = ((data.type == Node.Type.Action) ? $"{actions[data.typeId].Name}" : ((LogicCondition.eCondition)data.typeId).ToString());
-		return $"{data.id} nodetype {data.type} type {text} merged? {data.merged} branched? {data.branched} created node: {data.createdNode} prev: {data.prev.Count} next: {data.next.Count}";
+		string typeName = ((data.type == Node.Type.Action) ? $"{actions[data.typeId].Name}" : ((LogicCondition.eCondition)data.typeId).ToString());
+		return $"{data.id} nodetype {data.type} type {typeName} merged? {data.merged} branched? {data.branched} created node: {data.createdNode} prev: {data.prev.Count} next: {data.next.Count}";
 	}
 
 	private static void DebugPrevNodesOf(NodeData[] data, NodeData node)
@@ -277,11 +277,11 @@ public static class LogicEditorSerializer
 
 	private static void CreateBaseNations(Transform holder)
 	{
-		GameObject gameObject = new GameObject("Nations");
-		LogicNode logicNode = gameObject.AddComponent<LogicNode>();
+		GameObject nationsObject = new GameObject("Nations");
+		LogicNode logicNode = nationsObject.AddComponent<LogicNode>();
 		logicNode.isActive = true;
 		logicNode.id = -1000;
-		gameObject.transform.parent = holder;
+		nationsObject.transform.parent = holder;
 		for (int i = 0; i < 13; i++)
 		{
 			for (int other = i; other >= 0; other--)
@@ -709,11 +709,11 @@ public static class LogicEditorSerializer
 
 	private static void LoadNodeData(JSONObject node, ILogicNodeSerializable serializable)
 	{
-		string text = "";
-		node.GetField(ref text, "s");
-		if (!string.IsNullOrEmpty(text))
+		string serializedData = "";
+		node.GetField(ref serializedData, "s");
+		if (!string.IsNullOrEmpty(serializedData))
 		{
-			serializable.Load(text);
+			serializable.Load(serializedData);
 		}
 	}
 
@@ -771,11 +771,11 @@ public static class LogicEditorSerializer
 			}
 			if (serializable != null)
 			{
-				string text = "";
-				nodeSaves[j].GetField(ref text, "s");
-				if (!string.IsNullOrEmpty(text))
+				string serializedData = "";
+				nodeSaves[j].GetField(ref serializedData, "s");
+				if (!string.IsNullOrEmpty(serializedData))
 				{
-					serializable.Load(text);
+					serializable.Load(serializedData);
 				}
 			}
 			if (logicAction != null && logicAction is ILogicIdentifiable item)

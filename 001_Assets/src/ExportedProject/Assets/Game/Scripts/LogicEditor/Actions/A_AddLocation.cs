@@ -32,9 +32,9 @@ public class A_AddLocation : MonoBehaviour, ILogicAction, ILogicEntity, ILogicNo
     {
         string s = "";
 
-		string s1 = LogicManager.CheckData_ID(id);
-		if (s1.Length > 0)
-			s += (s.Length > 0 ? "\n" : "") + s1;
+		string idError = LogicManager.CheckData_ID(id);
+		if (idError.Length > 0)
+			s += (s.Length > 0 ? "\n" : "") + idError;
 
 		if (string.IsNullOrEmpty(parentLocationID))
 			s += (s.Length > 0 ? "\n" : "") + Trl.Get("tEditorError_NotAssignedLocation");
