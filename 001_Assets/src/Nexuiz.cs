@@ -37,11 +37,11 @@ public class TransactionWindow : MonoBehaviour
 
 		if (demand == null)
 		{
-			demand = new int[15];
+			demand = new int[(int)eWare.num];
 		}
 		if (production == null)
 		{
-			production = new int[15];
+			production = new int[(int)eWare.num];
 		}
 
 		FactoryManager.FillDemandArray(Player.GetDockFleetID(), ref production, ref demand);
@@ -97,7 +97,7 @@ public class TransactionWindow : MonoBehaviour
 		upArrow.SetActive(false);
 		downArrow.SetActive(false);
 
-		int num = 10;
+		int stockAmount = 10;
 		bool bad = false;
 		bool otherworldlyTooLow = false;
 		if (from.IsShipOrPlayerBase())
@@ -111,8 +111,8 @@ public class TransactionWindow : MonoBehaviour
 			else
 			{
 				buttonText.text = Trl.Get("tSell_CTA");
-				num = Mathf.Max(0, to.shop.GetNum(wareID));
-				sPrice = Ware.GetPrice(wareID, num);
+				stockAmount = Mathf.Max(0, to.shop.GetNum(wareID));
+				sPrice = Ware.GetPrice(wareID, stockAmount);
 
 				if (Ware.NeedDemandToSell(wareID) && demand[(int)wareID] < 1)
 				{
@@ -126,8 +126,8 @@ public class TransactionWindow : MonoBehaviour
 		else
 		{
 			buttonText.text = Trl.Get("tBuy_CTA");
-			num = Mathf.Max(0, from.shop.GetNum(wareID));
-			sPrice = Ware.GetPrice(wareID, num);
+			stockAmount = Mathf.Max(0, from.shop.GetNum(wareID));
+			sPrice = Ware.GetPrice(wareID, stockAmount);
 	
 			bPrice = GetBuyPrice(sPrice);
 			sPrice = 0;
@@ -143,11 +143,11 @@ public class TransactionWindow : MonoBehaviour
 			wareState.text = "<color=#ffff99ff>" + Trl.Get("tNoDenamdDontSell") + "</color> ";
 		}
 		else
-		if (num > 15) {
+		if (stockAmount > 15) {
 			
 			wareState.text = "<color=#55ff99ff>" + Trl.Get("tTimeToBuyNow") + "</color> ";
 		}
-		else if (num > 12) {
+		else if (stockAmount > 12) {
 			
 			wareState.text = "<color=#55ff99bb>" + Trl.Get("tTimeToBuy") + "</color> ";
 		}
@@ -156,12 +156,12 @@ public class TransactionWindow : MonoBehaviour
 		{
 			wareState.text = "<color=#ffff99ff>" + Trl.Get("tNoDenamdDontSell") + "</color> ";
 		}
-		else if (num < 6) {
+		else if (stockAmount < 6) {
 			
 			wareState.text = "<color=#55ff99ff>" + Trl.Get("tTimeToSellNow") + "</color> ";
 		
 		}
-		else if (num < 9) {
+		else if (stockAmount < 9) {
 			
 			wareState.text = "<color=#55ff99bb>" + Trl.Get("tTimeToSell") + "</color> ";
 		

@@ -4,7 +4,7 @@ using UnityEngine;
 public class Reputation {
 	static int[] reputation;
 	public static void Init() {
-		reputation = new int[13];
+		reputation = new int[Nations.Count];
 		reputation[0] = 100;
 		for( int i = 1; i < reputation.Length; i++ )reputation[i] = 1;
 	}

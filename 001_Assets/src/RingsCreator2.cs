@@ -96,9 +96,9 @@ public class RingsCreator2:MonoBehaviour {
 		Vector3 v;
 		Vector2 v2;
 		for( int i = 0;i<segments;i++ ) {
-			float v3 = i*3.14159265359f*2/(segments+gap);
+			float angle = i*3.14159265359f*2/(segments+gap);
 			v.y = 0;
-			math.sincos(v3, out v.x, out v.z);
+			math.sincos(angle, out v.x, out v.z);
 			v.x *= innerRadius;
 			v.z *= innerRadius;
 
@@ -109,7 +109,7 @@ public class RingsCreator2:MonoBehaviour {
 			vertices[i*2+1] = v;
 
 
-			math.sincos(v3 + shadowAngle*3.14159265359f/180, out v2.x, out v2.y);
+			math.sincos(angle + shadowAngle*3.14159265359f/180, out v2.x, out v2.y);
 
 			v2.x *= tmp;
 			v2.y *= tmp;

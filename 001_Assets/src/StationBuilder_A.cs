@@ -87,19 +87,19 @@ public class StationBuilder_A : StationBuilder {
 	void Build()
 	{
 		rebuild = false;
-		int num = sectors.Count;
+		int sectorCount = sectors.Count;
 
 		currentSector = 0;
 
-		if(num < 9)
+		if(sectorCount < 9)
 		{
-			BuildDisk(num, 0, num * 45);
+			BuildDisk(sectorCount, 0, sectorCount * 45);
 		}
 		else
 		{
-			var disksCount = 1 + (num-1) / 8;
-			int leftToAdd = num;
-			int addToDisk = num / disksCount + 1; 
+			var disksCount = 1 + (sectorCount-1) / 8;
+			int leftToAdd = sectorCount;
+			int addToDisk = sectorCount / disksCount + 1; 
 			if(addToDisk > 8) 
 			{
 				addToDisk = 8;
@@ -107,15 +107,15 @@ public class StationBuilder_A : StationBuilder {
 
 			for(int i=0; i<disksCount; i++)
 			{
-				num = Mathf.Min(addToDisk, leftToAdd);
+				sectorCount = Mathf.Min(addToDisk, leftToAdd);
 				leftToAdd -= addToDisk;
 
 				var angle = i * 90;
 				var offset = disksSeparation * i;
 
-				BuildDisk(num, offset, angle);			
+				BuildDisk(sectorCount, offset, angle);			
 				BuildCenter(offset, angle, i==0 ? centers.Length-1 : (i==disksCount-1) ? 0 : 1);				
-				BuildCorridors(num, offset, angle, Random.Range(0, corridors.Length));
+				BuildCorridors(sectorCount, offset, angle, Random.Range(0, corridors.Length));
 			}
 		}
 		
@@ -142,13 +142,13 @@ public class StationBuilder_A : StationBuilder {
 		m.GenerateModules();
 	}
 
-	void BuildDisk(int num, float offsetY, float startAngle)
+	void BuildDisk(int sectorCount, float offsetY, float startAngle)
 	{
-		int type = num < 8 ? 0 : 1;
+		int type = sectorCount < 8 ? 0 : 1;
 
-		for(int i=0; i<=num; i++)
+		for(int i=0; i<=sectorCount; i++)
 		{
-			if(i == num)
+			if(i == sectorCount)
 			{
 				if(i < 8)
 				{
@@ -163,7 +163,7 @@ public class StationBuilder_A : StationBuilder {
 
 			type = 1;
 
-			if(i==num)
+			if(i==sectorCount)
 			break;			
 
 			var sectorGO = sectors[currentSector++].gameObject;
@@ -181,12 +181,12 @@ public class StationBuilder_A : StationBuilder {
 		netGO.transform.localEulerAngles = new Vector3(0, startAngle, 0);
 	}
 
-	void BuildCorridors(int num, float offsetY, float startAngle, int type)
+	void BuildCorridors(int sectorCount, float offsetY, float startAngle, int type)
 	{
 		float angle0 = startAngle;
 		float angle1 = startAngle + 180;
 
-		switch(num)
+		switch(sectorCount)
 		{
 		case 4: 
 		angle0 = startAngle - 45;

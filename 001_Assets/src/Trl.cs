@@ -128,30 +128,30 @@ public class Trl : MonoBehaviour {
 		current = "";
 
 		SetLanguage (lan, true, false);
-		int num = 0;
+		int keyCount = 0;
 		string extraKeys = "";
 		foreach(var pair in Trl.data) {
 			if( !dataEN.ContainsKey( pair.Key ) ) {
 				extraKeys += pair.Key+"\n";
-				num++;
+				keyCount++;
 			}
 		}
-		if( num>0 ) {
-			Debug.Log("----------- loc"+lan+" - "+num+" extra keys:\n"+extraKeys);
+		if( keyCount>0 ) {
+			Debug.Log("----------- loc"+lan+" - "+keyCount+" extra keys:\n"+extraKeys);
 		}
 
 		extraKeys = "";
-		num = 0;
+		keyCount = 0;
 		string fullData = "";
 		foreach(var pair in dataEN) {
 			if( !Trl.data.ContainsKey( pair.Key ) ) {
 				extraKeys += pair.Key+"\n";
 				fullData += pair.Key+"="+pair.Value.Replace("\n","\n ")+"\n";
-				num++;
+				keyCount++;
 			}
 		}
-		if( num>0 ) {
-			Debug.Log("----------- loc "+lan+" - "+num+" missing keys:\n"+extraKeys+"\n\n----------- Full\n"+fullData);
+		if( keyCount>0 ) {
+			Debug.Log("----------- loc "+lan+" - "+keyCount+" missing keys:\n"+extraKeys+"\n\n----------- Full\n"+fullData);
 		}
 
 		data = null;

@@ -159,17 +159,17 @@ public class CannonTag : MonoBehaviour
 			tm.text = tm.text + Trl.Get(Missile.Get(cannon.missileType).GetNameID()) + "\n" + Trl.Get("tDamage") + ": ";
 			Missile missile = Missile.Get(cannon.missileType);
 			int barrelsCount = cannon.GetBarrelsCount();
-			int num = (int)Skills.IncreaseEnergeticDamage(barrelsCount * missile.damage * Missile.damagePerBulletMul[barrelsCount]);
-			int num2 = (int)Skills.IncreaseEnergeticDamage(barrelsCount * missile.shieldDamage * Missile.damagePerBulletMul[barrelsCount]);
-			tm.text = tm.text + text + num + "</color>   " + Trl.Get("tShieldDamage") + ": " + text + num2 + "</color>";
+			int damage = (int)Skills.IncreaseEnergeticDamage(barrelsCount * missile.damage * Missile.damagePerBulletMul[barrelsCount]);
+			int shieldDamage = (int)Skills.IncreaseEnergeticDamage(barrelsCount * missile.shieldDamage * Missile.damagePerBulletMul[barrelsCount]);
+			tm.text = tm.text + text + damage + "</color>   " + Trl.Get("tShieldDamage") + ": " + text + shieldDamage + "</color>";
 			return;
 		}
-		float num3 = cannon.GetAmmo() * 1f / cannon.maxAmmo;
-		if ((double)num3 > 0.8)
+		float ammoRatio = cannon.GetAmmo() * 1f / cannon.maxAmmo;
+		if ((double)ammoRatio > 0.8)
 		{
 			tm.text += "<color=#93FDA1>";
 		}
-		else if ((double)num3 > 0.3)
+		else if ((double)ammoRatio > 0.3)
 		{
 			tm.text += "<color=#FFD33B>";
 		}

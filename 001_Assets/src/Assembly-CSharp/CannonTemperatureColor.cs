@@ -24,15 +24,15 @@ public class CannonTemperatureColor : MonoBehaviour
 		body = PlayerSquadron.GetPlaneBody();
 		if (!(body == null))
 		{
-			Weapons component = body.GetComponent<Weapons>();
-			if (!(component == null))
+			Weapons weapons = body.GetComponent<Weapons>();
+			if (!(weapons == null))
 			{
-				int num = 1;
-				if (component.Has(eCannonType.plasmaGun))
+				int colorIndex = 1;
+				if (weapons.Has(eCannonType.plasmaGun))
 				{
-					num = 0;
+					colorIndex = 0;
 				}
-				_renderer.material.SetColor("_Color2", color[num]);
+				_renderer.material.SetColor("_Color2", color[colorIndex]);
 			}
 		}
 	}

@@ -93,39 +93,39 @@ public class CannonToMountTag : MonoBehaviour
 
 	private int GetMountPrice()
 	{
-		int num = 50;
+		int price = 50;
 		int barrelsCount = cannon.GetBarrelsCount();
 		barrelsCount *= barrelsCount;
 		switch (cannon.cannonType)
 		{
 		case eCannonType.plasmaGun:
-			num += 120 * barrelsCount;
+			price += 120 * barrelsCount;
 			break;
 		case eCannonType.ionCannon:
-			num += 90 * barrelsCount;
+			price += 90 * barrelsCount;
 			break;
 		case eCannonType.laserGun:
-			num += 100 * barrelsCount;
+			price += 100 * barrelsCount;
 			break;
 		case eCannonType.machinegun:
-			num += 200 * barrelsCount;
+			price += 200 * barrelsCount;
 			break;
 		case eCannonType.gun:
-			num += 200 * barrelsCount;
+			price += 200 * barrelsCount;
 			break;
 		case eCannonType.railgun:
-			num += 300 * barrelsCount;
+			price += 300 * barrelsCount;
 			break;
 		case eCannonType.rocket_sm:
-			num += 100 + cannon.maxAmmo * 8;
+			price += 100 + cannon.maxAmmo * 8;
 			break;
 		case eCannonType.rocket_med:
-			num += 100 + cannon.maxAmmo * 50;
+			price += 100 + cannon.maxAmmo * 50;
 			break;
 		case eCannonType.torpedo:
-			num += 100 + cannon.maxAmmo * 80;
+			price += 100 + cannon.maxAmmo * 80;
 			break;
 		}
-		return num;
+		return price;
 	}
 }

@@ -14,10 +14,10 @@ public class ChangeShipTexture : MonoBehaviour
 	{
 		foreach (Transform item in t0)
 		{
-			Renderer component = item.GetComponent<Renderer>();
-			if (component != null)
+			Renderer itemRenderer = item.GetComponent<Renderer>();
+			if (itemRenderer != null)
 			{
-				ChangeInRenderer(component);
+				ChangeInRenderer(itemRenderer);
 			}
 			ChangeInChildren(item);
 		}
@@ -26,17 +26,17 @@ public class ChangeShipTexture : MonoBehaviour
 	private void ChangeInRenderer(Renderer r)
 	{
 		Material[] sharedMaterials = r.sharedMaterials;
-		bool flag = false;
-		for (int num = sharedMaterials.Length - 1; num >= 0; num--)
+		bool changed = false;
+		for (int i = sharedMaterials.Length - 1; i >= 0; i--)
 		{
-			Material nationMaterial = Nations.GetNationMaterial(nation, sharedMaterials[num]);
+			Material nationMaterial = Nations.GetNationMaterial(nation, sharedMaterials[i]);
 			if (!(nationMaterial == null))
 			{
-				sharedMaterials[num] = nationMaterial;
-				flag = true;
+				sharedMaterials[i] = nationMaterial;
+				changed = true;
 			}
 		}
-		if (flag)
+		if (changed)
 		{
 			r.sharedMaterials = sharedMaterials;
 		}

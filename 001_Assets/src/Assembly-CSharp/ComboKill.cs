@@ -97,12 +97,12 @@ public class ComboKill : MonoBehaviour
 	{
 		if (!(lastComboTime > Time.time))
 		{
-			int num = combo - 2;
-			if (num > 14)
+			int clipIndex = combo - 2;
+			if (clipIndex > 14)
 			{
-				num = Random.Range(10, 15);
+				clipIndex = Random.Range(10, 15);
 			}
-			audioSource.clip = instance.combos[num];
+			audioSource.clip = instance.combos[clipIndex];
 			audioSource.volume = MUI_data.GetFloat(eSlider.soundFX);
 			audioSource.Play();
 			lastComboTime = Time.time + 0.4f;
@@ -119,9 +119,9 @@ public class ComboKill : MonoBehaviour
 			}
 			if (progress.enabled)
 			{
-				float num = 1f - (Time.time - time) / timeSpan;
-				progress.material.SetFloat("_progress", num);
-				if (num < 0f)
+				float progressLeft = 1f - (Time.time - time) / timeSpan;
+				progress.material.SetFloat("_progress", progressLeft);
+				if (progressLeft < 0f)
 				{
 					instance.audioSource.volume = MUI_data.GetFloat(eSlider.RADIO);
 					instance.audioSource.clip = comboBreak;

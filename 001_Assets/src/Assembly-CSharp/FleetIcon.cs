@@ -23,13 +23,13 @@ public class FleetIcon : MonoBehaviour
 	{
 		fleet = f;
 		Show();
-		int num = (int)fleet.GetFleetType();
-		if (num >= this.mat.Length)
+		int fleetType = (int)fleet.GetFleetType();
+		if (fleetType >= this.mat.Length)
 		{
-			num = 0;
+			fleetType = 0;
 			Debug.LogError("Wrong fleet type: " + fleet.GetFleetType());
 		}
-		Material mat = this.mat[num];
+		Material mat = this.mat[fleetType];
 		_renderer = gameObject.GetComponent<Renderer>();
 		_renderer.material = mat;
 		Color color = GetColor();
@@ -114,17 +114,17 @@ public class FleetIcon : MonoBehaviour
 		if (flyTime >= 2)
 		{
 			path.SetActive(true);
-			int num = Mathf.Clamp(flyTime, 2, 31);
-			Vector3[] array = new Vector3[num + 1];
-			for (int i = 0; i <= num; i++)
+			int pointCount = Mathf.Clamp(flyTime, 2, 31);
+			Vector3[] points = new Vector3[pointCount + 1];
+			for (int i = 0; i <= pointCount; i++)
 			{
-				array[i] = SpaceMap.Space2Map(fleet.GetPositionInTime(i * flyTime / (float)num, 0));
+				points[i] = SpaceMap.Space2Map(fleet.GetPositionInTime(i * flyTime / (float)pointCount, 0));
 			}
 			path.transform.parent = transform.parent;
 			path.transform.localScale = new Vector3(1f, 1f, 1f);
 			path.transform.localPosition = Vector3.zero;
 			path.transform.rotation = Quaternion.identity;
-			path.GetComponent<MapPath>().BuildPath(array);
+			path.GetComponent<MapPath>().BuildPath(points);
 		}
 	}
 

@@ -44,48 +44,48 @@ public class FleetInitializer : MonoBehaviour
 			{
 				continue;
 			}
-			GameObject gameObject2 = UnityEngine.Object.Instantiate(fleetIconGO);
-			gameObject2.transform.parent = parent.transform;
-			FleetIcon component = gameObject2.GetComponent<FleetIcon>();
-			component.SetFleet(fleet);
-			gameObject2.name = "F";
-			OnBuiltItem(fleet, component);
+			GameObject fleetIconObject = UnityEngine.Object.Instantiate(fleetIconGO);
+			fleetIconObject.transform.parent = parent.transform;
+			FleetIcon fleetIcon = fleetIconObject.GetComponent<FleetIcon>();
+			fleetIcon.SetFleet(fleet);
+			fleetIconObject.name = "F";
+			OnBuiltItem(fleet, fleetIcon);
 			if (playerFleet == fleet)
 			{
-				playerIcon = gameObject2;
+				playerIcon = fleetIconObject;
 			}
 		}
 		fleetIconGO.SetActive(value: false);
-		SpaceMapPlayerIcon componentInChildren = gameObject.GetComponentInChildren<SpaceMapPlayerIcon>();
-		ControllerSelectionWindow component3 = gameObject.GetComponent<ControllerSelectionWindow>();
-		if (component3 == null)
+		SpaceMapPlayerIcon playerMapIcon = gameObject.GetComponentInChildren<SpaceMapPlayerIcon>();
+		ControllerSelectionWindow selectionWindow = gameObject.GetComponent<ControllerSelectionWindow>();
+		if (selectionWindow == null)
 		{
-			component3 = gameObject.GetComponentInParent<ControllerSelectionWindow>();
+			selectionWindow = gameObject.GetComponentInParent<ControllerSelectionWindow>();
 		}
-		if (component3 == null)
+		if (selectionWindow == null)
 		{
 			return;
 		}
 		if (playerIcon != null)
 		{
-			component3.SelectObject(playerIcon);
-			if (componentInChildren != null)
+			selectionWindow.SelectObject(playerIcon);
+			if (playerMapIcon != null)
 			{
-				MUI_click_Effect component4 = componentInChildren.GetComponent<MUI_click_Effect>();
-				if (component4 != null)
+				MUI_click_Effect clickEffect = playerMapIcon.GetComponent<MUI_click_Effect>();
+				if (clickEffect != null)
 				{
-					UnityEngine.Object.Destroy(component4);
+					UnityEngine.Object.Destroy(clickEffect);
 				}
 			}
 		}
-		else if (componentInChildren != null && ControllerInput.HaveUIInputFromJoystick())
+		else if (playerMapIcon != null && ControllerInput.HaveUIInputFromJoystick())
 		{
-			componentInChildren.InitPos();
-			if (componentInChildren.GetComponent<MUI_click_Effect>() == null)
+			playerMapIcon.InitPos();
+			if (playerMapIcon.GetComponent<MUI_click_Effect>() == null)
 			{
-				componentInChildren.gameObject.AddComponent(typeof(MUI_click_Effect));
+				playerMapIcon.gameObject.AddComponent(typeof(MUI_click_Effect));
 			}
-			component3.SelectObject(componentInChildren.gameObject);
+			selectionWindow.SelectObject(playerMapIcon.gameObject);
 		}
 	}
 }

@@ -25,15 +25,15 @@ public class FleetMapPath : MonoBehaviour
 		if (!(direction.magnitude < 0.1f))
 		{
 			GetComponent<Renderer>().enabled = true;
-			int num = 3;
-			Vector3[] array = new Vector3[num];
-			array[0] = start.localPosition;
-			array[num - 1] = destination.localPosition;
-			for (int i = 1; i < num - 1; i++)
+			int pointCount = 3;
+			Vector3[] points = new Vector3[pointCount];
+			points[0] = start.localPosition;
+			points[pointCount - 1] = destination.localPosition;
+			for (int i = 1; i < pointCount - 1; i++)
 			{
-				array[i] = (array[0] * (num - 1 - i) + array[num - 1] * i) / (num - 1);
+				points[i] = (points[0] * (pointCount - 1 - i) + points[pointCount - 1] * i) / (pointCount - 1);
 			}
-			GetComponent<MapPath>().BuildPath(array);
+			GetComponent<MapPath>().BuildPath(points);
 		}
 	}
 
@@ -44,12 +44,12 @@ public class FleetMapPath : MonoBehaviour
 		{
 			return null;
 		}
-		int num = list.Count - 1;
+		int index = list.Count - 1;
 		Fleet fleet = null;
-		while (fleet == null && num >= 0)
+		while (fleet == null && index >= 0)
 		{
-			fleet = FleetManager.GetFleetByID(list[num]);
-			num--;
+			fleet = FleetManager.GetFleetByID(list[index]);
+			index--;
 		}
 		return fleet;
 	}

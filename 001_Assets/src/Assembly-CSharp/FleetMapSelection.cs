@@ -45,11 +45,11 @@ public class FleetMapSelection : MonoBehaviour
 		{
 			return;
 		}
-		for (int num = list.Count - 1; num >= 0; num--)
+		for (int i = list.Count - 1; i >= 0; i--)
 		{
-			if (list[num] == fleetID)
+			if (list[i] == fleetID)
 			{
-				list.RemoveAt(num);
+				list.RemoveAt(i);
 			}
 		}
 	}
@@ -82,10 +82,10 @@ public class FleetMapSelection : MonoBehaviour
 		Init();
 		if (!(s == ""))
 		{
-			string[] array = s.Split('|');
-			for (int i = 0; i < array.Length - 1; i++)
+			string[] fleetIDs = s.Split('|');
+			for (int i = 0; i < fleetIDs.Length - 1; i++)
 			{
-				list.Add(array[i]);
+				list.Add(fleetIDs[i]);
 			}
 		}
 	}

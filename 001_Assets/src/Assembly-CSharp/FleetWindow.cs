@@ -85,12 +85,12 @@ public class FleetWindow : MonoBehaviour
 		string demandText = GetDemandProductionText(fleet);
 		while (CountLines(demandText) > demandMaxLines)
 		{
-			int num = demandText.IndexOf("\n\n");
-			if (num < 0)
+			int blankLinesIndex = demandText.IndexOf("\n\n");
+			if (blankLinesIndex < 0)
 			{
 				break;
 			}
-			demandText = demandText.Substring(0, num) + demandText.Substring(num + 1);
+			demandText = demandText.Substring(0, blankLinesIndex) + demandText.Substring(blankLinesIndex + 1);
 		}
 		textDemand.text = demandText;
 		textDemand.transform.parent.gameObject.SetActive(textDemand.text != "");
@@ -122,22 +122,22 @@ public class FleetWindow : MonoBehaviour
 
 	private void PrintDistance()
 	{
-		int num = (int)((fleet.GetPosition() - Player.spacePosition).magnitude * 0.05f);
-		text.text = text.text + "\n\n" + Trl.Get("tDistance") + ": " + num;
+		int distance = (int)((fleet.GetPosition() - Player.spacePosition).magnitude * 0.05f);
+		text.text = text.text + "\n\n" + Trl.Get("tDistance") + ": " + distance;
 	}
 
 	private int CountLines(string text)
 	{
-		int num = 0;
+		int lineCount = 0;
 		for (int i = 0; i < text.Length; i++)
 		{
 			if (text[i] == '\n')
 			{
-				num++;
+				lineCount++;
 			}
 		}
-		num++;
-		return num;
+		lineCount++;
+		return lineCount;
 	}
 
 	private bool CanShowShipsNumber(Fleet fleet)
@@ -191,36 +191,36 @@ public class FleetWindow : MonoBehaviour
 		{
 			return "";
 		}
-		int[] production = new int[15];
-		int[] demand = new int[15];
+		int[] production = new int[(int)eWare.num];
+		int[] demand = new int[(int)eWare.num];
 		FactoryManager.FillDemandArray(fleet.GetID(), ref production, ref demand);
-		int num = 0;
-		int num2 = 0;
+		int totalDemand = 0;
+		int totalProduction = 0;
 		string text = "";
-		for (int i = 0; i < 15; i++)
+		for (int i = 0; i < (int)eWare.num; i++)
 		{
-			num += demand[i];
-			num2 += production[i];
+			totalDemand += demand[i];
+			totalProduction += production[i];
 		}
-		if (num > 0)
+		if (totalDemand > 0)
 		{
 			text = text + "<b>" + Trl.Get("tDemand") + ":</b>\n";
-			for (int j = 0; j < 15; j++)
+			for (int j = 0; j < (int)eWare.num; j++)
 			{
 				if (demand[j] > 0)
 				{
 					text = text + " " + Ware.GetWareName((eWare)j) + ((demand[j] > 1) ? (" x" + demand[j]) : "") + "\n";
 				}
 			}
-			if (num2 > 0)
+			if (totalProduction > 0)
 			{
 				text += "\n";
 			}
 		}
-		if (num2 > 0)
+		if (totalProduction > 0)
 		{
 			text = text + "<color=" + ColorTypeConverter.ToRGBHex(colorProduction) + "><b>" + Trl.Get("tProduction") + ":</b>";
-			for (int k = 0; k < 15; k++)
+			for (int k = 0; k < (int)eWare.num; k++)
 			{
 				if (production[k] > 0)
 				{
@@ -249,26 +249,26 @@ public class FleetWindow : MonoBehaviour
 			lastFleet = f;
 			return f;
 		}
-		int num = -1;
+		int lastFleetIndex = -1;
 		for (int i = 0; i < allFleetsAtPosition.Count; i++)
 		{
 			if (allFleetsAtPosition[i] == lastFleet)
 			{
-				num = i;
+				lastFleetIndex = i;
 				break;
 			}
 		}
-		if (num == -1)
+		if (lastFleetIndex == -1)
 		{
 			lastFleet = f;
 			return f;
 		}
-		if (num >= allFleetsAtPosition.Count - 1)
+		if (lastFleetIndex >= allFleetsAtPosition.Count - 1)
 		{
 			lastFleet = allFleetsAtPosition[0];
 			return allFleetsAtPosition[0];
 		}
-		lastFleet = allFleetsAtPosition[num + 1];
-		return allFleetsAtPosition[num + 1];
+		lastFleet = allFleetsAtPosition[lastFleetIndex + 1];
+		return allFleetsAtPosition[lastFleetIndex + 1];
 	}
 }

@@ -30,7 +30,7 @@ public class ForestChunk : MonoBehaviour
 
 	private int generatedTreeIndex;
 
-	private Renderer r;
+	private Renderer meshRenderer;
 
 	private Vector3[] tmpPos;
 
@@ -48,7 +48,7 @@ public class ForestChunk : MonoBehaviour
 
 	public void Awake()
 	{
-		r = GetComponent<Renderer>();
+		meshRenderer = GetComponent<Renderer>();
 	}
 
 	public void Init(int sn)
@@ -121,34 +121,34 @@ public class ForestChunk : MonoBehaviour
 		{
 			if ((center - PlaneCamera.t.position).sqrMagnitude < 2250000f && planeBody.GetH() < 200f)
 			{
-				if (r.material.renderQueue < 3002)
+				if (meshRenderer.material.renderQueue < 3002)
 				{
-					r.material.renderQueue = 3002;
+					meshRenderer.material.renderQueue = 3002;
 				}
 			}
-			else if (r.material.renderQueue > 3000)
+			else if (meshRenderer.material.renderQueue > 3000)
 			{
-				r.material.renderQueue = 3000;
+				meshRenderer.material.renderQueue = 3000;
 			}
 		}
 		if (newSortDirection < 0)
 		{
 			newSortDirection = 0;
-			float num = PlaneCamera.t.eulerAngles.y;
-			num -= 45f;
-			if (num < 0f)
+			float angle = PlaneCamera.t.eulerAngles.y;
+			angle -= 45f;
+			if (angle < 0f)
 			{
-				num += 360f;
+				angle += 360f;
 			}
-			if (num < 90f)
+			if (angle < 90f)
 			{
 				newSortDirection = 1;
 			}
-			else if (num < 180f)
+			else if (angle < 180f)
 			{
 				newSortDirection = 2;
 			}
-			else if (num < 270f)
+			else if (angle < 270f)
 			{
 				newSortDirection = 3;
 			}
@@ -191,42 +191,42 @@ public class ForestChunk : MonoBehaviour
 
 	public void Sort()
 	{
-		int num = palmPos.Length;
-		float[] array = new float[num];
-		palmSortedIdx = new int[num];
-		int num2 = 0;
-		for (num2 = 0; num2 < num; num2++)
+		int count = palmPos.Length;
+		float[] sortKeys = new float[count];
+		palmSortedIdx = new int[count];
+		int i = 0;
+		for (i = 0; i < count; i++)
 		{
-			palmSortedIdx[num2] = num2;
+			palmSortedIdx[i] = i;
 		}
 		switch (sortDirection)
 		{
 		case 0:
-			for (num2 = 0; num2 < num; num2++)
+			for (i = 0; i < count; i++)
 			{
-				array[num2] = 0f - palmPos[num2].z;
+				sortKeys[i] = 0f - palmPos[i].z;
 			}
 			break;
 		case 1:
-			for (num2 = 0; num2 < num; num2++)
+			for (i = 0; i < count; i++)
 			{
-				array[num2] = 0f - palmPos[num2].x;
+				sortKeys[i] = 0f - palmPos[i].x;
 			}
 			break;
 		case 2:
-			for (num2 = 0; num2 < num; num2++)
+			for (i = 0; i < count; i++)
 			{
-				array[num2] = palmPos[num2].z;
+				sortKeys[i] = palmPos[i].z;
 			}
 			break;
 		case 3:
-			for (num2 = 0; num2 < num; num2++)
+			for (i = 0; i < count; i++)
 			{
-				array[num2] = palmPos[num2].x;
+				sortKeys[i] = palmPos[i].x;
 			}
 			break;
 		}
-		System.Array.Sort(array, palmSortedIdx);
+		System.Array.Sort(sortKeys, palmSortedIdx);
 	}
 
 	public void GenerateMesh()
@@ -243,51 +243,51 @@ public class ForestChunk : MonoBehaviour
 
 	private void GenerateOneMesh()
 	{
-		Vector3[] array = new Vector3[treesCount * 4];
-		int[] array2 = new int[treesCount * 6];
-		Vector2[] array3 = new Vector2[treesCount * 4];
-		Color[] array4 = new Color[treesCount * 4];
-		int num = 0;
+		Vector3[] vertices = new Vector3[treesCount * 4];
+		int[] triangles = new int[treesCount * 6];
+		Vector2[] uvs = new Vector2[treesCount * 4];
+		Color[] colors = new Color[treesCount * 4];
+		int treeIndex = 0;
 		for (int i = 0; i < palmPos.Length; i++)
 		{
-			int num2 = palmSortedIdx[i];
-			Vector3 vector = palmPos[num2];
-			float num3 = palmSI[num2].x;
-			colRight.r = num3 / (spriteNum * 5);
+			int palmIndex = palmSortedIdx[i];
+			Vector3 palmPosition = palmPos[palmIndex];
+			float treeHeight = palmSI[palmIndex].x;
+			colRight.r = treeHeight / (spriteNum * 5);
 			colLeft.r = colRight.r;
-			Vector3 vector2 = new Vector3(0f, 0f, 0f);
-			Vector3 vector3 = new Vector3(0f, num3, 0f);
-			int num4 = (int)palmSI[num2].y;
-			int num5 = num * 4;
-			array[num5] = vector + vector2;
-			array[num5 + 1] = vector - vector2;
-			array[num5 + 2] = vector + vector2 + vector3;
-			array[num5 + 3] = vector - vector2 + vector3;
-			float x = num4 % spriteNum * 1f / spriteNum;
-			float y = num4 / spriteNum * 0.5f;
-			array3[num5] = new Vector2(x, y);
-			array3[num5 + 1] = new Vector2(x + 1f / spriteNum, y);
-			array3[num5 + 2] = new Vector2(x, y + 0.5f);
-			array3[num5 + 3] = new Vector2(x + 1f / spriteNum, y + 0.5f);
-			array4[num5] = colRight;
-			array4[num5 + 1] = colLeft;
-			array4[num5 + 2] = colRight;
-			array4[num5 + 3] = colLeft;
-			int num6 = num * 6;
-			array2[num6] = num5;
-			array2[num6 + 1] = num5 + 3;
-			array2[num6 + 2] = num5 + 1;
-			array2[num6 + 3] = num5;
-			array2[num6 + 4] = num5 + 2;
-			array2[num6 + 5] = num5 + 3;
-			num++;
+			Vector3 sideOffset = new Vector3(0f, 0f, 0f);
+			Vector3 heightOffset = new Vector3(0f, treeHeight, 0f);
+			int spriteIndex = (int)palmSI[palmIndex].y;
+			int vertexIndex = treeIndex * 4;
+			vertices[vertexIndex] = palmPosition + sideOffset;
+			vertices[vertexIndex + 1] = palmPosition - sideOffset;
+			vertices[vertexIndex + 2] = palmPosition + sideOffset + heightOffset;
+			vertices[vertexIndex + 3] = palmPosition - sideOffset + heightOffset;
+			float x = spriteIndex % spriteNum * 1f / spriteNum;
+			float y = spriteIndex / spriteNum * 0.5f;
+			uvs[vertexIndex] = new Vector2(x, y);
+			uvs[vertexIndex + 1] = new Vector2(x + 1f / spriteNum, y);
+			uvs[vertexIndex + 2] = new Vector2(x, y + 0.5f);
+			uvs[vertexIndex + 3] = new Vector2(x + 1f / spriteNum, y + 0.5f);
+			colors[vertexIndex] = colRight;
+			colors[vertexIndex + 1] = colLeft;
+			colors[vertexIndex + 2] = colRight;
+			colors[vertexIndex + 3] = colLeft;
+			int triangleIndex = treeIndex * 6;
+			triangles[triangleIndex] = vertexIndex;
+			triangles[triangleIndex + 1] = vertexIndex + 3;
+			triangles[triangleIndex + 2] = vertexIndex + 1;
+			triangles[triangleIndex + 3] = vertexIndex;
+			triangles[triangleIndex + 4] = vertexIndex + 2;
+			triangles[triangleIndex + 5] = vertexIndex + 3;
+			treeIndex++;
 		}
 		Mesh mesh = new Mesh();
 		mesh.Clear();
-		mesh.vertices = array;
-		mesh.triangles = array2;
-		mesh.uv = array3;
-		mesh.colors = array4;
+		mesh.vertices = vertices;
+		mesh.triangles = triangles;
+		mesh.uv = uvs;
+		mesh.colors = colors;
 		mesh.RecalculateNormals();
 		mesh.RecalculateBounds();
 		meshes[sortDirection] = mesh;
@@ -296,6 +296,6 @@ public class ForestChunk : MonoBehaviour
 	private void UpdateMesh()
 	{
 		GetComponent<MeshFilter>().mesh = meshes[sortDirection];
-		r.enabled = true;
+		meshRenderer.enabled = true;
 	}
 }

@@ -37,7 +37,7 @@ public class Nations : MonoBehaviour
 	{
 		if (Nations.names == null)
 		{
-			Nations.names = new string[13];
+			Nations.names = new string[Nations.Count];
 		}
 		Nations.names[(int)a] = n;
 	}

@@ -40,13 +40,13 @@ public class OnEnableMoveAnim : MonoBehaviour
 		{
 			return;
 		}
-		float num = Mathf.Min((Time.time - this.startTime - this.startDelay) / this.moveTime, 1f);
-		if (num >= 1f)
+		float progress = Mathf.Min((Time.time - this.startTime - this.startDelay) / this.moveTime, 1f);
+		if (progress >= 1f)
 		{
 			base.transform.localPosition = this.endPos;
 			this.moving = false;
 		}
-		base.transform.localPosition = this.startPos + (this.endPos - this.startPos) * Mathf.Pow(num, this.speedPow);
+		base.transform.localPosition = this.startPos + (this.endPos - this.startPos) * Mathf.Pow(progress, this.speedPow);
 	}
 
 	public GameObject startPosition;

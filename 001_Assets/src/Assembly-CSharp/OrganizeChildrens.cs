@@ -15,19 +15,19 @@ public class OrganizeChildrens : MonoBehaviour
 
 	private void Organize(Transform p)
 	{
-		Vector3 a = Vector3.zero;
-		int num = 0;
+		Vector3 nextPosition = Vector3.zero;
+		int column = 0;
 		foreach (object obj in p)
 		{
-			Transform transform = (Transform)obj;
-			transform.localPosition = a;
-			a.x += this.offsetX;
-			num++;
-			if (num >= this.rowLength)
+			Transform child = (Transform)obj;
+			child.localPosition = nextPosition;
+			nextPosition.x += this.offsetX;
+			column++;
+			if (column >= this.rowLength)
 			{
-				num = 0;
-				a.z += this.offsetZ;
-				a.x = 0f;
+				column = 0;
+				nextPosition.z += this.offsetZ;
+				nextPosition.x = 0f;
 			}
 		}
 	}

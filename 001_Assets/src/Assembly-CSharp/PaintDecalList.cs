@@ -19,9 +19,9 @@ public class PaintDecalList : MonoBehaviour
 		if (this.checkMaxWidth && this.maxWidthLimit != null && this.maxWidthLimit.GetComponent<Renderer>() != null)
 		{
 			this.checkMaxWidth = false;
-			float num = this.prefab.transform.position.x + MUI_data.scale * this.distY * (ColorsList.GetList().Length / 3);
+			float buttonsRightX = this.prefab.transform.position.x + MUI_data.scale * this.distY * (ColorsList.GetList().Length / 3);
 			float x = this.maxWidthLimit.GetComponent<Renderer>().bounds.min.x;
-			if (num > x)
+			if (buttonsRightX > x)
 			{
 				float d = (x - this.prefab.transform.position.x) / (MUI_data.scale * (ColorsList.GetList().Length / 3));
 				this.prefab.transform.localScale *= d / this.distY;
@@ -105,36 +105,36 @@ public class PaintDecalList : MonoBehaviour
 			}
 		}
 		this.prefab.SetActive(true);
-		int num2;
+		int index;
 		float x;
 		if (this.colorID > -1)
 		{
 			this.colors = ColorsList.GetList();
-			num2 = this.colors.Length;
-			this.buttons = new GameObject[num2];
+			index = this.colors.Length;
+			this.buttons = new GameObject[index];
 			x = 0f;
-			while (num2-- > 0)
+			while (index-- > 0)
 			{
-				this.buttons[num2] = UnityEngine.Object.Instantiate(this.prefab, this.prefab.transform.position + MUI_data.scale * new Vector3(x + num2 / 3 * this.distY, num2 % 3 * this.distY, 0f), this.prefab.transform.rotation);
-				ColorButton component = this.buttons[num2].GetComponent<ColorButton>();
-				component.SetOwner(this);
-				component.SetPaintColor(this.colors[num2]);
-				this.buttons[num2].transform.parent = this.buttonsGroup.transform;
-				this.buttons[num2].transform.localScale *= MUI_data.scale;
+				this.buttons[index] = UnityEngine.Object.Instantiate(this.prefab, this.prefab.transform.position + MUI_data.scale * new Vector3(x + index / 3 * this.distY, index % 3 * this.distY, 0f), this.prefab.transform.rotation);
+				ColorButton colorButton = this.buttons[index].GetComponent<ColorButton>();
+				colorButton.SetOwner(this);
+				colorButton.SetPaintColor(this.colors[index]);
+				this.buttons[index].transform.parent = this.buttonsGroup.transform;
+				this.buttons[index].transform.localScale *= MUI_data.scale;
 			}
 		}
 		else
 		{
-			num2 = DecalsManager.GetCount();
-			this.buttons = new GameObject[num2];
-			x = -(num2 * this.distY) / 4f;
-			while (num2-- > 0)
+			index = DecalsManager.GetCount();
+			this.buttons = new GameObject[index];
+			x = -(index * this.distY) / 4f;
+			while (index-- > 0)
 			{
-				this.buttons[num2] = UnityEngine.Object.Instantiate(this.prefab, this.prefab.transform.position + new Vector3(x + num2 / 2 * this.distY, num2 % 2 * this.distY, 0f), this.prefab.transform.rotation);
-				ColorButton component2 = this.buttons[num2].GetComponent<ColorButton>();
-				component2.SetOwner(this);
-				component2.SetDecal(num2);
-				this.buttons[num2].transform.parent = this.buttonsGroup.transform;
+				this.buttons[index] = UnityEngine.Object.Instantiate(this.prefab, this.prefab.transform.position + new Vector3(x + index / 2 * this.distY, index % 2 * this.distY, 0f), this.prefab.transform.rotation);
+				ColorButton decalButton = this.buttons[index].GetComponent<ColorButton>();
+				decalButton.SetOwner(this);
+				decalButton.SetDecal(index);
+				this.buttons[index].transform.parent = this.buttonsGroup.transform;
 			}
 		}
 		this.prefab.SetActive(false);
@@ -158,7 +158,6 @@ public class PaintDecalList : MonoBehaviour
 	{
 		this.InitializePlaneColorSetup();
 		PlayerShip playerPlane = PlayerShipsInBase.playerPlane;
-		GameObject currentShip = PlayerShipsInBase.currentShip;
 		if (this.colorID < 0)
 		{
 			return;
@@ -171,7 +170,6 @@ public class PaintDecalList : MonoBehaviour
 	{
 		this.InitializePlaneColorSetup();
 		PlayerShip playerPlane = PlayerShipsInBase.playerPlane;
-		GameObject currentShip = PlayerShipsInBase.currentShip;
 		playerPlane.colorSetup.decals[this.decalID] = d;
 		PaintDecalList.updateDecalNow = 8;
 	}
@@ -234,38 +232,38 @@ public class PaintDecalList : MonoBehaviour
 		if (this.colorCustomizedButtons == null)
 		{
 			this.colorCustomizeButtonPrefab.SetActive(true);
-			int num = 0;
-			float num2 = 0f;
-			num = this.customButtonsCount;
-			this.colorCustomizedButtons = new ColorButton[num];
-			num2 = 0f;
-			while (num-- > 0)
+			int index = 0;
+			float startX = 0f;
+			index = this.customButtonsCount;
+			this.colorCustomizedButtons = new ColorButton[index];
+			startX = 0f;
+			while (index-- > 0)
 			{
-				GameObject gameObject = UnityEngine.Object.Instantiate(this.colorCustomizeButtonPrefab, this.colorCustomizeButtonPrefab.transform.position + MUI_data.scale * new Vector3(num2 + num / 3 * this.distY_org, num % 3 * this.distY_org, 0f), this.colorCustomizeButtonPrefab.transform.rotation);
+				GameObject gameObject = UnityEngine.Object.Instantiate(this.colorCustomizeButtonPrefab, this.colorCustomizeButtonPrefab.transform.position + MUI_data.scale * new Vector3(startX + index / 3 * this.distY_org, index % 3 * this.distY_org, 0f), this.colorCustomizeButtonPrefab.transform.rotation);
 				ColorButton component = gameObject.GetComponent<ColorButton>();
-				this.colorCustomizedButtons[num] = component;
+				this.colorCustomizedButtons[index] = component;
 				gameObject.transform.parent = this.colorCustomizeButtonPrefab.transform.parent;
 				gameObject.transform.localScale *= MUI_data.scale;
-				if (num >= 3 && this.maxWidthLimit != null && this.maxWidthLimit.GetComponent<Renderer>() != null)
+				if (index >= 3 && this.maxWidthLimit != null && this.maxWidthLimit.GetComponent<Renderer>() != null)
 				{
-					float num3 = gameObject.transform.position.x + MUI_data.scale * this.distY_org / 2f;
+					float buttonRightX = gameObject.transform.position.x + MUI_data.scale * this.distY_org / 2f;
 					float x = this.maxWidthLimit.GetComponent<Renderer>().bounds.min.x;
-					if (num3 > x)
+					if (buttonRightX > x)
 					{
 						UnityEngine.Object.Destroy(gameObject);
-						this.colorCustomizedButtons[num] = null;
-						this.customButtonsCount = num;
+						this.colorCustomizedButtons[index] = null;
+						this.customButtonsCount = index;
 					}
 				}
 				if (this.colorCustomizedButtons.Length > this.customButtonsCount)
 				{
-					ColorButton[] array = this.colorCustomizedButtons;
+					ColorButton[] oldButtons = this.colorCustomizedButtons;
 					this.colorCustomizedButtons = new ColorButton[this.customButtonsCount];
-					num = 0;
-					while (num < this.customButtonsCount)
+					index = 0;
+					while (index < this.customButtonsCount)
 					{
-						this.colorCustomizedButtons[num] = array[num];
-						num++;
+						this.colorCustomizedButtons[index] = oldButtons[index];
+						index++;
 					}
 				}
 			}
@@ -321,12 +319,12 @@ public class PaintDecalList : MonoBehaviour
 		this.UpdateCustomizeSlidersTexture(setGradientTex);
 		if (setGradientTex)
 		{
-			float num = Mathf.Max(this.currCustomizeColorForGradient.r, Mathf.Max(this.currCustomizeColorForGradient.g, this.currCustomizeColorForGradient.b));
+			float brightness = Mathf.Max(this.currCustomizeColorForGradient.r, Mathf.Max(this.currCustomizeColorForGradient.g, this.currCustomizeColorForGradient.b));
 			Vector3 localPosition = this.customizeGradientMarker.transform.localPosition;
 			localPosition.x = 0.5f;
-			if (num > 0.001f)
+			if (brightness > 0.001f)
 			{
-				localPosition.y = -0.5f + num;
+				localPosition.y = -0.5f + brightness;
 			}
 			else
 			{
@@ -339,18 +337,18 @@ public class PaintDecalList : MonoBehaviour
 	private void UpdateCustomizeSlidersTexture(bool setGradientTex)
 	{
 		Color customizedShipColor = Player.GetCustomizedShipColor(this.currCustomizeIndex);
-		Renderer component = this.customizeRColor.GetComponent<Renderer>();
-		component.material.SetColor("_ColorStart", new Color(0f, customizedShipColor.g, customizedShipColor.b, 1f));
-		component.material.SetColor("_ColorDelta", new Color(1f, 0f, 0f, 1f));
-		Renderer component2 = this.customizeGColor.GetComponent<Renderer>();
-		component2.material.SetColor("_ColorStart", new Color(customizedShipColor.r, 0f, customizedShipColor.b, 1f));
-		component2.material.SetColor("_ColorDelta", new Color(0f, 1f, 0f, 1f));
-		Renderer component3 = this.customizeBColor.GetComponent<Renderer>();
-		component3.material.SetColor("_ColorStart", new Color(customizedShipColor.r, customizedShipColor.g, 0f, 1f));
-		component3.material.SetColor("_ColorDelta", new Color(0f, 0f, 1f, 1f));
-		Renderer component4 = this.customizeAColor.GetComponent<Renderer>();
-		component4.material.SetColor("_ColorStart", new Color(0f, 0f, 0f, 1f));
-		component4.material.SetColor("_ColorDelta", new Color(1f, 1f, 1f, 1f));
+		Renderer redRenderer = this.customizeRColor.GetComponent<Renderer>();
+		redRenderer.material.SetColor("_ColorStart", new Color(0f, customizedShipColor.g, customizedShipColor.b, 1f));
+		redRenderer.material.SetColor("_ColorDelta", new Color(1f, 0f, 0f, 1f));
+		Renderer greenRenderer = this.customizeGColor.GetComponent<Renderer>();
+		greenRenderer.material.SetColor("_ColorStart", new Color(customizedShipColor.r, 0f, customizedShipColor.b, 1f));
+		greenRenderer.material.SetColor("_ColorDelta", new Color(0f, 1f, 0f, 1f));
+		Renderer blueRenderer = this.customizeBColor.GetComponent<Renderer>();
+		blueRenderer.material.SetColor("_ColorStart", new Color(customizedShipColor.r, customizedShipColor.g, 0f, 1f));
+		blueRenderer.material.SetColor("_ColorDelta", new Color(0f, 0f, 1f, 1f));
+		Renderer alphaRenderer = this.customizeAColor.GetComponent<Renderer>();
+		alphaRenderer.material.SetColor("_ColorStart", new Color(0f, 0f, 0f, 1f));
+		alphaRenderer.material.SetColor("_ColorDelta", new Color(1f, 1f, 1f, 1f));
 		if (setGradientTex)
 		{
 			this.currCustomizeColorForGradient = customizedShipColor;
@@ -362,10 +360,10 @@ public class PaintDecalList : MonoBehaviour
 	private Color GetFullColorForGradient(Color customColor)
 	{
 		Color color = customColor;
-		float num = Mathf.Max(color.r, Mathf.Max(color.g, color.b));
-		if (num > 0.001f)
+		float brightness = Mathf.Max(color.r, Mathf.Max(color.g, color.b));
+		if (brightness > 0.001f)
 		{
-			color /= num;
+			color /= brightness;
 		}
 		color.a = 1f;
 		return color;
@@ -406,23 +404,23 @@ public class PaintDecalList : MonoBehaviour
 	private void OnCustomizedGradientColorFromInput(bool clamp)
 	{
 		Vector3 position = this.customizeGradientMarker.transform.position;
-		Vector3 position2 = position;
-		position2.x = MUI_Input.hitPointMUI.x;
-		position2.y = MUI_Input.hitPointMUI.y;
-		this.customizeGradientMarker.transform.position = position2;
-		float num = this.customizeGradientMarker.transform.localPosition.x + 0.5f;
-		float num2 = this.customizeGradientMarker.transform.localPosition.y + 0.5f;
+		Vector3 newPosition = position;
+		newPosition.x = MUI_Input.hitPointMUI.x;
+		newPosition.y = MUI_Input.hitPointMUI.y;
+		this.customizeGradientMarker.transform.position = newPosition;
+		float gradientX = this.customizeGradientMarker.transform.localPosition.x + 0.5f;
+		float gradientY = this.customizeGradientMarker.transform.localPosition.y + 0.5f;
 		if (clamp)
 		{
-			num = Mathf.Clamp(num, 0f, 1f);
-			num2 = Mathf.Clamp(num2, 0f, 1f);
+			gradientX = Mathf.Clamp(gradientX, 0f, 1f);
+			gradientY = Mathf.Clamp(gradientY, 0f, 1f);
 		}
-		else if ((double)num < 0.0 || (double)num > 1.0 || (double)num2 < 0.0 || (double)num2 > 1.0)
+		else if ((double)gradientX < 0.0 || (double)gradientX > 1.0 || (double)gradientY < 0.0 || (double)gradientY > 1.0)
 		{
 			this.customizeGradientMarker.transform.position = position;
 			return;
 		}
-		Color color = this.currCustomizeFullColorForGradient * num2 + (new Color(1f, 1f, 1f, 1f) - this.currCustomizeFullColorForGradient) * num2 * (1f - num);
+		Color color = this.currCustomizeFullColorForGradient * gradientY + (new Color(1f, 1f, 1f, 1f) - this.currCustomizeFullColorForGradient) * gradientY * (1f - gradientX);
 		color.a = Player.GetCustomizedShipColor(this.currCustomizeIndex).a;
 		this.SetCurrCustomColor(color, false, true);
 	}
@@ -433,72 +431,72 @@ public class PaintDecalList : MonoBehaviour
 		{
 			return null;
 		}
-		int num = (int)(this.customizePaletteColor.transform.lossyScale.x / Camera.main.orthographicSize * MUI_Screen.height / 2f);
-		int num2 = (int)(this.customizePaletteColor.transform.lossyScale.y / Camera.main.orthographicSize * MUI_Screen.height / 2f);
-		num = (num + 1) / 2 * 2;
-		num2 = (num2 + 1) / 2 * 2;
-		Texture2D texture2D = new Texture2D(num, num2, TextureFormat.RGBA32, false);
+		int width = (int)(this.customizePaletteColor.transform.lossyScale.x / Camera.main.orthographicSize * MUI_Screen.height / 2f);
+		int height = (int)(this.customizePaletteColor.transform.lossyScale.y / Camera.main.orthographicSize * MUI_Screen.height / 2f);
+		width = (width + 1) / 2 * 2;
+		height = (height + 1) / 2 * 2;
+		Texture2D texture2D = new Texture2D(width, height, TextureFormat.RGBA32, false);
 		if (!texture2D)
 		{
 			return null;
 		}
-		Color color = new Color(0f, 0f, 0f, 1f);
-		Color color2 = new Color(1f, 1f, 1f, 1f);
-		int num3 = 0;
-		int num4 = 0;
-		int num5 = 0;
+		Color black = new Color(0f, 0f, 0f, 1f);
+		Color white = new Color(1f, 1f, 1f, 1f);
+		int red = 0;
+		int green = 0;
+		int blue = 0;
 		Color[] pixels = texture2D.GetPixels();
-		for (int i = 0; i < num; i++)
+		for (int i = 0; i < width; i++)
 		{
-			int num6 = i / (num / 6);
-			switch (num6)
+			int segment = i / (width / 6);
+			switch (segment)
 			{
 			case 0:
-				num3 = 255;
-				num4 = (int)(255f * (i / (num / 6f)));
-				num5 = 0;
+				red = 255;
+				green = (int)(255f * (i / (width / 6f)));
+				blue = 0;
 				break;
 			case 1:
-				num3 = (int)(255f - 255f * ((i - num / 6f) / (num / 6f)));
-				num4 = 255;
-				num5 = 0;
+				red = (int)(255f - 255f * ((i - width / 6f) / (width / 6f)));
+				green = 255;
+				blue = 0;
 				break;
 			case 2:
-				num3 = 0;
-				num4 = 255;
-				num5 = (int)(255f * ((i - num / 6f * 2f) / (num / 6f)));
+				red = 0;
+				green = 255;
+				blue = (int)(255f * ((i - width / 6f * 2f) / (width / 6f)));
 				break;
 			case 3:
-				num3 = 0;
-				num4 = (int)(255f - 255f * ((i - num / 6f * 3f) / (num / 6f)));
-				num5 = 255;
+				red = 0;
+				green = (int)(255f - 255f * ((i - width / 6f * 3f) / (width / 6f)));
+				blue = 255;
 				break;
 			case 4:
-				num3 = (int)(255f * ((i - num / 6f * 4f) / (num / 6f)));
-				num4 = 0;
-				num5 = 255;
+				red = (int)(255f * ((i - width / 6f * 4f) / (width / 6f)));
+				green = 0;
+				blue = 255;
 				break;
 			case 5:
-				num3 = 255;
-				num4 = 0;
-				num5 = (int)(255f - 255f * ((i - num / 6f * 5f) / (num / 6f)));
+				red = 255;
+				green = 0;
+				blue = (int)(255f - 255f * ((i - width / 6f * 5f) / (width / 6f)));
 				break;
 			}
-			Color color3 = new Color(num3 / 255f, num4 / 255f, num5 / 255f, 1f);
-			for (int j = 0; j < num2; j++)
+			Color hueColor = new Color(red / 255f, green / 255f, blue / 255f, 1f);
+			for (int j = 0; j < height; j++)
 			{
-				int num7 = (num2 - j - 1) * num + i;
-				float num8 = j / (num2 / 2f);
-				Color color4;
-				if (j >= num2 / 2)
+				int pixelIndex = (height - j - 1) * width + i;
+				float yRatio = j / (height / 2f);
+				Color pixelColor;
+				if (j >= height / 2)
 				{
-					color4 = color3 + (color - color3) * (num8 - 1f);
+					pixelColor = hueColor + (black - hueColor) * (yRatio - 1f);
 				}
 				else
 				{
-					color4 = color3 + (color2 - color3) * (1f - Mathf.Sqrt(num8));
+					pixelColor = hueColor + (white - hueColor) * (1f - Mathf.Sqrt(yRatio));
 				}
-				pixels[num7] = color4;
+				pixels[pixelIndex] = pixelColor;
 			}
 		}
 		texture2D.SetPixels(pixels);
@@ -520,12 +518,12 @@ public class PaintDecalList : MonoBehaviour
 				position = MUI_Input.hitPointMUI
 			}
 		};
-		float num = Mathf.Clamp(gameObject.transform.localPosition.x + 0.5f, 0f, 0.9999f);
-		float num2 = Mathf.Clamp(gameObject.transform.localPosition.y + 0.5f, 0f, 0.9999f);
+		float paletteX = Mathf.Clamp(gameObject.transform.localPosition.x + 0.5f, 0f, 0.9999f);
+		float paletteY = Mathf.Clamp(gameObject.transform.localPosition.y + 0.5f, 0f, 0.9999f);
 		UnityEngine.Object.Destroy(gameObject);
 		if (this.customizePaletteTexture != null)
 		{
-			Color pixel = this.customizePaletteTexture.GetPixel((int)(num * customizePaletteTexture.width), (int)(num2 * customizePaletteTexture.height));
+			Color pixel = this.customizePaletteTexture.GetPixel((int)(paletteX * customizePaletteTexture.width), (int)(paletteY * customizePaletteTexture.height));
 			pixel.a = Player.GetCustomizedShipColor(this.currCustomizeIndex).a;
 			this.SetCurrCustomColor(pixel, true, true);
 		}

@@ -323,9 +323,9 @@ public class ServerWWW : MonoBehaviour
 
 			if (string.Equals(keyVal.Key, "missions", System.StringComparison.OrdinalIgnoreCase))
 			{
-				int v = 0;
-				int.TryParse(keyVal.Value, out v);
-				cc.useLeaderboard = (v > 0);
+				int missions = 0;
+				int.TryParse(keyVal.Value, out missions);
+				cc.useLeaderboard = (missions > 0);
 				continue;
 			}
 
@@ -400,7 +400,7 @@ public class ServerWWW : MonoBehaviour
 		ServerCustomCampaignItem _cc = null;
 
 		string val = "";
-		string val2 = "";
+		string scoreText = "";
 		if (CloudSave_Utils.GetValueInsideTag(reply, "PARAMS", out val))
 		{
 			_cc = ParseSaveParams(val);
@@ -411,9 +411,9 @@ public class ServerWWW : MonoBehaviour
 			}
 		}
 
-		if (_cc != null && CloudSave_Utils.GetValueInsideTag(reply, "SCORE_PLAYER", out val2))
+		if (_cc != null && CloudSave_Utils.GetValueInsideTag(reply, "SCORE_PLAYER", out scoreText))
 		{
-			_cc.playerScore = ParseScore(val2);
+			_cc.playerScore = ParseScore(scoreText);
 		}
 
 		if (returnCallbackObj != null)

@@ -119,10 +119,10 @@ public class TransportLines : MonoBehaviour
 		
 		for(int i = 0; i < stationsWithHangar.Count - 1; i++ )
 		{
-			int[] demandFrom = new int[ 15 ];
-			int[] prodFrom = new int[ 15 ];
-			int[] demandTo = new int[ 15 ];
-			int[] prodTo = new int[ 15 ];
+			int[] demandFrom = new int[ (int)eWare.num ];
+			int[] prodFrom = new int[ (int)eWare.num ];
+			int[] demandTo = new int[ (int)eWare.num ];
+			int[] prodTo = new int[ (int)eWare.num ];
 			
 			string idFrom = stationsWithHangar[i].GetID();
 			FactoryManager.FillDemandArray( idFrom, ref prodFrom, ref demandFrom );
@@ -145,10 +145,10 @@ public class TransportLines : MonoBehaviour
 		
 		for(int i = lines.Count - 1; i >=0; i-- )
 		{		
-			int[] demandFrom = new int[ 15 ];
-			int[] prodFrom = new int[ 15 ];
-			int[] demandTo = new int[ 15 ];
-			int[] prodTo = new int[ 15 ];
+			int[] demandFrom = new int[ (int)eWare.num ];
+			int[] prodFrom = new int[ (int)eWare.num ];
+			int[] demandTo = new int[ (int)eWare.num ];
+			int[] prodTo = new int[ (int)eWare.num ];
 			FactoryManager.FillDemandArray( lines[i].GetFrom(), ref prodFrom, ref demandFrom );
 			FactoryManager.FillDemandArray( lines[i].GetTo(), ref prodTo, ref demandTo );
 			
@@ -165,7 +165,7 @@ public class TransportLines : MonoBehaviour
 	
 	void TryAddNewTransportLine( string idFrom, string idTo, ref int[] productionFrom, ref int[] demandTo  )
 	{
-		for(int ware = 0; ware < 15; ware++)
+		for(int ware = 0; ware < (int)eWare.num; ware++)
 		{
 			if (productionFrom[ware] > 0 && demandTo[ware] > 0) {
 				AddNewTransportLine( idFrom, idTo, (eWare) ware );

@@ -94,12 +94,12 @@ public class Mission : MonoBehaviour {
 
         if (playerFleet != null  &&  playerFleet.GetFleetType() == eFleetType.station_G){
             string IDs = playerFleet.GetID();
-            int   value1 = 0;
+            int   seed = 0;
             foreach (var item in IDs){
-                value1 = value1 + item;
+                seed = seed + item;
             }
 
-            UnityEngine.Random.InitState(value1);
+            UnityEngine.Random.InitState(seed);
         }
 
 
@@ -361,14 +361,14 @@ public class Mission : MonoBehaviour {
 
 
     public static int GetTargetsCount(){
-        int num=0;
+        int count=0;
         if (tasks == null) return 0;
         foreach(Task task in tasks){
             if(task != null && task.type == eTask.destroyEnemy){
-                num += task.GetCount();
+                count += task.GetCount();
             }
         }
-        return num;
+        return count;
     }
 
 

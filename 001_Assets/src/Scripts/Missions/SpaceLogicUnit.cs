@@ -93,9 +93,9 @@ public abstract class LogicStation : SpaceLogicUnit
     {
         var keys = GetStationParts(station.StationType, GetStationStyle(station));
 
-        int num = (int)keys.end + 1 - (int)keys.start;
-        var arr = new string[num];
-        for (int i = 0; i < num; i++)
+        int count = (int)keys.end + 1 - (int)keys.start;
+        var arr = new string[count];
+        for (int i = 0; i < count; i++)
         {
             arr[i] = GetStationPartName(keys.start + i);
         }

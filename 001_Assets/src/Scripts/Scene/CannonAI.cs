@@ -95,12 +95,12 @@ public class CannonAI : MonoBehaviour
         if (!moveBarrel)
             return;
             
-        Vector3 v = (barrel.position + PlaneCamera.t.forward * 20 - turret.position).normalized;
+        Vector3 aimDirection = (barrel.position + PlaneCamera.t.forward * 20 - turret.position).normalized;
 
         float rS = rSpeed * Time.deltaTime * 5;
-        turret.Rotate(0, Vector3.Dot(v, turret.right) * rS, 0);
+        turret.Rotate(0, Vector3.Dot(aimDirection, turret.right) * rS, 0);
 
-        elevation = Mathf.Clamp(elevation - rS * Vector3.Dot(v, barrel.up), -maxElevation, maxElevation);
+        elevation = Mathf.Clamp(elevation - rS * Vector3.Dot(aimDirection, barrel.up), -maxElevation, maxElevation);
         Vector3 e = barrel.localEulerAngles;
         e.x = elevation;
         barrel.localEulerAngles = e;
@@ -117,30 +117,30 @@ public class CannonAI : MonoBehaviour
             return;
         }
 
-        Vector3 v = target.transform.position - turret.position;
+        Vector3 toTarget = target.transform.position - turret.position;
 
-        if (Vector3.Dot(v, turret.up) < 0)
+        if (Vector3.Dot(toTarget, turret.up) < 0)
         {
             target = null;
             return;
         }
 
-        if (frontOnly && Vector3.Dot(v, transform.forward) < 0)
+        if (frontOnly && Vector3.Dot(toTarget, transform.forward) < 0)
         {
             target = null;
             return;
         }
 
-        float d = v.magnitude;
+        float d = toTarget.magnitude;
         if (d > 500)
         {
             target = null;
             return;
         }
 
-        v /= d;
+        toTarget /= d;
 
-        float cos = Vector3.Dot(v, barrel.forward);
+        float cos = Vector3.Dot(toTarget, barrel.forward);
 
         if (!moveBarrel)
         {
@@ -163,9 +163,9 @@ public class CannonAI : MonoBehaviour
             cannon.Shoot(target.transform.position + Random.insideUnitSphere * accuracy);
 
         float r = rSpeed * Time.deltaTime;
-        turret.Rotate(0, Vector3.Dot(v, turret.right) * r, 0);
+        turret.Rotate(0, Vector3.Dot(toTarget, turret.right) * r, 0);
 
-        elevation = Mathf.Clamp(elevation - r * Vector3.Dot(v, barrel.up), -maxElevation, 1f);
+        elevation = Mathf.Clamp(elevation - r * Vector3.Dot(toTarget, barrel.up), -maxElevation, 1f);
         Vector3 e = barrel.localEulerAngles;
         e.x = elevation;
         barrel.localEulerAngles = e;

@@ -613,16 +613,16 @@ public class ControllerInput : MonoBehaviour
 			if (result.Length > 0)
 				result += "+";
 
-			string str = "tKeyName_" + keynames[i].Replace( " ", "" );
-			if (keynames[i].Length > 0 && Trl.Has( str ))
+			string keyNameId = "tKeyName_" + keynames[i].Replace( " ", "" );
+			if (keynames[i].Length > 0 && Trl.Has( keyNameId ))
 			{
-				string str2 = Trl.Get( str );
+				string keyName = Trl.Get( keyNameId );
 				if( keynames[i][0] == ' ' )	// len >= 1
-					str2 = " " + str2;
+					keyName = " " + keyName;
 				if( keynames[i][keynames[i].Length-1] == ' ' ) // Key "Space"
-					str2 = str2 + " ";
+					keyName = keyName + " ";
 
-				result += str2;
+				result += keyName;
 			}else
 				result += keynames[i];
 		}

@@ -306,27 +306,27 @@ public class IngameUICustomize : MonoBehaviour
             if (go == allItems[i])
                 continue;
 
-            Bounds b2 = GetBounds(allItems[i]);
-            if (b2.size.y == 0.0f)
+            Bounds itemBounds = GetBounds(allItems[i]);
+            if (itemBounds.size.y == 0.0f)
                 continue; // parent object without any own renderer
 
-            float aspect1 = b2.size.x / b2.size.y;
+            float aspect1 = itemBounds.size.x / itemBounds.size.y;
             float aspect2 = b.size.x / b.size.y;
             if (Mathf.Abs( aspect1 - aspect2 ) > 0.3f)
                 continue; // just dragging over something that has a different size than us, ignore that
 
             // see if we're close to some other or parent object
-            float diffX1 = Mathf.Abs( b2.center.x - b.center.x );
+            float diffX1 = Mathf.Abs( itemBounds.center.x - b.center.x );
             if( diffX1 < diffX )
             {
                 diffX = diffX1;
-                endpos.x = go.transform.position.x + (b2.center.x - b.center.x);
+                endpos.x = go.transform.position.x + (itemBounds.center.x - b.center.x);
             }
-            float diffY1 = Mathf.Abs(b2.center.y - b.center.y);
+            float diffY1 = Mathf.Abs(itemBounds.center.y - b.center.y);
             if (diffY1 < diffY)
             {
                 diffY = diffY1;
-                endpos.y = go.transform.position.y + (b2.center.y - b.center.y);
+                endpos.y = go.transform.position.y + (itemBounds.center.y - b.center.y);
             }
         }
 
